@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DontDestroyObject : MonoBehaviour
+{
+    /// <summary>
+    /// Keeps this object across scene loads.
+    /// </summary>
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+}

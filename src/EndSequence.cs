@@ -1,0 +1,90 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Ends the cutscene after every name in m_RequiredEvents has arrived as an "OnCutsceneEvent"
+/// notification.
+/// </summary>
+[USequencerEventAttribute("Noego/EndSequence")]
+public class EndSequence : USEventBase 
+{
+	public List<string> m_RequiredEvents = new List<string>();
+	public string m_FinishedEvent;
+	
+	public CutsceneEventHandler m_Target;
+	
+	protected Hashtable m_Data = new Hashtable();
+	private int m_EventCount = 0;
+	
+	private bool m_NeedToAddObserver = false;
+	private bool m_NeedToRemoveObserver = false;
+	
+	/// <summary>
+	/// Observer changes wait until the next Update. This keeps the observer list from changing
+	/// inside FireEvent or inside a notification callback.
+	/// </summary>
+	private void Update()
+	{
+		if(m_NeedToAddObserver)
+		{
+			NotificationCenter.DefaultCenter.AddObserver(this, "OnCutsceneEvent");
+			m_NeedToAddObserver = false;
+		}
+		
+		if(m_NeedToRemoveObserver)
+		{
+			NotificationCenter.DefaultCenter.RemoveObserver(this, "OnCutsceneEvent");
+			m_NeedToRemoveObserver = false;
+		}
+	}
+	
+	public override void FireEvent() 
+	{
+		if(m_Target == null)
+		{
+			Debug.LogWarning("No target set for event");
+			return;
+		}
+		
+		// The count is reset on every fire so the step can be replayed. Events seen before the
+		// observer is added in Update are not counted.
+		m_EventCount = 0;
+		if(m_RequiredEvents.Count > 0)
+			m_NeedToAddObserver = true;
+		else
+			ActualFireEvent();
+	}
+
+	public override void ProcessEvent(float deltaTime)
+	{
+	}
+	
+	protected void ActualFireEvent()
+	{
+		m_Data.Clear();
+		
+		m_Data.Add("event", "EndSequence");
+		m_Data.Add("onFinished", m_FinishedEvent);
+		
+		m_Target.ProcessEvent(m_Data);
+	}
+	
+	private void OnCutsceneEvent(NotificationCenter.Notification notif)
+	{
+		// A repeated required name counts again. For example, with two required names, receiving
+		// "A" twice meets the count without "B".
+		string evt = (string) notif.data["event"];
+		if(m_RequiredEvents.Contains(evt))
+			m_EventCount ++;
+		
+		// Equality is checked after every notification, and the flag is not cleared. Once the
+		// count is met, any further notification before Update removes the observer fires the step
+		// again.
+		if(m_EventCount == m_RequiredEvents.Count)
+		{
+			ActualFireEvent();
+			m_NeedToRemoveObserver = true;
+		}
+	}
+}

@@ -1,0 +1,87 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Tells Boss2 to move to the server hit and passes m_FinishedEvent as the name to post when that
+/// completes.
+/// </summary>
+[USequencerEventAttribute("Noego/MoveBossToServerHit")]
+public class MoveBossToServerHit : USEventBase 
+{
+	public List<string> m_RequiredEvents = new List<string>();
+	public string m_FinishedEvent;
+	
+	public CutsceneEventHandler m_Target;
+	
+	protected Hashtable m_Data = new Hashtable();
+	private int m_EventCount = 0;
+	
+	private bool m_NeedToAddObserver = false;
+	private bool m_NeedToRemoveObserver = false;
+	
+	/// <summary>
+	/// Observer registration happens in Update rather than in FireEvent or the callback, so the
+	/// list is not changed while a notification is being sent.
+	/// </summary>
+	private void Update()
+	{
+		if(m_NeedToAddObserver)
+		{
+			NotificationCenter.DefaultCenter.AddObserver(this, "OnCutsceneEvent");
+			m_NeedToAddObserver = false;
+		}
+		
+		if(m_NeedToRemoveObserver)
+		{
+			NotificationCenter.DefaultCenter.RemoveObserver(this, "OnCutsceneEvent");
+			m_NeedToRemoveObserver = false;
+		}
+	}
+	
+	public override void FireEvent() 
+	{
+		if(m_Target == null)
+		{
+			Debug.LogWarning("No target set for event");
+			return;
+		}
+		
+		// Resetting the count lets the step fire again on replay. Notifications posted before the
+		// next Update are missed.
+		m_EventCount = 0;
+		if(m_RequiredEvents.Count > 0)
+			m_NeedToAddObserver = true;
+		else
+			ActualFireEvent();
+	}
+
+	public override void ProcessEvent(float deltaTime)
+	{
+	}
+	
+	protected void ActualFireEvent()
+	{
+		m_Data.Clear();
+		
+		m_Data.Add("event", "MoveBossToServerHit");
+		m_Data.Add("onFinished", m_FinishedEvent);
+		
+		m_Target.ProcessEvent(m_Data);
+	}
+	
+	private void OnCutsceneEvent(NotificationCenter.Notification notif)
+	{
+		string evt = (string) notif.data["event"];
+		// Every matching arrival is counted, including repeats of the same name.
+		if(m_RequiredEvents.Contains(evt))
+			m_EventCount ++;
+		
+		// The step keeps firing on later notifications until Update removes the observer.
+		if(m_EventCount == m_RequiredEvents.Count)
+		{
+			m_NeedToRemoveObserver = true;
+			ActualFireEvent();
+		}
+	}
+}

@@ -1,0 +1,93 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Moves the camera to m_TargetObject if one is set, or to m_TargetPosition otherwise.
+/// </summary>
+[USequencerEventAttribute("Noego/MoveCamera")]
+public class MoveCamera : USEventBase 
+{
+	public List<string> m_RequiredEvents = new List<string>();
+	public string m_FinishedEvent;
+	
+	public CutsceneEventHandler m_Target;
+	public Vector3 m_TargetPosition;
+	public Transform m_TargetObject;
+	
+	protected Hashtable m_Data = new Hashtable();
+	private int m_EventCount = 0;
+	
+	private bool m_NeedToAddObserver = false;
+	private bool m_NeedToRemoveObserver = false;
+	
+	/// <summary>
+	/// Observer changes are applied in Update so the notification list is not changed while it is
+	/// being dispatched.
+	/// </summary>
+	private void Update()
+	{
+		if(m_NeedToAddObserver)
+		{
+			NotificationCenter.DefaultCenter.AddObserver(this, "OnCutsceneEvent");
+			m_NeedToAddObserver = false;
+		}
+		
+		if(m_NeedToRemoveObserver)
+		{
+			NotificationCenter.DefaultCenter.RemoveObserver(this, "OnCutsceneEvent");
+			m_NeedToRemoveObserver = false;
+		}
+	}
+	
+	public override void FireEvent() 
+	{
+		if(m_Target == null)
+		{
+			Debug.LogWarning("No target set for event");
+			return;
+		}
+		
+		// The count resets on every fire. With no required events, the move starts immediately.
+		m_EventCount = 0;
+		if(m_RequiredEvents.Count > 0)
+			m_NeedToAddObserver = true;
+		else
+			ActualFireEvent();
+	}
+
+	public override void ProcessEvent(float deltaTime)
+	{
+	}
+	
+	protected void ActualFireEvent()
+	{
+		m_Data.Clear();
+		
+		m_Data.Add("event", "MoveCamera");
+		// The object's position is read when the step fires, not when it was authored, so a moving
+		// target is followed up to that moment.
+		if(m_TargetObject == null)
+			m_Data.Add("targetPosition", m_TargetPosition);
+		else
+			m_Data.Add("targetPosition", m_TargetObject.position);
+		m_Data.Add("onFinished", m_FinishedEvent);
+		
+		m_Target.ProcessEvent(m_Data);
+	}
+	
+	private void OnCutsceneEvent(NotificationCenter.Notification notif)
+	{
+		string evt = (string) notif.data["event"];
+		// Repeated names each add one, so duplicates can satisfy the count early.
+		if(m_RequiredEvents.Contains(evt))
+			m_EventCount ++;
+		
+		// The step can fire more than once until Update unregisters the observer.
+		if(m_EventCount == m_RequiredEvents.Count)
+		{
+			m_NeedToRemoveObserver = true;
+			ActualFireEvent();
+		}
+	}
+}

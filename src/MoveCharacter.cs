@@ -1,0 +1,89 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Moves the character component on the target to a fixed m_TargetPosition. m_FinishedEvent is
+/// posted when the move completes.
+/// </summary>
+[USequencerEventAttribute("Noego/MoveCharacter")]
+public class MoveCharacter : USEventBase 
+{
+	public List<string> m_RequiredEvents = new List<string>();
+	public string m_FinishedEvent;
+	
+	public CutsceneEventHandler m_Target;
+	public Vector3 m_TargetPosition;
+	
+	protected Hashtable m_Data = new Hashtable();
+	private int m_EventCount = 0;
+	
+	private bool m_NeedToAddObserver = false;
+	private bool m_NeedToRemoveObserver = false;
+	
+	/// <summary>
+	/// Registering and unregistering are deferred to Update so they never happen during a
+	/// notification dispatch.
+	/// </summary>
+	private void Update()
+	{
+		if(m_NeedToAddObserver)
+		{
+			NotificationCenter.DefaultCenter.AddObserver(this, "OnCutsceneEvent");
+			m_NeedToAddObserver = false;
+		}
+		
+		if(m_NeedToRemoveObserver)
+		{
+			NotificationCenter.DefaultCenter.RemoveObserver(this, "OnCutsceneEvent");
+			m_NeedToRemoveObserver = false;
+		}
+	}
+	
+	public override void FireEvent() 
+	{
+		if(m_Target == null)
+		{
+			Debug.LogWarning("No target set for event");
+			return;
+		}
+		
+		// The count resets so the step can replay. Any required event posted before the next
+		// Update is not seen.
+		m_EventCount = 0;
+		if(m_RequiredEvents.Count > 0)
+			m_NeedToAddObserver = true;
+		else
+			ActualFireEvent();
+	}
+
+	public override void ProcessEvent(float deltaTime)
+	{
+	}
+	
+	protected void ActualFireEvent()
+	{
+		m_Data.Clear();
+		
+		m_Data.Add("event", "MoveCharacter");
+		m_Data.Add("targetPosition", m_TargetPosition);
+		m_Data.Add("onFinished", m_FinishedEvent);
+		
+		m_Target.ProcessEvent(m_Data);
+	}
+	
+	private void OnCutsceneEvent(NotificationCenter.Notification notif)
+	{
+		string evt = (string) notif.data["event"];
+		// Only listed names count, but each repeat of a listed name counts again.
+		if(m_RequiredEvents.Contains(evt))
+			m_EventCount ++;
+		
+		// The step keeps firing on later notifications until Update removes the observer.
+		if(m_EventCount == m_RequiredEvents.Count)
+		{
+			m_NeedToRemoveObserver = true;
+			ActualFireEvent();
+		}
+	}
+}

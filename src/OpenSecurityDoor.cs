@@ -1,0 +1,85 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Opens the security door on the target. m_FinishedEvent names the notification posted once the
+/// door has opened.
+/// </summary>
+[USequencerEventAttribute("Noego/OpenSecurityDoor")]
+public class OpenSecurityDoor : USEventBase 
+{
+	public List<string> m_RequiredEvents = new List<string>();
+	public string m_FinishedEvent;
+	
+	public CutsceneEventHandler m_Target;
+	
+	protected Hashtable m_Data = new Hashtable();
+	private int m_EventCount = 0;
+	
+	private bool m_NeedToAddObserver = false;
+	private bool m_NeedToRemoveObserver = false;
+	
+	/// <summary>
+	/// Observer changes wait for Update so the notification list is not changed during a callback.
+	/// </summary>
+	private void Update()
+	{
+		if(m_NeedToAddObserver)
+		{
+			NotificationCenter.DefaultCenter.AddObserver(this, "OnCutsceneEvent");
+			m_NeedToAddObserver = false;
+		}
+		
+		if(m_NeedToRemoveObserver)
+		{
+			NotificationCenter.DefaultCenter.RemoveObserver(this, "OnCutsceneEvent");
+			m_NeedToRemoveObserver = false;
+		}
+	}
+	
+	public override void FireEvent() 
+	{
+		if(m_Target == null)
+		{
+			Debug.LogWarning("No target set for event");
+			return;
+		}
+		
+		// The count is reset for replay. With no required events, the door opens immediately.
+		m_EventCount = 0;
+		if(m_RequiredEvents.Count > 0)
+			m_NeedToAddObserver = true;
+		else
+			ActualFireEvent();
+	}
+
+	public override void ProcessEvent(float deltaTime)
+	{
+	}
+	
+	protected void ActualFireEvent()
+	{
+		m_Data.Clear();
+		
+		m_Data.Add("event", "OpenSecurityDoor");
+		m_Data.Add("onFinished", m_FinishedEvent);
+		
+		m_Target.ProcessEvent(m_Data);
+	}
+	
+	private void OnCutsceneEvent(NotificationCenter.Notification notif)
+	{
+		string evt = (string) notif.data["event"];
+		// Repeats of a listed name are counted, so duplicates can stand in for missing names.
+		if(m_RequiredEvents.Contains(evt))
+			m_EventCount ++;
+		
+		// The step can fire again on later notifications until the observer is removed in Update.
+		if(m_EventCount == m_RequiredEvents.Count)
+		{
+			m_NeedToRemoveObserver = true;
+			ActualFireEvent();
+		}
+	}
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Starts music m_MusicID through GameManager. No completion notification is sent, so later steps
+/// cannot wait on this one.
+/// </summary>
+[USequencerEventAttribute("Noego/PlayMusic")]
+public class PlayMusic : USEventBase 
+{
+	public List<string> m_RequiredEvents = new List<string>();
+	
+	public CutsceneEventHandler m_Target;
+	public int m_MusicID;
+	
+	protected Hashtable m_Data = new Hashtable();
+	private int m_EventCount = 0;
+	
+	private bool m_NeedToAddObserver = false;
+	private bool m_NeedToRemoveObserver = false;
+	
+	/// <summary>
+	/// Observer registration is deferred to Update so the notification list is not changed while it
+	/// is being sent.
+	/// </summary>
+	private void Update()
+	{
+		if(m_NeedToAddObserver)
+		{
+			NotificationCenter.DefaultCenter.AddObserver(this, "OnCutsceneEvent");
+			m_NeedToAddObserver = false;
+		}
+		
+		if(m_NeedToRemoveObserver)
+		{
+			NotificationCenter.DefaultCenter.RemoveObserver(this, "OnCutsceneEvent");
+			m_NeedToRemoveObserver = false;
+		}
+	}
+	
+	public override void FireEvent() 
+	{
+		if(m_Target == null)
+		{
+			Debug.LogWarning("No target set for event");
+			return;
+		}
+		
+		// The count is reset on each fire. With no required events, the music starts immediately.
+		m_EventCount = 0;
+		if(m_RequiredEvents.Count > 0)
+			m_NeedToAddObserver = true;
+		else
+			ActualFireEvent();
+	}
+
+	public override void ProcessEvent(float deltaTime)
+	{
+	}
+	
+	protected void ActualFireEvent()
+	{
+		m_Data.Clear();
+		
+		m_Data.Add("event", "PlayMusic");
+		m_Data.Add("musicID", m_MusicID);
+		
+		m_Target.ProcessEvent(m_Data);
+	}
+	
+	private void OnCutsceneEvent(NotificationCenter.Notification notif)
+	{
+		string evt = (string) notif.data["event"];
+		// A duplicate required name increments the count each time it arrives.
+		if(m_RequiredEvents.Contains(evt))
+			m_EventCount ++;
+		
+		// The step can fire again until the observer is removed on the next Update.
+		if(m_EventCount == m_RequiredEvents.Count)
+		{
+			m_NeedToRemoveObserver = true;
+			ActualFireEvent();
+		}
+	}
+}
