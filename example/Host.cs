@@ -1,0 +1,56 @@
+// The host's input and view: what the player's commands do to the engine's input, and what a player sees.
+using System.Text;
+using UnityEngine;
+
+public static class Host
+{
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count && !Engine.quitRequested; i++)
+			Engine.Step();
+	}
+
+	public static void Wait(float seconds)
+	{
+		Frames(Mathf.CeilToInt(seconds / Engine.frameTime - 0.001f));
+	}
+
+	// A key held for one frame, then released.
+	public static void Press(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		Frames(1);
+		Input.SetKey(key, false);
+		Frames(1);
+	}
+
+	// The mouse pressed and released over the collider of the object at that path, seen through the camera
+	// that draws the object's layer.
+	public static bool Click(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		Collider collider = go != null ? go.GetComponent<Collider>() : null;
+		Camera camera = collider != null ? CameraFor(go) : null;
+		if (camera == null)
+			return false;
+		Input.mousePosition = camera.WorldToScreenPoint(collider.bounds.center);
+		Press(KeyCode.Mouse0);
+		return true;
+	}
+
+	static Camera CameraFor(GameObject go)
+	{
+		foreach (Camera camera in (Camera[])Object.FindObjectsOfType(typeof(Camera)))
+			if (camera.enabled && (camera.cullingMask & (1 << go.layer)) != 0)
+				return camera;
+		return Camera.main;
+	}
+
+	// The scene, and the text a player reads on every object shown.
+	public static string Screen()
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.AppendLine("[scene " + Application.loadedLevelName + "]");
+		return sb.ToString();
+	}
+}

@@ -1,0 +1,96 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The parts that the first build brings in: the grid raycasts, the camera's segments, the time manager.
+public class CoreTests
+{
+	static RaycastZone Square(float minX, float minY, float maxX, float maxY)
+	{
+		RaycastZone zone = new RaycastZone(4);
+		zone.AddSegment(0, new Vector2(minX, minY), new Vector2(minX, maxY));
+		zone.AddSegment(1, new Vector2(minX, maxY), new Vector2(maxX, maxY));
+		zone.AddSegment(2, new Vector2(maxX, maxY), new Vector2(maxX, minY));
+		zone.AddSegment(3, new Vector2(maxX, minY), new Vector2(minX, minY));
+		return zone;
+	}
+
+	[Fact]
+	public void GridTellsPointsInsideZonesAndRaysBlockedByThem()
+	{
+		RaycastGrid grid = new RaycastGrid(Vector2.zero, 10, 10, 1, 1);
+		RaycastZone zone = Square(4, 4, 6, 6);
+		grid.AddRaycastZone(zone);
+
+		Assert.True(grid.PointInsideCollider(new Vector3(5, 5, 0)));
+		Assert.False(grid.PointInsideCollider(new Vector3(2, 5, 0)));
+		Assert.True(grid.PointInsideCollider(new Vector3(-3, 5, 0)));
+
+		Assert.True(grid.Raycast(new Vector2(1, 5), new Vector2(9, 5)));
+		Assert.False(grid.Raycast(new Vector2(1, 2), new Vector2(9, 2)));
+		Assert.True(grid.Raycast(new Vector2(1, 1), new Vector2(8, 8)));
+
+		zone.SetActive(false);
+		Assert.False(grid.Raycast(new Vector2(1, 5), new Vector2(9, 5)));
+		zone.SetActive(true);
+		grid.RemoveRaycastZone(zone);
+		Assert.False(grid.Raycast(new Vector2(1, 5), new Vector2(9, 5)));
+		Assert.False(grid.PointInsideCollider(new Vector3(5, 5, 0)));
+	}
+
+	[Fact]
+	public void ZoneFromBoxColliderFollowsItsWorldBounds()
+	{
+		GameObject go = new GameObject("Wall");
+		go.transform.position = new Vector3(5, 5, 0);
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = new Vector3(2, 4, 1);
+		RaycastZone zone = RaycastZone.CreateFromBoxCollider(box);
+
+		Assert.Equal(new Vector2(4, 3), zone.GetMin());
+		Assert.Equal(new Vector2(6, 7), zone.GetMax());
+		Assert.True(zone.IsInside(new Vector3(5, 6.5f, 0)));
+		Assert.False(zone.IsInside(new Vector3(5, 7.5f, 0)));
+		Object.Destroy(go);
+	}
+
+	[Fact]
+	public void CameraSegmentPushesBackAMoveThatCrossesItFromItsNormalSide()
+	{
+		CameraSegment segment = new GameObject("Segment").AddComponent<CameraSegment>();
+		segment.m_Start = new Vector2(0, 0);
+		segment.m_End = new Vector2(2, 0);
+		Engine.Step();
+
+		Assert.False(segment.enabled);
+		// The normal is (0,-1): the camera comes back a whole unit past the line.
+		Assert.Equal(new Vector2(0, -2), segment.GetCollisionResponse(new Vector2(1, -1), new Vector2(1, 1)));
+		Assert.Equal(Vector2.zero, segment.GetCollisionResponse(new Vector2(1, 1), new Vector2(1, -1)));
+		Assert.Equal(Vector2.zero, segment.GetCollisionResponse(new Vector2(3, -1), new Vector2(3, 1)));
+		Object.Destroy(segment.gameObject);
+	}
+
+	[Fact]
+	public void CutsceneWaitPostsItsEventOnceAfterItsDurationAndStopsWhilePaused()
+	{
+		TimeManager time = new GameObject("TimeManager").AddComponent<TimeManager>();
+		Recorder recorder = Recorder.Observe("OnCutsceneEvent");
+		Engine.Step();
+
+		time.CutsceneWait(0.5f, "WaitDone");
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnPauseGame");
+		for (int i = 0; i < 60; i++)
+			Engine.Step();
+		Assert.Empty(recorder.m_Received);
+		Assert.Equal(0.0f, time.GetDeltaTime());
+
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnUnPauseGame");
+		for (int i = 0; i < 60; i++)
+			Engine.Step();
+		Assert.Equal(new List<string> { "OnCutsceneEvent" }, recorder.Names());
+		Assert.Equal("WaitDone", recorder.m_Received[0].data["event"]);
+		Object.Destroy(time.gameObject);
+		Object.Destroy(recorder.gameObject);
+	}
+}
