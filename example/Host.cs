@@ -46,11 +46,33 @@ public static class Host
 		return Camera.main;
 	}
 
-	// The scene, and the text a player reads on every object shown.
+	// The scene, then each screen shown with the pictures ([name]) and the texts on it.
 	public static string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.AppendLine("[scene " + Application.loadedLevelName + "]");
+		GUIScreen[] screens = (GUIScreen[])Object.FindObjectsOfType(typeof(GUIScreen));
+		System.Array.Sort(screens, (a, b) => a.m_Type.CompareTo(b.m_Type));
+		foreach (GUIScreen screen in screens)
+		{
+			sb.AppendLine(screen.m_Type + " (" + screen.name + ")");
+			Shown(screen.transform, sb);
+		}
 		return sb.ToString();
+	}
+
+	static void Shown(Transform t, StringBuilder sb)
+	{
+		foreach (Transform child in t)
+		{
+			if (!child.gameObject.activeSelf)
+				continue;
+			tk2dTextMesh text = child.GetComponent<tk2dTextMesh>();
+			if (text != null && text.committedText != "")
+				sb.AppendLine("  " + child.name + ": " + text.committedText);
+			else if (child.GetComponent<tk2dBaseSprite>() != null)
+				sb.AppendLine("  [" + child.name + "]");
+			Shown(child, sb);
+		}
 	}
 }

@@ -172,13 +172,13 @@ public class GameManager : MonoBehaviour, IStateObject
 
 	public bool		IsBankOpened()
 	{
-		PlayerProfile currentProfile = StaticSave.GetCurrentProfile();
+		Profile currentProfile = StaticSave.GetCurrentProfile();
 		return (currentProfile.IsBankOpened(GetCurrentWorld(), GetCurrentLevel()));
 	}
 
 	public bool		IsToyFound()
 	{
-		PlayerProfile currentProfile = StaticSave.GetCurrentProfile();
+		Profile currentProfile = StaticSave.GetCurrentProfile();
 		return (currentProfile.IsToyFound(GetCurrentWorld(), GetCurrentLevel()));
 	}
 

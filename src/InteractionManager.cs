@@ -70,7 +70,7 @@ public class InteractionManager : MonoBehaviour , IInputListener
 
         // Screen index 2 is treated as the dialog screen; while it shows, no input is consumed
         // here.
-        BaseScreen dialogScreen = mGUIManager.m_Screens[2];
+        GUIScreen dialogScreen = mGUIManager.m_Screens[2];
         if (dialogScreen.gameObject.activeSelf)
         {
             return true;

@@ -38,25 +38,25 @@ public class SaveData : System.Runtime.Serialization.ISerializable
         // Init keys
 		if(Application.systemLanguage == SystemLanguage.French)
 		{
-			m_Keys[(int)InputWrapper.KeyType.UP] = KeyCode.Z;
-			m_Keys[(int)InputWrapper.KeyType.DOWN] = KeyCode.S;
-			m_Keys[(int)InputWrapper.KeyType.LEFT] = KeyCode.Q;
-			m_Keys[(int)InputWrapper.KeyType.RIGHT] = KeyCode.D;
+			m_Keys[(int)InputWrapper.KeyType.KEY_CAMERA_UP] = KeyCode.Z;
+			m_Keys[(int)InputWrapper.KeyType.KEY_CAMERA_DOWN] = KeyCode.S;
+			m_Keys[(int)InputWrapper.KeyType.KEY_CAMERA_LEFT] = KeyCode.Q;
+			m_Keys[(int)InputWrapper.KeyType.KEY_CAMERA_RIGHT] = KeyCode.D;
 			
-			m_Keys[(int)InputWrapper.KeyType.GESTURE1] = KeyCode.Alpha1;
-			m_Keys[(int)InputWrapper.KeyType.GESTURE2] = KeyCode.Alpha2;
-			m_Keys[(int)InputWrapper.KeyType.GESTURE3] = KeyCode.Alpha3;
+			m_Keys[(int)InputWrapper.KeyType.KEY_INVENTORY_1] = KeyCode.Alpha1;
+			m_Keys[(int)InputWrapper.KeyType.KEY_INVENTORY_2] = KeyCode.Alpha2;
+			m_Keys[(int)InputWrapper.KeyType.KEY_INVENTORY_3] = KeyCode.Alpha3;
 		}
 		else 
 		{
-			m_Keys[(int)InputWrapper.KeyType.UP] = KeyCode.W;
-			m_Keys[(int)InputWrapper.KeyType.DOWN] = KeyCode.S;
-			m_Keys[(int)InputWrapper.KeyType.LEFT] = KeyCode.A;
-			m_Keys[(int)InputWrapper.KeyType.RIGHT] = KeyCode.D;
+			m_Keys[(int)InputWrapper.KeyType.KEY_CAMERA_UP] = KeyCode.W;
+			m_Keys[(int)InputWrapper.KeyType.KEY_CAMERA_DOWN] = KeyCode.S;
+			m_Keys[(int)InputWrapper.KeyType.KEY_CAMERA_LEFT] = KeyCode.A;
+			m_Keys[(int)InputWrapper.KeyType.KEY_CAMERA_RIGHT] = KeyCode.D;
 			
-			m_Keys[(int)InputWrapper.KeyType.GESTURE1] = KeyCode.Alpha1;
-			m_Keys[(int)InputWrapper.KeyType.GESTURE2] = KeyCode.Alpha2;
-			m_Keys[(int)InputWrapper.KeyType.GESTURE3] = KeyCode.Alpha3;
+			m_Keys[(int)InputWrapper.KeyType.KEY_INVENTORY_1] = KeyCode.Alpha1;
+			m_Keys[(int)InputWrapper.KeyType.KEY_INVENTORY_2] = KeyCode.Alpha2;
+			m_Keys[(int)InputWrapper.KeyType.KEY_INVENTORY_3] = KeyCode.Alpha3;
 		}
     }
 	

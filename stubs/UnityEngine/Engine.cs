@@ -77,6 +77,19 @@ namespace UnityEngine
 					SendToObject(go, "OnLevelWasLoaded", index);
 		}
 
+		// A fresh start for the host: every object goes, those kept through loads too, with what was scheduled.
+		public static void Reset()
+		{
+			foreach (GameObject go in s_Objects.ToArray())
+				if (go.transform.parent == null && !go.m_Destroyed)
+					DestroyNow(go);
+			s_Coroutines.Clear();
+			s_Invokes.Clear();
+			s_Destroys.Clear();
+			s_PendingLevel = -1;
+			quitRequested = false;
+		}
+
 		// Builds objects as a scene does: their fields are set before any Awake runs.
 		public static void Build(Action build)
 		{

@@ -20,4 +20,5 @@ public class Recorder : MonoBehaviour
 	}
 
 	void OnCutsceneEvent(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnLoadScene(NotificationCenter.Notification n) { m_Received.Add(n); }
 }
