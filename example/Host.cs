@@ -58,6 +58,12 @@ public static class Host
 			sb.AppendLine(screen.m_Type + " (" + screen.name + ")");
 			Shown(screen.transform, sb);
 		}
+		AchievementPopup popup = (AchievementPopup)Object.FindObjectOfType(typeof(AchievementPopup));
+		if (popup != null && popup.popupRoot.activeInHierarchy)
+		{
+			sb.AppendLine("AchievementPopup");
+			Shown(popup.popupRoot.transform, sb);
+		}
 		return sb.ToString();
 	}
 
@@ -65,7 +71,8 @@ public static class Host
 	{
 		foreach (Transform child in t)
 		{
-			if (!child.gameObject.activeSelf)
+			Renderer renderer = child.GetComponent<Renderer>();
+			if (!child.gameObject.activeSelf || (renderer != null && !renderer.enabled))
 				continue;
 			tk2dTextMesh text = child.GetComponent<tk2dTextMesh>();
 			if (text != null && text.committedText != "")

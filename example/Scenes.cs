@@ -5,11 +5,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public static void Register()
 	{
+		// The build indexes are the ones AudioManager picks a level's music from: the levels of world w
+		// at (w - 1) * 5 + level, the extra level after them, the menus last.
 		Engine.AddScene("SplashScreen", BuildSplashScreen);
+		RegisterLevels();
 		Engine.AddScene("Menus", delegate { });
 	}
 
@@ -25,7 +28,13 @@ public static class Scenes
 		save.AddComponent<GameSession>();
 		new GameObject("TrialInfo").AddComponent<TrialInfo>();
 		new GameObject("Localizer").AddComponent<Localizer>();
-		new GameObject("Level22UserManager").AddComponent<Level22UserManager>().MainMenu = gui.transform.Find("Cont_TitleScreen").gameObject;
+		GameObject title = gui.transform.Find("Cont_TitleScreen").gameObject;
+		new GameObject("Level22UserManager").AddComponent<Level22UserManager>().MainMenu = title;
+		// The signed-in user's name on the title screen, under its "change profile" title.
+		GameObject picker = Kit.Obj("Cont_UserPicker", title);
+		Level22UserPicker userPicker = picker.AddComponent<Level22UserPicker>();
+		userPicker.userPicker = Kit.Text(picker, "Txt_ChangeProfile", "").gameObject;
+		userPicker.userName = Kit.Text(picker, "Txt_UserName", "").gameObject;
 		BuildAudio();
 	}
 
@@ -34,18 +43,17 @@ public static class Scenes
 		GameObject go = new GameObject("AudioManager");
 		AudioManager audio = go.AddComponent<AudioManager>();
 		go.AddComponent<AudioListener>();
-		// Sounds are art: blank clips named after what they stand for.
+		// Sounds are art: blank clips named after what they stand for (track 5 is the one of each world's
+		// last level, its boss), a minute of music and two seconds for each effect or jingle.
 		for (int i = 0; i < audio.m_MusicClips.Length; i++)
-			audio.m_MusicClips[i] = Clip(i == 0 ? "Music_Menus" : "Music_World" + i);
+			audio.m_MusicClips[i] = Clip(i == 0 ? "Music_Menus" : i == 5 ? "Music_Boss" : "Music_World" + i, 60.0f);
 		for (int i = 0; i < (int)SoundType.FXSoundType.FX_COUNT; i++)
-			audio.m_FXClips[i] = Clip(((SoundType.FXSoundType)i).ToString());
+			audio.m_FXClips[i] = Clip(((SoundType.FXSoundType)i).ToString(), 2.0f);
 	}
 
-	static AudioClip Clip(string name)
+	static AudioClip Clip(string name, float seconds)
 	{
-		AudioClip clip = new AudioClip();
-		clip.name = name;
-		return clip;
+		return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false, false);
 	}
 
 	static GameObject BuildGUI()
@@ -55,6 +63,9 @@ public static class Scenes
 		GUIManager manager = gui.AddComponent<GUIManager>();
 		TextManager texts = gui.AddComponent<TextManager>();
 		texts.m_MenusTextsFile = (TextAsset)Resources.Load("MenusTexts");
+		texts.m_DialogFile = (TextAsset)Resources.Load("Dialogs");
+		texts.m_GlobalDialogFile = (TextAsset)Resources.Load("GlobalDialogs");
+		texts.m_ObjectsObtentionFile = (TextAsset)Resources.Load("ObjectsObtention");
 		manager.m_TextManager = texts;
 		gui.AddComponent<InputScheduler>();
 
@@ -72,6 +83,10 @@ public static class Scenes
 		Intro(gui);
 		LevelSelection(gui);
 		Options(gui);
+		InGameScreens(gui);
+		Trophy(gui);
+		Unlock(gui);
+		Galleries(gui);
 		return gui;
 	}
 
@@ -90,6 +105,20 @@ public static class Scenes
 		pc.inputs.Add(Kit.Action(pc.gameObject, "Right", KeyCode.RightArrow));
 		pc.inputs.Add(Kit.Action(pc.gameObject, "WorldLeft", KeyCode.PageUp));
 		pc.inputs.Add(Kit.Action(pc.gameObject, "WorldRight", KeyCode.PageDown));
+		// In a level: the player walks with the arrows, the view looks around with the camera keys and
+		// the items are used with theirs (both kept in the save, by language), the zoom key is held.
+		pc.inputs.Add(Kit.Action(pc.gameObject, "CharUp", KeyCode.UpArrow));
+		pc.inputs.Add(Kit.Action(pc.gameObject, "CharDown", KeyCode.DownArrow));
+		pc.inputs.Add(Kit.Action(pc.gameObject, "CharLeft", KeyCode.LeftArrow));
+		pc.inputs.Add(Kit.Action(pc.gameObject, "CharRight", KeyCode.RightArrow));
+		pc.inputs.Add(SavedKeyAction(pc.gameObject, "CamUp", InputWrapper.KeyType.KEY_CAMERA_UP));
+		pc.inputs.Add(SavedKeyAction(pc.gameObject, "CamDown", InputWrapper.KeyType.KEY_CAMERA_DOWN));
+		pc.inputs.Add(SavedKeyAction(pc.gameObject, "CamLeft", InputWrapper.KeyType.KEY_CAMERA_LEFT));
+		pc.inputs.Add(SavedKeyAction(pc.gameObject, "CamRight", InputWrapper.KeyType.KEY_CAMERA_RIGHT));
+		pc.inputs.Add(Kit.Action(pc.gameObject, "CamUnlock", KeyCode.LeftControl));
+		pc.inputs.Add(SavedKeyAction(pc.gameObject, "Item1", InputWrapper.KeyType.KEY_INVENTORY_1));
+		pc.inputs.Add(SavedKeyAction(pc.gameObject, "Item2", InputWrapper.KeyType.KEY_INVENTORY_2));
+		pc.inputs.Add(SavedKeyAction(pc.gameObject, "Item3", InputWrapper.KeyType.KEY_INVENTORY_3));
 	}
 
 	static void SplashScreen(GameObject gui)
@@ -222,5 +251,18 @@ public static class Scenes
 		Kit.Obj("Cont_Controls_PC", root);
 		Kit.Obj("Cont_Controls_Tactil", root);
 		Kit.Text(Kit.Button(root, "Cont_Back"), "Back", "");
+	}
+
+	// The popup that tells a trophy unlocked.
+	static void Trophy(GameObject gui)
+	{
+		GameObject holder = Kit.Obj("AchievementPopup", gui);
+		GameObject root = Kit.Obj("Cont_Trophy", holder);
+		AchievementPopup popup = holder.AddComponent<AchievementPopup>();
+		popup.popupRoot = root;
+		popup.image = Kit.Sprite(root, "Trophy").transform;
+		popup.image.GetComponent<Renderer>().sharedMaterial = new Material();
+		popup.text = Kit.Text(root, "Txt_Trophy", "").transform;
+		root.SetActive(false);
 	}
 }

@@ -165,10 +165,11 @@ public class AudioManager : MonoBehaviour
 	
 	public void OnLevelWasLoaded( int level ) 
 	{
-		// Jingles do not carry over a scene change; the ducking is reset.
+		// Jingles do not carry over a scene change; the ducking is lifted.
 		m_JingleList.Clear();
 		m_JingletoDelete.Clear();
 		m_JingleCoef = 1.0f;
+		ChangeVolumeDuringJingle();
 		
 		// Manage music in the menus
         if (Application.loadedLevelName == "Menus")
@@ -506,8 +507,8 @@ public class AudioManager : MonoBehaviour
 	{
 		for (int i = 0; i < FX_SOURCES_COUNT; i++)
         {
-            // Sources are taken by scan order; a paused source is not playing and can be reused.
-            if (!m_FXSources[i].m_AudioSource.isPlaying)
+            // Sources are taken by scan order; a source paused with the game is kept for its resume.
+            if (!m_FXSources[i].m_AudioSource.isPlaying && !m_FXSources[i].m_Paused)
                 return m_FXSources[i];
         }
 		

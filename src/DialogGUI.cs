@@ -66,8 +66,8 @@ public class DialogGUI : GUIScreen {
 	}
 	
 	public override void Update() {
-		// The timer does not advance while paused. With the game paused, the phone intro waits
-		// instead of expiring.
+		// m_Paused belongs to the phone's pause handlers, which are never observed: the dialog
+		// pauses the game itself while the phone rings, and they would hold that ring for good.
 		if(m_IsActive && m_Timer != -1 && !m_Paused) {
 			m_Timer += Time.deltaTime;
 			// m_DialogCancelable is set false in both phone branches of ActivateDialog, so the

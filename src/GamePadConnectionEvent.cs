@@ -14,6 +14,7 @@ public class GamePadConnectionEvent : GenericConnectionEvent
 		// The frame's starting state is captured first, so a change within this Update is detected
 		// once.
 		bool previousConnectionStatus = mConnected;
+		CheckController();
 		
 		if (mConnected != previousConnectionStatus){
 			if (mConnected) {

@@ -5,6 +5,10 @@ using System.Collections;
 public class IngameGUI : GUIScreen
 {
     private GameManager m_GameManager;
+    /// <summary>
+    /// Set while the pause menu is open because the system menu opened it.
+    /// </summary>
+    private bool m_PausedByPS;
  
     public override void Awake()
     {
@@ -17,6 +21,7 @@ public class IngameGUI : GUIScreen
     public void OnEnable() {
         // Added on every enable, so showing the HUD again adds the observer again.
         NotificationCenter.DefaultCenter.AddObserver(this, "OnOpenPS");
+        NotificationCenter.DefaultCenter.AddObserver(this, "OnClosePS");
     }
 
     /// <summary>
@@ -24,6 +29,7 @@ public class IngameGUI : GUIScreen
     /// </summary>
     public override void OnInteractiveItem(string item)
     {
+        m_PausedByPS = false;
         NotificationCenter.DefaultCenter.PostNotification(this, "OnPauseGame");
         Hashtable notif = new Hashtable();
         notif.Add("screenID", GUIManager.GUIType.PauseGUI);
@@ -33,7 +39,20 @@ public class IngameGUI : GUIScreen
     void OnOpenPS() {
         if(m_IsActive) {
             OnInteractiveItem(string.Empty);
+            m_PausedByPS = true;
         }        
+    }
+
+    /// <summary>
+    /// The system menu closed or the controller came back: the pause menu that OnOpenPS opened is
+    /// closed as its Back does, unless the player has gone on to one of its choices.
+    /// </summary>
+    void OnClosePS() {
+        GUIScreen pause = m_GuiManager.m_Screens[(int)GUIManager.GUIType.PauseGUI];
+        if(m_PausedByPS && pause.IsActive()) {
+            pause.OnButton("Cont_Back");
+        }
+        m_PausedByPS = false;
     }
 
     public override bool OnInputKey()

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 #if !UNITY_WEBPLAYER
 #endif
 
@@ -8,24 +9,35 @@ public class Level22EventSender : MPGameEventsSender
 	{
 		UnityEngine.Debug.Log("[" + "MPGameEventsSender" + "] Statue Found event");
 		checkGuid();
+		Hashtable fields = new Hashtable();
+		fields.Add("StatueID", StatueID);
+		fields.Add("TotalCollected", TotalCollected);
+		SendEvent("FindStatue", fields);
 	}
 	
 	public static void SendGameFinished()
 	{
 		UnityEngine.Debug.Log("[" + "MPGameEventsSender" + "] Game Finished event");
 		checkGuid();
+		SendEvent("GameFinished", new Hashtable());
 	}
 	
 	public static void SendItemFound()
 	{
 		UnityEngine.Debug.Log("[" + "MPGameEventsSender" + "] Item Found");
 		checkGuid();
+		SendEvent("ItemFound", new Hashtable());
 	}
 	
 	public static void SendPuzzleFound(int World, int WorldPiecesFound, int TotalPiecesFound)
 	{
 		UnityEngine.Debug.Log("[" + "MPGameEventsSender" + "] Puzzle Found event");
 		checkGuid();
+		Hashtable fields = new Hashtable();
+		fields.Add("World", World);
+		fields.Add("WorldPiecesFound", WorldPiecesFound);
+		fields.Add("TotalPiecesFound", TotalPiecesFound);
+		SendEvent("PuzzleFound", fields);
 	}
 	
 	
@@ -33,5 +45,6 @@ public class Level22EventSender : MPGameEventsSender
 	{
 		UnityEngine.Debug.Log("[" + "MPGameEventsSender" + "] Press Start event");
 		checkGuid();
+		SendEvent("PressStart", new Hashtable());
 	}
 }

@@ -462,9 +462,13 @@ public class LevelSelectionv2GUI : GUIScreen
 		m_IsInMenuScene = isInMenuScene;
 		m_ProgressAnim = progressAnim;
 
-		// In trial mode, world 0 level 5 is turned into level 2.
-		if(TrialInfo.Trial.IsTrial() && m_NextWorld == 0 && m_NextLevel == 5)
-			m_NextLevel = 2;
+		// In trial mode, a level past the trial's world (all of world 0 finished gives world 1,
+		// level 0) is turned into world 0's last level.
+		if(TrialInfo.Trial.IsTrial() && m_NextWorld > 0)
+		{
+			m_NextWorld = 0;
+			m_NextLevel = m_LevelCount - 1;
+		}
 	}
 
 	// MOVE GARY DIRECTLY TO THE ASKED POSITION
@@ -589,8 +593,8 @@ public class LevelSelectionv2GUI : GUIScreen
 		else if(target == (int)Profile.WORLD_COUNT)
 			target = 0;
 		
-		// IF WORLD IS NOT UNLOCKED, DISPLAY ERROR AND EXIT
-		if(!StaticSave.GetCurrentProfile().IsLevelUnlocked(target, 0))
+		// IF WORLD IS NOT UNLOCKED, DISPLAY ERROR AND EXIT (IN TRIAL MODE ONLY THE FIRST WORLD IS)
+		if(!StaticSave.GetCurrentProfile().IsLevelUnlocked(target, 0) || (TrialInfo.Trial.IsTrial() && target != 0))
 		{
 			SoundHelper.PlayFXSound(this, SoundType.FXSoundType.FX_GUI_ERROR);
 			return;

@@ -16,11 +16,10 @@ public class MPGameEventsSender
 		s_PlayerSessionId = System.Guid.NewGuid();
 
 		Hashtable fields = new Hashtable();
-		fields.Add("PlayerSessionId", s_PlayerSessionId.ToString());
 		fields.Add("MultiplayerCorrelationId", multiplayerCorrelationId);
 		fields.Add("GameplayModeId", gameplayModeId);
 		fields.Add("DifficultyLevelId", difficultyLevelId);
-		GameEventsService.Send("PlayerSessionStart", fields);
+		SendEvent("PlayerSessionStart", fields);
 	}
 
 	/// <summary>
@@ -32,9 +31,8 @@ public class MPGameEventsSender
 		checkGuid();
 
 		Hashtable fields = new Hashtable();
-		fields.Add("PlayerSessionId", s_PlayerSessionId.ToString());
 		fields.Add("CompletionPercent", progress);
-		GameEventsService.Send("GameProgress", fields);
+		SendEvent("GameProgress", fields);
 	}
 
 	protected static void checkGuid()
@@ -44,5 +42,14 @@ public class MPGameEventsSender
 			s_PlayerSessionId = System.Guid.NewGuid();
 			UnityEngine.Debug.Log("[MPGameEventsSender] New player session id");
 		}
+	}
+
+	/// <summary>
+	/// Sends one event with its fields and the player session id.
+	/// </summary>
+	protected static void SendEvent(string eventName, Hashtable fields)
+	{
+		fields.Add("PlayerSessionId", s_PlayerSessionId.ToString());
+		GameEventsService.Send(eventName, fields);
 	}
 }

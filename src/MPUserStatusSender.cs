@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// Only one sender exists. It is created on the first call and stays alive across scene loads.
@@ -39,5 +40,9 @@ public class MPUserStatusSender : MonoBehaviour
 
     private void _sendStatus(string status)
     {
+        Hashtable fields = new Hashtable();
+        fields.Add("UserId", MPGameSession.Instance.UserId);
+        fields.Add("Status", status);
+        GameEventsService.Send("UserStatus", fields);
     }
 }

@@ -551,7 +551,7 @@ public class MainMenuGUI : GUIScreen
         }
 
 		StopCoroutine("coAsynchLoad");
-		StartCoroutine(coAsynchLoad());
+		StartCoroutine("coAsynchLoad");
 
 		// The screen accepts input again once the load has been started.
 		m_IsActive = true;
@@ -714,7 +714,7 @@ public class MainMenuGUI : GUIScreen
     // Set the text of every text mesh in a container
     void SetTextInCont(GameObject cont, string text)
     {
-        tk2dTextMesh[] textMeshes = cont.GetComponentsInChildren<tk2dTextMesh>();
+        tk2dTextMesh[] textMeshes = cont.GetComponentsInChildren<tk2dTextMesh>(true);
         for (int i = 0; i < textMeshes.Length; ++i)
         {
             // Commit applies the text change to each tk2d text mesh.
@@ -726,7 +726,7 @@ public class MainMenuGUI : GUIScreen
     // Show or hide every text mesh in a container
     void ShowTextInCont(GameObject cont, bool show)
     {
-        tk2dTextMesh[] textMeshes = cont.GetComponentsInChildren<tk2dTextMesh>();
+        tk2dTextMesh[] textMeshes = cont.GetComponentsInChildren<tk2dTextMesh>(true);
         for (int i = 0; i < textMeshes.Length; ++i)
         {
             // Only the renderers are toggled, so the text meshes keep their content while hidden.

@@ -206,8 +206,8 @@ public class PauseGUI : GUIScreen
 			// Validate goes through the same path as a pointer click, using the entry's object
 			// name.
 			OnInteractiveItem(m_Entries[m_CurrentEntry].name);
-			// Returns false even though the key was handled.
-			return false;
+			// Consumed, so the popup it may open does not take the same key as its answer.
+			return true;
 		}
 		// Return to game
 		else if (MPInputManager.IsStarting("Cancel", 1) ||

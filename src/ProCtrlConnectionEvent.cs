@@ -17,6 +17,7 @@ public class ProCtrlConnectionEvent : GenericConnectionEvent
 		// The snapshot taken before checking allows only a transition to fire an event, not a
 		// steady state.
 		bool previousConnectionStatus = mConnected;
+		CheckController();
 		
 		if (mConnected != previousConnectionStatus){
 			if (mConnected) {

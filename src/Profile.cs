@@ -220,6 +220,11 @@ public class Profile: ISerializable
 			m_SecretsFound[i] = false;
 		}
 
+		for (int i = 0 ; i < ITEM_COUNT ; ++i)
+		{
+			m_ItemsUsed[i] = string.Empty;
+		}
+
 		m_Created = true;
 	}
 

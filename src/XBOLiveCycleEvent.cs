@@ -59,8 +59,8 @@ public class XBOLiveCycleEvent : MonoBehaviour
 		{	
 			Debug.Log("  [XBOLiveCycleEvent] Looking for current user identity...");			
 			// Stopping first keeps only one resume coroutine running if resume fires twice.
-			StopCoroutine(coResumeUserActivity());
-			StartCoroutine(coResumeUserActivity());
+			StopCoroutine("coResumeUserActivity");
+			StartCoroutine("coResumeUserActivity");
 		}
 		else
 		{
@@ -72,6 +72,7 @@ public class XBOLiveCycleEvent : MonoBehaviour
 	
     IEnumerator coResumeUserActivity()
     {		
+		MPGameSession.Instance.RestartPooling();
 		MPAppEvents.FireResuming();
         yield return null;
     }	

@@ -14,11 +14,15 @@ namespace WiiUPlugins
         public int feeling = 0;
 		
 		/// <summary>
-		/// Each instance allocates its native store data once. Pooled reuse keeps the same pointer.
+		/// Each instance allocates its native store data once, on the Wii U only. Pooled reuse keeps
+		/// the same pointer.
 		/// </summary>
 		public MiiFaceData()
 		{
-			fflStoreDataPtr = MiiBridge.AllocateFLLStoreData();
+			if (Platform.GetPlatform() == Platform.PlatformTypes.WIIU)
+			{
+				fflStoreDataPtr = MiiBridge.AllocateFLLStoreData();
+			}
 		}
 
         void ThreadSafePoolableObject.CheckIn()

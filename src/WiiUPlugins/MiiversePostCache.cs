@@ -97,7 +97,7 @@ namespace WiiUPlugins
 
         /// <summary>
         /// With 205 posts and count 200, 5 must go. The custom function runs first, then the
-        /// default trim removes whatever is still over.
+        /// default trim removes whatever is still over. Returns how many posts both removed.
         /// </summary>
         public int TrimToCount(int count)
         {
@@ -105,7 +105,8 @@ namespace WiiUPlugins
             {
                 return 0;
             }
-            int numToRemove = _postHash.GetCount() - count;
+            int startCount = _postHash.GetCount();
+            int numToRemove = startCount - count;
             UnityEngine.Debug.Log("Trim to count: " + count + " number to remove:" + numToRemove);
 
             if (_trimFunction != null)
@@ -121,7 +122,7 @@ namespace WiiUPlugins
             }
 
 
-            return numToRemove;
+            return startCount - _postHash.GetCount();
         }
 
 

@@ -1,21 +1,28 @@
 // Stand-in for the platform's achievement (trophy) service: records the ids it is told to unlock and logs
-// them; nothing leaves the machine and nothing is kept after the program ends.
-using System.Collections.Generic;
+// them. As a console keeps a user's trophies, the record lasts from one run to the next: a file in the folder
+// where the engine keeps the user's settings (PlayerPrefs.folder). Nothing leaves the machine.
+using System.IO;
 using UnityEngine;
 
 public static class AchievementService
 {
-	static readonly List<string> s_Unlocked = new List<string>();
+	static string FilePath
+	{
+		get { return Path.Combine(PlayerPrefs.folder, "trophies.txt"); }
+	}
 
 	public static bool IsUnlocked(string achievementId)
 	{
-		return s_Unlocked.Contains(achievementId);
+		return File.Exists(FilePath) && System.Array.IndexOf(File.ReadAllLines(FilePath), achievementId) >= 0;
 	}
 
 	public static void Unlock(string achievementId)
 	{
-		if (!s_Unlocked.Contains(achievementId))
-			s_Unlocked.Add(achievementId);
+		if (!IsUnlocked(achievementId))
+		{
+			Directory.CreateDirectory(PlayerPrefs.folder);
+			File.AppendAllText(FilePath, achievementId + "\n");
+		}
 		Debug.Log("[AchievementService] Unlocked " + achievementId);
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for the platform's game events (telemetry) service: logs each event it is sent and keeps it in
-// the order sent (Sent); nothing leaves the machine.
+// Stand-in for the platform's game events service (telemetry and the user's status): logs each event it is
+// sent and keeps it in the order sent (Sent); nothing leaves the machine.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -29,7 +29,7 @@ namespace UnityEngine
 		static readonly List<Invocation> s_Invokes = new List<Invocation>();
 		static readonly List<PendingDestroy> s_Destroys = new List<PendingDestroy>();
 		static readonly List<KeyValuePair<string, Action>> s_Scenes = new List<KeyValuePair<string, Action>>();
-		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_Methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		static List<Component> s_Building;
 		static bool s_InFrame;
 		static int s_PendingLevel = -1;
@@ -88,6 +88,7 @@ namespace UnityEngine
 			s_Destroys.Clear();
 			s_PendingLevel = -1;
 			quitRequested = false;
+			Input.Reset();
 		}
 
 		// Builds objects as a scene does: their fields are set before any Awake runs.
@@ -117,14 +118,17 @@ namespace UnityEngine
 			s_InFrame = true;
 			try
 			{
-				RunStarts();
-				Broadcast("FixedUpdate");
-				Broadcast("Update");
+				List<Behaviour> active = ActiveBehaviours();
+				RunStarts(active);
+				Broadcast(active, "FixedUpdate");
+				Broadcast(active, "Update");
 				RunInvokes();
 				RunCoroutines(false);
-				foreach (Behaviour b in ActiveBehaviours())
-					b.EngineUpdate();
-				Broadcast("LateUpdate");
+				active = ActiveBehaviours();
+				foreach (Behaviour b in active)
+					if (b.enabled && !b.m_Destroyed && b.gameObject.activeInHierarchy)
+						b.EngineUpdate();
+				Broadcast(active, "LateUpdate");
 				RunCoroutines(true);
 				RunDestroys();
 			}
@@ -159,13 +163,28 @@ namespace UnityEngine
 							yield return c;
 		}
 
+		// The enabled behaviours of the active objects, walking the hierarchy from its roots.
 		static List<Behaviour> ActiveBehaviours()
 		{
 			List<Behaviour> list = new List<Behaviour>();
-			foreach (Component c in ActiveComponents(typeof(Behaviour)))
-				if (((Behaviour)c).enabled && c.m_Awoken)
-					list.Add((Behaviour)c);
+			foreach (GameObject go in s_Objects.ToArray())
+				if (go.transform.m_Parent == null)
+					CollectActive(go, list);
 			return list;
+		}
+
+		static void CollectActive(GameObject go, List<Behaviour> list)
+		{
+			if (!go.m_ActiveSelf || go.m_Destroyed)
+				return;
+			foreach (Component c in go.m_Components)
+			{
+				Behaviour b = c as Behaviour;
+				if (b != null && b.enabled && c.m_Awoken && !c.m_Destroyed)
+					list.Add(b);
+			}
+			foreach (Transform child in go.transform.m_Children)
+				CollectActive(child.gameObject, list);
 		}
 
 		internal static void ComponentAdded(Component c)
@@ -204,9 +223,9 @@ namespace UnityEngine
 			}
 		}
 
-		static void RunStarts()
+		static void RunStarts(List<Behaviour> active)
 		{
-			foreach (Behaviour b in ActiveBehaviours())
+			foreach (Behaviour b in active)
 			{
 				MonoBehaviour m = b as MonoBehaviour;
 				if (m != null && !m.m_Started && m.enabled && m.gameObject.activeInHierarchy && !m.m_Destroyed)
@@ -217,9 +236,9 @@ namespace UnityEngine
 			}
 		}
 
-		static void Broadcast(string message)
+		static void Broadcast(List<Behaviour> active, string message)
 		{
-			foreach (Behaviour b in ActiveBehaviours())
+			foreach (Behaviour b in active)
 				if (b is MonoBehaviour && ((MonoBehaviour)b).m_Started && b.enabled && !b.m_Destroyed && b.gameObject.activeInHierarchy)
 					Message(b, message);
 		}
@@ -234,9 +253,11 @@ namespace UnityEngine
 
 		static MethodInfo FindMethod(Type type, string name)
 		{
-			string key = type.FullName + ":" + name;
+			Dictionary<string, MethodInfo> methods;
+			if (!s_Methods.TryGetValue(type, out methods))
+				s_Methods[type] = methods = new Dictionary<string, MethodInfo>();
 			MethodInfo found;
-			if (s_Methods.TryGetValue(key, out found))
+			if (methods.TryGetValue(name, out found))
 				return found;
 			for (Type t = type; t != null && found == null; t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -245,7 +266,7 @@ namespace UnityEngine
 						found = m;
 						break;
 					}
-			s_Methods[key] = found;
+			methods[name] = found;
 			return found;
 		}
 

@@ -53,6 +53,16 @@ namespace UnityEngine
 			s_Touches = touches;
 		}
 
+		internal static void Reset()
+		{
+			s_Held.Clear();
+			s_Now = new HashSet<KeyCode>();
+			s_Before = new HashSet<KeyCode>();
+			s_Axes.Clear();
+			s_Touches = new Touch[0];
+			mousePosition = Vector3.zero;
+		}
+
 		internal static void BeginFrame()
 		{
 			s_Before = s_Now;

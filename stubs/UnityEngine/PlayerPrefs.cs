@@ -11,7 +11,14 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, string> s_Values;
-		static string s_Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "StealthGame");
+		static string s_Folder = Path.Combine(UserFolder(), "StealthGame");
+
+		// The user's local data folder; beside the program where the user has none.
+		static string UserFolder()
+		{
+			string folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+			return folder.Length > 0 ? folder : AppContext.BaseDirectory;
+		}
 
 		public static string folder
 		{

@@ -21,4 +21,19 @@ public class Recorder : MonoBehaviour
 
 	void OnCutsceneEvent(NotificationCenter.Notification n) { m_Received.Add(n); }
 	void OnLoadScene(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnStaticSaveLoaded(NotificationCenter.Notification n) { m_Received.Add(n); }
+
+	// The sounds asked for, kept as they come (SoundHelper reuses one table for every sound).
+	public readonly List<SoundType.FXSoundType> m_Sounds = new List<SoundType.FXSoundType>();
+	void OnPlayFXSound(NotificationCenter.Notification n) { m_Received.Add(n); m_Sounds.Add((SoundType.FXSoundType)n.data["soundType"]); }
+	void OnSetMenuState(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnFullGamePurchased(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnFullGameCanceled(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnDialogFinished(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnPauseGame(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnUnPauseGame(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnBankValidate(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnInventoryItemClicked(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnRetryLevel(NotificationCenter.Notification n) { m_Received.Add(n); }
+	void OnLoadCheckPoint(NotificationCenter.Notification n) { m_Received.Add(n); }
 }

@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 
 // Starts the program as the host does, on a fresh engine and an empty save folder.
@@ -6,16 +9,43 @@ public static class TestGame
 {
 	static bool s_Registered;
 
-	public static void Boot()
+	// keepSaves: the program started anew over what the last run saved.
+	public static void Boot(bool keepSaves = false)
 	{
 		Engine.Reset();
-		string folder = Path.Combine(Path.GetTempPath(), "game-tests-prefs");
-		if (Directory.Exists(folder))
+		ResetStatics(typeof(GUIManager).Assembly);
+		ResetStatics(typeof(NotificationCenter).Assembly);
+		// One folder a test run, so that runs side by side keep their saves apart.
+		string folder = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + Environment.ProcessId);
+		if (Directory.Exists(folder) && !keepSaves)
 			Directory.Delete(folder, true);
 		PlayerPrefs.folder = folder;
 		if (!s_Registered)
 			Scenes.Register();
 		s_Registered = true;
 		Application.LoadLevel(0);
+	}
+
+	// A new process: the static fields of the game's and the plug-ins' classes back to their first values
+	// (events with no listener, singletons unset), as a fresh start of the program has them.
+	static void ResetStatics(Assembly assembly)
+	{
+		foreach (Type type in assembly.GetTypes())
+		{
+			if (type.ContainsGenericParameters)
+				continue;
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!field.IsLiteral && !field.IsInitOnly)
+					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+			if (type.TypeInitializer != null)
+			{
+				// The engine runs a class's initializer once; a call of it in code runs it again.
+				DynamicMethod rerun = new DynamicMethod("Rerun", null, Type.EmptyTypes, type.Module, true);
+				ILGenerator il = rerun.GetILGenerator();
+				il.Emit(OpCodes.Call, type.TypeInitializer);
+				il.Emit(OpCodes.Ret);
+				rerun.Invoke(null, null);
+			}
+		}
 	}
 }

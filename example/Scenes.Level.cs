@@ -1,0 +1,231 @@
+// The host's level scenes. Every "ExWorld<w>_Lvl<l>" scene is built alike, with what every level holds
+// and nothing of a real level's design: the level's managers, the game camera, a board with one floor (its
+// grid on a walkable tile map, a camera zone, two walls, the player and the end door) and the prefabs the
+// code clones. A level is 40 by 24 cells of 32 world units from the world origin; the player starts left
+// of a wall, the end door stands right of it.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	// The floor in cells of the grid and the tile map, and one cell in world units.
+	const int LEVEL_WIDTH = 40;
+	const int LEVEL_HEIGHT = 24;
+	const int CELL = 32;
+
+	public static readonly Vector3 s_PlayerStart = new Vector3(480, 352, 0);
+
+	// The clips Perso's MovingObject plays; its first is the idle it starts with.
+	static readonly string[] s_PlayerClips = {
+		"Stand-01_000", "Stand-02_000", "Stand-04_000",
+		"Stand-03_000", "Stand-03_045", "Stand-03_090", "Stand-03_135", "Stand-03_180",
+		"Run_000", "Run_045", "Run_090", "Run_135", "Run_180",
+		"Walk-Carton_000", "Walk-Carton_045", "Walk-Carton_090", "Walk-Carton_135", "Walk-Carton_180",
+		"Crawl_000", "Crawl_045", "Crawl_090", "Crawl_135", "Crawl_180",
+		"Action_000", "Action_045", "Action_090", "Action_135", "Action_180",
+		"Shoot_000", "Shoot_045", "Shoot_090", "Shoot_135", "Shoot_180",
+		"Hit_000", "Hit_090", "Hit_180", "Attack_000", "Journal-Out_000", "Pose_000", "Push_000" };
+
+	// The levels come right after the first scene, in the order of their build indexes.
+	static void RegisterLevels()
+	{
+		for (int world = 1; world <= 4; world++)
+			for (int level = 1; level <= 5; level++)
+				Engine.AddScene("ExWorld" + world + "_Lvl" + level, BuildLevel);
+		Engine.AddScene("ExWorld5_Lvl1", BuildLevel);
+	}
+
+	public static void BuildLevel()
+	{
+		// Its own root: it keeps itself through the loads.
+		new GameObject("GameParameters").AddComponent<GameParameters>();
+
+		GameObject managers = new GameObject("Managers");
+		Kit.Obj("DynamicSave", managers).AddComponent<DynamicSave>();
+		Kit.Obj("TimeManager", managers).AddComponent<TimeManager>();
+		Kit.Obj("GameManager", managers).AddComponent<GameManager>();
+		Kit.Obj("InteractionManager", managers).AddComponent<InteractionManager>();
+		Kit.Obj("Inventory", managers).AddComponent<Inventory>();
+		Icons(Kit.Obj("IconLoader", managers));
+
+		// The depth corrections are gathered from the floors under the ZCorrectorManager.
+		GameObject board = new GameObject("Board");
+		board.AddComponent<Board>();
+		board.AddComponent<ZCorrectorManager>();
+		GameObject floor = Kit.Obj("Floor0", board);
+		floor.AddComponent<Floor>();
+
+		GameObject gridObject = Kit.Obj("Grid", floor);
+		tk2dTileMap map = gridObject.AddComponent<tk2dTileMap>();
+		map.partitionSizeX = CELL;
+		map.height = LEVEL_HEIGHT;
+		Grid grid = gridObject.AddComponent<Grid>();
+		grid.m_Width = LEVEL_WIDTH;
+		grid.m_Height = LEVEL_HEIGHT;
+
+		CameraZone zone = Zone(floor, -CELL, -CELL, (LEVEL_WIDTH + 1) * CELL, (LEVEL_HEIGHT + 1) * CELL);
+
+		GameObject playerLayer = Kit.Obj("PlayerLayer", floor);
+		Player(playerLayer);
+		grid.m_Cursor = Kit.Sprite(playerLayer, "Cursor");
+		grid.m_Cursor.SetActive(false);
+
+		GameObject decor = Kit.Obj("Decor", floor);
+		Wall(decor, "Wall_01", new Vector2(800, 384), new Vector2(32, 448));
+		Wall(decor, "Wall_02", new Vector2(256, 160), new Vector2(192, 32));
+		EndDoor(decor, new Vector2(1120, 400));
+
+		// The ground shadows are put two levels under the floor.
+		GameObject shadows = Kit.Obj("Shadows", floor);
+		GameObject shadow = Blank(Prefab(Shelf(shadows), "Shadow"));
+		shadow.AddComponent<Shadow>();
+		shadows.AddComponent<ShadowManager>().m_ShadowPrefab = shadow;
+
+		// The view is centred on the player: the camera puts its corner half a view down and left.
+		GameObject view = new GameObject("tk2dCamera");
+		view.tag = "MainCamera";
+		view.transform.position = new Vector3(s_PlayerStart.x, s_PlayerStart.y, -100);
+		view.AddComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("GUI"));
+		view.AddComponent<tk2dCamera>();
+		view.AddComponent<GameCameraPC>().m_CurrentZone = zone;
+	}
+
+	// Prefabs are kept on an inactive shelf: they never run, and a clone, active as a prefab's instance
+	// is, runs at once.
+	static GameObject Shelf(GameObject parent)
+	{
+		GameObject shelf = Kit.Obj("Prefabs", parent);
+		shelf.SetActive(false);
+		return shelf;
+	}
+
+	static GameObject Prefab(GameObject shelf, string name)
+	{
+		GameObject prefab = Kit.Obj(name, shelf);
+		prefab.transform.position = new Vector3(-10000, -10000, 0);
+		return prefab;
+	}
+
+	// The in-world icons, blank pictures; those a click or Validate uses have the collider InteractionManager
+	// tests and the layer that tells an icon that activates from one that deactivates.
+	static void Icons(GameObject loaderObject)
+	{
+		GameObject shelf = Shelf(loaderObject);
+		List<GameObject> icons = new List<GameObject>();
+		foreach (string name in new string[] { "Pop_Action", "Pop_Look", "Pop_Getout" })
+		{
+			GameObject icon = Blank(Prefab(shelf, name));
+			icon.layer = LayerMask.NameToLayer(name == "Pop_Getout" ? "InteractionDeActivateIcon" : "InteractionActivateIcon");
+			icon.AddComponent<BoxCollider>().size = new Vector3(48, 48, 1);
+			icon.AddComponent<IconAction>();
+			icons.Add(icon);
+		}
+		foreach (string name in new string[] { "Pop_Question", "Pop_Coffee" })
+		{
+			GameObject icon = Blank(Prefab(shelf, name));
+			icon.AddComponent<BaseIcon>();
+			icons.Add(icon);
+		}
+		foreach (string name in new string[] { "Pop_Callout", "Pop_GameOver" })
+		{
+			GameObject icon = Blank(Prefab(shelf, name));
+			icon.AddComponent<IconAlarm>();
+			icons.Add(icon);
+		}
+		loaderObject.AddComponent<IconLoader>().m_Icons = icons.ToArray();
+	}
+
+	// A blank picture on the object.
+	static GameObject Blank(GameObject go)
+	{
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<tk2dSprite>();
+		return go;
+	}
+
+	// A sprite collection of one blank sprite, with the outline that blocks sights when given.
+	static tk2dSpriteCollectionData Collection(Vector2[] occluderSegments)
+	{
+		tk2dSpriteCollectionData collection = new tk2dSpriteCollectionData();
+		collection.spriteDefinitions = new tk2dSpriteDefinition[] { new tk2dSpriteDefinition() };
+		collection.spriteDefinitions[0].occluderSegments = occluderSegments;
+		return collection;
+	}
+
+	static void Player(GameObject playerLayer)
+	{
+		GameObject perso = Kit.Obj("Perso", playerLayer);
+		perso.transform.position = s_PlayerStart;
+		perso.AddComponent<MeshRenderer>();
+		tk2dSpriteAnimation library = perso.AddComponent<tk2dSpriteAnimation>();
+		library.clips = tk2dSpriteAnimation.LoadClips(s_PlayerClips);
+		tk2dAnimatedSprite sprite = perso.AddComponent<tk2dAnimatedSprite>();
+		sprite.anim = library;
+		sprite.clipId = 0;
+		sprite.playAutomatically = true;
+		sprite.collection = Collection(null);
+		perso.AddComponent<Item>();
+		Kit.Anim(perso, false, "Character_Pop");
+		perso.AddComponent<MovingObject>();
+	}
+
+	// A wall: an item whose box the grid keeps the walkers out of and whose outline blocks sights.
+	static void Wall(GameObject decor, string name, Vector2 centre, Vector2 size)
+	{
+		GameObject wall = Kit.Obj(name, decor);
+		wall.transform.position = centre;
+		wall.AddComponent<MeshRenderer>();
+		Vector2 a = -size / 2, b = new Vector2(-size.x / 2, size.y / 2), c = size / 2, d = new Vector2(size.x / 2, -size.y / 2);
+		wall.AddComponent<tk2dSprite>().collection = Collection(new Vector2[] { a, b, b, c, c, d, d, a });
+		wall.AddComponent<BoxCollider>().size = new Vector3(size.x, size.y, 1);
+		wall.AddComponent<Item>();
+	}
+
+	// The end door: the player who comes to its foot opens it. A click on it walks the player there.
+	static void EndDoor(GameObject decor, Vector2 position)
+	{
+		GameObject door = Kit.Obj("Door_End", decor);
+		door.transform.position = position;
+		Blank(door);
+		BoxCollider zone = Kit.Obj("Zone", door).AddComponent<BoxCollider>();
+		zone.center = new Vector3(0, 32, 0);
+		zone.size = new Vector3(64, 96, 1);
+		GameObject opened = Kit.Sprite(door, "Door_Opened");
+		door.AddComponent<InteractiveObject>().m_InteractivePosition = new Vector3(0, -32, 0);
+		door.AddComponent<EndLevelDoorInteraction>().m_OpenedDoor = opened;
+	}
+
+	// The zone the camera's view stays in: a rectangle of four segments, each turning its inner side
+	// toward the zone.
+	static CameraZone Zone(GameObject floor, float minX, float minY, float maxX, float maxY)
+	{
+		GameObject group = Kit.Obj("CameraZoneGroup", floor);
+		group.AddComponent<CameraZoneGroup>();
+		CameraZone zone = Kit.Obj("Zone_01", group).AddComponent<CameraZone>();
+		zone.m_Unlocked = true;
+		Segment(zone, "Bottom", new Vector2(maxX, minY), new Vector2(minX, minY));
+		Segment(zone, "Left", new Vector2(minX, minY), new Vector2(minX, maxY));
+		Segment(zone, "Top", new Vector2(minX, maxY), new Vector2(maxX, maxY));
+		Segment(zone, "Right", new Vector2(maxX, maxY), new Vector2(maxX, minY));
+		return zone;
+	}
+
+	static void Segment(CameraZone zone, string name, Vector2 start, Vector2 end)
+	{
+		GameObject go = Kit.Obj(name, zone.gameObject);
+		go.AddComponent<MeshRenderer>();
+		CameraSegment segment = go.AddComponent<CameraSegment>();
+		segment.m_Start = start;
+		segment.m_End = end;
+	}
+
+	// An input action whose key is the one kept in the save for that use (InputWrapper.KeyType).
+	static MPInputAction SavedKeyAction(GameObject parent, string name, InputWrapper.KeyType key)
+	{
+		MPInputAction action = Kit.Action(parent, name, KeyCode.None);
+		MPKeyboardInput input = (MPKeyboardInput)action.inputs[0];
+		input.useSavedKey = true;
+		input.savedKey = key;
+		return action;
+	}
+}
