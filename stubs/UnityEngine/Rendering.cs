@@ -252,15 +252,13 @@ namespace UnityEngine
 		}
 	}
 
+	// A movie is art: a blank one, with no frames, is over as soon as it is played.
 	public class MovieTexture : Texture
 	{
-		bool m_IsPlaying;
-
-		public bool isPlaying { get { return m_IsPlaying; } }
+		public bool isPlaying { get { return false; } }
 
 		public void Play()
 		{
-			m_IsPlaying = true;
 		}
 	}
 
