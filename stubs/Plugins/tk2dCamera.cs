@@ -18,5 +18,6 @@ public class tk2dCamera : MonoBehaviour
 		Camera camera = GetComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = ScaledResolution.y * 0.5f;
+		camera.m_OffCentre = ScaledResolution * 0.5f;
 	}
 }

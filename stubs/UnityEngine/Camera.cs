@@ -1,5 +1,5 @@
 // Stand-in for the engine's Camera, as the 2D game uses it: orthographic and never turned, with the view
-// centred on the camera's position and orthographicSize world units from the centre to the top edge.
+// centred on the camera's position (or off it, as a 2D camera's matrix sets) and orthographicSize world units from the centre to the top edge.
 // Screen points are pixels from the bottom-left corner; viewport points go 0..1 across the screen.
 namespace UnityEngine
 {
@@ -8,6 +8,10 @@ namespace UnityEngine
 		public bool orthographic = true;
 		public float orthographicSize = 5.0f;
 		public int cullingMask = -1;
+
+		// Where the view's centre sits from the camera's position; a 2D camera's matrix puts its
+		// position at the screen's bottom-left corner.
+		internal Vector2 m_OffCentre = Vector2.zero;
 
 		// The first enabled camera on an active object tagged "MainCamera", or null.
 		public static Camera main
@@ -30,7 +34,7 @@ namespace UnityEngine
 		// z is the distance in front of the camera.
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
-			Vector3 eye = transform.position;
+			Vector3 eye = transform.position + (Vector3)m_OffCentre;
 			float upp = UnitsPerPixel;
 			return new Vector3(
 				(position.x - eye.x) / upp + Screen.width * 0.5f,
@@ -47,7 +51,7 @@ namespace UnityEngine
 		// z is the distance in front of the camera.
 		Vector3 ScreenToWorld(Vector3 position)
 		{
-			Vector3 eye = transform.position;
+			Vector3 eye = transform.position + (Vector3)m_OffCentre;
 			float upp = UnitsPerPixel;
 			return new Vector3(
 				eye.x + (position.x - Screen.width * 0.5f) * upp,

@@ -252,13 +252,16 @@ namespace UnityEngine
 		}
 	}
 
-	// A movie is art: a blank one, with no frames, is over as soon as it is played.
+	// A movie is art: a blank one, playing for a second of real time once started.
 	public class MovieTexture : Texture
 	{
-		public bool isPlaying { get { return false; } }
+		float m_EndTime = -1.0f;
+
+		public bool isPlaying { get { return Time.realtimeSinceStartup < m_EndTime; } }
 
 		public void Play()
 		{
+			m_EndTime = Time.realtimeSinceStartup + 1.0f;
 		}
 	}
 
