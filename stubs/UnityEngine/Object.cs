@@ -72,8 +72,10 @@ namespace UnityEngine
 			GameObject go = target as GameObject;
 			if (go == null && target is Component)
 				go = ((Component)target).gameObject;
+			// The object and all it holds now, which a later change of parent does not take away.
 			if (go != null)
-				go.m_DontDestroyOnLoad = true;
+				foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+					t.gameObject.m_DontDestroyOnLoad = true;
 		}
 
 		public static Object Instantiate(Object original)
