@@ -24,6 +24,15 @@ public static class Host
 		Frames(1);
 	}
 
+	// A key held down for that long, then released.
+	public static void Hold(KeyCode key, float seconds)
+	{
+		Input.SetKey(key, true);
+		Wait(seconds);
+		Input.SetKey(key, false);
+		Frames(1);
+	}
+
 	// The mouse pressed and released over the collider of the object at that path, seen through the camera
 	// that draws the object's layer.
 	public static bool Click(string path)
@@ -51,6 +60,9 @@ public static class Host
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.AppendLine("[scene " + Application.loadedLevelName + "]");
+		GameObject player = GameObject.Find("Perso");
+		if (player != null)
+			sb.AppendLine("Perso at " + player.transform.position.x.ToString("0") + ", " + player.transform.position.y.ToString("0"));
 		GUIScreen[] screens = (GUIScreen[])Object.FindObjectsOfType(typeof(GUIScreen));
 		System.Array.Sort(screens, (a, b) => a.m_Type.CompareTo(b.m_Type));
 		foreach (GUIScreen screen in screens)

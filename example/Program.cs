@@ -1,6 +1,7 @@
 // The host: the engine's part of the program. It registers the scenes that Scenes builds, loads the first,
 // runs the frame loop at a fixed step and reads the player's commands from standard input, one a line:
 //   <key name>        a key pressed for one frame (Return, Escape, LeftArrow, ...)
+//   hold <key> <s>    a key held down for that long
 //   click <path>      the mouse pressed and released over that object's collider
 //   wait <seconds>    frames run for that long
 //   screen            prints what a player would see
@@ -33,9 +34,12 @@ public static class Program
 	{
 		string[] parts = command.Split(new char[] { ' ' }, 2);
 		string argument = parts.Length > 1 ? parts[1].Trim() : "";
+		string[] held = argument.Split(' ');
 		KeyCode key;
 		if (parts[0] == "wait")
 			Host.Wait(float.Parse(argument, CultureInfo.InvariantCulture));
+		else if (parts[0] == "hold" && held.Length == 2 && Enum.TryParse(held[0], true, out key))
+			Host.Hold(key, float.Parse(held[1], CultureInfo.InvariantCulture));
 		else if (parts[0] == "screen")
 			Console.Write(Host.Screen());
 		else if (parts[0] == "click")

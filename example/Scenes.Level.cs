@@ -2,7 +2,8 @@
 // and nothing of a real level's design: the level's managers, the game camera, a board with one floor (its
 // grid on a walkable tile map, a camera zone, two walls, the player and the end door) and the prefabs the
 // code clones. A level is 40 by 24 cells of 32 world units from the world origin; the player starts left
-// of a wall, the end door stands right of it.
+// of a wall, the end door stands right of it. Along the top, from the left: the level's safe, a monolog's
+// zone and the zone of the call; the second level gives the player a newspaper and donuts.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -31,11 +32,16 @@ public static partial class Scenes
 	{
 		for (int world = 1; world <= 4; world++)
 			for (int level = 1; level <= 5; level++)
-				Engine.AddScene("ExWorld" + world + "_Lvl" + level, BuildLevel);
-		Engine.AddScene("ExWorld5_Lvl1", BuildLevel);
+				AddLevel("ExWorld" + world + "_Lvl" + level);
+		AddLevel("ExWorld5_Lvl1");
 	}
 
-	public static void BuildLevel()
+	static void AddLevel(string scene)
+	{
+		Engine.AddScene(scene, delegate { BuildLevel(scene); });
+	}
+
+	public static void BuildLevel(string scene)
 	{
 		// Its own root: it keeps itself through the loads.
 		new GameObject("GameParameters").AddComponent<GameParameters>();
@@ -45,8 +51,12 @@ public static partial class Scenes
 		Kit.Obj("TimeManager", managers).AddComponent<TimeManager>();
 		Kit.Obj("GameManager", managers).AddComponent<GameManager>();
 		Kit.Obj("InteractionManager", managers).AddComponent<InteractionManager>();
-		Kit.Obj("Inventory", managers).AddComponent<Inventory>();
+		Inventory(Kit.Obj("Inventory", managers), scene == "ExWorld1_Lvl2" ? new string[] { "Inv_Newspaper", "Inv_Donut" } : new string[0]);
 		Icons(Kit.Obj("IconLoader", managers));
+		// The system menu and a lost controller pause the level.
+		GameObject platform = Kit.Obj("Platform", managers);
+		platform.AddComponent<PauseOnConsoleButton>();
+		platform.AddComponent<PauseOnCtrlDisconnection>();
 
 		// The depth corrections are gathered from the floors under the ZCorrectorManager.
 		GameObject board = new GameObject("Board");
@@ -74,6 +84,10 @@ public static partial class Scenes
 		Wall(decor, "Wall_01", new Vector2(800, 384), new Vector2(32, 448));
 		Wall(decor, "Wall_02", new Vector2(256, 160), new Vector2(192, 32));
 		EndDoor(decor, new Vector2(1120, 400));
+		Safe(decor, new Vector2(160, 672), "040012");
+		GameObject triggers = Kit.Obj("Triggers", floor);
+		Trigger<MonologTrigger>(triggers, new Vector2(352, 672)).m_DialogID = 2;
+		Trigger<DialogTrigger>(triggers, new Vector2(544, 672)).m_DialogID = 1;
 
 		// The ground shadows are put two levels under the floor.
 		GameObject shadows = Kit.Obj("Shadows", floor);
@@ -193,6 +207,49 @@ public static partial class Scenes
 		GameObject opened = Kit.Sprite(door, "Door_Opened");
 		door.AddComponent<InteractiveObject>().m_InteractivePosition = new Vector3(0, -32, 0);
 		door.AddComponent<EndLevelDoorInteraction>().m_OpenedDoor = opened;
+	}
+
+	// Every item of the game; the newspaper, the box and the donuts can be used anywhere.
+	static void Inventory(GameObject go, string[] startItems)
+	{
+		List<Inventory.InventoryItem> types = new List<Inventory.InventoryItem>();
+		foreach (string name in s_ItemNames)
+		{
+			Inventory.InventoryItem type = new Inventory.InventoryItem();
+			type.m_Name = name;
+			type.m_AlwaysActive = name == "Inv_Newspaper" || name == "Inv_Box" || name.EndsWith("Donut");
+			type.m_ActivationIcon = name + "_On";
+			type.m_DeActivationIcon = name + "_Off";
+			types.Add(type);
+		}
+		Inventory inventory = go.AddComponent<Inventory>();
+		inventory.m_ItemTypes = types.ToArray();
+		inventory.m_StartItems = startItems;
+	}
+
+	// A safe and its code; its first use brings Marty's call (-2). Opened, its open look shows instead.
+	static void Safe(GameObject decor, Vector2 position, string code)
+	{
+		GameObject opened = Kit.Sprite(decor, "Safe_Opened");
+		opened.transform.position = position;
+		opened.SetActive(false);
+		GameObject safe = Kit.Obj("Safe", decor);
+		safe.transform.position = position;
+		Kit.Sprite(safe, "Safe_Closed").AddComponent<BoxCollider>().size = new Vector3(64, 64, 1);
+		safe.AddComponent<InteractiveObject>();
+		BankInteraction bank = safe.AddComponent<BankInteraction>();
+		bank.m_Code = code;
+		bank.m_DialogID = -2;
+		bank.m_OpenedVersion = opened;
+	}
+
+	// A zone the player walks into.
+	static T Trigger<T>(GameObject parent, Vector2 position) where T : TriggerBase
+	{
+		GameObject zone = Kit.Obj(typeof(T).Name, parent);
+		zone.transform.position = position;
+		zone.AddComponent<BoxCollider>().size = new Vector3(64, 64, 1);
+		return zone.AddComponent<T>();
 	}
 
 	// The zone the camera's view stays in: a rectangle of four segments, each turning its inner side

@@ -27,40 +27,22 @@ public class DialogTests
 		return (GameManager)Object.FindObjectOfType(typeof(GameManager));
 	}
 
-	// A zone at the player's feet, so the player is in it at once.
+	// The level's zone of that kind, with that dialog, and the player put in it.
 	static T Trigger<T>(int dialogID) where T : TriggerBase
 	{
-		T trigger = null;
-		Engine.Build(delegate
-		{
-			GameObject zone = new GameObject(typeof(T).Name);
-			zone.transform.position = Scenes.s_PlayerStart;
-			zone.AddComponent<BoxCollider>().size = new Vector3(64, 64, 1);
-			trigger = zone.AddComponent<T>();
-		});
+		T trigger = GameObject.Find("Board/Floor0/Triggers/" + typeof(T).Name).GetComponent<T>();
 		trigger.GetType().GetField("m_DialogID").SetValue(trigger, dialogID);
+		GameObject.Find("Perso").transform.position = trigger.transform.position;
 		Host.Frames(2);
 		return trigger;
 	}
 
-	// A safe where the player stands, its code, its intro call (-2) and its opened look beside it.
+	// The level's safe, set to that code, and the player at it.
 	static BankInteraction Safe(string code)
 	{
-		BankInteraction bank = null;
-		Engine.Build(delegate
-		{
-			GameObject floor = GameObject.Find("Board/Floor0");
-			GameObject opened = Kit.Sprite(floor, "Safe_Opened");
-			opened.SetActive(false);
-			GameObject safe = Kit.Obj("Safe", floor);
-			safe.transform.position = Scenes.s_PlayerStart;
-			Kit.Sprite(safe, "Safe_Closed").AddComponent<BoxCollider>().size = new Vector3(64, 64, 1);
-			safe.AddComponent<InteractiveObject>();
-			bank = safe.AddComponent<BankInteraction>();
-			bank.m_Code = code;
-			bank.m_DialogID = -2;
-			bank.m_OpenedVersion = opened;
-		});
+		BankInteraction bank = GameObject.Find("Board/Floor0/Decor/Safe").GetComponent<BankInteraction>();
+		bank.m_Code = code;
+		GameObject.Find("Perso").transform.position = bank.transform.position;
 		Host.Frames(2);
 		return bank;
 	}
@@ -92,8 +74,9 @@ public class DialogTests
 		Assert.Empty(recorder.m_Received);
 
 		Host.Press(KeyCode.Return);
-		Assert.Equal(new[] { "OnDialogFinished", "OnUnPauseGame" }, recorder.Names());
-		Assert.Equal(1, recorder.m_Received[0].data["dialogID"]);
+		// The zone hears the end before the test does, and lets the game go on.
+		Assert.Equal(new[] { "OnUnPauseGame", "OnDialogFinished" }, recorder.Names());
+		Assert.Equal(1, recorder.m_Received[1].data["dialogID"]);
 		Assert.False(Manager().IsPaused());
 		Assert.True(Manager().IsReadDialog("1"));
 		Host.Wait(1);
@@ -114,7 +97,7 @@ public class DialogTests
 		Assert.Contains("TXT_Avatar: Hmm... There must be a way through here.", screen);
 		Host.Wait(0.5f);
 		Host.Press(KeyCode.Return);
-		Assert.Equal(new[] { "OnDialogFinished", "OnUnPauseGame" }, recorder.Names());
+		Assert.Equal(new[] { "OnUnPauseGame", "OnDialogFinished" }, recorder.Names());
 		Assert.False(Manager().IsPaused());
 	}
 

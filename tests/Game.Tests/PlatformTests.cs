@@ -34,10 +34,7 @@ public class PlatformTests
 		data.Add("scene", "ExWorld1_Lvl1");
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
 		Host.Frames(2);
-		GameObject platform = new GameObject("Platform");
-		platform.AddComponent<PauseOnConsoleButton>();
-		platform.AddComponent<PauseOnCtrlDisconnection>();
-		return platform;
+		return GameObject.Find("Managers/Platform");
 	}
 
 	static TimeManager Time()
