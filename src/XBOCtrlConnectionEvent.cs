@@ -14,4 +14,22 @@ public class XBOCtrlConnectionEvent : GenericConnectionEvent
 	public XBOCtrlConnectionEvent () 
 	{
 	}
+	
+	void Update ()
+	{
+		// A scan every delayBetweenScans; with no pad check on this machine only simulDisco takes the
+		// controller away. Only a change of state raises an event.
+		if (Time.realtimeSinceStartup - lastScanTime < delayBetweenScans)
+			return;
+		lastScanTime = Time.realtimeSinceStartup;
+		bool previousConnectionStatus = mConnected;
+		mConnected = !simulDisco;
+		if (mConnected != previousConnectionStatus){
+			if (mConnected) {
+				ControllerReconnection();
+			}else {
+				ControllerDisconnection();
+			}
+		}
+	}
 }
