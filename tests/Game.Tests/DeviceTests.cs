@@ -48,8 +48,7 @@ public class DeviceTests
 	public void ALostControllerPausesTheLevelOnceAndItsReturnLetsItGoOn()
 	{
 		Level("ExWorld1_Lvl1");
-		GameObject platform = new GameObject("Platform");
-		platform.AddComponent<PauseOnCtrlDisconnection>();
+		GameObject platform = GameObject.Find("Managers/Platform");
 		XBOCtrlConnectionEvent watcher = platform.AddComponent<XBOCtrlConnectionEvent>();
 		// The watchers whose device checks find nothing on this machine stay silent.
 		platform.AddComponent<GamePadConnectionEvent>();
