@@ -88,6 +88,8 @@ public static partial class Scenes
 		GameObject triggers = Kit.Obj("Triggers", floor);
 		Trigger<MonologTrigger>(triggers, new Vector2(352, 672)).m_DialogID = 2;
 		Trigger<DialogTrigger>(triggers, new Vector2(544, 672)).m_DialogID = 1;
+		if (scene == "ExWorld5_Lvl1")
+			Ending(Trigger<CutsceneTrigger>(triggers, new Vector2(928, 672)), managers.transform.Find("GameManager").gameObject);
 
 		// The ground shadows are put two levels under the floor.
 		GameObject shadows = Kit.Obj("Shadows", floor);
@@ -241,6 +243,16 @@ public static partial class Scenes
 		bank.m_Code = code;
 		bank.m_DialogID = -2;
 		bank.m_OpenedVersion = opened;
+	}
+
+	// The ending: a cutscene whose one step has the game manager show the credits.
+	static void Ending(CutsceneTrigger trigger, GameObject gameManager)
+	{
+		USSequencer sequence = Kit.Obj("Ending", trigger.gameObject).AddComponent<USSequencer>();
+		ShowCredits credits = Kit.Obj("ShowCredits", sequence.gameObject).AddComponent<ShowCredits>();
+		credits.m_Target = gameManager.AddComponent<CutsceneEventHandler>();
+		credits.FireTime = 0.5f;
+		trigger.m_Sequence = sequence;
 	}
 
 	// A zone the player walks into.

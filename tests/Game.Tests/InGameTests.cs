@@ -312,14 +312,8 @@ public class InGameTests
 	{
 		Level("ExWorld5_Lvl1");
 		Recorder loads = Observe("OnLoadScene");
-		// The ending's cutscene, whose last event shows the credits through the game manager.
-		GameObject managers = GameObject.Find("Managers/GameManager");
-		USSequencer ending = new GameObject("Ending").AddComponent<USSequencer>();
-		ShowCredits credits = Kit.Obj("ShowCredits", ending.gameObject).AddComponent<ShowCredits>();
-		credits.m_Target = managers.AddComponent<CutsceneEventHandler>();
-		credits.FireTime = 0.5f;
-		ending.Play();
-
+		// The player walks into the ending's zone.
+		GameObject.Find("Perso").transform.position = GameObject.Find("Board/Floor0/Triggers/CutsceneTrigger").transform.position;
 		Host.Wait(2.0f);
 		Assert.Contains("CreditsGUI (Cont_Credits)", Host.Screen());
 		Assert.Contains("Credits: Thanks for playing!", Host.Screen());
@@ -413,7 +407,6 @@ public class InGameTests
 	{
 		// A pause the player opened stays when the system menu closes.
 		Level("ExWorld1_Lvl1");
-		new GameObject("Platform").AddComponent<PauseOnConsoleButton>();
 		Host.Press(KeyCode.Escape);
 		MPAppEvents.FireHardwareMenu(true);
 		MPAppEvents.FireHardwareMenu(false);
