@@ -1,0 +1,207 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Bosses 3 and 4 in their levels, as the game loads them: each test adds the boss's room to the level's floor
+// (boss 3: the ovens, the trash and its container; boss 4: the belt and its robots, the repair place, the
+// drones and their shields), then plays the fight; then the rules the fights rest on.
+public class BossTests
+{
+	// Hears the notifications a test waits for, in their order.
+	public class Heard : MonoBehaviour
+	{
+		public List<string> m_Names = new List<string>();
+		public List<Hashtable> m_Data = new List<Hashtable>();
+
+		public static Heard Observe(params string[] names)
+		{
+			Heard heard = new GameObject("Heard").AddComponent<Heard>();
+			foreach (string name in names)
+				NotificationCenter.DefaultCenter.AddObserver(heard, name);
+			return heard;
+		}
+
+		public int Count(string name)
+		{
+			return m_Names.FindAll(n => n == name).Count;
+		}
+
+		void Note(NotificationCenter.Notification n)
+		{
+			m_Names.Add(n.name);
+			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
+		}
+
+		void OnBombExploded(NotificationCenter.Notification n) { Note(n); }
+		void OnStartCutscene(NotificationCenter.Notification n) { Note(n); }
+		void OnGameOver(NotificationCenter.Notification n) { Note(n); }
+		void OnCameraLock(NotificationCenter.Notification n) { Note(n); }
+		void OnRobotStopped(NotificationCenter.Notification n) { Note(n); }
+		void OnRobotRestarted(NotificationCenter.Notification n) { Note(n); }
+		void OnRepairRobot(NotificationCenter.Notification n) { Note(n); }
+		void OnNewRobotRepaired(NotificationCenter.Notification n) { Note(n); }
+		void OnBossWin(NotificationCenter.Notification n) { Note(n); }
+		void OnRemoveItemFromInventory(NotificationCenter.Notification n) { Note(n); }
+		void OnHelicoDrop(NotificationCenter.Notification n) { Note(n); }
+	}
+
+	// The program started and in its menus, then the level loaded as the game asks for it.
+	static void Level(string scene)
+	{
+		TestGame.Boot();
+		Host.Wait(6);
+		Post("OnLoadScene", "scene", scene);
+		Host.Frames(1);
+	}
+
+	static void Post(string name, string key, object value)
+	{
+		Hashtable data = new Hashtable();
+		data.Add(key, value);
+		NotificationCenter.DefaultCenter.PostNotification(null, name, data);
+		Host.Frames(1);
+	}
+
+	static GameManager Manager()
+	{
+		return (GameManager)Object.FindObjectOfType(typeof(GameManager));
+	}
+
+	// A sprite animation on the object, with the one clip it plays.
+	static tk2dAnimatedSprite Anim(GameObject go, string clip)
+	{
+		if (go.GetComponent<Renderer>() == null)
+			go.AddComponent<MeshRenderer>();
+		tk2dSpriteAnimation library = go.AddComponent<tk2dSpriteAnimation>();
+		library.clips = tk2dSpriteAnimation.LoadClips(clip);
+		tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
+		sprite.anim = library;
+		return sprite;
+	}
+
+	static GameObject Zone(GameObject parent, string name, Vector3 centre, Vector3 size)
+	{
+		GameObject zone = Kit.Obj(name, parent);
+		zone.transform.position = centre;
+		zone.AddComponent<BoxCollider>().size = size;
+		return zone;
+	}
+
+	// Boss 3's room: the boss up the floor, three ovens along its top whose light falls straight down
+	// (the one at coneX over the player), the trash the boss shovels into and its container where the
+	// player stands. The safe zone is where the player stands; the times are short.
+	static Boss3Manager Boss3Room(float coneX, float displayTime)
+	{
+		Boss3Manager manager = null;
+		Engine.Build(delegate
+		{
+			GameObject floor = GameObject.Find("Board/Floor0");
+			GameObject room = Kit.Obj("Boss3Room", floor);
+
+			GameObject container = Kit.Obj("Container", room);
+			container.transform.position = Scenes.s_PlayerStart;
+			container.AddComponent<MeshRenderer>();
+			container.AddComponent<InteractiveObject>();
+			ContainerInteraction containerInteraction = container.AddComponent<ContainerInteraction>();
+			containerInteraction.m_Bomb = Kit.Sprite(container, "Bomb");
+
+			Trash trash = Kit.Obj("Trash", room).AddComponent<Trash>();
+			trash.m_Container = containerInteraction;
+			for (int i = 0; i < 3; i++)
+				trash.m_PaperAnims[i] = Anim(Kit.Obj("Paper_0" + i, trash.gameObject), "Trash_Paper");
+			trash.m_BombExplosion = Kit.Obj("Explosion", trash.gameObject);
+			Anim(Kit.Obj("01", trash.m_BombExplosion), "Trash_Explosion");
+			GameObject bomb = Kit.Obj("Bomb", trash.gameObject);
+			trash.m_BombAnim = Kit.Anim(bomb, false, "Trash_Bomb");
+			bomb.AddComponent<TrashBomb>().m_Trash = trash;
+
+			GameObject bossObject = Kit.Obj("Boss3", room);
+			bossObject.transform.position = new Vector3(480, 650, 0);
+			Anim(bossObject, "Boss3_Stand").playAutomatically = true;
+			Boss3 boss = bossObject.AddComponent<Boss3>();
+			boss.m_ActionAnim = Kit.Obj("Action", bossObject);
+			boss.m_DeadAnim = Kit.Obj("Dead", bossObject);
+			for (int i = 1; i < 5; i++)
+			{
+				Anim(Kit.Obj("0" + i, boss.m_ActionAnim), "Boss3_Action");
+				Kit.Obj("0" + i, boss.m_DeadAnim);
+			}
+			boss.m_HitAnim = Kit.Obj("Hit", bossObject);
+			Anim(boss.m_HitAnim, "Boss3_Hit");
+			boss.m_GameOverAnim = Kit.Obj("GameOver", bossObject);
+			foreach (GameObject part in new GameObject[] { boss.m_ActionAnim, boss.m_DeadAnim, boss.m_HitAnim, boss.m_GameOverAnim })
+				part.SetActive(false);
+			boss.m_Trash = trash;
+			boss.m_DeathCutscene = Kit.Obj("DeathCutscene", room).AddComponent<USSequencer>();
+
+			manager = Kit.Obj("Boss3Manager", room).AddComponent<Boss3Manager>();
+			manager.m_Boss = boss;
+			manager.m_Floor = floor.GetComponent<Floor>();
+			manager.m_Player = GameObject.Find("Perso").GetComponent<MovingObject>();
+			manager.m_SafeZone = Zone(room, "SafeZone", Scenes.s_PlayerStart, new Vector3(128, 128, 1));
+			manager.m_BossVisionZone = Zone(room, "BossVisionZone", bossObject.transform.position, new Vector3(128, 128, 1));
+			manager.m_WaitingTime = new float[] { 0.3f, 0.3f, 0.3f, 0.3f };
+			manager.m_DisplayTime = new float[] { displayTime, displayTime, displayTime, displayTime };
+			for (int i = 0; i < 3; i++)
+			{
+				Oven oven = Kit.Obj("Oven_0" + i, room).AddComponent<Oven>();
+				oven.transform.position = new Vector3(coneX + 320 * (i - 1), 700, 0);
+				oven.m_Cone = Kit.Obj("Cone", oven.gameObject).AddComponent<OvenVisionCone>();
+				oven.m_Cone.m_Radius = 400;
+				oven.m_Cone.m_Angle = 60;
+				oven.m_Light = Kit.Sprite(oven.gameObject, "Light");
+				oven.m_OpenAnim = Anim(Kit.Obj("Open", oven.gameObject), "Oven_Open");
+				oven.m_CloseAnim = Anim(Kit.Obj("Close", oven.gameObject), "Oven_Close");
+				manager.m_Ovens[i] = oven;
+			}
+		});
+		Host.Frames(1);
+		return manager;
+	}
+
+	// The bomb used from the inventory at the container.
+	static void PlantBomb()
+	{
+		Post("OnInventoryItemClicked", "itemName", "Inv_Bombe");
+	}
+
+	[Fact]
+	public void BossThreeFallsToTwoBombsPlantedInTheTrashHeShovelsInto()
+	{
+		Level("ExWorld3_Lvl5");
+		// The first oven's light falls far left of the player.
+		Boss3Manager manager = Boss3Room(-1000, 0.3f);
+		Boss3 boss = manager.m_Boss;
+		Heard heard = Heard.Observe("OnBombExploded", "OnStartCutscene", "OnGameOver");
+		Post("OnDisplayScreen", "screenID", GUIManager.GUIType.Boss3GUI);
+
+		// Ovens 0 then 1: at the middle one he shovels, and an empty trash hurts nobody.
+		Host.Wait(1.0f);
+		Assert.True(boss.m_ActionAnim.activeSelf);
+		Assert.Equal(0, heard.Count("OnBombExploded"));
+
+		PlantBomb();
+		Assert.True(GameObject.Find("Board/Floor0/Boss3Room/Container/Bomb") != null);
+		// Ovens 2, 1: the bomb goes into the trash with the shovel, and off.
+		Host.Wait(1.9f);
+		Assert.Equal(1, heard.Count("OnBombExploded"));
+		Assert.Null(GameObject.Find("Board/Floor0/Boss3Room/Container/Bomb"));
+		Assert.Equal(1, boss.GetHitCount());
+		Assert.False(boss.IsDead());
+		string screen = Host.Screen();
+		Assert.DoesNotContain("[01a]", screen);
+		Assert.Contains("[02a]", screen);
+		Assert.Equal(0, heard.Count("OnStartCutscene"));
+
+		PlantBomb();
+		Host.Wait(1.7f);
+		Assert.Equal(2, heard.Count("OnBombExploded"));
+		Assert.True(boss.IsDead());
+		Assert.DoesNotContain("[02a]", Host.Screen());
+		Assert.Equal(1, heard.Count("OnStartCutscene"));
+		Assert.True(Manager().IsInCutscene());
+		Assert.True(boss.m_DeadAnim.activeSelf);
+		Assert.Equal(0, heard.Count("OnGameOver"));
+	}
+}
