@@ -204,4 +204,125 @@ public class BossTests
 		Assert.True(boss.m_DeadAnim.activeSelf);
 		Assert.Equal(0, heard.Count("OnGameOver"));
 	}
+
+	// The drops of the three colours, used where an interaction lets them.
+	static void Drops()
+	{
+		Inventory inventory = (Inventory)Object.FindObjectOfType(typeof(Inventory));
+		List<Inventory.InventoryItem> types = new List<Inventory.InventoryItem>();
+		foreach (string name in new string[] { "Inv_Drop_G", "Inv_Drop_R", "Inv_Drop_Y" })
+		{
+			Inventory.InventoryItem type = new Inventory.InventoryItem();
+			type.m_Name = name;
+			type.m_ActivationIcon = name + "_On";
+			type.m_DeActivationIcon = name + "_Off";
+			types.Add(type);
+		}
+		inventory.m_ItemTypes = types.ToArray();
+	}
+
+	static ConveyorPoint Point(float x, float y)
+	{
+		ConveyorPoint point = new ConveyorPoint();
+		point.m_Position = new Vector3(x, y, 0);
+		return point;
+	}
+
+	static BrokenRobot Robot(GameObject parent, int index)
+	{
+		GameObject go = Kit.Obj("Robot_0" + index, parent);
+		go.transform.position = new Vector3(600, 600, 0);
+		go.AddComponent<MeshRenderer>();
+		tk2dSpriteCollectionData collection = new tk2dSpriteCollectionData();
+		collection.spriteDefinitions = new tk2dSpriteDefinition[] { new tk2dSpriteDefinition() };
+		go.AddComponent<tk2dSprite>().collection = collection;
+		go.AddComponent<Item>();
+		BrokenRobot robot = go.AddComponent<BrokenRobot>();
+		robot.m_Color = (HelicopterGenerator.HelicopterColor)index;
+		robot.m_RepairedVersion = Kit.Sprite(go, "Repaired");
+		return robot;
+	}
+
+	// Boss 4's room: the belt from x 600 to 800 that carries the robots (green, red, yellow) past the
+	// boss's scanner at x 700, the boss, the place where the player stands to repair a stopped robot, the
+	// counters of the pieces missing and the end cutscene, which shows the credits.
+	static Boss4 Boss4Room()
+	{
+		Boss4 boss = null;
+		Engine.Build(delegate
+		{
+			GameObject floor = GameObject.Find("Board/Floor0");
+			GameObject room = Kit.Obj("Boss4Room", floor);
+
+			ConveyorBelt belt = Kit.Obj("ConveyorBelt", room).AddComponent<ConveyorBelt>();
+			belt.m_ConveyorPoints = new List<ConveyorPoint> { Point(600, 600), Point(600, 600), Point(800, 600), Point(820, 560) };
+			GameObject robots = Kit.Obj("Robots", belt.gameObject);
+
+			GameObject bossObject = Kit.Obj("Boss4", room);
+			bossObject.transform.position = new Vector3(700, 700, 0);
+			Animation body = Kit.Anim(bossObject, false, "BossR&D_Stand", "BossR&D_Repair");
+			boss = bossObject.AddComponent<Boss4>();
+			bossObject.AddComponent<Boss4AnimationEvent>().m_Boss = boss;
+			boss.m_BodyAnimation = body;
+			GameObject scan = Kit.Obj("Scan", bossObject);
+			scan.SetActive(false);
+			boss.m_ScanAnimation = Kit.Anim(scan, true, "BossR&D_Scan");
+			scan.AddComponent<Boss4AnimationEvent>().m_Boss = boss;
+			boss.m_RepairFX = Kit.Obj("RepairFX", bossObject);
+			Anim(Kit.Obj("01", boss.m_RepairFX), "Boss4_RepairFX");
+			boss.m_RepairFX.SetActive(false);
+			for (int i = 0; i < 3; i++)
+				boss.m_BrokenRobots[i] = Robot(robots, i);
+			boss.m_ConveyorBelt = belt;
+			boss.m_StopPosition = 700;
+			boss.m_StopTime = 1;
+			for (int i = 0; i < 2; i++)
+				boss.m_CounterText[i] = Kit.Text(room, "Counter_0" + i, "");
+
+			boss.m_EndCutsene = Kit.Obj("EndCutscene", room).AddComponent<USSequencer>();
+			ShowCredits credits = Kit.Obj("ShowCredits", boss.m_EndCutsene.gameObject).AddComponent<ShowCredits>();
+			credits.m_Target = GameObject.Find("Managers/GameManager").AddComponent<CutsceneEventHandler>();
+
+			GameObject place = Kit.Obj("RepairPlace", room);
+			place.transform.position = Scenes.s_PlayerStart;
+			place.AddComponent<InteractiveObject>();
+			place.AddComponent<RepairRobotInteraction>();
+		});
+		Host.Frames(1);
+		return boss;
+	}
+
+	[Fact]
+	public void BossFourIsBeatenByARobotRepairedWithTheDropOfItsColourThenTheCreditsRoll()
+	{
+		Level("ExWorld4_Lvl5");
+		Drops();
+		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnBossWin", "OnStartCutscene");
+		Boss4 boss = Boss4Room();
+		BrokenRobot robot = boss.m_BrokenRobots[0];
+		Assert.Equal("1", boss.m_CounterText[0].committedText);
+		Post("OnAddItemToInventory", "itemName", "Inv_Drop_G");
+
+		// The green robot stops at the scanner, and the green drop can be used on it.
+		Host.Wait(1.0f);
+		Assert.Equal(new[] { "OnRobotStopped" }, heard.m_Names);
+		Assert.True(boss.m_ConveyorBelt.IsStopped());
+		Assert.True(GameObject.Find("GUI/Cont_Inventory/Cont_Bt_Obj_1/Inv_Drop_G_On") != null);
+
+		Host.Press(StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_1));
+		Assert.Equal(robot, heard.m_Data[1]["robot"]);
+		Assert.True(boss.m_RepairFX.activeSelf);
+		// The boss repairs it, and the belt waits for him past its stop time.
+		Host.Wait(1.1f);
+		Assert.True(robot.IsRepaired());
+		Assert.True(robot.m_RepairedVersion.activeSelf);
+		Assert.False(boss.m_RepairFX.activeSelf);
+
+		// It falls from the belt: the last piece, the win, the end cutscene and its credits.
+		Host.Wait(1.0f);
+		Assert.Equal(new[] { "OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnBossWin", "OnStartCutscene" }, heard.m_Names);
+		Assert.Equal("0", boss.m_CounterText[1].committedText);
+		Host.Wait(1.0f);
+		Assert.Contains("CreditsGUI (Cont_Credits)", Host.Screen());
+	}
 }
