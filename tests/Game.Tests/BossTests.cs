@@ -58,7 +58,8 @@ public class BossTests
 	static void Post(string name, string key, object value)
 	{
 		Hashtable data = new Hashtable();
-		data.Add(key, value);
+		if (key != null)
+			data.Add(key, value);
 		NotificationCenter.DefaultCenter.PostNotification(null, name, data);
 		Host.Frames(1);
 	}
@@ -88,10 +89,10 @@ public class BossTests
 		return zone;
 	}
 
-	// Boss 3's room: the boss up the floor, three ovens along its top whose light falls straight down
-	// (the one at coneX over the player), the trash the boss shovels into and its container where the
-	// player stands. The safe zone is where the player stands; the times are short.
-	static Boss3Manager Boss3Room(float coneX, float displayTime)
+	// Boss 3's room: the boss up the floor, three ovens along its top from x firstOven, 320 apart, whose
+	// light falls straight down, the trash the boss shovels into and its container where the player
+	// stands. The safe zone is where the player stands; the times are short.
+	static Boss3Manager Boss3Room(float firstOven, float displayTime)
 	{
 		Boss3Manager manager = null;
 		Engine.Build(delegate
@@ -146,7 +147,7 @@ public class BossTests
 			for (int i = 0; i < 3; i++)
 			{
 				Oven oven = Kit.Obj("Oven_0" + i, room).AddComponent<Oven>();
-				oven.transform.position = new Vector3(coneX + 320 * (i - 1), 700, 0);
+				oven.transform.position = new Vector3(firstOven + 320 * i, 700, 0);
 				oven.m_Cone = Kit.Obj("Cone", oven.gameObject).AddComponent<OvenVisionCone>();
 				oven.m_Cone.m_Radius = 400;
 				oven.m_Cone.m_Angle = 60;
@@ -170,7 +171,7 @@ public class BossTests
 	public void BossThreeFallsToTwoBombsPlantedInTheTrashHeShovelsInto()
 	{
 		Level("ExWorld3_Lvl5");
-		// The first oven's light falls far left of the player.
+		// The ovens' light falls far left of the player.
 		Boss3Manager manager = Boss3Room(-1000, 0.3f);
 		Boss3 boss = manager.m_Boss;
 		Heard heard = Heard.Observe("OnBombExploded", "OnStartCutscene", "OnGameOver");
@@ -293,6 +294,32 @@ public class BossTests
 	}
 
 	[Fact]
+	public void AnOpenOvensLightCatchesThePlayerOutOfTheSafeZoneUnlessTheSmokeIsOut()
+	{
+		Level("ExWorld3_Lvl5");
+		// The first oven is over the player, and stays open.
+		Boss3Manager manager = Boss3Room(Scenes.s_PlayerStart.x, 10);
+		Heard heard = Heard.Observe("OnGameOver", "OnCameraLock");
+		Host.Wait(0.8f);
+		Assert.True(manager.m_Ovens[0].m_Light.activeSelf);
+		Assert.Empty(heard.m_Names);
+
+		Post("OnActivateSmoke", null, null);
+		manager.m_SafeZone.transform.position = new Vector3(-1000, 0, 0);
+		Host.Wait(0.2f);
+		Assert.Empty(heard.m_Names);
+
+		Post("OnDeActivateSmoke", null, null);
+		Assert.Equal(new[] { "OnCameraLock", "OnGameOver" }, heard.m_Names);
+		Assert.Equal(manager.m_Boss.transform, heard.m_Data[0]["playerTransform"]);
+		Assert.Null(heard.m_Data[1]["PNJ"]);
+		Assert.True(manager.m_Boss.m_GameOverAnim.activeSelf);
+		Host.Wait(GameParameters.Params.m_VCDelayBeforeGameOver + 0.1f);
+		Assert.Contains("GameOverGUI", Host.Screen());
+		Assert.Equal(1, heard.Count("OnGameOver"));
+	}
+
+	[Fact]
 	public void BossFourIsBeatenByARobotRepairedWithTheDropOfItsColourThenTheCreditsRoll()
 	{
 		Level("ExWorld4_Lvl5");
@@ -324,5 +351,124 @@ public class BossTests
 		Assert.Equal("0", boss.m_CounterText[1].committedText);
 		Host.Wait(1.0f);
 		Assert.Contains("CreditsGUI (Cont_Credits)", Host.Screen());
+	}
+
+	// The drones: a start gate at x 100 sends them one at a time, green, red then yellow, along y 500 to the
+	// end gate at x 700, across a green shield at x 650 whose drop gives the green drop.
+	static HelicopterGenerator Drones()
+	{
+		HelicopterGenerator start = null;
+		Engine.Build(delegate
+		{
+			GameObject floor = GameObject.Find("Board/Floor0");
+			GameObject drones = Kit.Obj("Drones", floor);
+			start = Gate(drones, "Generator_Start", 100);
+			HelicopterGenerator end = Gate(drones, "Generator_End", 700);
+			start.m_EndGenerator = end;
+			start.m_HelicopterSpeed = 200;
+			start.m_Path = new Transform[] { start.transform, end.transform };
+			for (int i = 0; i < 3; i++)
+				start.m_Helicopters[i] = Drone(drones, i);
+
+			ForceShield shield = Kit.Obj("ForceShield_G", floor).AddComponent<ForceShield>();
+			shield.m_Start = new Vector2(650, 450);
+			shield.m_End = new Vector2(650, 550);
+			GameObject drop = Kit.Obj("Drop_G", floor);
+			Kit.Sprite(drop, "Sprite").AddComponent<BoxCollider>().size = new Vector3(32, 32, 1);
+			shield.m_Drop = drop.AddComponent<InteractiveObject>();
+			drop.AddComponent<DropInteraction>().m_ItemName = "Inv_Drop_G";
+		});
+		Host.Frames(1);
+		return start;
+	}
+
+	static HelicopterGenerator Gate(GameObject parent, string name, float x)
+	{
+		HelicopterGenerator gate = Kit.Obj(name, parent).AddComponent<HelicopterGenerator>();
+		gate.transform.position = new Vector3(x, 500, 0);
+		gate.m_OpenAnim = Anim(Kit.Obj("Open", gate.gameObject), "Generator_Open");
+		gate.m_CloseAnim = Anim(Kit.Obj("Close", gate.gameObject), "Generator_Close");
+		return gate;
+	}
+
+	static Helicopter Drone(GameObject parent, int colour)
+	{
+		Helicopter drone = Kit.Obj("Helicopter_0" + colour, parent).AddComponent<Helicopter>();
+		drone.m_Color = (HelicopterGenerator.HelicopterColor)colour;
+		drone.m_ColorSprite = Kit.Sprite(drone.gameObject, "Colour").GetComponent<tk2dSprite>();
+		drone.m_DyingAnim = Anim(Kit.Obj("Dying", drone.gameObject), "Helicopter_Dying");
+		drone.m_FXExplo = Anim(Kit.Obj("Explosion", drone.gameObject), "Helicopter_Explosion");
+		drone.m_Helix = Kit.Obj("Helix", drone.gameObject);
+		drone.m_Eye = Kit.Obj("Eye", drone.gameObject);
+		drone.m_Cone = Kit.Obj("Cone", drone.gameObject);
+		drone.m_Player = GameObject.Find("Perso").GetComponent<MovingObject>();
+		return drone;
+	}
+
+	static bool Held(string itemName)
+	{
+		Inventory inventory = (Inventory)Object.FindObjectOfType(typeof(Inventory));
+		for (int i = 0; i < 3; i++)
+			if (inventory.GetItem(i).m_Name == itemName)
+				return true;
+		return false;
+	}
+
+	[Fact]
+	public void ADroneCrossingTheShieldOfItsColourFallsAndLeavesADropThatReplacesTheDropHeld()
+	{
+		Level("ExWorld4_Lvl5");
+		Drops();
+		Boss4Room();
+		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
+		Heard heard = Heard.Observe("OnHelicoDrop", "OnRemoveItemFromInventory");
+		HelicopterGenerator generator = Drones();
+		Helicopter green = generator.m_Helicopters[0];
+
+		// The green drone comes out of the start gate and flies to the shield.
+		Host.Wait(1.0f);
+		Assert.True(green.gameObject.activeSelf);
+		Assert.False(generator.m_Helicopters[1].gameObject.activeSelf);
+		Host.Wait(2.5f);
+		Assert.False(green.gameObject.activeSelf);
+		Assert.True(generator.m_Helicopters[1].gameObject.activeSelf);
+		Assert.Equal(new[] { "OnHelicoDrop" }, heard.m_Names);
+		GameObject drop = GameObject.Find("Board/Floor0/Drop_G");
+		Assert.InRange(drop.transform.position.x, 650.0f, 660.0f);
+
+		// The player walks to the drop and takes it; the red drop goes.
+		Assert.True(Host.Click("Board/Floor0/Drop_G/Sprite"));
+		Host.Wait(1.6f);
+		Assert.False(drop.activeSelf);
+		Assert.Equal("Inv_Drop_R", heard.m_Data[1]["itemName"]);
+		Host.Wait(0.5f);
+		Assert.True(Held("Inv_Drop_G"));
+		Assert.False(Held("Inv_Drop_R"));
+	}
+
+	[Fact]
+	public void ARobotLeftUnrepairedGoesOnAfterItsStopAndFallsForNothing()
+	{
+		Level("ExWorld4_Lvl5");
+		Drops();
+		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin");
+		Boss4 boss = Boss4Room();
+		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
+
+		// The red drop cannot repair the green robot.
+		Host.Wait(1.0f);
+		Assert.True(GameObject.Find("GUI/Cont_Inventory/Cont_Bt_Obj_1/Inv_Drop_R_Off") != null);
+		Host.Press(StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_1));
+		Post("OnInventoryItemClicked", "itemName", "Inv_Drop_R");
+		Assert.Equal(new[] { "OnRobotStopped" }, heard.m_Names);
+
+		Host.Wait(1.5f);
+		Assert.Equal(new[] { "OnRobotStopped", "OnRobotRestarted" }, heard.m_Names);
+		Assert.Equal("1", boss.m_CounterText[0].committedText);
+		Assert.False(boss.m_BrokenRobots[0].IsRepaired());
+		// The red robot comes on the belt in its place.
+		float x = boss.m_BrokenRobots[1].transform.position.x;
+		Assert.InRange(x, 600.0f, 700.0f);
+		Assert.True(Held("Inv_Drop_R"));
 	}
 }
