@@ -8,6 +8,8 @@ using Xunit;
 // drones and their shields), then plays the fight; then the rules the fights rest on.
 public class BossTests
 {
+	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
+
 	// Hears the notifications a test waits for, in their order.
 	public class Heard : MonoBehaviour
 	{
@@ -246,8 +248,9 @@ public class BossTests
 
 	// Boss 4's room: the belt from x 600 to 800 that carries the robots (green, red, yellow) past the
 	// boss's scanner at x 700, the boss, the place where the player stands to repair a stopped robot, the
-	// counters of the pieces missing and the end cutscene, which shows the credits.
-	static Boss4 Boss4Room()
+	// counters of the pieces missing (piecesBeforeWin at first) and the end cutscene, which shows the
+	// credits.
+	static Boss4 Boss4Room(int piecesBeforeWin)
 	{
 		Boss4 boss = null;
 		Engine.Build(delegate
@@ -277,6 +280,7 @@ public class BossTests
 			boss.m_ConveyorBelt = belt;
 			boss.m_StopPosition = 700;
 			boss.m_StopTime = 1;
+			boss.m_PiecesBeforeWin = piecesBeforeWin;
 			for (int i = 0; i < 2; i++)
 				boss.m_CounterText[i] = Kit.Text(room, "Counter_0" + i, "");
 
@@ -320,42 +324,59 @@ public class BossTests
 	}
 
 	[Fact]
-	public void BossFourIsBeatenByARobotRepairedWithTheDropOfItsColourThenTheCreditsRoll()
+	public void BossFourIsBeatenByTwoRobotsRepairedWithTheDropsOfTheirColoursThenTheCreditsRoll()
 	{
 		Level("ExWorld4_Lvl5");
 		Drops();
-		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnBossWin", "OnStartCutscene");
-		Boss4 boss = Boss4Room();
-		BrokenRobot robot = boss.m_BrokenRobots[0];
-		Assert.Equal("1", boss.m_CounterText[0].committedText);
+		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin", "OnStartCutscene", "OnHelicoDrop");
+		Boss4 boss = Boss4Room(2);
+		HelicopterGenerator generator = Drones(1);
+		BrokenRobot green = boss.m_BrokenRobots[0];
+		Assert.Equal("2", boss.m_CounterText[0].committedText);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_G");
 
 		// The green robot stops at the scanner, and the green drop can be used on it.
 		Host.Wait(1.0f);
 		Assert.Equal(new[] { "OnRobotStopped" }, heard.m_Names);
 		Assert.True(boss.m_ConveyorBelt.IsStopped());
-		Assert.True(GameObject.Find("GUI/Cont_Inventory/Cont_Bt_Obj_1/Inv_Drop_G_On") != null);
-
+		Assert.True(GameObject.Find(SLOT + "1/Inv_Drop_G_On") != null);
+		Assert.False(generator.m_Helicopters[0].gameObject.activeSelf);
 		Host.Press(StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_1));
-		Assert.Equal(robot, heard.m_Data[1]["robot"]);
+		Assert.Equal(green, heard.m_Data[1]["robot"]);
 		Assert.True(boss.m_RepairFX.activeSelf);
 		// The boss repairs it, and the belt waits for him past its stop time.
 		Host.Wait(1.1f);
-		Assert.True(robot.IsRepaired());
-		Assert.True(robot.m_RepairedVersion.activeSelf);
+		Assert.True(green.IsRepaired());
+		Assert.True(green.m_RepairedVersion.activeSelf);
 		Assert.False(boss.m_RepairFX.activeSelf);
 
-		// It falls from the belt: the last piece, the win, the end cutscene and its credits.
+		// It falls from the belt: a piece, and the drones' gate opens; the red robot comes.
 		Host.Wait(1.0f);
-		Assert.Equal(new[] { "OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnBossWin", "OnStartCutscene" }, heard.m_Names);
-		Assert.Equal("0", boss.m_CounterText[1].committedText);
+		Assert.Equal(new[] { "OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired" }, heard.m_Names);
+		Assert.Equal("1", boss.m_CounterText[1].committedText);
+		Helicopter drone = generator.m_Helicopters[0];
+		Assert.True(drone.gameObject.activeSelf);
+		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
+
+		// The red robot, repaired with the red drop, falls: the last piece, the win, the drone in flight
+		// falls, then the end cutscene and its credits.
+		Host.Wait(0.4f);
+		Host.Press(StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_1));
+		Host.Wait(1.8f);
+		Assert.Equal(new[] { "OnBossWin", "OnStartCutscene" }, heard.m_Names.GetRange(7, 2));
+		Assert.Equal("0", boss.m_CounterText[0].committedText);
+		Assert.True(drone.IsKilled());
 		Host.Wait(1.0f);
+		Assert.False(drone.gameObject.activeSelf);
+		Assert.False(generator.m_Helicopters[1].gameObject.activeSelf);
+		Assert.Equal(0, heard.Count("OnHelicoDrop"));
 		Assert.Contains("CreditsGUI (Cont_Credits)", Host.Screen());
 	}
 
 	// The drones: a start gate at x 100 sends them one at a time, green, red then yellow, along y 500 to the
-	// end gate at x 700, across a green shield at x 650 whose drop gives the green drop.
-	static HelicopterGenerator Drones()
+	// end gate at x 700, across a green shield at x 650 whose drop gives the green drop. The start gate
+	// opens when piecesBeforeStart robots are repaired.
+	static HelicopterGenerator Drones(int piecesBeforeStart)
 	{
 		HelicopterGenerator start = null;
 		Engine.Build(delegate
@@ -366,6 +387,7 @@ public class BossTests
 			HelicopterGenerator end = Gate(drones, "Generator_End", 700);
 			start.m_EndGenerator = end;
 			start.m_HelicopterSpeed = 200;
+			start.m_PiecesBeforeStart = piecesBeforeStart;
 			start.m_Path = new Transform[] { start.transform, end.transform };
 			for (int i = 0; i < 3; i++)
 				start.m_Helicopters[i] = Drone(drones, i);
@@ -419,10 +441,10 @@ public class BossTests
 	{
 		Level("ExWorld4_Lvl5");
 		Drops();
-		Boss4Room();
+		Boss4Room(1);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
 		Heard heard = Heard.Observe("OnHelicoDrop", "OnRemoveItemFromInventory");
-		HelicopterGenerator generator = Drones();
+		HelicopterGenerator generator = Drones(0);
 		Helicopter green = generator.m_Helicopters[0];
 
 		// The green drone comes out of the start gate and flies to the shield.
@@ -452,12 +474,12 @@ public class BossTests
 		Level("ExWorld4_Lvl5");
 		Drops();
 		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin");
-		Boss4 boss = Boss4Room();
+		Boss4 boss = Boss4Room(1);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
 
 		// The red drop cannot repair the green robot.
 		Host.Wait(1.0f);
-		Assert.True(GameObject.Find("GUI/Cont_Inventory/Cont_Bt_Obj_1/Inv_Drop_R_Off") != null);
+		Assert.True(GameObject.Find(SLOT + "1/Inv_Drop_R_Off") != null);
 		Host.Press(StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_1));
 		Post("OnInventoryItemClicked", "itemName", "Inv_Drop_R");
 		Assert.Equal(new[] { "OnRobotStopped" }, heard.m_Names);
