@@ -46,6 +46,7 @@ public class BossTests
 		void OnBossWin(NotificationCenter.Notification n) { Note(n); }
 		void OnRemoveItemFromInventory(NotificationCenter.Notification n) { Note(n); }
 		void OnHelicoDrop(NotificationCenter.Notification n) { Note(n); }
+		void OnPauseGame(NotificationCenter.Notification n) { Note(n); }
 	}
 
 	// The program started and in its menus, then the level loaded as the game asks for it.
@@ -330,7 +331,7 @@ public class BossTests
 		Drops();
 		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin", "OnStartCutscene", "OnHelicoDrop");
 		Boss4 boss = Boss4Room(2);
-		HelicopterGenerator generator = Drones(1);
+		HelicopterGenerator generator = Drones(1, 500);
 		BrokenRobot green = boss.m_BrokenRobots[0];
 		Assert.Equal("2", boss.m_CounterText[0].committedText);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_G");
@@ -373,18 +374,18 @@ public class BossTests
 		Assert.Contains("CreditsGUI (Cont_Credits)", Host.Screen());
 	}
 
-	// The drones: a start gate at x 100 sends them one at a time, green, red then yellow, along y 500 to the
+	// The drones: a start gate at x 100 sends them one at a time, green, red then yellow, along y to the
 	// end gate at x 700, across a green shield at x 650 whose drop gives the green drop. The start gate
 	// opens when piecesBeforeStart robots are repaired.
-	static HelicopterGenerator Drones(int piecesBeforeStart)
+	static HelicopterGenerator Drones(int piecesBeforeStart, float y)
 	{
 		HelicopterGenerator start = null;
 		Engine.Build(delegate
 		{
 			GameObject floor = GameObject.Find("Board/Floor0");
 			GameObject drones = Kit.Obj("Drones", floor);
-			start = Gate(drones, "Generator_Start", 100);
-			HelicopterGenerator end = Gate(drones, "Generator_End", 700);
+			start = Gate(drones, "Generator_Start", new Vector3(100, y, 0));
+			HelicopterGenerator end = Gate(drones, "Generator_End", new Vector3(700, y, 0));
 			start.m_EndGenerator = end;
 			start.m_HelicopterSpeed = 200;
 			start.m_PiecesBeforeStart = piecesBeforeStart;
@@ -393,8 +394,8 @@ public class BossTests
 				start.m_Helicopters[i] = Drone(drones, i);
 
 			ForceShield shield = Kit.Obj("ForceShield_G", floor).AddComponent<ForceShield>();
-			shield.m_Start = new Vector2(650, 450);
-			shield.m_End = new Vector2(650, 550);
+			shield.m_Start = new Vector2(650, y - 50);
+			shield.m_End = new Vector2(650, y + 50);
 			GameObject drop = Kit.Obj("Drop_G", floor);
 			Kit.Sprite(drop, "Sprite").AddComponent<BoxCollider>().size = new Vector3(32, 32, 1);
 			shield.m_Drop = drop.AddComponent<InteractiveObject>();
@@ -404,10 +405,10 @@ public class BossTests
 		return start;
 	}
 
-	static HelicopterGenerator Gate(GameObject parent, string name, float x)
+	static HelicopterGenerator Gate(GameObject parent, string name, Vector3 position)
 	{
 		HelicopterGenerator gate = Kit.Obj(name, parent).AddComponent<HelicopterGenerator>();
-		gate.transform.position = new Vector3(x, 500, 0);
+		gate.transform.position = position;
 		gate.m_OpenAnim = Anim(Kit.Obj("Open", gate.gameObject), "Generator_Open");
 		gate.m_CloseAnim = Anim(Kit.Obj("Close", gate.gameObject), "Generator_Close");
 		return gate;
@@ -444,7 +445,7 @@ public class BossTests
 		Boss4Room(1);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
 		Heard heard = Heard.Observe("OnHelicoDrop", "OnRemoveItemFromInventory");
-		HelicopterGenerator generator = Drones(0);
+		HelicopterGenerator generator = Drones(0, 500);
 		Helicopter green = generator.m_Helicopters[0];
 
 		// The green drone comes out of the start gate and flies to the shield.
@@ -492,5 +493,28 @@ public class BossTests
 		float x = boss.m_BrokenRobots[1].transform.position.x;
 		Assert.InRange(x, 600.0f, 700.0f);
 		Assert.True(Held("Inv_Drop_R"));
+	}
+
+	[Fact]
+	public void ADroneThatSeesThePlayerHoldsStillThenChasesAndCatchesHim()
+	{
+		Level("ExWorld4_Lvl5");
+		Heard heard = Heard.Observe("OnGameOver", "OnPauseGame");
+		// The drones fly 68 below the player: the green one sees him from x 407.
+		Helicopter drone = Drones(0, Scenes.s_PlayerStart.y + 68).m_Helicopters[0];
+		Host.Wait(1.9f);
+		Assert.True(drone.m_Eye.activeSelf);
+		Vector3 seenAt = drone.transform.position;
+		Assert.InRange(seenAt.x, 400.0f, 420.0f);
+		Host.Wait(0.3f);
+		Assert.Equal(seenAt, drone.transform.position);
+		Assert.Empty(heard.m_Names);
+
+		Host.Wait(0.8f);
+		Assert.Equal(new[] { "OnGameOver", "OnPauseGame" }, heard.m_Names);
+		Assert.Equal(GameObject.Find("Perso"), heard.m_Data[0]["PNJ"]);
+		Assert.True(((Vector2)(drone.transform.position - Scenes.s_PlayerStart)).magnitude <= drone.m_RadiusDeath);
+		Host.Wait(GameParameters.Params.m_VCDelayBeforeGameOver);
+		Assert.Contains("GameOverGUI", Host.Screen());
 	}
 }
