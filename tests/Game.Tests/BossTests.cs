@@ -322,6 +322,15 @@ public class BossTests
 		Host.Wait(GameParameters.Params.m_VCDelayBeforeGameOver + 0.1f);
 		Assert.Contains("GameOverGUI", Host.Screen());
 		Assert.Equal(1, heard.Count("OnGameOver"));
+
+		// The retry starts the fight over: the first oven opens again over the player.
+		Host.Wait(1.2f);
+		Host.Press(KeyCode.Return);
+		Host.Wait(0.6f);
+		Assert.False(manager.m_Boss.m_GameOverAnim.activeSelf);
+		Assert.False(manager.m_Ovens[0].m_Light.activeSelf);
+		Host.Wait(0.7f);
+		Assert.Equal(2, heard.Count("OnGameOver"));
 	}
 
 	[Fact]
@@ -516,5 +525,14 @@ public class BossTests
 		Assert.True(((Vector2)(drone.transform.position - Scenes.s_PlayerStart)).magnitude <= drone.m_RadiusDeath);
 		Host.Wait(GameParameters.Params.m_VCDelayBeforeGameOver);
 		Assert.Contains("GameOverGUI", Host.Screen());
+
+		// The retry sends the green drone out of its gate again.
+		Host.Wait(1.2f);
+		Host.Press(KeyCode.Return);
+		Host.Wait(1.0f);
+		Assert.True(drone.gameObject.activeSelf);
+		Assert.False(drone.m_Eye.activeSelf);
+		Assert.InRange(drone.transform.position.x, 110.0f, 200.0f);
+		Assert.Equal(1, heard.Count("OnGameOver"));
 	}
 }
