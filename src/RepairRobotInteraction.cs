@@ -23,6 +23,8 @@ public class RepairRobotInteraction : InteractionBase
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnRobotStopped");
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnRobotRestarted");
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnInventoryItemClicked");
+		NotificationCenter.DefaultCenter.AddObserver(this, "OnGameResetToInitialState");
+		NotificationCenter.DefaultCenter.AddObserver(this, "OnGameResetToPreviousState");
 	}
 
 	public override Vector2 GetActualInteractivePoint()
@@ -55,6 +57,17 @@ public class RepairRobotInteraction : InteractionBase
 	private void OnRobotRestarted()
 	{
 		ShowDrop("OnDeactivateInventoryItem");
+		m_Robot = null;
+	}
+
+	// A reset sends the robots from the belt's start again: none stands stopped.
+	private void OnGameResetToInitialState()
+	{
+		m_Robot = null;
+	}
+
+	private void OnGameResetToPreviousState()
+	{
 		m_Robot = null;
 	}
 

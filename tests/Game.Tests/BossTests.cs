@@ -535,4 +535,29 @@ public class BossTests
 		Assert.InRange(drone.transform.position.x, 110.0f, 200.0f);
 		Assert.Equal(1, heard.Count("OnGameOver"));
 	}
+
+	[Fact]
+	public void TheRetrySendsTheRobotsFromTheBeltsStartAndNoneIsRepairedBeforeItStops()
+	{
+		Level("ExWorld4_Lvl5");
+		Drops();
+		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot");
+		Boss4 boss = Boss4Room(1);
+		Host.Wait(1.0f);
+		Assert.True(boss.m_ConveyorBelt.IsStopped());
+
+		// Caught while the green robot stands at the scanner, then the retry.
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnPauseGame");
+		Post("OnDisplayScreen", "screenID", GUIManager.GUIType.GameOverGUI);
+		Host.Wait(1.2f);
+		Host.Press(KeyCode.Return);
+		Host.Wait(0.7f);
+		Assert.False(boss.m_ConveyorBelt.IsStopped());
+		Assert.InRange(boss.m_BrokenRobots[0].transform.position.x, 600.0f, 650.0f);
+		Post("OnInventoryItemClicked", "itemName", "Inv_Drop_G");
+		Assert.Equal(new[] { "OnRobotStopped" }, heard.m_Names);
+
+		Host.Wait(0.5f);
+		Assert.Equal(new[] { "OnRobotStopped", "OnRobotStopped" }, heard.m_Names);
+	}
 }
