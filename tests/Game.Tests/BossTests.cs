@@ -349,6 +349,7 @@ public class BossTests
 		Host.Wait(1.0f);
 		Assert.Equal(new[] { "OnRobotStopped" }, heard.m_Names);
 		Assert.True(boss.m_ConveyorBelt.IsStopped());
+		Assert.True(boss.m_ScanAnimation.gameObject.activeSelf);
 		Assert.True(GameObject.Find(SLOT + "1/Inv_Drop_G_On") != null);
 		Assert.False(generator.m_Helicopters[0].gameObject.activeSelf);
 		Host.Press(StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_1));
@@ -359,6 +360,7 @@ public class BossTests
 		Assert.True(green.IsRepaired());
 		Assert.True(green.m_RepairedVersion.activeSelf);
 		Assert.False(boss.m_RepairFX.activeSelf);
+		Assert.False(boss.m_ScanAnimation.gameObject.activeSelf);
 
 		// It falls from the belt: a piece, and the drones' gate opens; the red robot comes.
 		Host.Wait(1.0f);
