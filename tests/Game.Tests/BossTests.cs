@@ -75,8 +75,7 @@ public class BossTests
 	// A sprite animation on the object, with the one clip it plays.
 	static tk2dAnimatedSprite Anim(GameObject go, string clip)
 	{
-		if (go.GetComponent<Renderer>() == null)
-			go.AddComponent<MeshRenderer>();
+		go.AddComponent<MeshRenderer>();
 		tk2dSpriteAnimation library = go.AddComponent<tk2dSpriteAnimation>();
 		library.clips = tk2dSpriteAnimation.LoadClips(clip);
 		tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
@@ -299,7 +298,7 @@ public class BossTests
 	}
 
 	[Fact]
-	public void AnOpenOvensLightCatchesThePlayerOutOfTheSafeZoneUnlessTheSmokeIsOut()
+	public void BossThreeCatchesThePlayerInAnOpenOvensLightOutOfTheSafeZoneUnlessTheSmokeIsOut()
 	{
 		Level("ExWorld3_Lvl5");
 		// The first oven is over the player, and stays open.
@@ -323,14 +322,18 @@ public class BossTests
 		Assert.Contains("GameOverGUI", Host.Screen());
 		Assert.Equal(1, heard.Count("OnGameOver"));
 
-		// The retry starts the fight over: the first oven opens again over the player.
+		// The retry starts the fight over; the boss's own sight catches the player even in the safe zone.
 		Host.Wait(1.2f);
 		Host.Press(KeyCode.Return);
 		Host.Wait(0.6f);
 		Assert.False(manager.m_Boss.m_GameOverAnim.activeSelf);
 		Assert.False(manager.m_Ovens[0].m_Light.activeSelf);
-		Host.Wait(0.7f);
+		Assert.Equal(1, heard.Count("OnGameOver"));
+		manager.m_SafeZone.transform.position = Scenes.s_PlayerStart;
+		manager.m_BossVisionZone.transform.position = Scenes.s_PlayerStart;
+		Host.Frames(2);
 		Assert.Equal(2, heard.Count("OnGameOver"));
+		Assert.False(manager.m_Ovens[0].m_Light.activeSelf);
 	}
 
 	[Fact]
