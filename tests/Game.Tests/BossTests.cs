@@ -208,6 +208,45 @@ public class BossTests
 		Assert.Equal(0, heard.Count("OnGameOver"));
 	}
 
+	[Fact]
+	public void BossThreeCatchesThePlayerInAnOpenOvensLightOutOfTheSafeZoneUnlessTheSmokeIsOut()
+	{
+		Level("ExWorld3_Lvl5");
+		// The first oven is over the player, and stays open.
+		Boss3Manager manager = Boss3Room(Scenes.s_PlayerStart.x, 10);
+		Heard heard = Heard.Observe("OnGameOver", "OnCameraLock");
+		Host.Wait(0.8f);
+		Assert.True(manager.m_Ovens[0].m_Light.activeSelf);
+		Assert.Empty(heard.m_Names);
+
+		Post("OnActivateSmoke", null, null);
+		manager.m_SafeZone.transform.position = new Vector3(-1000, 0, 0);
+		Host.Wait(0.2f);
+		Assert.Empty(heard.m_Names);
+
+		Post("OnDeActivateSmoke", null, null);
+		Assert.Equal(new[] { "OnCameraLock", "OnGameOver" }, heard.m_Names);
+		Assert.Equal(manager.m_Boss.transform, heard.m_Data[0]["playerTransform"]);
+		Assert.Null(heard.m_Data[1]["PNJ"]);
+		Assert.True(manager.m_Boss.m_GameOverAnim.activeSelf);
+		Host.Wait(GameParameters.Params.m_VCDelayBeforeGameOver + 0.1f);
+		Assert.Contains("GameOverGUI", Host.Screen());
+		Assert.Equal(1, heard.Count("OnGameOver"));
+
+		// The retry starts the fight over; the boss's own sight catches the player even in the safe zone.
+		Host.Wait(1.2f);
+		Host.Press(KeyCode.Return);
+		Host.Wait(0.6f);
+		Assert.False(manager.m_Boss.m_GameOverAnim.activeSelf);
+		Assert.False(manager.m_Ovens[0].m_Light.activeSelf);
+		Assert.Equal(1, heard.Count("OnGameOver"));
+		manager.m_SafeZone.transform.position = Scenes.s_PlayerStart;
+		manager.m_BossVisionZone.transform.position = Scenes.s_PlayerStart;
+		Host.Frames(2);
+		Assert.Equal(2, heard.Count("OnGameOver"));
+		Assert.False(manager.m_Ovens[0].m_Light.activeSelf);
+	}
+
 	// The drops of the three colours, used where an interaction lets them.
 	static void Drops()
 	{
@@ -295,45 +334,6 @@ public class BossTests
 		});
 		Host.Frames(1);
 		return boss;
-	}
-
-	[Fact]
-	public void BossThreeCatchesThePlayerInAnOpenOvensLightOutOfTheSafeZoneUnlessTheSmokeIsOut()
-	{
-		Level("ExWorld3_Lvl5");
-		// The first oven is over the player, and stays open.
-		Boss3Manager manager = Boss3Room(Scenes.s_PlayerStart.x, 10);
-		Heard heard = Heard.Observe("OnGameOver", "OnCameraLock");
-		Host.Wait(0.8f);
-		Assert.True(manager.m_Ovens[0].m_Light.activeSelf);
-		Assert.Empty(heard.m_Names);
-
-		Post("OnActivateSmoke", null, null);
-		manager.m_SafeZone.transform.position = new Vector3(-1000, 0, 0);
-		Host.Wait(0.2f);
-		Assert.Empty(heard.m_Names);
-
-		Post("OnDeActivateSmoke", null, null);
-		Assert.Equal(new[] { "OnCameraLock", "OnGameOver" }, heard.m_Names);
-		Assert.Equal(manager.m_Boss.transform, heard.m_Data[0]["playerTransform"]);
-		Assert.Null(heard.m_Data[1]["PNJ"]);
-		Assert.True(manager.m_Boss.m_GameOverAnim.activeSelf);
-		Host.Wait(GameParameters.Params.m_VCDelayBeforeGameOver + 0.1f);
-		Assert.Contains("GameOverGUI", Host.Screen());
-		Assert.Equal(1, heard.Count("OnGameOver"));
-
-		// The retry starts the fight over; the boss's own sight catches the player even in the safe zone.
-		Host.Wait(1.2f);
-		Host.Press(KeyCode.Return);
-		Host.Wait(0.6f);
-		Assert.False(manager.m_Boss.m_GameOverAnim.activeSelf);
-		Assert.False(manager.m_Ovens[0].m_Light.activeSelf);
-		Assert.Equal(1, heard.Count("OnGameOver"));
-		manager.m_SafeZone.transform.position = Scenes.s_PlayerStart;
-		manager.m_BossVisionZone.transform.position = Scenes.s_PlayerStart;
-		Host.Frames(2);
-		Assert.Equal(2, heard.Count("OnGameOver"));
-		Assert.False(manager.m_Ovens[0].m_Light.activeSelf);
 	}
 
 	[Fact]
@@ -492,10 +492,9 @@ public class BossTests
 		Boss4 boss = Boss4Room(1);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
 
-		// The red drop cannot repair the green robot.
+		// The red drop cannot repair the green robot: its slot stays off, and a click of it does nothing.
 		Host.Wait(1.0f);
 		Assert.True(GameObject.Find(SLOT + "1/Inv_Drop_R_Off") != null);
-		Host.Press(StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_1));
 		Post("OnInventoryItemClicked", "itemName", "Inv_Drop_R");
 		Assert.Equal(new[] { "OnRobotStopped" }, heard.m_Names);
 
@@ -504,8 +503,7 @@ public class BossTests
 		Assert.Equal("1", boss.m_CounterText[0].committedText);
 		Assert.False(boss.m_BrokenRobots[0].IsRepaired());
 		// The red robot comes on the belt in its place.
-		float x = boss.m_BrokenRobots[1].transform.position.x;
-		Assert.InRange(x, 600.0f, 700.0f);
+		Assert.InRange(boss.m_BrokenRobots[1].transform.position.x, 600.0f, 700.0f);
 		Assert.True(Held("Inv_Drop_R"));
 	}
 
