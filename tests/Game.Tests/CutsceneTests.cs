@@ -1,0 +1,282 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Cutscenes in a level: a trigger plays a sequence whose steps reach the objects of the level and wait for
+// one another; the bosses of worlds 1 and 2, beaten as their levels have them; then the rules those rest on.
+public class CutsceneTests
+{
+	// Hears the notifications a test waits for, in their order.
+	public class Heard : MonoBehaviour
+	{
+		public List<string> m_Names = new List<string>();
+
+		public static Heard Observe(params string[] names)
+		{
+			Heard heard = new GameObject("Heard").AddComponent<Heard>();
+			foreach (string name in names)
+				NotificationCenter.DefaultCenter.AddObserver(heard, name);
+			return heard;
+		}
+
+		void Note(NotificationCenter.Notification n)
+		{
+			m_Names.Add(n.data != null && n.data.ContainsKey("event") ? n.name + ":" + n.data["event"] : n.name);
+		}
+
+		void OnStartCutscene(NotificationCenter.Notification n) { Note(n); }
+		void OnEndCutscene(NotificationCenter.Notification n) { Note(n); }
+		void OnCutsceneEvent(NotificationCenter.Notification n) { Note(n); }
+		void OnCutsceneOver(NotificationCenter.Notification n) { Note(n); }
+		void OnPlayMusic(NotificationCenter.Notification n) { Note(n); }
+		void OnBombReached(NotificationCenter.Notification n) { Note(n); }
+		void OnResetBoss1GUI(NotificationCenter.Notification n) { Note(n); }
+		void OnAddHit(NotificationCenter.Notification n) { Note(n); }
+	}
+
+	// The program started, then the level loaded as the game asks for it.
+	static void Level(string scene)
+	{
+		TestGame.Boot();
+		Host.Wait(6);
+		Hashtable data = new Hashtable();
+		data.Add("scene", scene);
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
+		Host.Frames(2);
+		Assert.Equal(scene, Application.loadedLevelName);
+	}
+
+	static GameManager Manager()
+	{
+		return (GameManager)Object.FindObjectOfType(typeof(GameManager));
+	}
+
+	// The cutscene handler of an object of the level, as the scene gives one to each object a step drives.
+	static CutsceneEventHandler Handler(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		CutsceneEventHandler handler = go.GetComponent<CutsceneEventHandler>();
+		return handler != null ? handler : go.AddComponent<CutsceneEventHandler>();
+	}
+
+	// A sequence on the board; its steps are added with Step.
+	static USSequencer Sequence(string name)
+	{
+		USSequencer sequence = null;
+		Engine.Build(delegate
+		{
+			sequence = Kit.Obj(name, GameObject.Find("Board")).AddComponent<USSequencer>();
+		});
+		return sequence;
+	}
+
+	// A step of the sequence, on its target, waiting for the events named (none: it goes at once).
+	static T Step<T>(USSequencer sequence, string target, params string[] after) where T : USEventBase
+	{
+		T step = null;
+		Engine.Build(delegate
+		{
+			step = Kit.Obj(typeof(T).Name, sequence.gameObject).AddComponent<T>();
+		});
+		step.GetType().GetField("m_Target").SetValue(step, Handler(target));
+		((List<string>)step.GetType().GetField("m_RequiredEvents").GetValue(step)).AddRange(after);
+		return step;
+	}
+
+	static void Finished(USEventBase step, string finished)
+	{
+		step.GetType().GetField("m_FinishedEvent").SetValue(step, finished);
+	}
+
+	// A zone at the player's feet that plays the sequence.
+	static CutsceneTrigger Trigger(USSequencer sequence)
+	{
+		CutsceneTrigger trigger = null;
+		Engine.Build(delegate
+		{
+			GameObject zone = Kit.Obj("CutsceneTrigger", GameObject.Find("Board/Floor0"));
+			zone.transform.position = Scenes.s_PlayerStart;
+			zone.AddComponent<BoxCollider>().size = new Vector3(64, 64, 1);
+			trigger = zone.AddComponent<CutsceneTrigger>();
+			trigger.m_Sequence = sequence;
+		});
+		return trigger;
+	}
+
+	// Clips of a character's art, as its scene gives them: name, frames at 10 a second, played once or looped.
+	static tk2dAnimatedSprite Sprite(GameObject go, params string[] clips)
+	{
+		go.AddComponent<MeshRenderer>();
+		tk2dSpriteAnimation library = go.AddComponent<tk2dSpriteAnimation>();
+		List<tk2dSpriteAnimationClip> list = new List<tk2dSpriteAnimationClip>();
+		foreach (string spec in clips)
+		{
+			string[] parts = spec.Split(' ');
+			tk2dSpriteAnimationClip clip = new tk2dSpriteAnimationClip();
+			clip.name = parts[0];
+			clip.frames = new tk2dSpriteAnimationFrame[int.Parse(parts[1])];
+			for (int i = 0; i < clip.frames.Length; i++)
+				clip.frames[i] = new tk2dSpriteAnimationFrame();
+			clip.fps = 10;
+			clip.wrapMode = parts[2] == "once" ? tk2dSpriteAnimationClip.WrapMode.Once : tk2dSpriteAnimationClip.WrapMode.Loop;
+			list.Add(clip);
+		}
+		library.clips = list.ToArray();
+		tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
+		sprite.anim = library;
+		sprite.playAutomatically = true;
+		return sprite;
+	}
+
+	// A belt on the floor, from beside the player along y to the right, 240 units of travel at 480 a second.
+	static ConveyorBelt Belt(int id, float y)
+	{
+		ConveyorBelt belt = null;
+		Engine.Build(delegate
+		{
+			belt = Kit.Obj("ConveyorBelt" + id, GameObject.Find("Board/Floor0")).AddComponent<ConveyorBelt>();
+			belt.m_ID = id;
+			belt.m_Speed = 480;
+			belt.m_ConveyorPoints = new List<ConveyorPoint>();
+			foreach (float x in new float[] { 520, 560, 800, 840 })
+			{
+				ConveyorPoint point = new ConveyorPoint();
+				point.m_Position = new Vector3(x, y, 0);
+				belt.m_ConveyorPoints.Add(point);
+			}
+		});
+		return belt;
+	}
+
+	// What the belt's drop interaction puts on the belt: a clone of the item's prefab, falling at the end.
+	static GameObject Drop(ConveyorBelt belt, string item)
+	{
+		GameObject dropped = null;
+		Engine.Build(delegate
+		{
+			dropped = Kit.Obj(item + "(Clone)", Kit.Path(GameObject.Find("Board/Floor0"), "Items"));
+			dropped.AddComponent<MeshRenderer>();
+			tk2dSprite sprite = dropped.AddComponent<tk2dSprite>();
+			sprite.collection = new tk2dSpriteCollectionData();
+			sprite.collection.spriteDefinitions = new tk2dSpriteDefinition[] { new tk2dSpriteDefinition() };
+			dropped.AddComponent<Item>();
+			dropped.AddComponent<FallingObject>().m_ConveyorBeltID = belt.m_ID;
+		});
+		belt.AddObject(dropped);
+		return dropped;
+	}
+
+	// Boss 1 where the belts end, its bars shown by the level's first cutscene; its death cutscene plays
+	// its fall, then ends.
+	static Boss1 BossOne(params ConveyorBelt[] belts)
+	{
+		Boss1 boss = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Kit.Obj("Boss1", GameObject.Find("Board/Floor0"));
+			go.transform.position = new Vector3(880, 160, 0);
+			Sprite(go, "Boss1_Stand 8 loop", "Boss1_Fall 10 once");
+			boss = go.AddComponent<Boss1>();
+			boss.m_ConveyorBelts = belts;
+		});
+		USSequencer intro = Sequence("Boss1Intro");
+		Step<ShowGUI>(intro, GAME).m_GUI = GUIManager.GUIType.Boss1GUI;
+		Finished(Step<EndSequence>(intro, GAME), "");
+		Trigger(intro);
+
+		boss.m_DeathCutscene = Sequence("Boss1Death");
+		PlayAnimationBoss1 fall = Step<PlayAnimationBoss1>(boss.m_DeathCutscene, "Board/Floor0/Boss1");
+		fall.m_AnimName = "Boss1_Fall";
+		Finished(fall, "Fallen");
+		Finished(Step<EndSequence>(boss.m_DeathCutscene, GAME, "Fallen"), "");
+		Host.Frames(2);
+		return boss;
+	}
+
+	static string Bars()
+	{
+		string screen = Host.Screen();
+		int start = screen.IndexOf("Boss1GUI");
+		if (start < 0)
+			return "hidden";
+		string bars = "";
+		foreach (string bar in new string[] { "01a", "02a", "03a", "04a" })
+			if (screen.IndexOf("[" + bar + "]", start) >= 0)
+				bars += bar + " ";
+		return bars.Trim();
+	}
+
+	const string CAMERA = "tk2dCamera";
+	const string PLAYER = "Board/Floor0/PlayerLayer/Perso";
+	const string GAME = "Managers/GameManager";
+	const string TIME = "Managers/TimeManager";
+
+	[Fact]
+	public void ACutscenePlaysItsStepsOneAfterTheOtherToItsEnd()
+	{
+		Level("ExWorld1_Lvl1");
+		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnCutsceneEvent", "OnCutsceneOver", "OnPlayMusic");
+		Transform camera = GameObject.Find(CAMERA).transform;
+		Vector3 cameraStart = camera.position;
+		USSequencer sequence = Sequence("Intro");
+		MoveCamera pan = Step<MoveCamera>(sequence, CAMERA);
+		pan.m_TargetPosition = new Vector3(900, 352, 0);
+		Finished(pan, "Panned");
+		PlayMusic music = Step<PlayMusic>(sequence, GAME, "Panned");
+		music.m_MusicID = 5;
+		Wait wait = Step<Wait>(sequence, TIME, "Panned");
+		wait.m_Duration = 0.5f;
+		Finished(wait, "Waited");
+		ShowDialog dialog = Step<ShowDialog>(sequence, GAME, "Waited");
+		dialog.m_DialogID = 2;
+		Finished(dialog, "Read");
+		MoveCharacter walk = Step<MoveCharacter>(sequence, PLAYER, "Read");
+		walk.m_TargetPosition = Scenes.s_PlayerStart + new Vector3(96, 0, 0);
+		Finished(walk, "Walked");
+		EndSequence end = Step<EndSequence>(sequence, GAME, "Walked");
+		Finished(end, "OnCutsceneOver");
+		Trigger(sequence);
+
+		Host.Wait(1.0f);
+		Assert.True(Manager().IsInCutscene());
+		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic" }, heard.m_Names);
+		// The view is centred on the point the pan was given.
+		Assert.Equal(cameraStart.x + 900 - Scenes.s_PlayerStart.x, camera.position.x, 1);
+		Host.Wait(1.0f);
+		Assert.Contains("TXT_Avatar: Hmm...", Host.Screen());
+		Host.Press(KeyCode.Return);
+		Host.Wait(1.5f);
+		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic", "OnCutsceneEvent:Waited",
+			"OnCutsceneEvent:Read", "OnCutsceneEvent:Walked", "OnEndCutscene", "OnCutsceneOver" }, heard.m_Names);
+		Assert.Equal(Scenes.s_PlayerStart.x + 96, GameObject.Find(PLAYER).transform.position.x, 1);
+		Assert.False(Manager().IsInCutscene());
+	}
+
+	[Fact]
+	public void FourBombsOffTheBeltBeatBossOneAndPlayItsFall()
+	{
+		Level("ExWorld1_Lvl5");
+		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnBombReached");
+		ConveyorBelt belt = Belt(1, 160);
+		Boss1 boss = BossOne(belt);
+		Host.Frames(2);
+		Assert.Equal("01a 02a 03a 04a", Bars());
+		Assert.False(Manager().IsInCutscene());
+
+		GameObject bomb = Drop(belt, "Inv_Bombe");
+		Host.Wait(1.0f);
+		Assert.False(bomb);
+		Assert.Equal("02a 03a 04a", Bars());
+		for (int i = 0; i < 3; i++)
+			Drop(belt, "Inv_Bombe");
+		Host.Wait(0.6f);
+		Assert.Equal("", Bars());
+		Assert.True(Manager().IsInCutscene());
+		Assert.Equal("Boss1_Fall", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
+		Host.Wait(1.0f);
+		Assert.False(Manager().IsInCutscene());
+		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnBombReached", "OnBombReached", "OnBombReached",
+			"OnBombReached", "OnStartCutscene", "OnEndCutscene" }, heard.m_Names);
+	}
+}
