@@ -126,7 +126,16 @@ public class CutsceneTests
 		tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
 		sprite.anim = library;
 		sprite.playAutomatically = true;
+		sprite.collection = Blank();
 		return sprite;
+	}
+
+	// A sprite collection of one blank sprite.
+	static tk2dSpriteCollectionData Blank()
+	{
+		tk2dSpriteCollectionData collection = new tk2dSpriteCollectionData();
+		collection.spriteDefinitions = new tk2dSpriteDefinition[] { new tk2dSpriteDefinition() };
+		return collection;
 	}
 
 	// A belt on the floor, from beside the player along y to the right, 240 units of travel at 480 a second.
@@ -157,9 +166,7 @@ public class CutsceneTests
 		{
 			dropped = Kit.Obj(item + "(Clone)", Kit.Path(GameObject.Find("Board/Floor0"), "Items"));
 			dropped.AddComponent<MeshRenderer>();
-			tk2dSprite sprite = dropped.AddComponent<tk2dSprite>();
-			sprite.collection = new tk2dSpriteCollectionData();
-			sprite.collection.spriteDefinitions = new tk2dSpriteDefinition[] { new tk2dSpriteDefinition() };
+			dropped.AddComponent<tk2dSprite>().collection = Blank();
 			dropped.AddComponent<Item>();
 			dropped.AddComponent<FallingObject>().m_ConveyorBeltID = belt.m_ID;
 		});
@@ -205,6 +212,75 @@ public class CutsceneTests
 			if (screen.IndexOf("[" + bar + "]", start) >= 0)
 				bars += bar + " ";
 		return bars.Trim();
+	}
+
+	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
+	const string BOSS2 = "Board/Floor0/Characters/Boss2";
+
+	// Boss 2 at its desk right of the player, with its sight; the server the player hit is just above the
+	// player. Its knock-out cutscene waits a moment, then ends.
+	static Boss2 BossTwo()
+	{
+		Boss2 boss = null;
+		Engine.Build(delegate
+		{
+			GameObject characters = Kit.Path(GameObject.Find("Board/Floor0"), "Characters");
+			GameObject go = Kit.Obj("Boss2", characters);
+			go.transform.position = new Vector3(640, 352, 0);
+			List<string> clips = new List<string>();
+			foreach (string angle in new string[] { "000", "045", "090", "135", "180" })
+			{
+				clips.Add("Stand_" + angle + " 8 loop");
+				clips.Add("Walk_" + angle + " 8 loop");
+			}
+			clips.Add("Hit_000 4 once");
+			clips.Add("Hit-Stand_000 8 loop");
+			Sprite(go, clips.ToArray());
+			go.AddComponent<Item>();
+			go.AddComponent<VisionCone>();
+			go.AddComponent<MovingObject>();
+			boss = go.AddComponent<Boss2>();
+			GameObject server = Kit.Obj("ServerHit", characters);
+			server.transform.position = Scenes.s_PlayerStart + new Vector3(0, 24, 0);
+			boss.m_ServerHit = server.transform;
+		});
+		boss.m_KOCutscene = Sequence("Boss2KO");
+		Wait wait = Step<Wait>(boss.m_KOCutscene, TIME);
+		wait.m_Duration = 0.5f;
+		Finished(wait, "KOWaited");
+		Finished(Step<EndSequence>(boss.m_KOCutscene, GAME, "KOWaited"), "");
+		Host.Frames(2);
+		return boss;
+	}
+
+	// The cutscene of the server hit: the boss walks to it, then checks its screen while the game goes on.
+	static USSequencer ServerHit()
+	{
+		USSequencer sequence = Sequence("ServerHit");
+		Finished(Step<MoveBossToServerHit>(sequence, BOSS2), "AtServer");
+		Step<Boss2CheckScreen>(sequence, BOSS2, "AtServer");
+		Finished(Step<EndSequence>(sequence, GAME, "AtServer"), "");
+		return sequence;
+	}
+
+	// The book in the first slot of the inventory.
+	static void Book()
+	{
+		Inventory.InventoryItem book = new Inventory.InventoryItem();
+		book.m_Name = "Inv_Book";
+		book.m_ActivationIcon = "Inv_Book_On";
+		book.m_DeActivationIcon = "Inv_Book_Off";
+		book.m_Count = 1;
+		((Inventory)Object.FindObjectOfType(typeof(Inventory))).m_ItemTypes = new Inventory.InventoryItem[] { book };
+		Hashtable data = new Hashtable();
+		data.Add("itemName", "Inv_Book");
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnAddItemToInventory", data);
+		Host.Frames(2);
+	}
+
+	static bool Shown(string path)
+	{
+		return GameObject.Find(path) != null;
 	}
 
 	const string CAMERA = "tk2dCamera";
@@ -278,5 +354,32 @@ public class CutsceneTests
 		Assert.False(Manager().IsInCutscene());
 		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnBombReached", "OnBombReached", "OnBombReached",
 			"OnBombReached", "OnStartCutscene", "OnEndCutscene" }, heard.m_Names);
+	}
+
+	[Fact]
+	public void TheBookKnocksOutBossTwoWhileItChecksTheServerHit()
+	{
+		Level("ExWorld2_Lvl5");
+		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnAddHit");
+		Boss2 boss = BossTwo();
+		Book();
+		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
+
+		Trigger(ServerHit());
+		Host.Wait(1.5f);
+		Assert.Equal(Boss2.Boss2State.BOSS2_CHECKSCREEN, boss.GetState());
+		Assert.Equal((Vector2)Scenes.s_PlayerStart + new Vector2(0, 24), (Vector2)boss.transform.position);
+		Assert.Equal("Stand_180", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
+		Assert.False(Manager().IsInCutscene());
+		Assert.True(Shown(SLOT + "1/Inv_Book_On"));
+
+		Host.Press(KeyCode.Alpha1);
+		Assert.Equal(Boss2.Boss2State.BOSS2_KO, boss.GetState());
+		Host.Wait(0.5f);
+		Assert.Equal("Hit-Stand_000", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
+		Assert.True(Manager().IsInCutscene());
+		Host.Wait(0.5f);
+		Assert.False(Manager().IsInCutscene());
+		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnStartCutscene", "OnEndCutscene" }, heard.m_Names);
 	}
 }
