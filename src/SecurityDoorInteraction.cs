@@ -109,12 +109,20 @@ public class SecurityDoorInteraction : InteractionBase, IStateObject
 	}
 
 	/// <summary>
-	/// Opens the door at once, then posts OnCutsceneEvent with onFinished as the event, for the
-	/// cutscene steps waiting on it.
+	/// Opens the door at once, then, on the next frame, posts OnCutsceneEvent with onFinished as
+	/// the event, for the cutscene steps waiting on it. The step that asked still listens until its
+	/// own next Update: posted at once, it would take the event as its cue again, endlessly.
 	/// </summary>
 	public void CutsceneOpenSecurityDoor(string onFinished)
 	{
 		Open();
+
+		StartCoroutine(PostCutsceneEvent(onFinished));
+	}
+
+	private IEnumerator PostCutsceneEvent(string onFinished)
+	{
+		yield return null;
 
 		Hashtable ht = new Hashtable();
 		ht.Add("event", onFinished);

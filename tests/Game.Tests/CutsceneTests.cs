@@ -174,6 +174,24 @@ public class CutsceneTests
 		return dropped;
 	}
 
+	const string DOOR = "Board/Floor0/Decor/Door_Security";
+
+	// A security door on the way out, closed.
+	static void SecurityDoor()
+	{
+		Engine.Build(delegate
+		{
+			GameObject door = Kit.Obj("Door_Security", GameObject.Find("Board/Floor0/Decor"));
+			door.transform.position = new Vector3(1000, 400, 0);
+			door.AddComponent<MeshRenderer>();
+			door.AddComponent<tk2dSprite>().collection = Blank();
+			door.AddComponent<BoxCollider>().size = new Vector3(64, 32, 1);
+			door.AddComponent<Item>();
+			GameObject opened = Kit.Sprite(door, "Door_Opened");
+			door.AddComponent<SecurityDoorInteraction>().m_OpenedDoor = opened;
+		});
+	}
+
 	// Boss 1 where the belts end, its bars shown by the level's first cutscene; its death cutscene plays
 	// its fall, then ends.
 	static Boss1 BossOne(params ConveyorBelt[] belts)
@@ -187,6 +205,7 @@ public class CutsceneTests
 			boss = go.AddComponent<Boss1>();
 			boss.m_ConveyorBelts = belts;
 		});
+		SecurityDoor();
 		USSequencer intro = Sequence("Boss1Intro");
 		Step<ShowGUI>(intro, GAME).m_GUI = GUIManager.GUIType.Boss1GUI;
 		Finished(Step<EndSequence>(intro, GAME), "");
@@ -196,7 +215,8 @@ public class CutsceneTests
 		PlayAnimationBoss1 fall = Step<PlayAnimationBoss1>(boss.m_DeathCutscene, "Board/Floor0/Boss1");
 		fall.m_AnimName = "Boss1_Fall";
 		Finished(fall, "Fallen");
-		Finished(Step<EndSequence>(boss.m_DeathCutscene, GAME, "Fallen"), "");
+		Finished(Step<OpenSecurityDoor>(boss.m_DeathCutscene, DOOR, "Fallen"), "DoorOpen");
+		Finished(Step<EndSequence>(boss.m_DeathCutscene, GAME, "DoorOpen"), "");
 		Host.Frames(2);
 		return boss;
 	}
@@ -307,25 +327,34 @@ public class CutsceneTests
 		ShowDialog dialog = Step<ShowDialog>(sequence, GAME, "Waited");
 		dialog.m_DialogID = 2;
 		Finished(dialog, "Read");
+		Step<LockCamera>(sequence, CAMERA, "Read").m_CameraTarget = GameObject.Find(PLAYER).transform;
 		MoveCharacter walk = Step<MoveCharacter>(sequence, PLAYER, "Read");
 		walk.m_TargetPosition = Scenes.s_PlayerStart + new Vector3(96, 0, 0);
 		Finished(walk, "Walked");
-		EndSequence end = Step<EndSequence>(sequence, GAME, "Walked");
-		Finished(end, "OnCutsceneOver");
+		Wait rest = Step<Wait>(sequence, TIME, "Walked");
+		rest.m_Duration = 1.0f;
+		Finished(rest, "Rested");
+		Step<UnlockCamera>(sequence, CAMERA, "Rested");
+		Finished(Step<EndSequence>(sequence, GAME, "Rested"), "OnCutsceneOver");
 		Trigger(sequence);
 
 		Host.Wait(1.0f);
 		Assert.True(Manager().IsInCutscene());
 		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic" }, heard.m_Names);
 		// The view is centred on the point the pan was given.
-		Assert.Equal(cameraStart.x + 900 - Scenes.s_PlayerStart.x, camera.position.x, 1);
+		Assert.Equal(cameraStart.x + 900 - Scenes.s_PlayerStart.x, camera.position.x, 1.0);
 		Host.Wait(1.0f);
 		Assert.Contains("TXT_Avatar: Hmm...", Host.Screen());
 		Host.Press(KeyCode.Return);
-		Host.Wait(1.5f);
+
+		// Locked on the player, the view follows him through the cutscene.
+		Host.Wait(1.0f);
+		Assert.Equal(Scenes.s_PlayerStart.x + 96, GameObject.Find(PLAYER).transform.position.x, 1.0);
+		Assert.True(Manager().IsInCutscene());
+		Assert.Equal(cameraStart.x + 96, camera.position.x, 5.0);
+		Host.Wait(0.5f);
 		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic", "OnCutsceneEvent:Waited",
-			"OnCutsceneEvent:Read", "OnCutsceneEvent:Walked", "OnEndCutscene", "OnCutsceneOver" }, heard.m_Names);
-		Assert.Equal(Scenes.s_PlayerStart.x + 96, GameObject.Find(PLAYER).transform.position.x, 1);
+			"OnCutsceneEvent:Read", "OnCutsceneEvent:Walked", "OnCutsceneEvent:Rested", "OnEndCutscene", "OnCutsceneOver" }, heard.m_Names);
 		Assert.False(Manager().IsInCutscene());
 	}
 
@@ -350,8 +379,11 @@ public class CutsceneTests
 		Assert.Equal("", Bars());
 		Assert.True(Manager().IsInCutscene());
 		Assert.Equal("Boss1_Fall", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
+		Assert.False(Shown(DOOR + "/Door_Opened"));
 		Host.Wait(1.0f);
 		Assert.False(Manager().IsInCutscene());
+		Assert.True(Shown(DOOR + "/Door_Opened"));
+		Assert.False(GameObject.Find(DOOR).GetComponent<Renderer>().enabled);
 		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnBombReached", "OnBombReached", "OnBombReached",
 			"OnBombReached", "OnStartCutscene", "OnEndCutscene" }, heard.m_Names);
 	}
