@@ -20,9 +20,12 @@ public class CutsceneTests
 			return heard;
 		}
 
+		public List<Hashtable> m_Data = new List<Hashtable>();
+
 		void Note(NotificationCenter.Notification n)
 		{
 			m_Names.Add(n.data != null && n.data.ContainsKey("event") ? n.name + ":" + n.data["event"] : n.name);
+			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
 		}
 
 		void OnStartCutscene(NotificationCenter.Notification n) { Note(n); }
@@ -45,6 +48,29 @@ public class CutsceneTests
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
 		Host.Frames(2);
 		Assert.Equal(scene, Application.loadedLevelName);
+	}
+
+	static void Post(string name)
+	{
+		NotificationCenter.DefaultCenter.PostNotification(null, name);
+		Host.Frames(1);
+	}
+
+	// What a step's target posts when the step's work is done.
+	static void Cue(string cue)
+	{
+		Hashtable data = new Hashtable();
+		data.Add("event", cue);
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnCutsceneEvent", data);
+		Host.Frames(1);
+	}
+
+	static void Hold(float seconds, KeyCode key)
+	{
+		Input.SetKey(key, true);
+		Host.Wait(seconds);
+		Input.SetKey(key, false);
+		Host.Frames(1);
 	}
 
 	static GameManager Manager()
@@ -413,5 +439,103 @@ public class CutsceneTests
 		Host.Wait(0.5f);
 		Assert.False(Manager().IsInCutscene());
 		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnStartCutscene", "OnEndCutscene" }, heard.m_Names);
+	}
+
+	// Rules
+
+	[Fact]
+	public void OnlyBombsOffItsOwnBeltsHitBossOneAndARetryHealsItFully()
+	{
+		Level("ExWorld1_Lvl5");
+		ConveyorBelt belt = Belt(1, 160);
+		ConveyorBelt other = Belt(2, 288);
+		BossOne(belt);
+		Heard heard = Heard.Observe("OnStartCutscene", "OnBombReached", "OnResetBoss1GUI");
+
+		// A decoy falls off the boss's belt as a bomb does, a bomb off another belt falls elsewhere.
+		GameObject decoy = Drop(belt, "Inv_Leurre");
+		GameObject missed = Drop(other, "Inv_Bombe");
+		Host.Wait(1.0f);
+		Assert.True(decoy);
+		Assert.True(missed);
+		Assert.Equal("01a 02a 03a 04a", Bars());
+		for (int i = 0; i < 3; i++)
+			Drop(belt, "Inv_Bombe");
+		Host.Wait(1.0f);
+		Assert.Equal("04a", Bars());
+
+		// A retry heals the boss: the bars come back, what was dropped goes, and four bombs are needed again.
+		Post("OnRetryLevel");
+		Assert.Equal("01a 02a 03a 04a", Bars());
+		Assert.False(decoy);
+		Drop(belt, "Inv_Bombe");
+		Host.Wait(1.0f);
+		Assert.Equal("02a 03a 04a", Bars());
+		Assert.Equal(new[] { "OnBombReached", "OnBombReached", "OnBombReached", "OnResetBoss1GUI", "OnBombReached" }, heard.m_Names);
+	}
+
+	[Fact]
+	public void ACutsceneStepWaitsForEveryEventItNeedsAndAStepWhoseTargetCannotDoItHoldsTheCutscene()
+	{
+		Level("ExWorld1_Lvl1");
+		Heard heard = Heard.Observe("OnCutsceneEvent", "OnEndCutscene");
+		USSequencer sequence = Sequence("Waits");
+		Wait wait = Step<Wait>(sequence, TIME, "Left", "Right");
+		wait.m_Duration = 0.2f;
+		Finished(wait, "Done");
+		Finished(Step<EndSequence>(sequence, GAME, "Done"), "");
+		Trigger(sequence);
+		Host.Frames(2);
+
+		// Whatever their order, and whatever else comes between.
+		Cue("Right");
+		Cue("Other");
+		Host.Wait(0.5f);
+		Assert.True(Manager().IsInCutscene());
+		Cue("Left");
+		Host.Wait(0.5f);
+		Assert.Equal(new[] { "OnCutsceneEvent:Right", "OnCutsceneEvent:Other", "OnCutsceneEvent:Left", "OnCutsceneEvent:Done", "OnEndCutscene" }, heard.m_Names);
+		Assert.False(Manager().IsInCutscene());
+
+		// A dialog asked of the time manager is never shown: the step after it waits for good.
+		USSequencer stuck = Sequence("Stuck");
+		ShowDialog dialog = Step<ShowDialog>(stuck, TIME);
+		dialog.m_DialogID = 2;
+		Finished(dialog, "Read");
+		Finished(Step<EndSequence>(stuck, GAME, "Read"), "");
+		Hold(0.5f, KeyCode.RightArrow);
+		Trigger(stuck);
+		Hold(0.5f, KeyCode.LeftArrow);
+		Host.Wait(1.0f);
+		Assert.DoesNotContain("TXT_Avatar", Host.Screen());
+		Assert.True(Manager().IsInCutscene());
+	}
+
+	[Fact]
+	public void ACutsceneTriggerPlaysOnceAndAgainAfterARetryOnlyWhenReArmed()
+	{
+		Level("ExWorld1_Lvl1");
+		Heard heard = Heard.Observe("OnPlayMusic");
+		for (int music = 1; music <= 2; music++)
+		{
+			USSequencer sequence = Sequence("Music" + music);
+			Step<PlayMusic>(sequence, GAME).m_MusicID = music;
+			Finished(Step<EndSequence>(sequence, GAME), "");
+			Trigger(sequence).m_ActiveAfterReset = music == 1;
+		}
+		Host.Frames(2);
+		Assert.Equal(new[] { "OnPlayMusic", "OnPlayMusic" }, heard.m_Names);
+
+		// Out of the zone and back: played once is enough.
+		Hold(0.4f, KeyCode.RightArrow);
+		Hold(0.4f, KeyCode.LeftArrow);
+		Assert.Equal(2, heard.m_Names.Count);
+
+		// Out, then a retry brings the player back in: only the re-armed one plays again.
+		Hold(0.4f, KeyCode.RightArrow);
+		Post("OnRetryLevel");
+		Host.Frames(2);
+		Assert.Equal(3, heard.m_Names.Count);
+		Assert.Equal(1, heard.m_Data[2]["musicID"]);
 	}
 }
