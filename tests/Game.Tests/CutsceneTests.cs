@@ -538,4 +538,46 @@ public class CutsceneTests
 		Assert.Equal(3, heard.m_Names.Count);
 		Assert.Equal(1, heard.m_Data[2]["musicID"]);
 	}
+
+	[Fact]
+	public void TheBookReachesBossTwoOnlyWhileItChecksTheScreenCloseByAndACheckpointKeepsItThere()
+	{
+		Level("ExWorld2_Lvl5");
+		Boss2 boss = BossTwo();
+		Book();
+		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
+		Trigger(ServerHit());
+		Host.Wait(1.5f);
+		Assert.True(Shown(SLOT + "1/Inv_Book_On"));
+		Engine.Build(delegate
+		{
+			GameObject zone = Kit.Obj("CheckPoint", GameObject.Find("Board/Floor0"));
+			zone.transform.position = Scenes.s_PlayerStart;
+			zone.AddComponent<BoxCollider>().size = new Vector3(64, 64, 1);
+			zone.AddComponent<CheckPointTrigger>().m_PlayerPosition = Scenes.s_PlayerStart;
+		});
+		Host.Frames(2);
+
+		// Out of reach, the book is off; the checkpoint brings both back as they were.
+		Hold(0.3f, KeyCode.DownArrow);
+		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
+		Post("OnLoadCheckPoint");
+		Host.Frames(1);
+		Assert.Equal(Boss2.Boss2State.BOSS2_CHECKSCREEN, boss.GetState());
+		Assert.Equal((Vector2)Scenes.s_PlayerStart + new Vector2(0, 24), (Vector2)boss.transform.position);
+		Assert.Equal("Stand_180", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
+		Assert.True(Shown(SLOT + "1/Inv_Book_On"));
+
+		// A retry puts the boss back at its desk (and the book out of the inventory); there the book does
+		// not reach it, even close by.
+		Post("OnRetryLevel");
+		Host.Frames(1);
+		Assert.Equal(Boss2.Boss2State.BOSS2_IDLE, boss.GetState());
+		Assert.Equal(new Vector2(640, 352), (Vector2)boss.transform.position);
+		Book();
+		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
+		boss.transform.position = Scenes.s_PlayerStart + new Vector3(0, 24, 0);
+		Host.Frames(2);
+		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
+	}
 }
