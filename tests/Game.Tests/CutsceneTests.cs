@@ -7,10 +7,20 @@ using Xunit;
 // one another; the bosses of worlds 1 and 2, beaten as their levels have them; then the rules those rest on.
 public class CutsceneTests
 {
+	// The objects of a level that cutscene steps drive.
+	const string CAMERA = "tk2dCamera";
+	const string PLAYER = "Board/Floor0/PlayerLayer/Perso";
+	const string GAME = "Managers/GameManager";
+	const string TIME = "Managers/TimeManager";
+	const string DOOR = "Board/Floor0/Decor/Door_Security";
+	const string BOSS2 = "Board/Floor0/Characters/Boss2";
+	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
+
 	// Hears the notifications a test waits for, in their order.
 	public class Heard : MonoBehaviour
 	{
 		public List<string> m_Names = new List<string>();
+		public List<Hashtable> m_Data = new List<Hashtable>();
 
 		public static Heard Observe(params string[] names)
 		{
@@ -19,8 +29,6 @@ public class CutsceneTests
 				NotificationCenter.DefaultCenter.AddObserver(heard, name);
 			return heard;
 		}
-
-		public List<Hashtable> m_Data = new List<Hashtable>();
 
 		void Note(NotificationCenter.Notification n)
 		{
@@ -110,6 +118,7 @@ public class CutsceneTests
 		return step;
 	}
 
+	// The event the step's target posts once the step's work is done.
 	static void Finished(USEventBase step, string finished)
 	{
 		step.GetType().GetField("m_FinishedEvent").SetValue(step, finished);
@@ -200,8 +209,6 @@ public class CutsceneTests
 		return dropped;
 	}
 
-	const string DOOR = "Board/Floor0/Decor/Door_Security";
-
 	// A security door on the way out, closed.
 	static void SecurityDoor()
 	{
@@ -247,6 +254,7 @@ public class CutsceneTests
 		return boss;
 	}
 
+	// The bars of boss 1 shown on the screen.
 	static string Bars()
 	{
 		string screen = Host.Screen();
@@ -259,9 +267,6 @@ public class CutsceneTests
 				bars += bar + " ";
 		return bars.Trim();
 	}
-
-	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
-	const string BOSS2 = "Board/Floor0/Characters/Boss2";
 
 	// Boss 2 at its desk right of the player, with its sight; the server the player hit is just above the
 	// player. Its knock-out cutscene waits a moment, then ends.
@@ -329,11 +334,6 @@ public class CutsceneTests
 		return GameObject.Find(path) != null;
 	}
 
-	const string CAMERA = "tk2dCamera";
-	const string PLAYER = "Board/Floor0/PlayerLayer/Perso";
-	const string GAME = "Managers/GameManager";
-	const string TIME = "Managers/TimeManager";
-
 	[Fact]
 	public void ACutscenePlaysItsStepsOneAfterTheOtherToItsEnd()
 	{
@@ -385,7 +385,7 @@ public class CutsceneTests
 	}
 
 	[Fact]
-	public void FourBombsOffTheBeltBeatBossOneAndPlayItsFall()
+	public void FourBombsOffTheBeltBeatBossOneWhoseFallOpensTheWayOut()
 	{
 		Level("ExWorld1_Lvl5");
 		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnBombReached");
