@@ -27,10 +27,12 @@ public class Boss2 : MonoBehaviour
 	private Vector3		m_PreviousPosition;
 
 	private MovingObject m_MovingObject;
+	private VisionCone	m_VisionCone;
 
 	private void Start()
 	{
 		m_MovingObject = GetComponent<MovingObject>();
+		m_VisionCone = GetComponent<VisionCone>();
 
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnCheckPoint");
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnGameResetToInitialState");
@@ -56,6 +58,8 @@ public class Boss2 : MonoBehaviour
 	{
 		m_State = Boss2State.BOSS2_KO;
 		m_MovingObject.HitByBook();
+		// Knocked out, it sees no more (its sight knows the guards' knock-outs, not the boss's).
+		m_VisionCone.enabled = false;
 
 		Hashtable data = new Hashtable();
 		data.Add("parent", transform);
@@ -104,6 +108,7 @@ public class Boss2 : MonoBehaviour
 	private void OnGameResetToInitialState()
 	{
 		m_State = Boss2State.BOSS2_IDLE;
+		m_VisionCone.enabled = true;
 	}
 
 	/// <summary>
@@ -113,6 +118,7 @@ public class Boss2 : MonoBehaviour
 	private void OnGameResetToPreviousState()
 	{
 		m_State = m_PreviousState;
+		m_VisionCone.enabled = (m_State != Boss2State.BOSS2_KO);
 
 		if (m_State == Boss2State.BOSS2_CHECKSCREEN)
 		{

@@ -44,6 +44,7 @@ public class CutsceneTests
 		void OnBombReached(NotificationCenter.Notification n) { Note(n); }
 		void OnResetBoss1GUI(NotificationCenter.Notification n) { Note(n); }
 		void OnAddHit(NotificationCenter.Notification n) { Note(n); }
+		void OnGameOver(NotificationCenter.Notification n) { Note(n); }
 	}
 
 	// The program started, then the level loaded as the game asks for it.
@@ -284,7 +285,7 @@ public class CutsceneTests
 				clips.Add("Stand_" + angle + " 8 loop");
 				clips.Add("Walk_" + angle + " 8 loop");
 			}
-			clips.Add("Hit_000 4 once");
+			clips.Add("Hit_000 8 once");
 			clips.Add("Hit-Stand_000 8 loop");
 			Sprite(go, clips.ToArray());
 			go.AddComponent<Item>();
@@ -418,7 +419,7 @@ public class CutsceneTests
 	public void TheBookKnocksOutBossTwoWhileItChecksTheServerHit()
 	{
 		Level("ExWorld2_Lvl5");
-		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnAddHit");
+		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnGameOver");
 		Boss2 boss = BossTwo();
 		Book();
 		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
@@ -433,11 +434,18 @@ public class CutsceneTests
 
 		Host.Press(KeyCode.Alpha1);
 		Assert.Equal(Boss2.Boss2State.BOSS2_KO, boss.GetState());
-		Host.Wait(0.5f);
+		Host.Wait(0.9f);
 		Assert.Equal("Hit-Stand_000", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
 		Assert.True(Manager().IsInCutscene());
 		Host.Wait(0.5f);
 		Assert.False(Manager().IsInCutscene());
+		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnStartCutscene", "OnEndCutscene" }, heard.m_Names);
+
+		// Knocked out, it sees no more: the player walks up in front of it.
+		Hold(0.6f, KeyCode.UpArrow);
+		Host.Wait(1.0f);
+		Assert.True(GameObject.Find(PLAYER).transform.position.y > boss.transform.position.y + 64);
+		Assert.False(boss.GetComponent<VisionCone>().IsSuspicious());
 		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnStartCutscene", "OnEndCutscene" }, heard.m_Names);
 	}
 
