@@ -48,12 +48,13 @@ public class Boss1 : MonoBehaviour
 
 	/// <summary>
 	/// Posted by a belt for every object leaving its end. Only bombs count (the drop interaction
-	/// makes them from the Inv_Bombe prefab); decoys and the player are left alone.
+	/// makes them from the Inv_Bombe prefab); decoys and the player are left alone, and so is any
+	/// bomb once the boss is beaten (Boss1GUI has a bar per hit, no more).
 	/// </summary>
 	private void OnObjectFallenFromConveyorBelt(NotificationCenter.Notification notif)
 	{
 		GameObject obj = (GameObject)notif.data["object"];
-		if (System.Array.IndexOf(m_ConveyorBelts, notif.sender) < 0 || obj.GetComponent<FallingObject>() == null || !obj.name.StartsWith("Inv_Bombe"))
+		if (m_HitCount >= m_MaxHitCount || System.Array.IndexOf(m_ConveyorBelts, notif.sender) < 0 || obj.GetComponent<FallingObject>() == null || !obj.name.StartsWith("Inv_Bombe"))
 		{
 			return;
 		}

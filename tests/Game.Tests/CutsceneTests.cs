@@ -452,7 +452,7 @@ public class CutsceneTests
 	// Rules
 
 	[Fact]
-	public void OnlyBombsOffItsOwnBeltsHitBossOneAndARetryHealsItFully()
+	public void BossOneCountsOnlyBombsOffItsOwnBeltsUntilBeatenAndARetryHealsIt()
 	{
 		Level("ExWorld1_Lvl5");
 		ConveyorBelt belt = Belt(1, 160);
@@ -480,6 +480,17 @@ public class CutsceneTests
 		Host.Wait(1.0f);
 		Assert.Equal("02a 03a 04a", Bars());
 		Assert.Equal(new[] { "OnBombReached", "OnBombReached", "OnBombReached", "OnResetBoss1GUI", "OnBombReached" }, heard.m_Names);
+
+		// Beaten, the boss takes no more hits: a bomb more stays where it fell.
+		for (int i = 0; i < 3; i++)
+			Drop(belt, "Inv_Bombe");
+		Host.Wait(1.0f);
+		Assert.Equal("OnStartCutscene", heard.m_Names[heard.m_Names.Count - 1]);
+		GameObject late = Drop(belt, "Inv_Bombe");
+		Host.Wait(1.0f);
+		Assert.Equal(9, heard.m_Names.Count);
+		Assert.True(late);
+		Assert.Equal("", Bars());
 	}
 
 	[Fact]
