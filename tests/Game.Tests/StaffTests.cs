@@ -1,0 +1,300 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The staff of a level and the player's items against them, in a level loaded as the game loads it: a
+// guard who sees the player, the staff walking their rounds, the book, the laser blade, a projectile, the
+// security and maintenance agents, the box carrier and the hit sprites; then the rules they rest on.
+public class StaffTests
+{
+	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
+
+	// The clips a member of the staff plays (SpriteClips.txt); the first is the idle it starts with.
+	static readonly string[] s_StaffClips = {
+		"Stand_000", "Stand_045", "Stand_090", "Stand_135", "Stand_180",
+		"Walk_000", "Walk_045", "Walk_090", "Walk_135", "Walk_180",
+		"Hit_000", "Hit-Stand_000", "Sit-000-looking_000", "Drinking_000", "Action_180", "Explose_000", "Eat_000",
+		"Load_000", "Drop_000", "Push_180", "Push-Empty_000", "Push-Empty_045", "Push-Empty_090", "Push-Empty_135",
+		"Push-Empty_180", "Stand-Empty_000", "Stand-Empty_045", "Stand-Empty_090", "Stand-Empty_135", "Stand-Empty_180" };
+
+	// Hears the notifications the tests wait for, in their order.
+	public class Heard : MonoBehaviour
+	{
+		public List<string> m_Names = new List<string>();
+		public List<Hashtable> m_Data = new List<Hashtable>();
+
+		public static Heard Observe(params string[] names)
+		{
+			Heard heard = new GameObject("Heard").AddComponent<Heard>();
+			foreach (string name in names)
+				NotificationCenter.DefaultCenter.AddObserver(heard, name);
+			return heard;
+		}
+
+		public int Count(string name)
+		{
+			return m_Names.FindAll(n => n == name).Count;
+		}
+
+		void Note(NotificationCenter.Notification n)
+		{
+			m_Names.Add(n.name);
+			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
+		}
+
+		void OnGameOver(NotificationCenter.Notification n) { Note(n); }
+		void OnDisplayScreen(NotificationCenter.Notification n) { Note(n); }
+		void OnBookHit(NotificationCenter.Notification n) { Note(n); }
+		void OnActivateDarkness(NotificationCenter.Notification n) { Note(n); }
+		void OnDeActivateDarkness(NotificationCenter.Notification n) { Note(n); }
+		void OnBoxLoaded(NotificationCenter.Notification n) { Note(n); }
+		void OnBoxUnLoaded(NotificationCenter.Notification n) { Note(n); }
+		void OnEndProjectileHit(NotificationCenter.Notification n) { Note(n); }
+		void OnInfectedByLaxative(NotificationCenter.Notification n) { Note(n); }
+	}
+
+	// Sits on a member of the staff and keeps the messages its MovingObject sends it.
+	public class Told : MonoBehaviour
+	{
+		public List<string> m_Messages = new List<string>();
+
+		void OnStartSupicious() { m_Messages.Add("OnStartSupicious"); }
+		void OnEndSuspicious() { m_Messages.Add("OnEndSuspicious"); }
+		void ArrivedInToilet() { m_Messages.Add("ArrivedInToilet"); }
+		void ArrivedAtPanel() { m_Messages.Add("ArrivedAtPanel"); }
+		void OnPNJKO() { m_Messages.Add("OnPNJKO"); }
+	}
+
+	// A guard of the level's floor: a member of the staff (a MovingObject with its clips, standing at
+	// position and facing angle, 0 down, 90 left, 180 up, 270 right) with the VisionCone that watches for
+	// the player. Built into the scene being made (within Engine.Build or a scene builder), under the
+	// floor's PlayerLayer as the player is.
+	public static MovingObject Guard(GameObject playerLayer, string name, Vector3 position, int angle)
+	{
+		MovingObject guard = Staff(playerLayer, name, position, angle);
+		guard.gameObject.AddComponent<VisionCone>();
+		return guard;
+	}
+
+	// A member of the staff with no eyes for the player; a NavPath, a KnockOut or an agent's component
+	// added to it in the same build makes it what it is.
+	public static MovingObject Staff(GameObject playerLayer, string name, Vector3 position, int angle)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = playerLayer.transform;
+		go.transform.position = position;
+		go.transform.localScale = new Vector3(angle > 180 ? -1 : 1, 1, 1);
+		go.AddComponent<MeshRenderer>();
+		tk2dSpriteAnimation library = go.AddComponent<tk2dSpriteAnimation>();
+		library.clips = tk2dSpriteAnimation.LoadClips(s_StaffClips);
+		tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
+		sprite.anim = library;
+		sprite.clipId = library.clips.Length > 0 ? System.Array.FindIndex(library.clips, c => c.name == "Stand_" + (angle > 180 ? 360 - angle : angle).ToString("000")) : 0;
+		sprite.playAutomatically = true;
+		sprite.collection = new tk2dSpriteCollectionData();
+		sprite.collection.spriteDefinitions = new tk2dSpriteDefinition[] { new tk2dSpriteDefinition() };
+		go.AddComponent<Item>();
+		Animation pop = go.AddComponent<Animation>();
+		pop.AddClip(AnimationClip.Named("Character_Pop"), "Character_Pop");
+		pop.AddClip(AnimationClip.Named("Character_PopFlip"), "Character_PopFlip");
+		return go.AddComponent<MovingObject>();
+	}
+
+	// The start, then the level as the menus ask for it; the player stands at his start.
+	static MovingObject Level()
+	{
+		TestGame.Boot();
+		Host.Wait(6);
+		Hashtable data = new Hashtable();
+		data.Add("scene", "ExWorld1_Lvl1");
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
+		Host.Frames(2);
+		return Perso();
+	}
+
+	static MovingObject Perso()
+	{
+		return GameObject.Find("Perso").GetComponent<MovingObject>();
+	}
+
+	static GameObject PlayerLayer()
+	{
+		return GameObject.Find("Board/Floor0/PlayerLayer");
+	}
+
+	// A guard added to the running level, with the components given; its Start runs in the next frame.
+	static MovingObject AddGuard(string name, Vector3 position, int angle, params System.Type[] components)
+	{
+		MovingObject guard = null;
+		Engine.Build(delegate
+		{
+			guard = Guard(PlayerLayer(), name, position, angle);
+			foreach (System.Type type in components)
+				guard.gameObject.AddComponent(type);
+			guard.gameObject.AddComponent<Told>();
+		});
+		return guard;
+	}
+
+	static MovingObject AddStaff(string name, Vector3 position, int angle, params System.Type[] components)
+	{
+		MovingObject staff = null;
+		Engine.Build(delegate
+		{
+			staff = Staff(PlayerLayer(), name, position, angle);
+			foreach (System.Type type in components)
+				staff.gameObject.AddComponent(type);
+			staff.gameObject.AddComponent<Told>();
+		});
+		return staff;
+	}
+
+	static NavPath.NavPoint Point(float x, float y, float wait, NavPath.NavAction action = NavPath.NavAction.None, string animation = "")
+	{
+		NavPath.NavPoint point = new NavPath.NavPoint();
+		point.m_Position = new Vector3(x, y, 0);
+		point.m_WaitTime = wait;
+		point.m_Action = action;
+		point.m_Animation = animation;
+		return point;
+	}
+
+	static string Clip(MovingObject mo)
+	{
+		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
+	}
+
+	static List<string> Messages(MovingObject mo)
+	{
+		return mo.GetComponent<Told>().m_Messages;
+	}
+
+	// The in-world icon of that name over a character, shown or not.
+	static bool Icon(MovingObject mo, string name)
+	{
+		Transform icon = mo.transform.Find(name);
+		return icon != null && icon.gameObject.activeSelf;
+	}
+
+	static Vector2 Flat(Component c)
+	{
+		return c.transform.position;
+	}
+
+	static void Put(MovingObject mo, float x, float y)
+	{
+		mo.transform.position = new Vector3(x, y, mo.transform.position.z);
+	}
+
+	static void Post(string name, string key, object value)
+	{
+		Hashtable data = new Hashtable();
+		data.Add(key, value);
+		NotificationCenter.DefaultCenter.PostNotification(null, name, data);
+	}
+
+	// The items of the level's inventory, the player holding the one given.
+	static void Give(string itemName)
+	{
+		Inventory inventory = (Inventory)Object.FindObjectOfType(typeof(Inventory));
+		Inventory.InventoryItem type = new Inventory.InventoryItem();
+		type.m_Name = itemName;
+		type.m_ActivationIcon = itemName + "_On";
+		type.m_DeActivationIcon = itemName + "_Off";
+		inventory.m_ItemTypes = new Inventory.InventoryItem[] { type };
+		Post("OnAddItemToInventory", "itemName", itemName);
+		Host.Frames(2);
+	}
+
+	// The player's own use of an item (what the inventory posts on a click of its slot).
+	static void Use(string itemName)
+	{
+		Post("OnInventoryItemClicked", "itemName", itemName);
+	}
+
+	static bool Shown(string screen)
+	{
+		return Host.Screen().Contains(screen);
+	}
+
+	[Fact]
+	public void AGuardWhoSeesThePlayerTurnsSuspiciousThenEndsTheGame()
+	{
+		MovingObject perso = Level();
+		Heard heard = Heard.Observe("OnGameOver", "OnDisplayScreen");
+		// Above the player, looking down at him, 192 units away.
+		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
+		VisionCone cone = guard.GetComponent<VisionCone>();
+		Host.Frames(2);
+
+		Assert.True(cone.IsSuspicious());
+		Assert.Equal(new[] { "OnStartSupicious" }, Messages(guard));
+		Assert.True(Icon(guard, "Pop_Callout"));
+		Assert.True(guard.IsStopped());
+
+		Host.Wait(GameParameters.Params.m_VCSuspiciousDuration);
+		Assert.True(cone.IsGameOver());
+		Assert.True(Icon(guard, "Pop_GameOver"));
+		Assert.False(Icon(guard, "Pop_Callout"));
+		Assert.False(perso.CanMove());
+		Assert.Equal(new[] { "OnGameOver" }, heard.m_Names);
+		Assert.Equal(guard.gameObject, heard.m_Data[0]["PNJ"]);
+		Assert.False(Shown("GameOverGUI"));
+
+		Host.Wait(GameParameters.Params.m_VCDelayBeforeGameOver + 0.1f);
+		Assert.Equal(new[] { "OnGameOver", "OnDisplayScreen" }, heard.m_Names);
+		Assert.True(Shown("GameOverGUI"));
+	}
+
+	[Fact]
+	public void TheStaffWalkTheirRoundsDrinkTheirCoffeeAndRunToTheToiletAfterTheLaxative()
+	{
+		Level();
+		GameParameters.Params.m_LSTimeInToilet = 1.0f;
+		Heard heard = Heard.Observe("OnInfectedByLaxative");
+		// The cup on the desk, spiked by the player; the scientist drinks it at his coffee point.
+		GameObject cupObject = null;
+		MovingObject staff = null;
+		Engine.Build(delegate
+		{
+			cupObject = Kit.Obj("Cup", GameObject.Find("Board/Floor0/Decor"));
+			cupObject.transform.position = new Vector3(672, 288, 0);
+			cupObject.AddComponent<MeshRenderer>();
+			cupObject.AddComponent<CoffeeCupInteraction>();
+			staff = Staff(PlayerLayer(), "Scientist", new Vector3(640, 160, 0), 0);
+			staff.m_CoffeCup = cupObject;
+			staff.gameObject.AddComponent<NavPath>().m_NavPoints = new NavPath.NavPoint[] {
+				Point(640, 288, 2.0f, NavPath.NavAction.CoffeeMachine, "Drinking_000"),
+				Point(640, 160, 0.3f),
+				Point(736, 160, 0, NavPath.NavAction.Toilet) };
+			staff.gameObject.AddComponent<Told>();
+		});
+		cupObject.GetComponent<CoffeeCupInteraction>().SetInfected(true);
+
+		// On the way to the coffee machine, its icon over him.
+		Host.Wait(0.3f);
+		Assert.StartsWith("Walk_", Clip(staff));
+		Assert.True(Icon(staff, "Pop_Coffee"));
+		Assert.True(Flat(staff).y > 160);
+
+		// There, he drinks: the cup leaves the desk, and the laxative sends him to the toilet.
+		Host.Wait(0.75f);
+		Assert.Equal(new Vector2(640, 288), Flat(staff));
+		Assert.False(Icon(staff, "Pop_Coffee"));
+		Assert.False(cupObject.activeSelf);
+		Assert.Empty(heard.m_Names);
+		Host.Wait(0.8f);
+		Assert.Single(heard.m_Names);
+		Assert.StartsWith("Walk_", Clip(staff));
+
+		Host.Wait(1.2f);
+		Assert.Equal(new Vector2(736, 160), Flat(staff));
+		Assert.Equal(new[] { "ArrivedInToilet" }, Messages(staff));
+		Assert.Equal("Sit-000-looking_000", Clip(staff));
+
+		// Done, he takes up his round again.
+		Host.Wait(0.9f);
+		Assert.StartsWith("Walk_", Clip(staff));
+	}
+}
