@@ -514,10 +514,11 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components.ToArray())
 					if (!(c is Transform))
 						DestroyNow(c);
-				go.m_Destroyed = true;
-				go.transform.m_Destroyed = true;
+				// Taken from its parent while it is still alive: a destroyed object equals nothing, itself included.
 				if (go.transform.m_Parent != null)
 					go.transform.m_Parent.m_Children.Remove(go.transform);
+				go.m_Destroyed = true;
+				go.transform.m_Destroyed = true;
 				s_Objects.Remove(go);
 				return;
 			}

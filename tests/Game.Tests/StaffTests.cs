@@ -54,6 +54,7 @@ public class StaffTests
 		void OnInfectedByLaxative(NotificationCenter.Notification n) { Note(n); }
 	}
 
+
 	// Sits on a member of the staff and keeps the messages its MovingObject sends it.
 	public class Told : MonoBehaviour
 	{
@@ -218,6 +219,57 @@ public class StaffTests
 		return Host.Screen().Contains(screen);
 	}
 
+	static bool SlotShows(string icon)
+	{
+		return GameObject.Find(SLOT + "1/" + icon) != null;
+	}
+
+	// An electrical panel of the floor's decor.
+	static ElectricalPanelInteraction Panel(Vector3 position)
+	{
+		ElectricalPanelInteraction panel = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Kit.Obj("Panel", GameObject.Find("Board/Floor0/Decor"));
+			go.transform.position = position;
+			go.AddComponent<MeshRenderer>();
+			panel = go.AddComponent<ElectricalPanelInteraction>();
+		});
+		return panel;
+	}
+
+	// The level's hit sprites: a star that plays once over the hit character, and the projectile's
+	// second sprite whose animation tells when the hit is over.
+	static HitManager Hits()
+	{
+		HitManager hits = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Kit.Obj("HitManager", GameObject.Find("Managers"));
+			GameObject shelf = Kit.Obj("Prefabs", go);
+			shelf.SetActive(false);
+			GameObject hit = Kit.Obj("Hit", shelf);
+			hit.AddComponent<MeshRenderer>();
+			tk2dSpriteAnimation library = hit.AddComponent<tk2dSpriteAnimation>();
+			library.clips = tk2dSpriteAnimation.LoadClips("Fx-Hit_000");
+			tk2dAnimatedSprite sprite = hit.AddComponent<tk2dAnimatedSprite>();
+			sprite.anim = library;
+			sprite.playAutomatically = true;
+			GameObject hit2 = Kit.Obj("Hit2", shelf);
+			Kit.Anim(hit2, true, "Hit_Projectile");
+			hit2.AddComponent<EndHitProjectile>();
+			hits = go.AddComponent<HitManager>();
+			hits.m_HitPrefab = hit;
+			hits.m_Hit2Prefab = hit2;
+		});
+		return hits;
+	}
+
+	static Transform Child(MovingObject mo, string name)
+	{
+		return mo.transform.Find(name);
+	}
+
 	[Fact]
 	public void AGuardWhoSeesThePlayerTurnsSuspiciousThenEndsTheGame()
 	{
@@ -296,5 +348,138 @@ public class StaffTests
 		// Done, he takes up his round again.
 		Host.Wait(0.9f);
 		Assert.StartsWith("Walk_", Clip(staff));
+	}
+
+	[Fact]
+	public void TheBookKnocksOutAGuardWhoStaysDizzyForHisTimeThenGetsUp()
+	{
+		MovingObject perso = Level();
+		GameParameters.Params.m_KODizzyTime = 1.0f;
+		Heard heard = Heard.Observe("OnBookHit");
+		// Right behind the player's back, in the book's reach.
+		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 28, 0), 0, typeof(KnockOut));
+		KnockOut ko = guard.GetComponent<KnockOut>();
+		Host.Frames(1);
+		Give("Inv_Book");
+		Assert.True(SlotShows("Inv_Book_On"));
+
+		Host.Click(SLOT + "1");
+		Assert.Equal("Hit_180", Clip(perso));
+		Assert.Equal("Hit_000", Clip(guard));
+		Assert.True(ko.IsDizzy());
+		Assert.Single(heard.m_Names);
+
+		// Down, he is no target any more.
+		Host.Wait(0.6f);
+		Assert.Equal("Hit-Stand_000", Clip(guard));
+		Assert.Equal(new[] { "OnPNJKO" }, Messages(guard));
+		Assert.True(SlotShows("Inv_Book_Off"));
+		Assert.True(perso.CanMove());
+
+		Host.Wait(GameParameters.Params.m_KODizzyTime);
+		Assert.False(ko.IsDizzy());
+		Assert.False(guard.IsStopped());
+		Assert.Equal("Stand_000", Clip(guard));
+		Assert.True(SlotShows("Inv_Book_On"));
+	}
+
+	[Fact]
+	public void TheLaserBladeKillsACyborgAndShortCircuitsAPanelInReach()
+	{
+		MovingObject perso = Level();
+		Heard heard = Heard.Observe("OnActivateDarkness");
+		// A cyborg beside the player looking away, a panel at his feet, a scientist further off.
+		MovingObject cyborg = AddGuard("Cyborg", Scenes.s_PlayerStart + new Vector3(48, 0, 0), 270, typeof(CyborgScientist));
+		MovingObject staff = AddStaff("Scientist", new Vector3(640, 160, 0), 0);
+		Panel(Scenes.s_PlayerStart + new Vector3(0, -48, 0));
+		Host.Frames(1);
+		Give("Inv_Blade");
+		Assert.True(SlotShows("Inv_Blade_On"));
+
+		Host.Click(SLOT + "1");
+		Assert.Equal("Attack_000", Clip(perso));
+		Assert.True(cyborg.GetComponent<CyborgScientist>().IsKilled());
+		Assert.Equal("Explose_000", Clip(cyborg));
+		// The power is cut: the scientist is surprised in the dark.
+		Assert.Single(heard.m_Names);
+		Assert.True(staff.IsSurprised());
+		Assert.True(Icon(staff, "Pop_Question"));
+
+		Host.Wait(0.6f);
+		Assert.False(cyborg.GetComponent<Renderer>().enabled);
+		Assert.False(cyborg.CanMove());
+		Assert.True(perso.CanMove());
+	}
+
+	[Fact]
+	public void AProjectileStopsAWalkerWhoTurnsToLookThenGoesOn()
+	{
+		Level();
+		GameParameters.Params.m_MOProjectileHitTime = 0.5f;
+		GameParameters.Params.m_MOProjectileCheckTime = 0.5f;
+		MovingObject staff = null;
+		Engine.Build(delegate
+		{
+			staff = Staff(PlayerLayer(), "Scientist", new Vector3(640, 160, 0), 0);
+			staff.gameObject.AddComponent<NavPath>().m_NavPoints = new NavPath.NavPoint[] {
+				Point(640, 416, 5.0f), Point(640, 160, 5.0f) };
+		});
+		Host.Wait(0.5f);
+		Vector2 hitAt = Flat(staff);
+
+		// What the projectile's landing to his right does to him.
+		staff.HitByProjectile(270);
+		Host.Frames(1);
+		Assert.True(staff.IsStopped());
+		Assert.Equal("Stand_180", Clip(staff));
+		Assert.True(Icon(staff, "Pop_Question"));
+		Assert.True(staff.GetComponent<Animation>()["Character_Pop"].enabled);
+
+		Host.Wait(0.5f);
+		Assert.Equal(hitAt, Flat(staff));
+		Assert.Equal("Stand_090", Clip(staff));
+		Assert.Equal(-1, staff.transform.localScale.x);
+		Assert.Equal(270, staff.GetAngle());
+
+		Host.Wait(0.6f);
+		Assert.False(staff.IsStopped());
+		Assert.False(Icon(staff, "Pop_Question"));
+		Assert.StartsWith("Walk_", Clip(staff));
+		Host.Wait(1.5f);
+		Assert.Equal(new Vector2(640, 416), Flat(staff));
+	}
+
+	[Fact]
+	public void HitSpritesShowOverTheHitCharacterUntilTheirHitIsOver()
+	{
+		Level();
+		Hits();
+		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 28, 0), 0, typeof(KnockOut));
+		Host.Frames(1);
+		Give("Inv_Book");
+
+		// The book's star plays once over the guard's head.
+		Host.Click(SLOT + "1");
+		Host.Frames(1);
+		Transform star = Child(guard, "Hit(Clone)");
+		Assert.NotNull(star);
+		Assert.Equal(new Vector3(0, 50, -0.1f), star.localPosition);
+		Host.Wait(0.6f);
+		Assert.Null(Child(guard, "Hit(Clone)"));
+
+		// A projectile's hit: the star, then the second sprite's end takes both away.
+		Hashtable data = new Hashtable();
+		data.Add("parent", guard.transform);
+		data.Add("hitType", "hitProjectile");
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnAddHit", data);
+		Host.Frames(1);
+		star = Child(guard, "Hit(Clone)");
+		Assert.NotNull(Child(guard, "Hit2(Clone)"));
+		Host.Wait(0.55f);
+		Assert.False(star.GetComponent<Renderer>().enabled);
+		Assert.NotNull(Child(guard, "Hit2(Clone)"));
+		Host.Wait(0.1f);
+		Assert.Null(Child(guard, "Hit(Clone)"));
+		Assert.Null(Child(guard, "Hit2(Clone)"));
 	}
 }
