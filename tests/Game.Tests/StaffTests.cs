@@ -482,4 +482,250 @@ public class StaffTests
 		Assert.Null(Child(guard, "Hit(Clone)"));
 		Assert.Null(Child(guard, "Hit2(Clone)"));
 	}
+
+	[Fact]
+	public void TheSecurityAgentEatsTheRadioactiveDonutIsStunnedThenGoesBackAndMindsNoDark()
+	{
+		MovingObject perso = Level();
+		GameParameters.Params.m_SARadioactiveStunTime = 1.0f;
+		Vector3 post = Scenes.s_PlayerStart + new Vector3(0, 160, 0);
+		MovingObject agent = AddStaff("Agent", post, 0, typeof(SecurityAgent));
+		SecurityAgent security = agent.GetComponent<SecurityAgent>();
+		Host.Frames(1);
+
+		// The player puts the donut down at his feet, in the agent's sight: the agent looks at it.
+		Use("Inv_RadioactiveDonut");
+		Host.Wait(0.6f);
+		Assert.True(agent.IsStopped());
+		Assert.Equal((Vector2)post, Flat(agent));
+
+		// He walks to it and eats it.
+		Host.Wait(2.0f);
+		Assert.Equal("Eat_000", Clip(agent));
+		Assert.Equal(new Vector2(480, 347), Flat(agent));
+
+		// Soon after, stunned; the dark does not surprise him.
+		Host.Wait(2.4f);
+		Assert.True(security.IsDizzy());
+		Assert.Equal("Hit-Stand_000", Clip(agent));
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnActivateDarkness");
+		Assert.False(agent.IsSurprised());
+
+		// Recovered, he walks back to his post.
+		Host.Wait(3.2f);
+		Assert.False(security.IsDizzy());
+		Assert.False(agent.IsStopped());
+		Assert.Equal((Vector2)post, Flat(agent));
+	}
+
+	[Fact]
+	public void TheMaintenanceAgentBringsThePowerBackAtThePanelThenGoesBack()
+	{
+		Level();
+		Heard heard = Heard.Observe("OnDeActivateDarkness");
+		ElectricalPanelInteraction panel = Panel(new Vector3(640, 288, 0));
+		MovingObject agent = null;
+		MovingObject staff = null;
+		Engine.Build(delegate
+		{
+			GameObject standPoint = Kit.Obj("PanelStandPoint", GameObject.Find("Board/Floor0/Decor"));
+			standPoint.transform.position = new Vector3(640, 256, 0);
+			agent = Staff(PlayerLayer(), "Maintenance", new Vector3(640, 160, 0), 0);
+			agent.gameObject.AddComponent<MaintenanceAgent>().m_PanelPosition = standPoint.transform;
+			agent.gameObject.AddComponent<Told>();
+			staff = Staff(PlayerLayer(), "Scientist", new Vector3(736, 160, 0), 0);
+		});
+		Host.Frames(1);
+
+		// The power cut (as a blade's hit does it): the scientist is surprised, the agent sets off.
+		panel.Activate(true, true);
+		Host.Frames(1);
+		Assert.True(staff.IsSurprised());
+		Assert.False(agent.IsSurprised());
+		Assert.StartsWith("Walk_", Clip(agent));
+
+		Host.Wait(0.9f);
+		Assert.Equal(new Vector2(640, 256), Flat(agent));
+		Assert.Equal("Action_180", Clip(agent));
+		Assert.Equal(new[] { "ArrivedAtPanel" }, Messages(agent));
+		Assert.Empty(heard.m_Names);
+
+		// His time at the panel over, the light is back and he walks back.
+		Host.Wait(GameParameters.Params.m_MATimeAtPanel);
+		Assert.Single(heard.m_Names);
+		Assert.False(staff.IsSurprised());
+		Assert.False(staff.IsStopped());
+		Host.Wait(0.9f);
+		Assert.Equal(new Vector2(640, 160), Flat(agent));
+	}
+
+	[Fact]
+	public void TheBoxCarrierLoadsThePlayerInHisBoxCarriesHimAndDropsHimAtTheUnloadZone()
+	{
+		MovingObject perso = Level();
+		Heard heard = Heard.Observe("OnBoxLoaded", "OnBoxUnLoaded");
+		MovingObject carrier = null;
+		Engine.Build(delegate
+		{
+			GameObject zones = Kit.Obj("Zones", GameObject.Find("Board/Floor0"));
+			BoxCollider loading = Kit.Obj("LoadingZone", zones).AddComponent<BoxCollider>();
+			loading.transform.position = Scenes.s_PlayerStart;
+			loading.size = new Vector3(96, 96, 1);
+			GameObject unload = Kit.Obj("UnloadZone", zones);
+			unload.transform.position = new Vector3(640, 160, 0);
+			carrier = Staff(PlayerLayer(), "Carrier", Scenes.s_PlayerStart + new Vector3(160, 0, 0), 90);
+			BoxCarrier boxCarrier = carrier.gameObject.AddComponent<BoxCarrier>();
+			boxCarrier.m_LoadingZone = loading;
+			boxCarrier.m_UnloadZone = unload.transform;
+		});
+		Host.Frames(1);
+
+		// In his box, standing still in the loading zone: the carrier notices the box, then comes.
+		Use("Inv_Box");
+		Host.Wait(0.5f);
+		Assert.True(carrier.IsStopped());
+		Host.Wait(1.0f);
+		Assert.StartsWith("Push-Empty_", Clip(carrier));
+
+		// He loads it: the player is out of sight.
+		Host.Wait(0.8f);
+		Assert.Equal("Load_000", Clip(carrier));
+		Assert.False(perso.GetComponent<Renderer>().enabled);
+
+		// Carried, hidden and unable to move, along with the trolley.
+		Host.Wait(1.0f);
+		Assert.Equal(new[] { "OnBoxLoaded" }, heard.m_Names);
+		Assert.True(carrier.GetComponent<BoxCarrier>().IsCarryingSomething());
+		Assert.StartsWith("Push_", Clip(carrier));
+		Assert.Equal(MovingObject.HiddenMode.LoadingZone, perso.GetHiddenMode());
+		Assert.False(perso.CanMove());
+		Assert.Equal(Flat(carrier), Flat(perso));
+
+		// Dropped at the unload zone, in his box again, free to go.
+		Host.Wait(2.2f);
+		Assert.Equal(new[] { "OnBoxLoaded", "OnBoxUnLoaded" }, heard.m_Names);
+		Assert.Equal(new Vector2(640, 160), Flat(perso));
+		Assert.True(perso.GetComponent<Renderer>().enabled);
+		Assert.Equal(MovingObject.HiddenMode.Box, perso.GetHiddenMode());
+		Assert.True(perso.CanMove());
+		Assert.False(carrier.GetComponent<BoxCarrier>().IsCarryingSomething());
+	}
+
+	// The cone's rules: a hidden player, one behind a wall, out of range or behind the guard's back is not
+	// seen; a player seen then lost is let go after the restart time.
+	[Fact]
+	public void AGuardSeesNoHiddenOccludedFarOrBackPlayerAndLetsALostOneGo()
+	{
+		MovingObject perso = Level();
+		Use("Inv_Newspaper");
+		// One guard above the player looking down, one right of the wall looking left at it.
+		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
+		MovingObject beyond = AddGuard("Beyond", new Vector3(900, 352, 0), 90);
+		VisionCone cone = guard.GetComponent<VisionCone>();
+		VisionCone beyondCone = beyond.GetComponent<VisionCone>();
+		Host.Wait(0.2f);
+		Assert.False(cone.IsSuspicious());
+
+		// Out of range, the newspaper folded.
+		Put(perso, 480, 300);
+		Use("Inv_Newspaper");
+		Host.Wait(0.6f);
+		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
+		Assert.False(cone.IsSuspicious());
+
+		// Behind the guard's back, then behind the wall from the other guard.
+		Put(perso, 480, 640);
+		Host.Frames(2);
+		Assert.False(cone.IsSuspicious());
+		Put(perso, 720, 352);
+		Host.Frames(2);
+		Assert.False(beyondCone.IsSuspicious());
+		Assert.False(cone.IsSuspicious());
+
+		// Seen, then out of his wider suspicious sight: the guard lets him go after the restart time.
+		Put(perso, 480, 400);
+		Host.Frames(2);
+		Assert.True(cone.IsSuspicious());
+		Put(perso, 480, 300);
+		Host.Frames(2);
+		Assert.True(cone.IsSuspicious());
+		Put(perso, 480, 120);
+		Host.Wait(GameParameters.Params.m_VCRestartDuration - 0.1f);
+		Assert.True(cone.IsSuspicious());
+		Host.Wait(0.2f);
+		Assert.False(cone.IsSuspicious());
+		Assert.Equal(new[] { "OnStartSupicious", "OnEndSuspicious" }, Messages(guard));
+		Assert.False(guard.IsStopped());
+		Assert.Equal("Stand_000", Clip(guard));
+	}
+
+	// God mode keeps a guard suspicious for ever; two guards catching the player at once end the game
+	// once, and the screen comes only after the delay.
+	[Fact]
+	public void TheGameOverScreenComesOnceAndOnlyAfterTheDelay()
+	{
+		Level();
+		GameManager manager = (GameManager)Object.FindObjectOfType(typeof(GameManager));
+		manager.m_GodMode = true;
+		Heard heard = Heard.Observe("OnGameOver", "OnDisplayScreen");
+		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
+		MovingObject other = AddGuard("Other", Scenes.s_PlayerStart + new Vector3(-160, 0, 0), 270);
+		Host.Wait(GameParameters.Params.m_VCSuspiciousDuration + 0.5f);
+		Assert.True(guard.GetComponent<VisionCone>().IsSuspicious());
+		Assert.True(other.GetComponent<VisionCone>().IsSuspicious());
+		Assert.Empty(heard.m_Names);
+
+		manager.m_GodMode = false;
+		Host.Frames(2);
+		Assert.Equal(new[] { "OnGameOver" }, heard.m_Names);
+		Assert.True(manager.IsPaused());
+		Host.Wait(GameParameters.Params.m_VCDelayBeforeGameOver - 0.1f);
+		Assert.False(Shown("GameOverGUI"));
+		Host.Wait(0.2f);
+		Assert.True(Shown("GameOverGUI"));
+		Host.Wait(0.5f);
+		Assert.Equal(new[] { "OnGameOver", "OnDisplayScreen" }, heard.m_Names);
+	}
+
+	// A checkpoint reload puts the walking guards back where they were at the checkpoint, but a dizzy
+	// one stays down where he fell, until his time is over.
+	[Fact]
+	public void ADizzyGuardKeepsHisPlaceOnACheckpointReload()
+	{
+		Level();
+		GameParameters.Params.m_KODizzyTime = 1.5f;
+		MovingObject dizzy = AddGuard("Guard", new Vector3(960, 160, 0), 180, typeof(KnockOut), typeof(NavPath));
+		MovingObject walker = AddGuard("Walker", new Vector3(1056, 160, 0), 180, typeof(KnockOut), typeof(NavPath));
+		dizzy.GetComponent<NavPath>().m_NavPoints = new NavPath.NavPoint[] { Point(960, 416, 5), Point(960, 160, 5) };
+		walker.GetComponent<NavPath>().m_NavPoints = new NavPath.NavPoint[] { Point(1056, 416, 5), Point(1056, 160, 5) };
+		Give("Inv_Book");
+		Host.Wait(0.5f);
+		Hashtable data = new Hashtable();
+		data.Add("playerPosition", Scenes.s_PlayerStart);
+		data.Add("cameraPosition", new Vector3(Scenes.s_PlayerStart.x, Scenes.s_PlayerStart.y, -100));
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnCheckPoint", data);
+		Vector2 walkerAtCheckPoint = Flat(walker);
+
+		// The nearer is knocked out on his way.
+		Host.Wait(0.5f);
+		Use("Inv_Book");
+		Host.Wait(0.6f);
+		Assert.True(dizzy.GetComponent<KnockOut>().IsDizzy());
+		Vector2 fallen = Flat(dizzy);
+
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadCheckPoint");
+		Host.Frames(1);
+		Assert.Equal(fallen, Flat(dizzy));
+		Assert.Equal("Hit-Stand_000", Clip(dizzy));
+		Assert.True(dizzy.IsStopped());
+		Assert.True(Flat(walker).y < walkerAtCheckPoint.y + 8);
+		Assert.StartsWith("Walk_", Clip(walker));
+
+		// Up again, he takes his round up from where he fell.
+		Host.Wait(1.5f);
+		Assert.False(dizzy.GetComponent<KnockOut>().IsDizzy());
+		Host.Wait(0.3f);
+		Assert.StartsWith("Walk_", Clip(dizzy));
+		Assert.True(Flat(dizzy).y > fallen.y);
+	}
 }
