@@ -91,7 +91,7 @@ public class StaffTests
 		library.clips = tk2dSpriteAnimation.LoadClips(s_StaffClips);
 		tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
 		sprite.anim = library;
-		sprite.clipId = library.clips.Length > 0 ? System.Array.FindIndex(library.clips, c => c.name == "Stand_" + (angle > 180 ? 360 - angle : angle).ToString("000")) : 0;
+		sprite.clipId = System.Array.FindIndex(library.clips, c => c.name == "Stand_" + (angle > 180 ? 360 - angle : angle).ToString("000"));
 		sprite.playAutomatically = true;
 		sprite.collection = new tk2dSpriteCollectionData();
 		sprite.collection.spriteDefinitions = new tk2dSpriteDefinition[] { new tk2dSpriteDefinition() };
@@ -727,5 +727,25 @@ public class StaffTests
 		Host.Wait(0.3f);
 		Assert.StartsWith("Walk_", Clip(dizzy));
 		Assert.True(Flat(dizzy).y > fallen.y);
+	}
+
+	// A retry after a guard's catch puts the guard back on watch from his post and the player free.
+	[Fact]
+	public void AfterARetryTheGuardWatchesAgainFromHisPost()
+	{
+		MovingObject perso = Level();
+		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
+		VisionCone cone = guard.GetComponent<VisionCone>();
+		Host.Wait(GameParameters.Params.m_VCSuspiciousDuration + GameParameters.Params.m_VCDelayBeforeGameOver + 1.5f);
+		Assert.Contains("Txt_Retry: Retry", Host.Screen());
+
+		Host.Press(KeyCode.Return);
+		Host.Wait(1.0f);
+		Assert.False(Shown("GameOverGUI"));
+		Assert.False(cone.IsGameOver());
+		Assert.False(Icon(guard, "Pop_GameOver"));
+		Assert.True(perso.CanMove());
+		// Still in his sight where he started, the player is seen again.
+		Assert.True(cone.IsSuspicious());
 	}
 }
