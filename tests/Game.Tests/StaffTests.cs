@@ -195,7 +195,7 @@ public class StaffTests
 		NotificationCenter.DefaultCenter.PostNotification(null, name, data);
 	}
 
-	// The items of the level's inventory, the player holding the one given.
+	// One more item the level's inventory knows, the player holding it.
 	static void Give(string itemName)
 	{
 		Inventory inventory = (Inventory)Object.FindObjectOfType(typeof(Inventory));
@@ -203,7 +203,9 @@ public class StaffTests
 		type.m_Name = itemName;
 		type.m_ActivationIcon = itemName + "_On";
 		type.m_DeActivationIcon = itemName + "_Off";
-		inventory.m_ItemTypes = new Inventory.InventoryItem[] { type };
+		List<Inventory.InventoryItem> types = new List<Inventory.InventoryItem>(inventory.m_ItemTypes);
+		types.Add(type);
+		inventory.m_ItemTypes = types.ToArray();
 		Post("OnAddItemToInventory", "itemName", itemName);
 		Host.Frames(2);
 	}
@@ -747,5 +749,31 @@ public class StaffTests
 		Assert.True(perso.CanMove());
 		// Still in his sight where he started, the player is seen again.
 		Assert.True(cone.IsSuspicious());
+	}
+
+	// The book lights only for a standing guard in its reach; the blade goes out beside a guard who is
+	// no cyborg.
+	[Fact]
+	public void TheBookAndBladeLightOnlyWhereTheyMayBeUsed()
+	{
+		Level();
+		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 60, 0), 180, typeof(KnockOut));
+		Host.Frames(1);
+		Give("Inv_Book");
+		Give("Inv_Blade");
+		Assert.True(SlotShows("Inv_Book_Off"));
+		Assert.True(GameObject.Find(SLOT + "2/Inv_Blade_On") != null);
+
+		Put(guard, 480, 380);
+		Host.Frames(2);
+		Assert.True(SlotShows("Inv_Book_On"));
+		Assert.True(GameObject.Find(SLOT + "2/Inv_Blade_Off") != null);
+		guard.SetAnimation("Sit-000-looking_000");
+		Host.Frames(2);
+		Assert.True(SlotShows("Inv_Book_Off"));
+
+		Put(guard, 480, 420);
+		Host.Frames(2);
+		Assert.True(GameObject.Find(SLOT + "2/Inv_Blade_On") != null);
 	}
 }
