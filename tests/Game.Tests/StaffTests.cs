@@ -776,4 +776,28 @@ public class StaffTests
 		Host.Frames(2);
 		Assert.True(GameObject.Find(SLOT + "2/Inv_Blade_On") != null);
 	}
+
+	// A box standing still hides the player; on the move it is seen only within the box radius.
+	[Fact]
+	public void ABoxIsSeenOnlyOnTheMoveAndClose()
+	{
+		MovingObject perso = Level();
+		Use("Inv_Box");
+		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
+		VisionCone cone = guard.GetComponent<VisionCone>();
+		Input.SetKey(KeyCode.RightArrow, true);
+		Host.Wait(0.3f);
+		Input.SetKey(KeyCode.RightArrow, false);
+		Assert.True(perso.transform.position.x > Scenes.s_PlayerStart.x + 20);
+		Assert.False(cone.IsSuspicious());
+
+		Put(perso, 480, 500);
+		Host.Wait(0.3f);
+		Assert.Equal(MovingObject.HiddenMode.Box, perso.GetHiddenMode());
+		Assert.False(cone.IsSuspicious());
+		Input.SetKey(KeyCode.RightArrow, true);
+		Host.Frames(5);
+		Input.SetKey(KeyCode.RightArrow, false);
+		Assert.True(cone.IsSuspicious());
+	}
 }
