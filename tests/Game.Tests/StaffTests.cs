@@ -10,7 +10,7 @@ public class StaffTests
 {
 	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
 
-	// The clips a member of the staff plays (SpriteClips.txt); the first is the idle it starts with.
+	// The clips a member of the staff plays (SpriteClips.txt); it starts standing the way it faces.
 	static readonly string[] s_StaffClips = {
 		"Stand_000", "Stand_045", "Stand_090", "Stand_135", "Stand_180",
 		"Walk_000", "Walk_045", "Walk_090", "Walk_135", "Walk_180",
@@ -32,11 +32,6 @@ public class StaffTests
 			return heard;
 		}
 
-		public int Count(string name)
-		{
-			return m_Names.FindAll(n => n == name).Count;
-		}
-
 		void Note(NotificationCenter.Notification n)
 		{
 			m_Names.Add(n.name);
@@ -50,10 +45,8 @@ public class StaffTests
 		void OnDeActivateDarkness(NotificationCenter.Notification n) { Note(n); }
 		void OnBoxLoaded(NotificationCenter.Notification n) { Note(n); }
 		void OnBoxUnLoaded(NotificationCenter.Notification n) { Note(n); }
-		void OnEndProjectileHit(NotificationCenter.Notification n) { Note(n); }
 		void OnInfectedByLaxative(NotificationCenter.Notification n) { Note(n); }
 	}
-
 
 	// Sits on a member of the staff and keeps the messages its MovingObject sends it.
 	public class Told : MonoBehaviour
@@ -111,11 +104,6 @@ public class StaffTests
 		data.Add("scene", "ExWorld1_Lvl1");
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
 		Host.Frames(2);
-		return Perso();
-	}
-
-	static MovingObject Perso()
-	{
 		return GameObject.Find("Perso").GetComponent<MovingObject>();
 	}
 
@@ -127,28 +115,25 @@ public class StaffTests
 	// A guard added to the running level, with the components given; its Start runs in the next frame.
 	static MovingObject AddGuard(string name, Vector3 position, int angle, params System.Type[] components)
 	{
-		MovingObject guard = null;
-		Engine.Build(delegate
-		{
-			guard = Guard(PlayerLayer(), name, position, angle);
-			foreach (System.Type type in components)
-				guard.gameObject.AddComponent(type);
-			guard.gameObject.AddComponent<Told>();
-		});
-		return guard;
+		return Add(true, name, position, angle, components);
 	}
 
 	static MovingObject AddStaff(string name, Vector3 position, int angle, params System.Type[] components)
 	{
-		MovingObject staff = null;
+		return Add(false, name, position, angle, components);
+	}
+
+	static MovingObject Add(bool guard, string name, Vector3 position, int angle, System.Type[] components)
+	{
+		MovingObject added = null;
 		Engine.Build(delegate
 		{
-			staff = Staff(PlayerLayer(), name, position, angle);
+			added = guard ? Guard(PlayerLayer(), name, position, angle) : Staff(PlayerLayer(), name, position, angle);
 			foreach (System.Type type in components)
-				staff.gameObject.AddComponent(type);
-			staff.gameObject.AddComponent<Told>();
+				added.gameObject.AddComponent(type);
+			added.gameObject.AddComponent<Told>();
 		});
-		return staff;
+		return added;
 	}
 
 	static NavPath.NavPoint Point(float x, float y, float wait, NavPath.NavAction action = NavPath.NavAction.None, string animation = "")
@@ -242,9 +227,8 @@ public class StaffTests
 
 	// The level's hit sprites: a star that plays once over the hit character, and the projectile's
 	// second sprite whose animation tells when the hit is over.
-	static HitManager Hits()
+	static void Hits()
 	{
-		HitManager hits = null;
 		Engine.Build(delegate
 		{
 			GameObject go = Kit.Obj("HitManager", GameObject.Find("Managers"));
@@ -260,11 +244,10 @@ public class StaffTests
 			GameObject hit2 = Kit.Obj("Hit2", shelf);
 			Kit.Anim(hit2, true, "Hit_Projectile");
 			hit2.AddComponent<EndHitProjectile>();
-			hits = go.AddComponent<HitManager>();
+			HitManager hits = go.AddComponent<HitManager>();
 			hits.m_HitPrefab = hit;
 			hits.m_Hit2Prefab = hit2;
 		});
-		return hits;
 	}
 
 	static Transform Child(MovingObject mo, string name)
