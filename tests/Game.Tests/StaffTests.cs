@@ -544,11 +544,10 @@ public class StaffTests
 		Assert.Equal(new Vector2(640, 160), Flat(agent));
 	}
 
-	[Fact]
-	public void TheBoxCarrierLoadsThePlayerInHisBoxCarriesHimAndDropsHimAtTheUnloadZone()
+	// A box carrier right of the player, whose loading zone is around the player and whose unload zone is
+	// down on the right.
+	static MovingObject Carrier()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnBoxLoaded", "OnBoxUnLoaded");
 		MovingObject carrier = null;
 		Engine.Build(delegate
 		{
@@ -564,6 +563,15 @@ public class StaffTests
 			boxCarrier.m_UnloadZone = unload.transform;
 		});
 		Host.Frames(1);
+		return carrier;
+	}
+
+	[Fact]
+	public void TheBoxCarrierLoadsThePlayerInHisBoxCarriesHimAndDropsHimAtTheUnloadZone()
+	{
+		MovingObject perso = Level();
+		Heard heard = Heard.Observe("OnBoxLoaded", "OnBoxUnLoaded");
+		MovingObject carrier = Carrier();
 
 		// In his box, standing still in the loading zone: the carrier notices the box, then comes.
 		Use("Inv_Box");
@@ -782,5 +790,28 @@ public class StaffTests
 		Host.Frames(5);
 		Input.SetKey(KeyCode.RightArrow, false);
 		Assert.True(cone.IsSuspicious());
+	}
+
+	// The player out of his box before the carrier reaches it: the carrier walks on to the empty spot,
+	// loads nothing and goes back.
+	[Fact]
+	public void ABoxLeftBeforeTheCarrierComesIsNotLoaded()
+	{
+		MovingObject perso = Level();
+		Heard heard = Heard.Observe("OnBoxLoaded");
+		MovingObject carrier = Carrier();
+		Vector2 post = Flat(carrier);
+		Use("Inv_Box");
+		Host.Wait(1.3f);
+		Assert.StartsWith("Push-Empty_", Clip(carrier));
+
+		Use("Inv_Box");
+		Host.Wait(1.0f);
+		Assert.Empty(heard.m_Names);
+		Assert.NotEqual("Load_000", Clip(carrier));
+		Assert.True(perso.GetComponent<Renderer>().enabled);
+		Host.Wait(1.2f);
+		Assert.Equal(post, Flat(carrier));
+		Assert.False(carrier.IsStopped());
 	}
 }
