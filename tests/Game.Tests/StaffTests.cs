@@ -360,12 +360,16 @@ public class StaffTests
 		Assert.Equal(new[] { "OnPNJKO" }, Messages(guard));
 		Assert.True(SlotShows("Inv_Book_Off"));
 		Assert.True(perso.CanMove());
+		// Down, he sees nothing of the player in front of him.
+		Put(perso, 480, Scenes.s_PlayerStart.y - 72);
+		Host.Frames(2);
+		Assert.False(guard.GetComponent<VisionCone>().IsSuspicious());
 
+		// Up again, he stands as he stood and watches.
 		Host.Wait(GameParameters.Params.m_KODizzyTime);
 		Assert.False(ko.IsDizzy());
-		Assert.False(guard.IsStopped());
 		Assert.Equal("Stand_000", Clip(guard));
-		Assert.True(SlotShows("Inv_Book_On"));
+		Assert.True(guard.GetComponent<VisionCone>().IsSuspicious());
 	}
 
 	[Fact]
