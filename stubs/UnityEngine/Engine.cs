@@ -514,12 +514,12 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components.ToArray())
 					if (!(c is Transform))
 						DestroyNow(c);
-				// Taken from its parent while it is still alive: a destroyed object equals nothing, itself included.
+				// Taken out of the lists while it is still alive: a destroyed object equals nothing, itself included.
 				if (go.transform.m_Parent != null)
 					go.transform.m_Parent.m_Children.Remove(go.transform);
+				s_Objects.Remove(go);
 				go.m_Destroyed = true;
 				go.transform.m_Destroyed = true;
-				s_Objects.Remove(go);
 				return;
 			}
 			Component comp = obj as Component;
@@ -530,8 +530,8 @@ namespace UnityEngine
 					Message(comp, "OnDisable");
 				if (comp.m_Awoken)
 					Message(comp, "OnDestroy");
-				comp.m_Destroyed = true;
 				comp.gameObject.m_Components.Remove(comp);
+				comp.m_Destroyed = true;
 				if (comp is MonoBehaviour)
 				{
 					StopCoroutines((MonoBehaviour)comp, null, null);
