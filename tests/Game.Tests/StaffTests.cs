@@ -416,7 +416,8 @@ public class StaffTests
 		Host.Wait(0.5f);
 		Vector2 hitAt = Flat(staff);
 
-		// What the projectile's landing to his right does to him.
+		// What the projectile's landing to his right does to him (no file of the game throws it: the
+		// projectile launcher is missing, so the test calls the walker's side as it would).
 		staff.HitByProjectile(270);
 		Host.Frames(1);
 		Assert.True(staff.IsStopped());
