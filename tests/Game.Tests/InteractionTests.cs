@@ -1,0 +1,222 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The interactions of a level, each in the host's level with the objects its job needs: hiding places,
+// pipes, coffee, laxative and donut, conveyor belts, the container, the chair, the window, the panel,
+// the photocopier and the security door; then the rules they rest on.
+public class InteractionTests
+{
+	// Hears the notifications the interactions post, in their order.
+	public class Heard : MonoBehaviour
+	{
+		public List<string> m_Names = new List<string>();
+		public List<Hashtable> m_Data = new List<Hashtable>();
+
+		public static Heard Observe(params string[] names)
+		{
+			Heard heard = new GameObject("Heard").AddComponent<Heard>();
+			foreach (string name in names)
+				NotificationCenter.DefaultCenter.AddObserver(heard, name);
+			return heard;
+		}
+
+		void Note(NotificationCenter.Notification n)
+		{
+			m_Names.Add(n.name);
+			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
+		}
+
+		void OnActivateFog(NotificationCenter.Notification n) { Note(n); }
+		void OnDeActivateFog(NotificationCenter.Notification n) { Note(n); }
+		void OnCameraLock(NotificationCenter.Notification n) { Note(n); }
+		void OnCameraUnlock(NotificationCenter.Notification n) { Note(n); }
+		void OnDisableInteractions(NotificationCenter.Notification n) { Note(n); }
+		void OnEnableInteractions(NotificationCenter.Notification n) { Note(n); }
+		void OnDisableInventory(NotificationCenter.Notification n) { Note(n); }
+		void OnEnableInventory(NotificationCenter.Notification n) { Note(n); }
+		void OnPlayerInPipe(NotificationCenter.Notification n) { Note(n); }
+		void OnPlayerOutPipe(NotificationCenter.Notification n) { Note(n); }
+		void OnEnterBorderPipe(NotificationCenter.Notification n) { Note(n); }
+		void OnLeaveBorderPipe(NotificationCenter.Notification n) { Note(n); }
+		void OnActivateInventoryItem(NotificationCenter.Notification n) { Note(n); }
+		void OnDeactivateInventoryItem(NotificationCenter.Notification n) { Note(n); }
+		void OnRemoveItemFromInventory(NotificationCenter.Notification n) { Note(n); }
+		void OnBrokenComputerUsed(NotificationCenter.Notification n) { Note(n); }
+		void OnInfectedByLaxative(NotificationCenter.Notification n) { Note(n); }
+		void OnAddDonut(NotificationCenter.Notification n) { Note(n); }
+		void OnObjectFallenFromConveyorBelt(NotificationCenter.Notification n) { Note(n); }
+		void OnActivateDarkness(NotificationCenter.Notification n) { Note(n); }
+		void OnDeActivateDarkness(NotificationCenter.Notification n) { Note(n); }
+		void OnDarknessActivated(NotificationCenter.Notification n) { Note(n); }
+		void OnDarknessDeActivated(NotificationCenter.Notification n) { Note(n); }
+		void OnPlayerStopped(NotificationCenter.Notification n) { Note(n); }
+	}
+
+	// The program started, then the level loaded as the game asks for it; its objects have started.
+	static MovingObject Level()
+	{
+		TestGame.Boot();
+		Host.Wait(6);
+		Hashtable data = new Hashtable();
+		data.Add("scene", "ExWorld1_Lvl1");
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
+		Host.Frames(2);
+		return GameObject.Find("Perso").GetComponent<MovingObject>();
+	}
+
+	static GameObject Floor()
+	{
+		return GameObject.Find("Board/Floor0");
+	}
+
+	// An object of the floor's decor with a picture and a click zone; the player within 32 units of
+	// position + interactivePosition is in its range.
+	static GameObject Interactive(string name, Vector3 position, Vector3 interactivePosition)
+	{
+		GameObject go = Kit.Path(Floor(), "Decor/" + name);
+		go.transform.position = position;
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<tk2dSprite>();
+		Kit.Obj("Zone", go).AddComponent<BoxCollider>().size = new Vector3(64, 64, 1);
+		go.AddComponent<InteractiveObject>().m_InteractivePosition = interactivePosition;
+		return go;
+	}
+
+	// An animated sprite under a parent with the clips of the clip data, playing the first.
+	static tk2dAnimatedSprite Animated(GameObject parent, string name, params string[] clips)
+	{
+		GameObject go = Kit.Sprite(parent, name);
+		tk2dSpriteAnimation library = go.AddComponent<tk2dSpriteAnimation>();
+		library.clips = tk2dSpriteAnimation.LoadClips(clips);
+		tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
+		sprite.anim = library;
+		sprite.clipId = 0;
+		return sprite;
+	}
+
+	// The fog over the floor, its two masks hidden.
+	static Fog Fog()
+	{
+		Fog fog = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Kit.Obj("Fog", Floor());
+			fog = go.AddComponent<Fog>();
+			fog.m_Player = GameObject.Find("Perso").transform;
+			fog.m_NormalMask = Kit.Sprite(go, "Mask");
+			fog.m_BorderMask = Kit.Sprite(go, "BorderMask");
+			fog.m_NormalMask.SetActive(false);
+			fog.m_BorderMask.SetActive(false);
+		});
+		return fog;
+	}
+
+	static void Item(string itemName)
+	{
+		Hashtable data = new Hashtable();
+		data.Add("itemName", itemName);
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnInventoryItemClicked", data);
+	}
+
+	static void Hold(float seconds, KeyCode key)
+	{
+		Input.SetKey(key, true);
+		Host.Wait(seconds);
+		Input.SetKey(key, false);
+		Host.Frames(2);
+	}
+
+	static string Clip(MovingObject mo)
+	{
+		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
+	}
+
+	static bool Shown(GameObject go, string icon)
+	{
+		Transform t = go.transform.Find(icon);
+		return t != null && t.gameObject.activeSelf;
+	}
+
+	[Fact]
+	public void TheCupboardHidesThePlayerUnderTheFogAndItsExitIconLetsHimOut()
+	{
+		MovingObject perso = Level();
+		Fog fog = Fog();
+		GameObject cupboard = null;
+		Engine.Build(delegate
+		{
+			cupboard = Interactive("Cupboard", new Vector3(420, 352, 0), new Vector3(80, 0, 0));
+			cupboard.AddComponent<CupboardInteraction>().m_AnimatedSprite = Animated(cupboard, "Open", "Wood_Idle", "Wood_In", "Wood_Out");
+		});
+		Host.Frames(2);
+		Heard heard = Heard.Observe("OnActivateFog", "OnDeActivateFog", "OnCameraLock", "OnCameraUnlock", "OnEnableInteractions");
+		Assert.True(Shown(cupboard, "Pop_Action"));
+		Vector3 start = perso.transform.position;
+
+		Host.Press(KeyCode.Return);
+		Assert.Equal(MovingObject.HiddenMode.Cupboard, perso.GetHiddenMode());
+		Assert.Equal(new Vector3(500, 352), (Vector3)(Vector2)perso.transform.position);
+		Assert.False(perso.GetComponent<Renderer>().enabled);
+		Assert.False(perso.CanMove());
+		Assert.Equal("Wood_In", cupboard.transform.Find("Open").GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
+		Assert.False(Shown(cupboard, "Pop_Getout"));
+		Host.Wait(0.6f);
+		Assert.True(Shown(cupboard, "Pop_Getout"));
+		Assert.True(fog.m_NormalMask.activeSelf);
+		Assert.Equal(new List<string> { "OnActivateFog", "OnCameraLock" }, heard.m_Names);
+
+		Host.Press(KeyCode.Return);
+		Assert.False(Shown(cupboard, "Pop_Getout"));
+		Host.Wait(0.6f);
+		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
+		Assert.Equal(start, perso.transform.position);
+		Assert.True(perso.GetComponent<Renderer>().enabled);
+		Assert.True(perso.CanMove());
+		Assert.False(fog.m_NormalMask.activeSelf);
+		Assert.Equal(new List<string> { "OnActivateFog", "OnCameraLock", "OnDeActivateFog", "OnCameraUnlock", "OnEnableInteractions" }, heard.m_Names);
+		Hold(0.3f, KeyCode.LeftArrow);
+		Assert.True(perso.transform.position.x < start.x - 20);
+	}
+
+	[Fact]
+	public void TheNewspaperHoldsThePlayerUntilItIsPutAwayAndTheBoxHidesHimOnlyWhileHeStandsStill()
+	{
+		MovingObject perso = Level();
+		Vector3 start = perso.transform.position;
+		Item("Inv_Newspaper");
+		Host.Frames(1);
+		Assert.Equal(MovingObject.HiddenMode.Newspaper, perso.GetHiddenMode());
+		Assert.Equal("Stand-02_000", Clip(perso));
+		Hold(0.3f, KeyCode.LeftArrow);
+		Assert.Equal(start, perso.transform.position);
+
+		Item("Inv_Newspaper");
+		Host.Frames(1);
+		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
+		Assert.Equal("Journal-Out_000", Clip(perso));
+		Assert.False(perso.CanMove());
+		Host.Wait(0.6f);
+		Assert.Equal("Stand-01_000", Clip(perso));
+		Assert.True(perso.CanMove());
+
+		Item("Inv_Box");
+		Host.Frames(1);
+		Assert.Equal(MovingObject.HiddenMode.Box, perso.GetHiddenMode());
+		Assert.Equal("Stand-04_000", Clip(perso));
+		Input.SetKey(KeyCode.LeftArrow, true);
+		Host.Wait(0.3f);
+		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
+		Assert.Equal("Walk-Carton_090", Clip(perso));
+		Input.SetKey(KeyCode.LeftArrow, false);
+		Host.Frames(2);
+		Assert.Equal(MovingObject.HiddenMode.Box, perso.GetHiddenMode());
+		Assert.True(perso.transform.position.x < start.x - 20);
+
+		Item("Inv_Box");
+		Host.Frames(1);
+		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
+		Assert.False(perso.IsHiddenInBox());
+	}
+}
