@@ -128,6 +128,15 @@ public class InteractionTests
 		Host.Frames(2);
 	}
 
+	// A key pressed for one frame, then the time for a cell's crawl.
+	static void Nudge(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		Host.Frames(1);
+		Input.SetKey(key, false);
+		Host.Wait(0.5f);
+	}
+
 	static string Clip(MovingObject mo)
 	{
 		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
@@ -218,5 +227,136 @@ public class InteractionTests
 		Host.Frames(1);
 		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
 		Assert.False(perso.IsHiddenInBox());
+	}
+	// The pipes: a floor of pipes above the level's floor with its own grid, a pipe to climb into at the
+	// player's feet, one to go down from 64 units right of where he comes up, a broken one a cell left.
+	class Pipes
+	{
+		public Floor m_Floor;
+		public GameObject m_Render;
+		public GameObject m_Climb;
+		public GameObject m_GoDown;
+		public GameObject m_Fall;
+	}
+
+	static Pipes BuildPipes()
+	{
+		Pipes pipes = new Pipes();
+		Engine.Build(delegate
+		{
+			Floor ground = Floor().GetComponent<Floor>();
+			GameObject floor = Kit.Obj("Floor1", GameObject.Find("Board"));
+			pipes.m_Floor = floor.AddComponent<Floor>();
+			GameObject gridObject = Kit.Obj("Grid", floor);
+			tk2dTileMap map = gridObject.AddComponent<tk2dTileMap>();
+			map.partitionSizeX = 32;
+			map.height = 24;
+			Grid grid = gridObject.AddComponent<Grid>();
+			grid.m_Width = 40;
+			grid.m_Height = 24;
+			Kit.Obj("PlayerLayer", floor);
+			pipes.m_Render = Kit.Sprite(GameObject.Find("Board"), "Floor1_Render");
+
+			pipes.m_Climb = Interactive("Pipe_In", new Vector3(480, 384, 0), new Vector3(0, -32, 0));
+			ClimbInteraction climb = pipes.m_Climb.AddComponent<ClimbInteraction>();
+			climb.m_ClimbAnimation = Animated(pipes.m_Climb, "Climbing", "Pipe_Climb");
+			climb.m_FloorToDisplay = pipes.m_Floor;
+			climb.m_RenderDataToDisplay = pipes.m_Render;
+
+			pipes.m_GoDown = Kit.Path(floor, "Decor/Pipe_Out");
+			pipes.m_GoDown.transform.position = new Vector3(576, 480, 0);
+			pipes.m_GoDown.AddComponent<MeshRenderer>();
+			pipes.m_GoDown.AddComponent<InteractiveObject>().m_InteractivePosition = new Vector3(0, 32, 0);
+			GoDownInteraction down = pipes.m_GoDown.AddComponent<GoDownInteraction>();
+			down.m_GoDownAnimation = Animated(pipes.m_GoDown, "GoingDown", "Pipe_GoDown");
+			down.m_FloorToGo = ground;
+			down.m_FloorToHide = pipes.m_Floor;
+			down.m_RenderDataToHide = pipes.m_Render;
+
+			pipes.m_Fall = Kit.Path(floor, "Decor/Pipe_Broken");
+			pipes.m_Fall.transform.position = new Vector3(480, 512, 0);
+			pipes.m_Fall.AddComponent<MeshRenderer>();
+			pipes.m_Fall.AddComponent<InteractiveObject>().m_Radius = 8;
+			FallInteraction fall = pipes.m_Fall.AddComponent<FallInteraction>();
+			// The fall plays on the floor below, as the pipes' floor is hidden when it starts.
+			fall.m_FallAnimation = Animated(Floor(), "Decor/Falling", "Pipe_Fall");
+			fall.m_BrokenVersion = Kit.Sprite(pipes.m_Fall, "Broken");
+			fall.m_FloorToGo = ground;
+			fall.m_FloorToHide = pipes.m_Floor;
+			fall.m_RenderDataToHide = pipes.m_Render;
+		});
+		Host.Frames(2);
+		return pipes;
+	}
+
+	// From the icon of the pipe at his feet, the player climbs into the pipes and crawls there.
+	static void Climb(MovingObject perso, Pipes pipes)
+	{
+		Assert.True(Shown(pipes.m_Climb, "Pop_Action"));
+		Host.Press(KeyCode.Return);
+		Assert.False(perso.GetComponent<Renderer>().enabled);
+		Assert.False(perso.CanMove());
+		Host.Wait(0.6f);
+		Assert.True(pipes.m_Floor.gameObject.activeSelf);
+		Assert.Same(pipes.m_Floor, perso.m_CurrentFloor);
+		Assert.Equal(new Vector2(512, 512), (Vector2)perso.transform.position);
+		Assert.True(perso.IsCrawling());
+		Assert.Equal("Stand-03_180", Clip(perso));
+		Assert.True(perso.GetComponent<Renderer>().enabled);
+	}
+
+	[Fact]
+	public void ThePlayerClimbsIntoAPipeCrawlsCellByCellAndGoesDownAnotherWithTheFogInPipeMode()
+	{
+		MovingObject perso = Level();
+		Fog fog = Fog();
+		Pipes pipes = BuildPipes();
+		Heard heard = Heard.Observe("OnPlayerInPipe", "OnPlayerOutPipe", "OnEnterBorderPipe", "OnLeaveBorderPipe", "OnEnableInteractions");
+		Climb(perso, pipes);
+		Assert.Equal(new List<string> { "OnPlayerInPipe" }, heard.m_Names);
+		Assert.True(fog.m_BorderMask.activeSelf);
+		Assert.Same(pipes.m_Floor.GetComponentInChildren<Grid>().GetPlayer(), perso);
+		Assert.Null(Floor().GetComponentInChildren<Grid>().GetPlayer());
+
+		Nudge(KeyCode.RightArrow);
+		Assert.Equal(new Vector2(544, 512), (Vector2)perso.transform.position);
+		Assert.True(Shown(pipes.m_GoDown, "Pop_Action"));
+		Assert.Equal("OnEnterBorderPipe", heard.m_Names[1]);
+
+		Host.Press(KeyCode.Return);
+		Host.Wait(0.6f);
+		Assert.False(pipes.m_Floor.gameObject.activeSelf);
+		Assert.False(pipes.m_Render.activeSelf);
+		Assert.Same(Floor().GetComponent<Floor>(), perso.m_CurrentFloor);
+		Assert.Equal(new Vector2(608, 461), (Vector2)perso.transform.position);
+		Assert.False(perso.IsCrawling());
+		Assert.True(perso.CanMove());
+		Assert.False(fog.m_BorderMask.activeSelf);
+		Assert.Equal(new List<string> { "OnPlayerInPipe", "OnEnterBorderPipe", "OnPlayerOutPipe", "OnEnableInteractions" }, heard.m_Names);
+		Hold(0.3f, KeyCode.LeftArrow);
+		Assert.True(perso.transform.position.x < 590);
+	}
+
+	[Fact]
+	public void AtABrokenPipeThePlayerStopsASecondThenFallsToTheFloorBelow()
+	{
+		MovingObject perso = Level();
+		Pipes pipes = BuildPipes();
+		Climb(perso, pipes);
+		Heard heard = Heard.Observe("OnPlayerStopped", "OnPlayerOutPipe");
+
+		Nudge(KeyCode.LeftArrow);
+		Assert.True(Shown(pipes.m_Fall, "Pop_Question"));
+		Assert.False(perso.CanMove());
+		Assert.Equal(new List<string> { "OnPlayerStopped" }, heard.m_Names);
+		Host.Wait(0.8f);
+		Assert.False(pipes.m_Fall.GetComponent<Renderer>().enabled);
+		Assert.True(pipes.m_Fall.transform.Find("Broken").GetComponent<Renderer>().enabled);
+		Assert.False(pipes.m_Floor.gameObject.activeSelf);
+		Host.Wait(0.6f);
+		Assert.Same(Floor().GetComponent<Floor>(), perso.m_CurrentFloor);
+		Assert.Equal(new Vector2(512, 429), (Vector2)perso.transform.position);
+		Assert.True(perso.CanMove());
+		Assert.Equal("OnPlayerOutPipe", heard.m_Names[1]);
 	}
 }
