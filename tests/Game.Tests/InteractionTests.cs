@@ -13,6 +13,7 @@ public class InteractionTests
 	{
 		public List<string> m_Names = new List<string>();
 		public List<Hashtable> m_Data = new List<Hashtable>();
+		public List<Component> m_Senders = new List<Component>();
 
 		public static Heard Observe(params string[] names)
 		{
@@ -26,6 +27,7 @@ public class InteractionTests
 		{
 			m_Names.Add(n.name);
 			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
+			m_Senders.Add(n.sender);
 		}
 
 		void OnActivateFog(NotificationCenter.Notification n) { Note(n); }
@@ -358,5 +360,124 @@ public class InteractionTests
 		Assert.Equal(new Vector2(512, 429), (Vector2)perso.transform.position);
 		Assert.True(perso.CanMove());
 		Assert.Equal("OnPlayerOutPipe", heard.m_Names[1]);
+	}
+	// A member of the staff on the floor, in the first of its clips.
+	static MovingObject Npc(string name, Vector3 position, params string[] clips)
+	{
+		MovingObject npc = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Kit.Path(Floor(), "PlayerLayer/" + name);
+			go.transform.position = position;
+			go.AddComponent<MeshRenderer>();
+			Animated(go.transform.parent.gameObject, name, clips).playAutomatically = true;
+			go.AddComponent<Item>();
+			npc = go.AddComponent<MovingObject>();
+		});
+		return npc;
+	}
+
+	// A computer on a desk at the player's feet, its screen on.
+	static ComputerPNJInteraction Computer()
+	{
+		ComputerPNJInteraction computer = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Interactive("Computer", new Vector3(480, 400, 0), new Vector3(0, -48, 0));
+			computer = go.AddComponent<ComputerPNJInteraction>();
+			computer.m_BrokenAnimation = Kit.Sprite(go, "Broken");
+			computer.m_ExplosionAnimation = Animated(go, "Explosion", "Explosion").gameObject;
+			computer.m_WallpaperOn = Kit.Sprite(go, "On");
+			computer.m_WallpaperOff = Kit.Sprite(go, "Off");
+		});
+		Host.Frames(2);
+		return computer;
+	}
+
+	[Fact]
+	public void CoffeeOnAComputerBreaksItAndSurprisesTheOneWhoSitsDownToTypeThere()
+	{
+		MovingObject perso = Level();
+		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnBrokenComputerUsed");
+		ComputerPNJInteraction computer = Computer();
+		MovingObject npc = Npc("Employee", new Vector3(416, 448, 0), "Stand_000", "Typing_000", "Sit-000-looking_000");
+		npc.m_Computer = computer;
+		Host.Frames(2);
+		Assert.Equal("Inv_Coffee", heard.m_Data[0]["itemName"]);
+
+		Item("Inv_Coffee");
+		Assert.True(computer.m_BrokenAnimation.activeSelf);
+		Assert.True(computer.m_ExplosionAnimation.activeSelf);
+		Assert.Equal("Action_180", Clip(perso));
+		Assert.False(perso.CanMove());
+		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnRemoveItemFromInventory" }, heard.m_Names);
+		Host.Wait(0.6f);
+		Assert.False(computer.m_ExplosionAnimation.activeSelf);
+		Assert.True(perso.CanMove());
+
+		// The employee sits down to type: the screen stays dark and he looks up, surprised.
+		npc.SetAnimation("Typing_000");
+		Assert.Equal("OnBrokenComputerUsed", heard.m_Names[2]);
+		Assert.True(npc.IsSurprised());
+		Assert.Equal("Sit-000-looking_000", Clip(npc));
+		Assert.True(npc.transform.Find("Pop_Question").gameObject.activeSelf);
+		Assert.True(computer.m_WallpaperOn.activeSelf);
+	}
+
+	[Fact]
+	public void ASpikedCoffeeCupInfectsTheOneWhoDrinksFromIt()
+	{
+		MovingObject perso = Level();
+		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem", "OnInfectedByLaxative");
+		CoffeeCupInteraction cup = null;
+		Engine.Build(delegate
+		{
+			cup = Interactive("Cup", new Vector3(480, 400, 0), new Vector3(0, -48, 0)).AddComponent<CoffeeCupInteraction>();
+		});
+		MovingObject npc = Npc("Employee", new Vector3(416, 448, 0), "Stand_000", "Drinking_000");
+		npc.m_CoffeCup = cup.gameObject;
+		Host.Frames(2);
+		Assert.Equal("Inv_Laxative", heard.m_Data[0]["itemName"]);
+
+		Item("Inv_Laxative");
+		Assert.True(cup.IsInfected());
+		Assert.Equal("Action_180", Clip(perso));
+		Host.Wait(0.6f);
+		// The action withdrew the prompt and gave it back once over.
+		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnDeactivateInventoryItem", "OnActivateInventoryItem" }, heard.m_Names);
+
+		// The employee takes the cup: the prompt goes, and at the sip he is infected, once.
+		npc.SetAnimation("Drinking_000");
+		Assert.False(cup.gameObject.activeSelf);
+		Assert.False(cup.IsInfected());
+		Assert.Equal("OnDeactivateInventoryItem", heard.m_Names[3]);
+		Host.Wait(1.2f);
+		Assert.Equal(5, heard.m_Names.Count);
+		Assert.Equal("OnInfectedByLaxative", heard.m_Names[4]);
+		Assert.Same(npc, heard.m_Senders[4]);
+	}
+
+	[Fact]
+	public void ADonutPutDownIsAddedAtThePlayersFeetAndASecurityAgentWhoSeesItLooksAtIt()
+	{
+		MovingObject perso = Level();
+		MovingObject agent = Npc("Agent", new Vector3(480, 480, 0), "Stand_000");
+		agent.gameObject.AddComponent<SecurityAgent>();
+		Heard heard = Heard.Observe("OnPlayerStopped", "OnRemoveItemFromInventory", "OnAddDonut", "OnEnableInteractions");
+		Host.Frames(2);
+
+		Item("Inv_RadioactiveDonut");
+		Assert.Equal("Pose_000", Clip(perso));
+		Assert.False(perso.CanMove());
+		Assert.Equal(new List<string> { "OnPlayerStopped", "OnRemoveItemFromInventory" }, heard.m_Names);
+		Assert.Equal("Inv_RadioactiveDonut", heard.m_Data[1]["itemName"]);
+		Assert.False(agent.IsStopped());
+
+		Host.Wait(0.6f);
+		Assert.Equal(new List<string> { "OnPlayerStopped", "OnRemoveItemFromInventory", "OnAddDonut", "OnEnableInteractions" }, heard.m_Names);
+		Assert.Equal((Vector2)Scenes.s_PlayerStart - new Vector2(0, 5), (Vector2)(Vector3)heard.m_Data[2]["position"]);
+		Assert.Equal("Inv_RadioactiveDonut", heard.m_Data[2]["donutType"]);
+		Assert.True(perso.CanMove());
+		Assert.True(agent.IsStopped());
 	}
 }
