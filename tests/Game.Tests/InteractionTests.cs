@@ -480,4 +480,109 @@ public class InteractionTests
 		Assert.True(perso.CanMove());
 		Assert.True(agent.IsStopped());
 	}
+	// A belt above the player's start, from its entry landing (288, 480) to its exit landing (640, 480);
+	// it carries from (320, 480) to (608, 480), rising to a height of 16 on its way.
+	static ConveyorBelt Belt()
+	{
+		ConveyorBelt belt = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Kit.Sprite(Floor(), "Decor/Belt");
+			go.transform.position = new Vector3(464, 480, 0);
+			belt = go.AddComponent<ConveyorBelt>();
+			belt.m_ID = 1;
+			belt.m_ConveyorPoints = new List<ConveyorPoint>();
+			float[] xs = { 288, 320, 464, 608, 640 };
+			float[] heights = { 0, 0, 16, 0, 0 };
+			for (int i = 0; i < xs.Length; i++)
+			{
+				ConveyorPoint point = new ConveyorPoint();
+				point.m_Position = new Vector3(xs[i], 480, 0);
+				point.m_Height = heights[i];
+				belt.m_ConveyorPoints.Add(point);
+			}
+		});
+		return belt;
+	}
+
+	// An entry onto the belt at the player's feet, for the way it runs normally or reversed.
+	static ConveyorBeltJumpInteraction Entry(ConveyorBelt belt, bool reversed)
+	{
+		ConveyorBeltJumpInteraction entry = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Interactive(reversed ? "Entry_Reversed" : "Entry", new Vector3(480, 400, 0), new Vector3(0, -48, 0));
+			entry = go.AddComponent<ConveyorBeltJumpInteraction>();
+			entry.m_ConveyorBelt = belt;
+			entry.m_ReversedEntry = reversed;
+		});
+		Host.Frames(2);
+		return entry;
+	}
+
+	[Fact]
+	public void ThePlayerJumpsOnAConveyorBeltIsCarriedToItsEndAndWalksOffThere()
+	{
+		MovingObject perso = Level();
+		ConveyorBelt belt = Belt();
+		ConveyorBeltJumpInteraction entry = Entry(belt, false);
+		Heard heard = Heard.Observe("OnDisableInventory", "OnEnableInteractions", "OnObjectFallenFromConveyorBelt");
+		Assert.True(Shown(entry.gameObject, "Pop_Action"));
+
+		Host.Press(KeyCode.Return);
+		Assert.False(perso.CanMove());
+		Assert.Equal(new List<string> { "Inv_Box", "Inv_Projectile" }, heard.m_Data[0]["itemsToSave"]);
+		Host.Wait(1.0f);
+		Vector3 p = perso.transform.position;
+		Assert.InRange(p.x, 440.0f, 480.0f);
+		Assert.Equal(480.0f, p.y);
+		Assert.True(perso.GetComponent<Item>().GetHeight() > 12);
+		Hold(0.2f, KeyCode.DownArrow);
+		Assert.Equal(480.0f, perso.transform.position.y);
+
+		Host.Wait(1.0f);
+		Assert.Equal(new Vector2(640, 480), (Vector2)perso.transform.position);
+		Assert.Equal(0.0f, perso.GetComponent<Item>().GetHeight());
+		Assert.True(perso.CanMove());
+		Assert.Equal(new List<string> { "OnDisableInventory", "OnEnableInteractions", "OnObjectFallenFromConveyorBelt" }, heard.m_Names);
+		Assert.Same(perso.gameObject, heard.m_Data[2]["object"]);
+		Hold(0.3f, KeyCode.DownArrow);
+		Assert.True(perso.transform.position.y < 460);
+	}
+
+	[Fact]
+	public void TheBeltSwitchGoesNormalOffReversedOffNormalAndOnlyTheEntryForTheWayTheBeltRunsIsOffered()
+	{
+		MovingObject perso = Level();
+		ConveyorBelt belt = Belt();
+		ConveyorBeltSwitchInteraction button = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Interactive("Switch", new Vector3(400, 352, 0), new Vector3(64, 0, 0));
+			button = go.AddComponent<ConveyorBeltSwitchInteraction>();
+			button.m_ConveyorBelt = belt;
+			button.m_LightNormal = Kit.Sprite(go, "Light_Normal");
+			button.m_LightReversed = Kit.Sprite(go, "Light_Reversed");
+		});
+		ConveyorBeltJumpInteraction entry = Entry(belt, false);
+		ConveyorBeltJumpInteraction back = Entry(belt, true);
+		Renderer normal = button.m_LightNormal.GetComponent<Renderer>();
+		Renderer reversed = button.m_LightReversed.GetComponent<Renderer>();
+		Assert.True(normal.enabled);
+		Assert.False(reversed.enabled);
+
+		ConveyorBelt.ConveyorBeltState[] cycle = {
+			ConveyorBelt.ConveyorBeltState.Off, ConveyorBelt.ConveyorBeltState.Reversed,
+			ConveyorBelt.ConveyorBeltState.Off, ConveyorBelt.ConveyorBeltState.Normal };
+		foreach (ConveyorBelt.ConveyorBeltState state in cycle)
+		{
+			// The switch's icon, made first, is the one a Validate finds first.
+			Host.Press(KeyCode.Return);
+			Assert.Equal(state, belt.m_State);
+			Assert.Equal(state == ConveyorBelt.ConveyorBeltState.Normal, normal.enabled);
+			Assert.Equal(state == ConveyorBelt.ConveyorBeltState.Reversed, reversed.enabled);
+			Assert.Equal(state != ConveyorBelt.ConveyorBeltState.Off && !belt.IsReversed(), entry.IsActivable());
+			Assert.Equal(belt.IsReversed(), back.IsActivable());
+		}
+	}
 }
