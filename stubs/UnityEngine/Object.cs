@@ -41,6 +41,9 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
+			// An object is itself also once destroyed: the engine's lists can still remove it.
+			if (ReferenceEquals(this, other))
+				return true;
 			Object o = other as Object;
 			if (o == null && other != null)
 				return false;

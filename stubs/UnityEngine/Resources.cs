@@ -1,5 +1,6 @@
 // Stand-in for the engine's Resources and TextAsset: Resources.Load reads a file under the Resources folder
-// beside the program (src/Resources, copied to the output) and gives it as a TextAsset.
+// beside the program (src/Resources, copied to the output) and gives it as a TextAsset; a prefab of the folder is
+// an object the scene keeps under an inactive root named "Resources", at its path there.
 using System;
 using System.IO;
 using System.Text;
@@ -30,6 +31,9 @@ namespace UnityEngine
 				foreach (string candidate in Directory.GetFiles(folder, file + ".*"))
 					if (Path.GetFileNameWithoutExtension(candidate) == file)
 						return new TextAsset(file, File.ReadAllBytes(candidate));
+			foreach (GameObject root in Engine.AllObjects())
+				if (root != null && root.name == "Resources" && root.transform.parent == null && root.transform.Find(path) != null)
+					return root.transform.Find(path).gameObject;
 			return null;
 		}
 	}

@@ -585,4 +585,61 @@ public class InteractionTests
 			Assert.Equal(belt.IsReversed(), back.IsActivable());
 		}
 	}
+	// An item of the floor: a blank sprite of one picture, on a shelf or placed.
+	static GameObject FloorItem(GameObject parent, string path)
+	{
+		GameObject go = Kit.Sprite(parent, path);
+		tk2dSpriteCollectionData collection = new tk2dSpriteCollectionData();
+		collection.spriteDefinitions = new tk2dSpriteDefinition[] { new tk2dSpriteDefinition() };
+		go.GetComponent<tk2dSprite>().collection = collection;
+		go.AddComponent<Item>();
+		return go;
+	}
+
+	[Fact]
+	public void ABombDroppedOnABeltIsCarriedToItsEndAndARetryTakesItAway()
+	{
+		MovingObject perso = Level();
+		ConveyorBelt belt = Belt();
+		GameObject upper = null;
+		Engine.Build(delegate
+		{
+			// The game's prefab of a bomb, in its Resources folder.
+			GameObject resources = new GameObject("Resources");
+			resources.SetActive(false);
+			FloorItem(resources, "Prefabs/Inv_Bombe").AddComponent<FallingObject>();
+			FloorItem(resources, "Prefabs/Inv_Leurre");
+
+			GameObject edge = Interactive("BeltEdge", new Vector3(480, 400, 0), new Vector3(0, -48, 0));
+			edge.AddComponent<Item>();
+			upper = Kit.Obj("UpperItems", Floor());
+			ConveyorBeltObjectInteraction drop = edge.AddComponent<ConveyorBeltObjectInteraction>();
+			drop.m_ConveyorBelt = belt;
+			drop.m_UpperItemBatcher = upper;
+		});
+		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnObjectFallenFromConveyorBelt");
+		Host.Frames(2);
+		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnActivateInventoryItem" }, heard.m_Names);
+		Assert.Equal("Inv_Leurre", heard.m_Data[1]["itemName"]);
+
+		Item("Inv_Bombe");
+		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal(0, upper.transform.childCount);
+		Host.Wait(0.6f);
+		Assert.Equal(1, upper.transform.childCount);
+		GameObject bomb = upper.transform.GetChild(0).gameObject;
+		Assert.Equal("Inv_Bombe", heard.m_Data[heard.m_Names.IndexOf("OnRemoveItemFromInventory")]["itemName"]);
+		Assert.Equal(1, bomb.GetComponent<FallingObject>().m_ConveyorBeltID);
+		Assert.InRange(bomb.transform.position.x, 320.0f, 400.0f);
+		Assert.Equal(480.0f, bomb.transform.position.y);
+
+		Host.Wait(2.0f);
+		Assert.Equal(new Vector2(640, 480), (Vector2)bomb.transform.position);
+		Assert.Same(bomb, heard.m_Data[heard.m_Names.IndexOf("OnObjectFallenFromConveyorBelt")]["object"]);
+
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnRetryLevel");
+		Host.Frames(2);
+		Assert.True(bomb == null);
+		Assert.Equal(0, upper.transform.childCount);
+	}
 }
