@@ -54,6 +54,7 @@ public class InteractionTests
 		void OnDarknessActivated(NotificationCenter.Notification n) { Note(n); }
 		void OnDarknessDeActivated(NotificationCenter.Notification n) { Note(n); }
 		void OnPlayerStopped(NotificationCenter.Notification n) { Note(n); }
+		void OnBookHit(NotificationCenter.Notification n) { Note(n); }
 	}
 
 	// The program started, then the level loaded as the game asks for it; its objects have started.
@@ -641,5 +642,177 @@ public class InteractionTests
 		Host.Frames(2);
 		Assert.True(bomb == null);
 		Assert.Equal(0, upper.transform.childCount);
+	}
+	[Fact]
+	public void ABombIsPlantedInAContainerOnlyByThePlayerAtIt()
+	{
+		MovingObject perso = Level();
+		ContainerInteraction container = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Interactive("Trash", new Vector3(480, 480, 0), new Vector3(0, -64, 0));
+			container = go.AddComponent<ContainerInteraction>();
+			container.m_Bomb = Kit.Sprite(go, "Bomb");
+		});
+		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory");
+		Host.Frames(2);
+		Item("Inv_Bombe");
+		Host.Frames(1);
+		Assert.False(container.HasBomb());
+		Assert.Empty(heard.m_Names);
+
+		perso.transform.position = new Vector3(480, 416, perso.transform.position.z);
+		Host.Frames(2);
+		Assert.Equal("Inv_Bombe", heard.m_Data[0]["itemName"]);
+		Item("Inv_Bombe");
+		Assert.True(container.HasBomb());
+		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnRemoveItemFromInventory" }, heard.m_Names);
+
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnRetryLevel");
+		Host.Frames(2);
+		Assert.False(container.HasBomb());
+	}
+
+	[Fact]
+	public void AWindowIsDamagedThenBrokenItsZonesLeavingTheGridAndARetryMendsIt()
+	{
+		MovingObject perso = Level();
+		BreakableWindow window = null;
+		Engine.Build(delegate
+		{
+			GameObject go = FloorItem(Floor(), "Decor/Window");
+			go.transform.position = new Vector3(640, 256, 0);
+			go.AddComponent<BoxCollider>().size = new Vector3(64, 32, 1);
+			window = go.AddComponent<BreakableWindow>();
+			window.m_DamagedVersion = FloorItem(Floor(), "Decor/Window_Damaged");
+			window.m_DamagedVersion.transform.position = go.transform.position;
+			window.m_DamagedVersion.AddComponent<BoxCollider>().size = new Vector3(64, 32, 1);
+			window.m_BrokenVersion = Kit.Sprite(Floor(), "Decor/Window_Broken");
+			Kit.Sprite(window.m_BrokenVersion, "Shard");
+			window.m_BrokenVersion2 = Kit.Sprite(Floor(), "Decor/Window_Broken2");
+		});
+		Host.Frames(2);
+		Heard heard = Heard.Observe("OnBookHit");
+		RaycastGrid colliders = perso.GetGrid().m_ColliderGrid;
+		Vector3 centre = window.transform.position;
+		Renderer shard = window.m_BrokenVersion.transform.Find("Shard").GetComponent<Renderer>();
+		Assert.True(colliders.PointInsideCollider(centre));
+		Assert.False(window.m_DamagedVersion.GetComponent<Renderer>().enabled);
+		Assert.False(shard.enabled);
+
+		window.Hit(1);
+		Assert.False(window.GetComponent<Renderer>().enabled);
+		Assert.True(window.m_DamagedVersion.GetComponent<Renderer>().enabled);
+		Assert.True(colliders.PointInsideCollider(centre));
+		Assert.False(window.IsBroken());
+		window.Hit(2);
+		Assert.False(window.IsBroken());
+		Assert.Empty(heard.m_Names);
+
+		window.Hit(3);
+		Assert.True(window.IsBroken());
+		Assert.False(window.m_DamagedVersion.GetComponent<Renderer>().enabled);
+		Assert.True(window.m_BrokenVersion2.GetComponent<Renderer>().enabled);
+		Assert.True(shard.enabled);
+		Assert.False(colliders.PointInsideCollider(centre));
+		Assert.True(perso.GetGrid().IsLineFree(new Vector2(640, 208), new Vector2(640, 304)));
+		Assert.Single(heard.m_Names);
+
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnRetryLevel");
+		Host.Frames(2);
+		Assert.False(window.IsBroken());
+		Assert.True(window.GetComponent<Renderer>().enabled);
+		Assert.False(shard.enabled);
+		Assert.True(colliders.PointInsideCollider(centre));
+		window.Hit(1);
+		Assert.True(colliders.PointInsideCollider(centre));
+	}
+
+	[Fact]
+	public void TheElectricalPanelCutsThePowerTheFogShowsTheStaffIsSurprisedAndTheLightComesBack()
+	{
+		MovingObject perso = Level();
+		Fog fog = Fog();
+		ElectricalPanelInteraction panel = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Interactive("Panel", new Vector3(480, 400, 0), new Vector3(0, -48, 0));
+			panel = go.AddComponent<ElectricalPanelInteraction>();
+			panel.m_PowerOffVersion = Kit.Sprite(go, "PowerOff");
+		});
+		MovingObject npc = Npc("Employee", new Vector3(416, 448, 0), "Typing_000", "Sit-000-looking_000");
+		Heard heard = Heard.Observe("OnActivateDarkness", "OnDarknessActivated", "OnDeActivateDarkness", "OnDarknessDeActivated");
+		Host.Frames(2);
+		Assert.False(panel.m_PowerOffVersion.activeSelf);
+		Assert.True(Shown(panel.gameObject, "Pop_Action"));
+
+		Host.Press(KeyCode.Return);
+		Assert.Equal("Action_180", Clip(perso));
+		Assert.True(panel.m_PowerOffVersion.activeSelf);
+		Assert.False(Shown(panel.gameObject, "Pop_Action"));
+		Assert.False(panel.IsActivable());
+		Assert.True(fog.m_NormalMask.activeSelf);
+		Assert.True(npc.IsSurprised());
+		Assert.Equal("Sit-000-looking_000", Clip(npc));
+		Assert.Equal(new List<string> { "OnActivateDarkness", "OnDarknessActivated" }, heard.m_Names);
+		Assert.Same(perso.transform, heard.m_Data[1]["playerTransform"]);
+
+		// Cut again (by the blade): nothing more.
+		panel.Activate(true, true);
+		Assert.Equal(2, heard.m_Names.Count);
+		Host.Wait(0.6f);
+		Assert.False(Shown(panel.gameObject, "Pop_Action"));
+
+		panel.DeActivate(false);
+		Assert.False(panel.m_PowerOffVersion.activeSelf);
+		Assert.False(fog.m_NormalMask.activeSelf);
+		Assert.False(npc.IsSurprised());
+		Assert.Equal("Typing_000", Clip(npc));
+		Assert.Equal(new List<string> { "OnActivateDarkness", "OnDarknessActivated", "OnDeActivateDarkness", "OnDarknessDeActivated" }, heard.m_Names);
+		Host.Frames(2);
+		Assert.True(Shown(panel.gameObject, "Pop_Action"));
+	}
+
+	[Fact]
+	public void TheLaserBladeShortCircuitsAPhotocopierInReachOnce()
+	{
+		MovingObject perso = Level();
+		PhotocopierPNJInteraction copier = null;
+		PhotocopierPNJInteraction far = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Interactive("Photocopier", new Vector3(480, 400, 0), new Vector3(0, -48, 0));
+			copier = go.AddComponent<PhotocopierPNJInteraction>();
+			copier.m_BrokenAnimation = Kit.Sprite(go, "Broken");
+			copier.m_ExplosionAnimation = Animated(go, "Explosion", "Explosion").gameObject;
+			GameObject other = Interactive("Photocopier_Far", new Vector3(480, 600, 0), new Vector3(0, -48, 0));
+			far = other.AddComponent<PhotocopierPNJInteraction>();
+			far.m_BrokenAnimation = Kit.Sprite(other, "Broken");
+		});
+		Host.Frames(2);
+		Assert.False(copier.m_BrokenAnimation.activeSelf);
+		// The level's inventory knows the blade, and the player has it.
+		Inventory inventory = (Inventory)Object.FindObjectOfType(typeof(Inventory));
+		Inventory.InventoryItem type = new Inventory.InventoryItem();
+		type.m_Name = "Inv_Blade";
+		type.m_Count = 1;
+		inventory.m_ItemTypes = new Inventory.InventoryItem[] { type };
+		Hashtable blade = new Hashtable();
+		blade.Add("itemName", "Inv_Blade");
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnAddItemToInventory", blade);
+		Host.Frames(2);
+
+		Item("Inv_Blade");
+		Assert.Equal("Attack_000", Clip(perso));
+		Assert.True(copier.m_BrokenAnimation.activeSelf);
+		Assert.True(copier.m_ExplosionAnimation.activeSelf);
+		Assert.False(far.m_BrokenAnimation.activeSelf);
+		Host.Wait(0.6f);
+		Assert.False(copier.m_ExplosionAnimation.activeSelf);
+
+		Item("Inv_Blade");
+		Assert.False(copier.m_ExplosionAnimation.activeSelf);
+		Assert.True(copier.m_BrokenAnimation.activeSelf);
 	}
 }
