@@ -55,6 +55,7 @@ public class InteractionTests
 		void OnDarknessDeActivated(NotificationCenter.Notification n) { Note(n); }
 		void OnPlayerStopped(NotificationCenter.Notification n) { Note(n); }
 		void OnBookHit(NotificationCenter.Notification n) { Note(n); }
+		void OnCutsceneEvent(NotificationCenter.Notification n) { Note(n); }
 	}
 
 	// The program started, then the level loaded as the game asks for it; its objects have started.
@@ -814,5 +815,91 @@ public class InteractionTests
 		Item("Inv_Blade");
 		Assert.False(copier.m_ExplosionAnimation.activeSelf);
 		Assert.True(copier.m_BrokenAnimation.activeSelf);
+	}
+	[Fact]
+	public void TheInteractionsThatWaitOnADistributorComeBackOnceItIsPushedTwice()
+	{
+		MovingObject perso = Level();
+		DistributorInteraction machine = null;
+		ElectricalPanelInteraction panel = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Interactive("Distributor", new Vector3(416, 352, 0), new Vector3(64, 0, 0));
+			machine = go.AddComponent<DistributorInteraction>();
+			machine.m_PushMovement = new Vector3(-32, 0, 0);
+			panel = Interactive("Panel", new Vector3(480, 400, 0), new Vector3(0, -48, 0)).AddComponent<ElectricalPanelInteraction>();
+			panel.m_Distributor = machine;
+		});
+		Host.Frames(2);
+		Assert.False(panel.IsActivable());
+		Assert.False(Shown(panel.gameObject, "Pop_Action"));
+
+		Host.Press(KeyCode.Return);
+		Host.Wait(1.0f);
+		Assert.Equal(1, machine.GetPushCount());
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnEnableInteractions");
+		Host.Frames(2);
+		Assert.False(panel.IsActivable());
+		Assert.False(Shown(panel.gameObject, "Pop_Action"));
+
+		Host.Press(KeyCode.Return);
+		Host.Wait(1.0f);
+		Assert.Equal(352.0f, machine.transform.position.x);
+		Assert.True(panel.IsActivable());
+		Assert.True(Shown(panel.gameObject, "Pop_Action"));
+
+		// A retry puts the machine back, and the panel waits again.
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnRetryLevel");
+		Host.Frames(2);
+		Assert.Equal(416.0f, machine.transform.position.x);
+		Assert.False(panel.IsActivable());
+	}
+
+	// A security door in the way on the right of the player, its opened look beside it.
+	static SecurityDoorInteraction SecurityDoor()
+	{
+		SecurityDoorInteraction door = null;
+		Engine.Build(delegate
+		{
+			GameObject go = FloorItem(Floor(), "Decor/SecurityDoor");
+			go.transform.position = new Vector3(576, 352, 0);
+			go.AddComponent<BoxCollider>().size = new Vector3(32, 96, 1);
+			go.AddComponent<InteractiveObject>().m_InteractivePosition = new Vector3(-64, 0, 0);
+			Kit.Obj("Zone", go).AddComponent<BoxCollider>().size = new Vector3(32, 96, 1);
+			door = go.AddComponent<SecurityDoorInteraction>();
+			door.m_OpenedDoor = Kit.Sprite(Floor(), "Decor/SecurityDoor_Opened");
+			go.AddComponent<CutsceneEventHandler>();
+		});
+		Host.Frames(2);
+		return door;
+	}
+
+	[Fact]
+	public void ACutsceneOpensTheSecurityDoorAndGoesOnWhenItIsOpen()
+	{
+		MovingObject perso = Level();
+		SecurityDoorInteraction door = SecurityDoor();
+		RaycastGrid colliders = perso.GetGrid().m_ColliderGrid;
+		Assert.True(colliders.PointInsideCollider(door.transform.position));
+		Assert.False(door.m_OpenedDoor.activeSelf);
+		Heard heard = Heard.Observe("OnCutsceneEvent", "OnDeactivateInventoryItem");
+
+		OpenSecurityDoor step = new GameObject("OpenSecurityDoor").AddComponent<OpenSecurityDoor>();
+		step.m_Target = door.GetComponent<CutsceneEventHandler>();
+		step.m_FinishedEvent = "DoorOpened";
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnStartCutscene");
+		step.FireEvent();
+		Assert.False(door.GetComponent<Renderer>().enabled);
+		Assert.True(door.m_OpenedDoor.activeSelf);
+		Assert.False(colliders.PointInsideCollider(door.transform.position));
+		Assert.False(door.IsActivable());
+		Assert.Equal(new List<string> { "OnDeactivateInventoryItem", "OnCutsceneEvent" }, heard.m_Names);
+		Assert.Equal("Inv_Card", heard.m_Data[0]["itemName"]);
+		Assert.Equal("DoorOpened", heard.m_Data[1]["event"]);
+
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnRetryLevel");
+		Host.Frames(2);
+		Assert.True(door.GetComponent<Renderer>().enabled);
+		Assert.True(colliders.PointInsideCollider(door.transform.position));
 	}
 }
