@@ -902,4 +902,44 @@ public class InteractionTests
 		Assert.True(door.GetComponent<Renderer>().enabled);
 		Assert.True(colliders.PointInsideCollider(door.transform.position));
 	}
+	static readonly string[] s_Walker = {
+		"Stand_000", "Stand_045", "Stand_090", "Stand_135", "Stand_180",
+		"Walk_000", "Walk_045", "Walk_090", "Walk_135", "Walk_180", "Typing_000", "Sit-000-looking_000" };
+
+	[Fact]
+	public void AChairShowsItsPulledOutLookWhileAnEmployeeSitsAtItsPointOfHisRound()
+	{
+		Level();
+		ChairInteraction chair = null;
+		Engine.Build(delegate
+		{
+			GameObject go = Kit.Sprite(Floor(), "Decor/Chair");
+			go.transform.position = new Vector3(416, 440, 0);
+			chair = go.AddComponent<ChairInteraction>();
+			chair.m_InteractiveForm = Kit.Sprite(Floor(), "Decor/Chair_Used");
+		});
+		MovingObject npc = Npc("Employee", new Vector3(416, 448, 0), s_Walker);
+		NavPath round = npc.gameObject.AddComponent<NavPath>();
+		NavPath.NavPoint seat = new NavPath.NavPoint();
+		seat.m_Position = new Vector3(416, 448, 0);
+		seat.m_WaitTime = 0.5f;
+		seat.m_Animation = "Typing_000";
+		seat.m_Interaction = chair;
+		NavPath.NavPoint away = new NavPath.NavPoint();
+		away.m_Position = new Vector3(416, 544, 0);
+		away.m_WaitTime = 100;
+		round.m_NavPoints = new NavPath.NavPoint[] { seat, away };
+		Renderer used = chair.m_InteractiveForm.GetComponent<Renderer>();
+		Assert.False(used.enabled);
+
+		Host.Wait(0.3f);
+		Assert.Equal("Typing_000", Clip(npc));
+		Assert.True(used.enabled);
+		Assert.False(chair.GetComponent<Renderer>().enabled);
+
+		Host.Wait(1.0f);
+		Assert.False(used.enabled);
+		Assert.True(chair.GetComponent<Renderer>().enabled);
+		Assert.True(npc.transform.position.y > 470);
+	}
 }
