@@ -31,6 +31,8 @@ public class ComputerPNJInteraction : InteractionBase, IStateObject
 	
 	public override void Start()
 	{
+		base.Start();
+
 		// Both effect objects start hidden; they show only after the computer is broken.
 		if( m_BrokenAnimation != null )
 			m_BrokenAnimation.SetActive( false );

@@ -942,4 +942,34 @@ public class InteractionTests
 		Assert.True(chair.GetComponent<Renderer>().enabled);
 		Assert.True(npc.transform.position.y > 470);
 	}
+	[Fact]
+	public void WhileThePlayerHidesTheComputerAndTheCupWithdrawTheirPromptsAndIgnoreTheirItems()
+	{
+		MovingObject perso = Level();
+		ComputerPNJInteraction computer = Computer();
+		CoffeeCupInteraction cup = null;
+		Engine.Build(delegate
+		{
+			cup = Interactive("Cup", new Vector3(500, 400, 0), new Vector3(-20, -48, 0)).AddComponent<CoffeeCupInteraction>();
+		});
+		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem");
+		Host.Frames(2);
+		Assert.Equal(new List<string> { "OnActivateInventoryItem" }, heard.m_Names);
+		heard.m_Names.Clear();
+
+		Item("Inv_Newspaper");
+		Assert.Equal(new List<string> { "OnDeactivateInventoryItem", "OnDeactivateInventoryItem" }, heard.m_Names);
+		Item("Inv_Coffee");
+		Item("Inv_Laxative");
+		Host.Frames(2);
+		Assert.False(computer.m_BrokenAnimation.activeSelf);
+		Assert.False(cup.IsInfected());
+		Assert.Equal(MovingObject.HiddenMode.Newspaper, perso.GetHiddenMode());
+
+		Item("Inv_Newspaper");
+		Host.Wait(0.6f);
+		Assert.Equal(4, heard.m_Names.Count);
+		Item("Inv_Coffee");
+		Assert.True(computer.m_BrokenAnimation.activeSelf);
+	}
 }
