@@ -215,6 +215,7 @@ public class FallInteraction : InteractionBase , IStateObject
 
     public void ResetToInitialState()
     {
+        m_Broken = false;
         GetComponent<Renderer>().enabled = true;
         if (m_BrokenVersion != null)
         {

@@ -972,4 +972,39 @@ public class InteractionTests
 		Item("Inv_Coffee");
 		Assert.True(computer.m_BrokenAnimation.activeSelf);
 	}
+	static void CheckPoint(string name)
+	{
+		Hashtable data = new Hashtable();
+		data.Add("playerPosition", Scenes.s_PlayerStart);
+		data.Add("cameraPosition", Vector3.zero);
+		NotificationCenter.DefaultCenter.PostNotification(null, name, data);
+		Host.Frames(2);
+	}
+
+	[Fact]
+	public void ABrokenPipeStaysBrokenFromACheckpointAndIsWholeAgainFromTheLevelsStart()
+	{
+		MovingObject perso = Level();
+		Pipes pipes = BuildPipes();
+		Climb(perso, pipes);
+		Nudge(KeyCode.LeftArrow);
+		Host.Wait(1.5f);
+		Renderer whole = pipes.m_Fall.GetComponent<Renderer>();
+		Renderer broken = pipes.m_Fall.transform.Find("Broken").GetComponent<Renderer>();
+		Assert.True(broken.enabled);
+
+		CheckPoint("OnCheckPoint");
+		CheckPoint("OnLoadCheckPoint");
+		Assert.False(whole.enabled);
+		Assert.True(broken.enabled);
+
+		// From the start the pipe is whole, and so it is kept at a checkpoint reached then.
+		CheckPoint("OnRetryLevel");
+		Assert.True(whole.enabled);
+		Assert.False(broken.enabled);
+		CheckPoint("OnCheckPoint");
+		CheckPoint("OnLoadCheckPoint");
+		Assert.True(whole.enabled);
+		Assert.False(broken.enabled);
+	}
 }
