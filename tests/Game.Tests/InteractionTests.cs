@@ -1007,4 +1007,23 @@ public class InteractionTests
 		Assert.True(whole.enabled);
 		Assert.False(broken.enabled);
 	}
+	[Fact]
+	public void APlayerWhoHidesInHisBoxOnABeltLeavesItStillHiddenWithTheInteractionsOff()
+	{
+		MovingObject perso = Level();
+		ConveyorBelt belt = Belt();
+		Entry(belt, false);
+		Heard heard = Heard.Observe("OnEnableInteractions", "OnEnableInventory", "OnObjectFallenFromConveyorBelt");
+		Host.Press(KeyCode.Return);
+		Host.Wait(0.5f);
+		Item("Inv_Box");
+		Host.Wait(2.0f);
+		Assert.Equal(new Vector2(640, 480), (Vector2)perso.transform.position);
+		Assert.True(perso.IsHiddenInBox());
+		Assert.Equal(MovingObject.HiddenMode.Box, perso.GetHiddenMode());
+		Assert.Equal(new List<string> { "OnObjectFallenFromConveyorBelt" }, heard.m_Names);
+
+		Item("Inv_Box");
+		Assert.Equal(new List<string> { "OnObjectFallenFromConveyorBelt", "OnEnableInteractions", "OnEnableInventory" }, heard.m_Names);
+	}
 }
