@@ -152,11 +152,9 @@ public class InteractionTests
 		return t != null && t.gameObject.activeSelf;
 	}
 
-	[Fact]
-	public void TheCupboardHidesThePlayerUnderTheFogAndItsExitIconLetsHimOut()
+	// A wooden cupboard whose interactive point is 20 units right of the player's start.
+	static GameObject Cupboard()
 	{
-		MovingObject perso = Level();
-		Fog fog = Fog();
 		GameObject cupboard = null;
 		Engine.Build(delegate
 		{
@@ -164,6 +162,15 @@ public class InteractionTests
 			cupboard.AddComponent<CupboardInteraction>().m_AnimatedSprite = Animated(cupboard, "Open", "Wood_Idle", "Wood_In", "Wood_Out");
 		});
 		Host.Frames(2);
+		return cupboard;
+	}
+
+	[Fact]
+	public void TheCupboardHidesThePlayerUnderTheFogAndItsExitIconLetsHimOut()
+	{
+		MovingObject perso = Level();
+		Fog fog = Fog();
+		GameObject cupboard = Cupboard();
 		Heard heard = Heard.Observe("OnActivateFog", "OnDeActivateFog", "OnCameraLock", "OnCameraUnlock", "OnEnableInteractions");
 		Assert.True(Shown(cupboard, "Pop_Action"));
 		Vector3 start = perso.transform.position;
@@ -1025,5 +1032,28 @@ public class InteractionTests
 
 		Item("Inv_Box");
 		Assert.Equal(new List<string> { "OnObjectFallenFromConveyorBelt", "OnEnableInteractions", "OnEnableInventory" }, heard.m_Names);
+	}
+	[Fact]
+	public void InTheDarknessTheFogStaysAfterACupboardAndAPipesBorderLeavesItAlone()
+	{
+		Level();
+		Fog fog = Fog();
+		GameObject cupboard = Cupboard();
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnActivateDarkness");
+		Assert.True(fog.m_NormalMask.activeSelf);
+
+		Host.Press(KeyCode.Return);
+		Host.Wait(0.6f);
+		Host.Press(KeyCode.Return);
+		Host.Wait(0.6f);
+		Assert.True(Shown(cupboard, "Pop_Action"));
+		Assert.True(fog.m_NormalMask.activeSelf);
+
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnEnterBorderPipe");
+		Assert.True(fog.m_NormalMask.activeSelf);
+		Assert.False(fog.m_BorderMask.activeSelf);
+
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnDeActivateDarkness");
+		Assert.False(fog.m_NormalMask.activeSelf);
 	}
 }
