@@ -34,7 +34,6 @@ public class InteractionTests
 		void OnDeActivateFog(NotificationCenter.Notification n) { Note(n); }
 		void OnCameraLock(NotificationCenter.Notification n) { Note(n); }
 		void OnCameraUnlock(NotificationCenter.Notification n) { Note(n); }
-		void OnDisableInteractions(NotificationCenter.Notification n) { Note(n); }
 		void OnEnableInteractions(NotificationCenter.Notification n) { Note(n); }
 		void OnDisableInventory(NotificationCenter.Notification n) { Note(n); }
 		void OnEnableInventory(NotificationCenter.Notification n) { Note(n); }
