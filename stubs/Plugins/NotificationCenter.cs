@@ -64,7 +64,7 @@ public class NotificationCenter
 		foreach (Component observer in list.ToArray())
 		{
 			if (observer == null)
-				list.RemoveAll(o => ReferenceEquals(o, observer)); // a dead observer equals nothing, itself included
+				list.Remove(observer);
 			else
 				observer.SendMessage(aName, notification, SendMessageOptions.DontRequireReceiver);
 		}

@@ -514,7 +514,7 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components.ToArray())
 					if (!(c is Transform))
 						DestroyNow(c);
-				// Taken out of the lists while it is still alive: a destroyed object equals nothing, itself included.
+				// Taken out of the lists, then marked destroyed.
 				if (go.transform.m_Parent != null)
 					go.transform.m_Parent.m_Children.Remove(go.transform);
 				s_Objects.Remove(go);

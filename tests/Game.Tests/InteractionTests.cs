@@ -899,6 +899,9 @@ public class InteractionTests
 		Assert.True(door.m_OpenedDoor.activeSelf);
 		Assert.False(colliders.PointInsideCollider(door.transform.position));
 		Assert.False(door.IsActivable());
+		// The cutscene is told on the next frame.
+		Assert.Equal(new List<string> { "OnDeactivateInventoryItem" }, heard.m_Names);
+		Host.Frames(1);
 		Assert.Equal(new List<string> { "OnDeactivateInventoryItem", "OnCutsceneEvent" }, heard.m_Names);
 		Assert.Equal("Inv_Card", heard.m_Data[0]["itemName"]);
 		Assert.Equal("DoorOpened", heard.m_Data[1]["event"]);
