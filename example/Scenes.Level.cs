@@ -27,6 +27,14 @@ public static partial class Scenes
 		"Shoot_000", "Shoot_045", "Shoot_090", "Shoot_135", "Shoot_180",
 		"Hit_000", "Hit_090", "Hit_180", "Attack_000", "Journal-Out_000", "Pose_000", "Push_000" };
 
+	// The clips a member of the staff plays.
+	static readonly string[] s_StaffClips = {
+		"Stand_000", "Stand_045", "Stand_090", "Stand_135", "Stand_180",
+		"Walk_000", "Walk_045", "Walk_090", "Walk_135", "Walk_180",
+		"Hit_000", "Hit-Stand_000", "Sit-000-looking_000", "Drinking_000", "Action_180", "Explose_000", "Eat_000",
+		"Load_000", "Drop_000", "Push_180", "Push-Empty_000", "Push-Empty_045", "Push-Empty_090", "Push-Empty_135",
+		"Push-Empty_180", "Stand-Empty_000", "Stand-Empty_045", "Stand-Empty_090", "Stand-Empty_135", "Stand-Empty_180" };
+
 	// The levels come right after the first scene, in the order of their build indexes.
 	static void RegisterLevels()
 	{
@@ -77,6 +85,7 @@ public static partial class Scenes
 
 		GameObject playerLayer = Kit.Obj("PlayerLayer", floor);
 		Player(playerLayer);
+		Guard(playerLayer, "Guard", new Vector3(1184, 704, 0), 90);
 		grid.m_Cursor = Kit.Sprite(playerLayer, "Cursor");
 		grid.m_Cursor.SetActive(false);
 
@@ -183,6 +192,35 @@ public static partial class Scenes
 		perso.AddComponent<Item>();
 		Kit.Anim(perso, false, "Character_Pop");
 		perso.AddComponent<MovingObject>();
+	}
+
+	// A guard: a member of the staff with the VisionCone that watches for the player.
+	public static MovingObject Guard(GameObject playerLayer, string name, Vector3 position, int angle)
+	{
+		MovingObject guard = Staff(playerLayer, name, position, angle);
+		guard.gameObject.AddComponent<VisionCone>();
+		return guard;
+	}
+
+	// A member of the staff under the floor's PlayerLayer, standing at position and facing angle (0 down,
+	// 90 left, 180 up, 270 right); a NavPath, a KnockOut or an agent's component added to it makes it what
+	// it is.
+	public static MovingObject Staff(GameObject playerLayer, string name, Vector3 position, int angle)
+	{
+		GameObject go = Kit.Obj(name, playerLayer);
+		go.transform.position = position;
+		go.transform.localScale = new Vector3(angle > 180 ? -1 : 1, 1, 1);
+		go.AddComponent<MeshRenderer>();
+		tk2dSpriteAnimation library = go.AddComponent<tk2dSpriteAnimation>();
+		library.clips = tk2dSpriteAnimation.LoadClips(s_StaffClips);
+		tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
+		sprite.anim = library;
+		sprite.clipId = System.Array.IndexOf(s_StaffClips, "Stand_" + (angle > 180 ? 360 - angle : angle).ToString("000"));
+		sprite.playAutomatically = true;
+		sprite.collection = Collection(null);
+		go.AddComponent<Item>();
+		Kit.Anim(go, false, "Character_Pop", "Character_PopFlip");
+		return go.AddComponent<MovingObject>();
 	}
 
 	// A wall: an item whose box the grid keeps the walkers out of and whose outline blocks sights.

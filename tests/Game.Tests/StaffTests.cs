@@ -10,14 +10,6 @@ public class StaffTests
 {
 	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
 
-	// The clips a member of the staff plays (SpriteClips.txt); it starts standing the way it faces.
-	static readonly string[] s_StaffClips = {
-		"Stand_000", "Stand_045", "Stand_090", "Stand_135", "Stand_180",
-		"Walk_000", "Walk_045", "Walk_090", "Walk_135", "Walk_180",
-		"Hit_000", "Hit-Stand_000", "Sit-000-looking_000", "Drinking_000", "Action_180", "Explose_000", "Eat_000",
-		"Load_000", "Drop_000", "Push_180", "Push-Empty_000", "Push-Empty_045", "Push-Empty_090", "Push-Empty_135",
-		"Push-Empty_180", "Stand-Empty_000", "Stand-Empty_045", "Stand-Empty_090", "Stand-Empty_135", "Stand-Empty_180" };
-
 	// Hears the notifications the tests wait for, in their order.
 	public class Heard : MonoBehaviour
 	{
@@ -60,41 +52,6 @@ public class StaffTests
 		void OnPNJKO() { m_Messages.Add("OnPNJKO"); }
 	}
 
-	// A guard of the level's floor: a member of the staff (a MovingObject with its clips, standing at
-	// position and facing angle, 0 down, 90 left, 180 up, 270 right) with the VisionCone that watches for
-	// the player. Built into the scene being made (within Engine.Build or a scene builder), under the
-	// floor's PlayerLayer as the player is.
-	public static MovingObject Guard(GameObject playerLayer, string name, Vector3 position, int angle)
-	{
-		MovingObject guard = Staff(playerLayer, name, position, angle);
-		guard.gameObject.AddComponent<VisionCone>();
-		return guard;
-	}
-
-	// A member of the staff with no eyes for the player; a NavPath, a KnockOut or an agent's component
-	// added to it in the same build makes it what it is.
-	public static MovingObject Staff(GameObject playerLayer, string name, Vector3 position, int angle)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = playerLayer.transform;
-		go.transform.position = position;
-		go.transform.localScale = new Vector3(angle > 180 ? -1 : 1, 1, 1);
-		go.AddComponent<MeshRenderer>();
-		tk2dSpriteAnimation library = go.AddComponent<tk2dSpriteAnimation>();
-		library.clips = tk2dSpriteAnimation.LoadClips(s_StaffClips);
-		tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
-		sprite.anim = library;
-		sprite.clipId = System.Array.FindIndex(library.clips, c => c.name == "Stand_" + (angle > 180 ? 360 - angle : angle).ToString("000"));
-		sprite.playAutomatically = true;
-		sprite.collection = new tk2dSpriteCollectionData();
-		sprite.collection.spriteDefinitions = new tk2dSpriteDefinition[] { new tk2dSpriteDefinition() };
-		go.AddComponent<Item>();
-		Animation pop = go.AddComponent<Animation>();
-		pop.AddClip(AnimationClip.Named("Character_Pop"), "Character_Pop");
-		pop.AddClip(AnimationClip.Named("Character_PopFlip"), "Character_PopFlip");
-		return go.AddComponent<MovingObject>();
-	}
-
 	// The start, then the level as the menus ask for it; the player stands at his start.
 	static MovingObject Level()
 	{
@@ -128,7 +85,7 @@ public class StaffTests
 		MovingObject added = null;
 		Engine.Build(delegate
 		{
-			added = guard ? Guard(PlayerLayer(), name, position, angle) : Staff(PlayerLayer(), name, position, angle);
+			added = guard ? Scenes.Guard(PlayerLayer(), name, position, angle) : Scenes.Staff(PlayerLayer(), name, position, angle);
 			foreach (System.Type type in components)
 				added.gameObject.AddComponent(type);
 			added.gameObject.AddComponent<Told>();
@@ -299,7 +256,7 @@ public class StaffTests
 			cupObject.transform.position = new Vector3(672, 288, 0);
 			cupObject.AddComponent<MeshRenderer>();
 			cupObject.AddComponent<CoffeeCupInteraction>();
-			staff = Staff(PlayerLayer(), "Scientist", new Vector3(640, 160, 0), 0);
+			staff = Scenes.Staff(PlayerLayer(), "Scientist", new Vector3(640, 160, 0), 0);
 			staff.m_CoffeCup = cupObject;
 			staff.gameObject.AddComponent<NavPath>().m_NavPoints = new NavPath.NavPoint[] {
 				Point(640, 288, 2.0f, NavPath.NavAction.CoffeeMachine, "Drinking_000"),
@@ -409,7 +366,7 @@ public class StaffTests
 		MovingObject staff = null;
 		Engine.Build(delegate
 		{
-			staff = Staff(PlayerLayer(), "Scientist", new Vector3(640, 160, 0), 0);
+			staff = Scenes.Staff(PlayerLayer(), "Scientist", new Vector3(640, 160, 0), 0);
 			staff.gameObject.AddComponent<NavPath>().m_NavPoints = new NavPath.NavPoint[] {
 				Point(640, 416, 5.0f), Point(640, 160, 5.0f) };
 		});
@@ -520,10 +477,10 @@ public class StaffTests
 		{
 			GameObject standPoint = Kit.Obj("PanelStandPoint", GameObject.Find("Board/Floor0/Decor"));
 			standPoint.transform.position = new Vector3(640, 256, 0);
-			agent = Staff(PlayerLayer(), "Maintenance", new Vector3(640, 160, 0), 0);
+			agent = Scenes.Staff(PlayerLayer(), "Maintenance", new Vector3(640, 160, 0), 0);
 			agent.gameObject.AddComponent<MaintenanceAgent>().m_PanelPosition = standPoint.transform;
 			agent.gameObject.AddComponent<Told>();
-			staff = Staff(PlayerLayer(), "Scientist", new Vector3(736, 160, 0), 0);
+			staff = Scenes.Staff(PlayerLayer(), "Scientist", new Vector3(736, 160, 0), 0);
 		});
 		Host.Frames(1);
 
@@ -562,7 +519,7 @@ public class StaffTests
 			loading.size = new Vector3(96, 96, 1);
 			GameObject unload = Kit.Obj("UnloadZone", zones);
 			unload.transform.position = new Vector3(640, 160, 0);
-			carrier = Staff(PlayerLayer(), "Carrier", Scenes.s_PlayerStart + new Vector3(160, 0, 0), 90);
+			carrier = Scenes.Staff(PlayerLayer(), "Carrier", Scenes.s_PlayerStart + new Vector3(160, 0, 0), 90);
 			BoxCarrier boxCarrier = carrier.gameObject.AddComponent<BoxCarrier>();
 			boxCarrier.m_LoadingZone = loading;
 			boxCarrier.m_UnloadZone = unload.transform;
