@@ -144,7 +144,7 @@ public class BoxCarrier : MonoBehaviour
 
 	private bool GoToBox()
 	{
-		GridPath path = ComputePath(m_Player.transform.position);
+		GridPath path = m_MovingObject.GetGrid().ComputePath(transform.position, m_Player.transform.position);
 		if (path == null)
 		{
 			return false;
@@ -176,7 +176,7 @@ public class BoxCarrier : MonoBehaviour
 		{
 			m_State = State.Idle;
 
-			GridPath path = ComputePath(m_ReturnPosition);
+			GridPath path = m_MovingObject.GetGrid().ComputePath(transform.position, m_ReturnPosition);
 			if (path != null)
 			{
 				m_MovingObject.Move(path);
@@ -200,7 +200,7 @@ public class BoxCarrier : MonoBehaviour
 		m_Player.SetHiddenMode(MovingObject.HiddenMode.LoadingZone);
 		m_Player.DisableMovingAbility();
 
-		GridPath path = ComputePath(m_UnloadZone.position);
+		GridPath path = m_MovingObject.GetGrid().ComputePath(transform.position, m_UnloadZone.position);
 		if (path != null)
 		{
 			m_MovingObject.MoveToUnloadZone(path);
@@ -232,35 +232,11 @@ public class BoxCarrier : MonoBehaviour
 		NotificationCenter.DefaultCenter.PostNotification(this, "OnDisableInventory", data);
 
 		m_MovingObject.SetStopped(false);
-		GridPath path = ComputePath(m_ReturnPosition);
+		GridPath path = m_MovingObject.GetGrid().ComputePath(transform.position, m_ReturnPosition);
 		if (path != null)
 		{
 			m_MovingObject.Move(path);
 		}
-	}
-
-	/// <summary>
-	/// A grid path from the carrier to the destination, ending on the destination itself; null
-	/// when there is no way there.
-	/// </summary>
-	private GridPath ComputePath(Vector3 destination)
-	{
-		Grid grid = m_MovingObject.GetGrid();
-		Vector2 freeCross;
-		if (!grid.SelectNearestFreeCross(destination, out freeCross))
-		{
-			return null;
-		}
-
-		GridPath path = grid.ComputePathFinding(grid.WorldToGrid(transform.position), freeCross);
-		if (path == null || path.Size() == 0)
-		{
-			return null;
-		}
-
-		path.Add(grid.WorldToGrid(destination));
-		path.Optimize(grid);
-		return path;
 	}
 
 	/// <summary>

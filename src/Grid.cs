@@ -263,6 +263,29 @@ public class Grid : MonoBehaviour
 		return FindFreeCross(WorldToGrid(worldPos), out cross);
 	}
 
+	/// <summary>
+	/// A path from a world point to a world destination, ending on the destination itself; null
+	/// when there is no way there.
+	/// </summary>
+	public GridPath ComputePath(Vector3 from, Vector3 destination)
+	{
+		Vector2 freeCross;
+		if (!SelectNearestFreeCross(destination, out freeCross))
+		{
+			return null;
+		}
+
+		GridPath path = ComputePathFinding(WorldToGrid(from), freeCross);
+		if (path == null || path.Size() == 0)
+		{
+			return null;
+		}
+
+		path.Add(WorldToGrid(destination));
+		path.Optimize(this);
+		return path;
+	}
+
 	private bool FindFreeCross(Vector2 gridPos, out Vector2 cross)
 	{
 		int centerX = Mathf.RoundToInt(gridPos.x);

@@ -57,7 +57,7 @@ public class MaintenanceAgent : MonoBehaviour
 			// A panel already back on is left as it is.
 			m_Panel.DeActivate(false);
 
-			GridPath path = ComputePath(m_ReturnPosition);
+			GridPath path = m_MovingObject.GetGrid().ComputePath(transform.position, m_ReturnPosition);
 			if (path != null)
 			{
 				m_MovingObject.Move(path);
@@ -75,7 +75,7 @@ public class MaintenanceAgent : MonoBehaviour
 			return;
 		}
 
-		GridPath path = ComputePath(m_PanelPosition.position);
+		GridPath path = m_MovingObject.GetGrid().ComputePath(transform.position, m_PanelPosition.position);
 		if (path == null)
 		{
 			return;
@@ -101,30 +101,6 @@ public class MaintenanceAgent : MonoBehaviour
 	{
 		m_State = State.AtPanel;
 		m_Timer = 0.0f;
-	}
-
-	/// <summary>
-	/// A grid path from the agent to the destination, ending on the destination itself; null when
-	/// there is no way there.
-	/// </summary>
-	private GridPath ComputePath(Vector3 destination)
-	{
-		Grid grid = m_MovingObject.GetGrid();
-		Vector2 freeCross;
-		if (!grid.SelectNearestFreeCross(destination, out freeCross))
-		{
-			return null;
-		}
-
-		GridPath path = grid.ComputePathFinding(grid.WorldToGrid(transform.position), freeCross);
-		if (path == null || path.Size() == 0)
-		{
-			return null;
-		}
-
-		path.Add(grid.WorldToGrid(destination));
-		path.Optimize(grid);
-		return path;
 	}
 
 	/// <summary>

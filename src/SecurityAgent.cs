@@ -65,7 +65,7 @@ public class SecurityAgent : MonoBehaviour
 		{
 			if (m_Timer >= m_FocusTime)
 			{
-				GridPath path = ComputePath(m_DonutPosition);
+				GridPath path = m_MovingObject.GetGrid().ComputePath(transform.position, m_DonutPosition);
 				if (path != null)
 				{
 					m_State = State.GoingToDonut;
@@ -181,35 +181,11 @@ public class SecurityAgent : MonoBehaviour
 		m_State = State.Idle;
 		m_MovingObject.SetStopped(false);
 
-		GridPath path = ComputePath(m_ReturnPosition);
+		GridPath path = m_MovingObject.GetGrid().ComputePath(transform.position, m_ReturnPosition);
 		if (path != null)
 		{
 			m_MovingObject.Move(path);
 		}
-	}
-
-	/// <summary>
-	/// A grid path from the agent to the destination, ending on the destination itself; null when
-	/// there is no way there.
-	/// </summary>
-	private GridPath ComputePath(Vector3 destination)
-	{
-		Grid grid = m_MovingObject.GetGrid();
-		Vector2 freeCross;
-		if (!grid.SelectNearestFreeCross(destination, out freeCross))
-		{
-			return null;
-		}
-
-		GridPath path = grid.ComputePathFinding(grid.WorldToGrid(transform.position), freeCross);
-		if (path == null || path.Size() == 0)
-		{
-			return null;
-		}
-
-		path.Add(grid.WorldToGrid(destination));
-		path.Optimize(grid);
-		return path;
 	}
 
 	private void OnGameResetToInitialState()
