@@ -10,54 +10,6 @@ public class BossTests
 {
 	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
 
-	// Hears the notifications a test waits for, in their order.
-	public class Heard : MonoBehaviour
-	{
-		public List<string> m_Names = new List<string>();
-		public List<Hashtable> m_Data = new List<Hashtable>();
-
-		public static Heard Observe(params string[] names)
-		{
-			Heard heard = new GameObject("Heard").AddComponent<Heard>();
-			foreach (string name in names)
-				NotificationCenter.DefaultCenter.AddObserver(heard, name);
-			return heard;
-		}
-
-		public int Count(string name)
-		{
-			return m_Names.FindAll(n => n == name).Count;
-		}
-
-		void Note(NotificationCenter.Notification n)
-		{
-			m_Names.Add(n.name);
-			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
-		}
-
-		void OnBombExploded(NotificationCenter.Notification n) { Note(n); }
-		void OnStartCutscene(NotificationCenter.Notification n) { Note(n); }
-		void OnGameOver(NotificationCenter.Notification n) { Note(n); }
-		void OnCameraLock(NotificationCenter.Notification n) { Note(n); }
-		void OnRobotStopped(NotificationCenter.Notification n) { Note(n); }
-		void OnRobotRestarted(NotificationCenter.Notification n) { Note(n); }
-		void OnRepairRobot(NotificationCenter.Notification n) { Note(n); }
-		void OnNewRobotRepaired(NotificationCenter.Notification n) { Note(n); }
-		void OnBossWin(NotificationCenter.Notification n) { Note(n); }
-		void OnRemoveItemFromInventory(NotificationCenter.Notification n) { Note(n); }
-		void OnHelicoDrop(NotificationCenter.Notification n) { Note(n); }
-		void OnPauseGame(NotificationCenter.Notification n) { Note(n); }
-	}
-
-	// The program started and in its menus, then the level loaded as the game asks for it.
-	static void Level(string scene)
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Post("OnLoadScene", "scene", scene);
-		Host.Frames(1);
-	}
-
 	static void Post(string name, string key, object value)
 	{
 		Hashtable data = new Hashtable();
@@ -172,11 +124,11 @@ public class BossTests
 	[Fact]
 	public void BossThreeFallsToTwoBombsPlantedInTheTrashHeShovelsInto()
 	{
-		Level("ExWorld3_Lvl5");
+		TestGame.Level("ExWorld3_Lvl5");
 		// The ovens' light falls far left of the player.
 		Boss3Manager manager = Boss3Room(-1000, 0.3f);
 		Boss3 boss = manager.m_Boss;
-		Heard heard = Heard.Observe("OnBombExploded", "OnStartCutscene", "OnGameOver");
+		Recorder heard = Recorder.Observe("OnBombExploded", "OnStartCutscene", "OnGameOver");
 		Post("OnDisplayScreen", "screenID", GUIManager.GUIType.Boss3GUI);
 
 		// Ovens 0 then 1: at the middle one he shovels, and an empty trash hurts nobody.
@@ -211,10 +163,10 @@ public class BossTests
 	[Fact]
 	public void BossThreeCatchesThePlayerInAnOpenOvensLightOutOfTheSafeZoneUnlessTheSmokeIsOut()
 	{
-		Level("ExWorld3_Lvl5");
+		TestGame.Level("ExWorld3_Lvl5");
 		// The first oven is over the player, and stays open.
 		Boss3Manager manager = Boss3Room(Scenes.s_PlayerStart.x, 10);
-		Heard heard = Heard.Observe("OnGameOver", "OnCameraLock");
+		Recorder heard = Recorder.Observe("OnGameOver", "OnCameraLock");
 		Host.Wait(0.8f);
 		Assert.True(manager.m_Ovens[0].m_Light.activeSelf);
 		Assert.Empty(heard.m_Names);
@@ -339,9 +291,9 @@ public class BossTests
 	[Fact]
 	public void BossFourIsBeatenByTwoRobotsRepairedWithTheDropsOfTheirColoursThenTheCreditsRoll()
 	{
-		Level("ExWorld4_Lvl5");
+		TestGame.Level("ExWorld4_Lvl5");
 		Drops();
-		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin", "OnStartCutscene", "OnHelicoDrop");
+		Recorder heard = Recorder.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin", "OnStartCutscene", "OnHelicoDrop");
 		Boss4 boss = Boss4Room(2);
 		HelicopterGenerator generator = Drones(1, 500);
 		BrokenRobot green = boss.m_BrokenRobots[0];
@@ -454,11 +406,11 @@ public class BossTests
 	[Fact]
 	public void ADroneCrossingTheShieldOfItsColourFallsAndLeavesADropThatReplacesTheDropHeld()
 	{
-		Level("ExWorld4_Lvl5");
+		TestGame.Level("ExWorld4_Lvl5");
 		Drops();
 		Boss4Room(1);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
-		Heard heard = Heard.Observe("OnHelicoDrop", "OnRemoveItemFromInventory");
+		Recorder heard = Recorder.Observe("OnHelicoDrop", "OnRemoveItemFromInventory");
 		HelicopterGenerator generator = Drones(0, 500);
 		Helicopter green = generator.m_Helicopters[0];
 
@@ -486,9 +438,9 @@ public class BossTests
 	[Fact]
 	public void ARobotLeftUnrepairedGoesOnAfterItsStopAndFallsForNothing()
 	{
-		Level("ExWorld4_Lvl5");
+		TestGame.Level("ExWorld4_Lvl5");
 		Drops();
-		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin");
+		Recorder heard = Recorder.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin");
 		Boss4 boss = Boss4Room(1);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
 
@@ -510,8 +462,8 @@ public class BossTests
 	[Fact]
 	public void ADroneThatSeesThePlayerHoldsStillThenChasesAndCatchesHim()
 	{
-		Level("ExWorld4_Lvl5");
-		Heard heard = Heard.Observe("OnGameOver", "OnPauseGame");
+		TestGame.Level("ExWorld4_Lvl5");
+		Recorder heard = Recorder.Observe("OnGameOver", "OnPauseGame");
 		// The drones fly 68 below the player: the green one sees him from x 407.
 		Helicopter drone = Drones(0, Scenes.s_PlayerStart.y + 68).m_Helicopters[0];
 		Host.Wait(1.9f);
@@ -542,9 +494,9 @@ public class BossTests
 	[Fact]
 	public void TheRetrySendsTheRobotsFromTheBeltsStartAndNoneIsRepairedBeforeItStops()
 	{
-		Level("ExWorld4_Lvl5");
+		TestGame.Level("ExWorld4_Lvl5");
 		Drops();
-		Heard heard = Heard.Observe("OnRobotStopped", "OnRepairRobot");
+		Recorder heard = Recorder.Observe("OnRobotStopped", "OnRepairRobot");
 		Boss4 boss = Boss4Room(1);
 		Host.Wait(1.0f);
 		Assert.True(boss.m_ConveyorBelt.IsStopped());

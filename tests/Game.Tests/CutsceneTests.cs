@@ -16,49 +16,6 @@ public class CutsceneTests
 	const string BOSS2 = "Board/Floor0/Characters/Boss2";
 	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
 
-	// Hears the notifications a test waits for, in their order.
-	public class Heard : MonoBehaviour
-	{
-		public List<string> m_Names = new List<string>();
-		public List<Hashtable> m_Data = new List<Hashtable>();
-
-		public static Heard Observe(params string[] names)
-		{
-			Heard heard = new GameObject("Heard").AddComponent<Heard>();
-			foreach (string name in names)
-				NotificationCenter.DefaultCenter.AddObserver(heard, name);
-			return heard;
-		}
-
-		void Note(NotificationCenter.Notification n)
-		{
-			m_Names.Add(n.data != null && n.data.ContainsKey("event") ? n.name + ":" + n.data["event"] : n.name);
-			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
-		}
-
-		void OnStartCutscene(NotificationCenter.Notification n) { Note(n); }
-		void OnEndCutscene(NotificationCenter.Notification n) { Note(n); }
-		void OnCutsceneEvent(NotificationCenter.Notification n) { Note(n); }
-		void OnCutsceneOver(NotificationCenter.Notification n) { Note(n); }
-		void OnPlayMusic(NotificationCenter.Notification n) { Note(n); }
-		void OnBombReached(NotificationCenter.Notification n) { Note(n); }
-		void OnResetBoss1GUI(NotificationCenter.Notification n) { Note(n); }
-		void OnAddHit(NotificationCenter.Notification n) { Note(n); }
-		void OnGameOver(NotificationCenter.Notification n) { Note(n); }
-	}
-
-	// The program started, then the level loaded as the game asks for it.
-	static void Level(string scene)
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Hashtable data = new Hashtable();
-		data.Add("scene", scene);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		Assert.Equal(scene, Application.loadedLevelName);
-	}
-
 	static void Post(string name)
 	{
 		NotificationCenter.DefaultCenter.PostNotification(null, name);
@@ -338,8 +295,8 @@ public class CutsceneTests
 	[Fact]
 	public void ACutscenePlaysItsStepsOneAfterTheOtherToItsEnd()
 	{
-		Level("ExWorld1_Lvl1");
-		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnCutsceneEvent", "OnCutsceneOver", "OnPlayMusic");
+		TestGame.Level("ExWorld1_Lvl1");
+		Recorder heard = Recorder.Observe("OnStartCutscene", "OnEndCutscene", "OnCutsceneEvent", "OnCutsceneOver", "OnPlayMusic");
 		Transform camera = GameObject.Find(CAMERA).transform;
 		Vector3 cameraStart = camera.position;
 		USSequencer sequence = Sequence("Intro");
@@ -367,7 +324,7 @@ public class CutsceneTests
 
 		Host.Wait(1.0f);
 		Assert.True(Manager().IsInCutscene());
-		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic" }, heard.m_Names);
+		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic" }, heard.Cues());
 		// The view is centred on the point the pan was given.
 		Assert.Equal(cameraStart.x + 900 - Scenes.s_PlayerStart.x, camera.position.x, 1.0);
 		Host.Wait(1.0f);
@@ -381,15 +338,15 @@ public class CutsceneTests
 		Assert.Equal(cameraStart.x + 96, camera.position.x, 5.0);
 		Host.Wait(0.5f);
 		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic", "OnCutsceneEvent:Waited",
-			"OnCutsceneEvent:Read", "OnCutsceneEvent:Walked", "OnCutsceneEvent:Rested", "OnEndCutscene", "OnCutsceneOver" }, heard.m_Names);
+			"OnCutsceneEvent:Read", "OnCutsceneEvent:Walked", "OnCutsceneEvent:Rested", "OnEndCutscene", "OnCutsceneOver" }, heard.Cues());
 		Assert.False(Manager().IsInCutscene());
 	}
 
 	[Fact]
 	public void FourBombsOffTheBeltBeatBossOneWhoseFallOpensTheWayOut()
 	{
-		Level("ExWorld1_Lvl5");
-		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnBombReached");
+		TestGame.Level("ExWorld1_Lvl5");
+		Recorder heard = Recorder.Observe("OnStartCutscene", "OnEndCutscene", "OnBombReached");
 		ConveyorBelt belt = Belt(1, 160);
 		Boss1 boss = BossOne(belt);
 		Host.Frames(2);
@@ -418,8 +375,8 @@ public class CutsceneTests
 	[Fact]
 	public void TheBookKnocksOutBossTwoWhileItChecksTheServerHit()
 	{
-		Level("ExWorld2_Lvl5");
-		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnGameOver");
+		TestGame.Level("ExWorld2_Lvl5");
+		Recorder heard = Recorder.Observe("OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnGameOver");
 		Boss2 boss = BossTwo();
 		Book();
 		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
@@ -454,11 +411,11 @@ public class CutsceneTests
 	[Fact]
 	public void BossOneCountsOnlyBombsOffItsOwnBeltsUntilBeatenAndARetryHealsIt()
 	{
-		Level("ExWorld1_Lvl5");
+		TestGame.Level("ExWorld1_Lvl5");
 		ConveyorBelt belt = Belt(1, 160);
 		ConveyorBelt other = Belt(2, 288);
 		BossOne(belt);
-		Heard heard = Heard.Observe("OnStartCutscene", "OnBombReached", "OnResetBoss1GUI");
+		Recorder heard = Recorder.Observe("OnStartCutscene", "OnBombReached", "OnResetBoss1GUI");
 
 		// A decoy falls off the boss's belt as a bomb does, a bomb off another belt falls elsewhere.
 		GameObject decoy = Drop(belt, "Inv_Leurre");
@@ -496,8 +453,8 @@ public class CutsceneTests
 	[Fact]
 	public void ACutsceneStepWaitsForEveryEventItNeedsAndAStepWhoseTargetCannotDoItHoldsTheCutscene()
 	{
-		Level("ExWorld1_Lvl1");
-		Heard heard = Heard.Observe("OnCutsceneEvent", "OnEndCutscene");
+		TestGame.Level("ExWorld1_Lvl1");
+		Recorder heard = Recorder.Observe("OnCutsceneEvent", "OnEndCutscene");
 		USSequencer sequence = Sequence("Waits");
 		Wait wait = Step<Wait>(sequence, TIME, "Left", "Right");
 		wait.m_Duration = 0.2f;
@@ -513,7 +470,7 @@ public class CutsceneTests
 		Assert.True(Manager().IsInCutscene());
 		Cue("Left");
 		Host.Wait(0.5f);
-		Assert.Equal(new[] { "OnCutsceneEvent:Right", "OnCutsceneEvent:Other", "OnCutsceneEvent:Left", "OnCutsceneEvent:Done", "OnEndCutscene" }, heard.m_Names);
+		Assert.Equal(new[] { "OnCutsceneEvent:Right", "OnCutsceneEvent:Other", "OnCutsceneEvent:Left", "OnCutsceneEvent:Done", "OnEndCutscene" }, heard.Cues());
 		Assert.False(Manager().IsInCutscene());
 
 		// A dialog asked of the time manager is never shown: the step after it waits for good.
@@ -533,8 +490,8 @@ public class CutsceneTests
 	[Fact]
 	public void ACutsceneTriggerPlaysOnceAndAgainAfterARetryOnlyWhenReArmed()
 	{
-		Level("ExWorld1_Lvl1");
-		Heard heard = Heard.Observe("OnPlayMusic");
+		TestGame.Level("ExWorld1_Lvl1");
+		Recorder heard = Recorder.Observe("OnPlayMusic");
 		for (int music = 1; music <= 2; music++)
 		{
 			USSequencer sequence = Sequence("Music" + music);
@@ -561,7 +518,7 @@ public class CutsceneTests
 	[Fact]
 	public void TheBookReachesBossTwoOnlyWhileItChecksTheScreenCloseByAndACheckpointKeepsItThere()
 	{
-		Level("ExWorld2_Lvl5");
+		TestGame.Level("ExWorld2_Lvl5");
 		Boss2 boss = BossTwo();
 		Book();
 		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));

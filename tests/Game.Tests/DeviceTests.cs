@@ -8,23 +8,6 @@ using Xunit;
 // and sticks read through their name tables.
 public class DeviceTests
 {
-	// The program started and in its menus, then a level loaded as the game asks for it.
-	static void Level(string scene)
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Load(scene);
-	}
-
-	static void Load(string scene)
-	{
-		Hashtable data = new Hashtable();
-		data.Add("scene", scene);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		Assert.Equal(scene, Application.loadedLevelName);
-	}
-
 	static bool Paused()
 	{
 		return ((GameManager)Object.FindObjectOfType(typeof(GameManager))).IsPaused() && Host.Screen().Contains("PauseGUI");
@@ -47,7 +30,7 @@ public class DeviceTests
 	[Fact]
 	public void ALostControllerPausesTheLevelOnceAndItsReturnLetsItGoOn()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		GameObject platform = GameObject.Find("Managers/Platform");
 		XBOCtrlConnectionEvent watcher = platform.AddComponent<XBOCtrlConnectionEvent>();
 		// The watchers whose device checks find nothing on this machine stay silent.
@@ -114,9 +97,9 @@ public class DeviceTests
 	public void ThePadsLightBarTakesTheColourOfTheLevelsWorldAndWhiteOnTheMainMenu()
 	{
 		// The last level's world has the fifth colour.
-		Level("ExWorld5_Lvl1");
+		TestGame.Level("ExWorld5_Lvl1");
 		AssertLightBar(150, 50, 200);
-		Load("ExWorld3_Lvl2");
+		TestGame.Load("ExWorld3_Lvl2");
 		AssertLightBar(255, 140, 0);
 
 		Host.Press(KeyCode.Escape);
@@ -130,7 +113,7 @@ public class DeviceTests
 	[Fact]
 	public void TheFirstPadsStartButtonPausesTheLevelAndItsRightStickMovesTheView()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Pad<MPPadButtonInput>("Start").button = MP_XboxOne.Button.Start;
 		MPPadAxisInput stick = Pad<MPPadAxisInput>("CamRight");
 		stick.axis = MP_XboxOne.Axis.RS_H;

@@ -6,22 +6,6 @@ using Xunit;
 // a level loaded as the game loads it; each test adds the objects its job needs.
 public class DialogTests
 {
-	// The start, then the level asked for as the menus ask for it.
-	static void LoadLevel(string scene)
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Load(scene);
-	}
-
-	static void Load(string scene)
-	{
-		Hashtable data = new Hashtable();
-		data.Add("scene", scene);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-	}
-
 	static GameManager Manager()
 	{
 		return (GameManager)Object.FindObjectOfType(typeof(GameManager));
@@ -56,7 +40,7 @@ public class DialogTests
 	[Fact]
 	public void ACallRingsThenPlaysLineByLineAndIsReadForTheLevel()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Recorder recorder = Recorder.Observe("OnDialogFinished", "OnUnPauseGame");
 		Trigger<DialogTrigger>(1);
 		string screen = Host.Screen();
@@ -86,7 +70,7 @@ public class DialogTests
 	[Fact]
 	public void AMonologOpensFromItsIconAsAPanel()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Recorder recorder = Recorder.Observe("OnDialogFinished", "OnUnPauseGame");
 		MonologTrigger monolog = Trigger<MonologTrigger>(2);
 		Assert.True(monolog.transform.Find("Pop_Look").gameObject.activeSelf);
@@ -104,7 +88,7 @@ public class DialogTests
 	[Fact]
 	public void ACutsceneStepShowsADialogAndGoesOnWhenItEnds()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Recorder recorder = Recorder.Observe("OnCutsceneEvent");
 		CutsceneEventHandler handler = Manager().gameObject.AddComponent<CutsceneEventHandler>();
 		ShowDialog step = new GameObject("ShowDialog").AddComponent<ShowDialog>();
@@ -126,7 +110,7 @@ public class DialogTests
 	[Fact]
 	public void ADialogAlreadyReadPlaysAgainFromItsFirstLine()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		MonologTrigger monolog = Trigger<MonologTrigger>(1);
 		for (int i = 0; i < 2; i++)
 		{
@@ -138,14 +122,14 @@ public class DialogTests
 		}
 		Assert.True(Manager().IsReadDialog("1"));
 
-		Load("ExWorld1_Lvl2");
+		TestGame.Load("ExWorld1_Lvl2");
 		Assert.False(Manager().IsReadDialog("1"));
 	}
 
 	[Fact]
 	public void AnObjectObtainedPopsUpAndValidateClosesIt()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Hashtable data = new Hashtable();
 		data.Add("screenID", GUIManager.GUIType.ObjectObtentionGUI);
 		data.Add("objectName", "Inv_Card");
@@ -170,7 +154,7 @@ public class DialogTests
 	[Fact]
 	public void TheRightCodeOpensTheSafeAndItsSecretIsSaved()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		GameSession.m_BankDialogTriggered = false;
 		GameSession.m_BankOpenedDialogTriggered = false;
 		for (int level = 2; level <= 4; level++)
@@ -218,7 +202,7 @@ public class DialogTests
 	[Fact]
 	public void TheSafeCallsOnlyOnItsFirstUse()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		GameSession.m_BankDialogTriggered = true;
 		Recorder recorder = Recorder.Observe("OnPauseGame", "OnUnPauseGame");
 		Safe("123456");
@@ -236,7 +220,7 @@ public class DialogTests
 	[Fact]
 	public void TheCodeDigitsWrapAround()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Recorder recorder = Recorder.Observe("OnBankValidate");
 		Hashtable data = new Hashtable();
 		data.Add("screenID", GUIManager.GUIType.BankGUI);

@@ -9,23 +9,6 @@ public class InGameTests
 	const string PAUSE = "GUI/Cont_Pause/Cont_Menu/Cont_Txt/";
 	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
 
-	// The program started and in its menus, then a level loaded as the game asks for it.
-	static void Level(string scene)
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Load(scene);
-	}
-
-	static void Load(string scene)
-	{
-		Hashtable data = new Hashtable();
-		data.Add("scene", scene);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		Assert.Equal(scene, Application.loadedLevelName);
-	}
-
 	static void Post(string name, string key, object value)
 	{
 		Hashtable data = new Hashtable();
@@ -89,15 +72,15 @@ public class InGameTests
 	[Fact]
 	public void HudAndInventoryShowInEveryLevel()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Assert.Contains("IngameGUI (Cont_Ingame)", Host.Screen());
 		Assert.Contains("InventoryGUI (Cont_Inventory)", Host.Screen());
 
-		Load("ExWorld3_Lvl5");
+		TestGame.Load("ExWorld3_Lvl5");
 		Assert.Contains("IngameGUI (Cont_Ingame)", Host.Screen());
 		Assert.Contains("InventoryGUI (Cont_Inventory)", Host.Screen());
 
-		Load("Menus");
+		TestGame.Load("Menus");
 		Assert.DoesNotContain("IngameGUI", Host.Screen());
 		Assert.DoesNotContain("InventoryGUI", Host.Screen());
 	}
@@ -105,7 +88,7 @@ public class InGameTests
 	[Fact]
 	public void AnItemComesInIsUsedByClickAndKeyAndGoes()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Items();
 		Recorder heard = Observe("OnInventoryItemClicked", "OnPlayFXSound");
 
@@ -134,7 +117,7 @@ public class InGameTests
 	[Fact]
 	public void PauseOpensWithStartOrEscapeAndResumes()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		TimeManager time = (TimeManager)Object.FindObjectOfType(typeof(TimeManager));
 
 		Host.Press(KeyCode.Escape);
@@ -158,7 +141,7 @@ public class InGameTests
 	[Fact]
 	public void PauseRetryRestartsTheLevelWhereItBegan()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Inventory inventory = Items();
 		Post("OnAddItemToInventory", "itemName", "Inv_Card");
 		Recorder heard = Observe("OnRetryLevel");
@@ -176,7 +159,7 @@ public class InGameTests
 	[Fact]
 	public void PauseGoesBackToTheLevelSelectionAfterTheQuestion()
 	{
-		Level("ExWorld1_Lvl3");
+		TestGame.Level("ExWorld1_Lvl3");
 		Host.Press(KeyCode.Escape);
 		Host.Press(KeyCode.DownArrow);
 		Host.Press(KeyCode.Return);
@@ -195,7 +178,7 @@ public class InGameTests
 	[Fact]
 	public void PauseGoesBackToTheMainMenuAfterTheQuestion()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Host.Press(KeyCode.Escape);
 		Host.Click(PAUSE + "Cont_Txt_Up/Cont_Menu");
 		Assert.Contains("Back to the main menu?", Host.Screen());
@@ -215,7 +198,7 @@ public class InGameTests
 	[Fact]
 	public void PauseOpensTheOptionsAndComesBackToThem()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Host.Press(KeyCode.Escape);
 		Host.Click(PAUSE + "Cont_Txt_Down/Cont_Options");
 		Host.Wait(1.0f);
@@ -232,7 +215,7 @@ public class InGameTests
 	[Fact]
 	public void GalleriesShowTheItemsToysAndSecretsOfTheProfile()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Profile profile = StaticSave.GetCurrentProfile();
 		profile.OnFoundItem("Inv_Card");
 		profile.OnToyFound(1, 1);
@@ -286,7 +269,7 @@ public class InGameTests
 	[Fact]
 	public void GameOverRetriesOrGoesBackToTheMainMenu()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Recorder heard = Observe("OnRetryLevel", "OnLoadCheckPoint");
 
 		Caught();
@@ -310,7 +293,7 @@ public class InGameTests
 	[Fact]
 	public void CreditsFollowTheEndingThenTheMenusLoadOnce()
 	{
-		Level("ExWorld5_Lvl1");
+		TestGame.Level("ExWorld5_Lvl1");
 		Recorder loads = Observe("OnLoadScene");
 		// The player walks into the ending's zone.
 		GameObject.Find("Perso").transform.position = GameObject.Find("Board/Floor0/Triggers/CutsceneTrigger").transform.position;
@@ -333,7 +316,7 @@ public class InGameTests
 	[Fact]
 	public void InventoryKeepsThreeSlotsStacksCountsAndPacks()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Inventory inventory = Items();
 
 		// A second gain of an item stacks on its slot, and the count shows above one only.
@@ -372,7 +355,7 @@ public class InGameTests
 	[Fact]
 	public void RetryRestoresTheCheckpointOnceReachedElseTheLevelStart()
 	{
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Inventory inventory = Items();
 		Recorder heard = Observe("OnRetryLevel", "OnLoadCheckPoint");
 		Post("OnAddItemToInventory", "itemName", "Inv_Card");
@@ -406,7 +389,7 @@ public class InGameTests
 	public void PauseOpensOnlyFromAnActiveHudAndNotInTheEnding()
 	{
 		// A pause the player opened stays when the system menu closes.
-		Level("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Host.Press(KeyCode.Escape);
 		MPAppEvents.FireHardwareMenu(true);
 		MPAppEvents.FireHardwareMenu(false);
@@ -423,7 +406,7 @@ public class InGameTests
 		Assert.Contains("PopUpGUI", Host.Screen());
 
 		// In the ending, Start does not pause.
-		Load("ExWorld5_Lvl1");
+		TestGame.Load("ExWorld5_Lvl1");
 		Host.Press(KeyCode.P);
 		Assert.DoesNotContain("PauseGUI", Host.Screen());
 		Assert.False(Paused());

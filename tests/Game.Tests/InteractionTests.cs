@@ -8,67 +8,6 @@ using Xunit;
 // the photocopier and the security door; then the rules they rest on.
 public class InteractionTests
 {
-	// Hears the notifications the interactions post, in their order.
-	public class Heard : MonoBehaviour
-	{
-		public List<string> m_Names = new List<string>();
-		public List<Hashtable> m_Data = new List<Hashtable>();
-		public List<Component> m_Senders = new List<Component>();
-
-		public static Heard Observe(params string[] names)
-		{
-			Heard heard = new GameObject("Heard").AddComponent<Heard>();
-			foreach (string name in names)
-				NotificationCenter.DefaultCenter.AddObserver(heard, name);
-			return heard;
-		}
-
-		void Note(NotificationCenter.Notification n)
-		{
-			m_Names.Add(n.name);
-			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
-			m_Senders.Add(n.sender);
-		}
-
-		void OnActivateFog(NotificationCenter.Notification n) { Note(n); }
-		void OnDeActivateFog(NotificationCenter.Notification n) { Note(n); }
-		void OnCameraLock(NotificationCenter.Notification n) { Note(n); }
-		void OnCameraUnlock(NotificationCenter.Notification n) { Note(n); }
-		void OnEnableInteractions(NotificationCenter.Notification n) { Note(n); }
-		void OnDisableInventory(NotificationCenter.Notification n) { Note(n); }
-		void OnEnableInventory(NotificationCenter.Notification n) { Note(n); }
-		void OnPlayerInPipe(NotificationCenter.Notification n) { Note(n); }
-		void OnPlayerOutPipe(NotificationCenter.Notification n) { Note(n); }
-		void OnEnterBorderPipe(NotificationCenter.Notification n) { Note(n); }
-		void OnLeaveBorderPipe(NotificationCenter.Notification n) { Note(n); }
-		void OnActivateInventoryItem(NotificationCenter.Notification n) { Note(n); }
-		void OnDeactivateInventoryItem(NotificationCenter.Notification n) { Note(n); }
-		void OnRemoveItemFromInventory(NotificationCenter.Notification n) { Note(n); }
-		void OnBrokenComputerUsed(NotificationCenter.Notification n) { Note(n); }
-		void OnInfectedByLaxative(NotificationCenter.Notification n) { Note(n); }
-		void OnAddDonut(NotificationCenter.Notification n) { Note(n); }
-		void OnObjectFallenFromConveyorBelt(NotificationCenter.Notification n) { Note(n); }
-		void OnActivateDarkness(NotificationCenter.Notification n) { Note(n); }
-		void OnDeActivateDarkness(NotificationCenter.Notification n) { Note(n); }
-		void OnDarknessActivated(NotificationCenter.Notification n) { Note(n); }
-		void OnDarknessDeActivated(NotificationCenter.Notification n) { Note(n); }
-		void OnPlayerStopped(NotificationCenter.Notification n) { Note(n); }
-		void OnBookHit(NotificationCenter.Notification n) { Note(n); }
-		void OnCutsceneEvent(NotificationCenter.Notification n) { Note(n); }
-	}
-
-	// The program started, then the level loaded as the game asks for it; its objects have started.
-	static MovingObject Level()
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Hashtable data = new Hashtable();
-		data.Add("scene", "ExWorld1_Lvl1");
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		return GameObject.Find("Perso").GetComponent<MovingObject>();
-	}
-
 	static GameObject Floor()
 	{
 		return GameObject.Find("Board/Floor0");
@@ -167,10 +106,10 @@ public class InteractionTests
 	[Fact]
 	public void TheCupboardHidesThePlayerUnderTheFogAndItsExitIconLetsHimOut()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Fog fog = Fog();
 		GameObject cupboard = Cupboard();
-		Heard heard = Heard.Observe("OnActivateFog", "OnDeActivateFog", "OnCameraLock", "OnCameraUnlock", "OnEnableInteractions");
+		Recorder heard = Recorder.Observe("OnActivateFog", "OnDeActivateFog", "OnCameraLock", "OnCameraUnlock", "OnEnableInteractions");
 		Assert.True(Shown(cupboard, "Pop_Action"));
 		Vector3 start = perso.transform.position;
 
@@ -202,7 +141,7 @@ public class InteractionTests
 	[Fact]
 	public void TheNewspaperHoldsThePlayerUntilItIsPutAwayAndTheBoxHidesHimOnlyWhileHeStandsStill()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Vector3 start = perso.transform.position;
 		Item("Inv_Newspaper");
 		Host.Frames(1);
@@ -318,10 +257,10 @@ public class InteractionTests
 	[Fact]
 	public void ThePlayerClimbsIntoAPipeCrawlsCellByCellAndGoesDownAnotherWithTheFogInPipeMode()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Fog fog = Fog();
 		Pipes pipes = BuildPipes();
-		Heard heard = Heard.Observe("OnPlayerInPipe", "OnPlayerOutPipe", "OnEnterBorderPipe", "OnLeaveBorderPipe", "OnEnableInteractions");
+		Recorder heard = Recorder.Observe("OnPlayerInPipe", "OnPlayerOutPipe", "OnEnterBorderPipe", "OnLeaveBorderPipe", "OnEnableInteractions");
 		Climb(perso, pipes);
 		Assert.Equal(new List<string> { "OnPlayerInPipe" }, heard.m_Names);
 		Assert.True(fog.m_BorderMask.activeSelf);
@@ -350,10 +289,10 @@ public class InteractionTests
 	[Fact]
 	public void AtABrokenPipeThePlayerStopsASecondThenFallsToTheFloorBelow()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Pipes pipes = BuildPipes();
 		Climb(perso, pipes);
-		Heard heard = Heard.Observe("OnPlayerStopped", "OnPlayerOutPipe");
+		Recorder heard = Recorder.Observe("OnPlayerStopped", "OnPlayerOutPipe");
 
 		Nudge(KeyCode.LeftArrow);
 		Assert.True(Shown(pipes.m_Fall, "Pop_Question"));
@@ -405,8 +344,8 @@ public class InteractionTests
 	[Fact]
 	public void CoffeeOnAComputerBreaksItAndSurprisesTheOneWhoSitsDownToTypeThere()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnBrokenComputerUsed");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnBrokenComputerUsed");
 		ComputerPNJInteraction computer = Computer();
 		MovingObject npc = Npc("Employee", new Vector3(416, 448, 0), "Stand_000", "Typing_000", "Sit-000-looking_000");
 		npc.m_Computer = computer;
@@ -435,8 +374,8 @@ public class InteractionTests
 	[Fact]
 	public void ASpikedCoffeeCupInfectsTheOneWhoDrinksFromIt()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem", "OnInfectedByLaxative");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem", "OnInfectedByLaxative");
 		CoffeeCupInteraction cup = null;
 		Engine.Build(delegate
 		{
@@ -468,10 +407,10 @@ public class InteractionTests
 	[Fact]
 	public void ADonutPutDownIsAddedAtThePlayersFeetAndASecurityAgentWhoSeesItLooksAtIt()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		MovingObject agent = Npc("Agent", new Vector3(480, 480, 0), "Stand_000");
 		agent.gameObject.AddComponent<SecurityAgent>();
-		Heard heard = Heard.Observe("OnPlayerStopped", "OnRemoveItemFromInventory", "OnAddDonut", "OnEnableInteractions");
+		Recorder heard = Recorder.Observe("OnPlayerStopped", "OnRemoveItemFromInventory", "OnAddDonut", "OnEnableInteractions");
 		Host.Frames(2);
 
 		Item("Inv_RadioactiveDonut");
@@ -531,10 +470,10 @@ public class InteractionTests
 	[Fact]
 	public void ThePlayerJumpsOnAConveyorBeltIsCarriedToItsEndAndWalksOffThere()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ConveyorBelt belt = Belt();
 		ConveyorBeltJumpInteraction entry = Entry(belt, false);
-		Heard heard = Heard.Observe("OnDisableInventory", "OnEnableInteractions", "OnObjectFallenFromConveyorBelt");
+		Recorder heard = Recorder.Observe("OnDisableInventory", "OnEnableInteractions", "OnObjectFallenFromConveyorBelt");
 		Assert.True(Shown(entry.gameObject, "Pop_Action"));
 
 		Host.Press(KeyCode.Return);
@@ -561,7 +500,7 @@ public class InteractionTests
 	[Fact]
 	public void TheBeltSwitchGoesNormalOffReversedOffNormalAndOnlyTheEntryForTheWayTheBeltRunsIsOffered()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ConveyorBelt belt = Belt();
 		ConveyorBeltSwitchInteraction button = null;
 		Engine.Build(delegate
@@ -607,7 +546,7 @@ public class InteractionTests
 	[Fact]
 	public void ABombDroppedOnABeltIsCarriedToItsEndAndARetryTakesItAway()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ConveyorBelt belt = Belt();
 		GameObject upper = null;
 		Engine.Build(delegate
@@ -625,7 +564,7 @@ public class InteractionTests
 			drop.m_ConveyorBelt = belt;
 			drop.m_UpperItemBatcher = upper;
 		});
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnObjectFallenFromConveyorBelt");
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnObjectFallenFromConveyorBelt");
 		Host.Frames(2);
 		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnActivateInventoryItem" }, heard.m_Names);
 		Assert.Equal("Inv_Leurre", heard.m_Data[1]["itemName"]);
@@ -653,7 +592,7 @@ public class InteractionTests
 	[Fact]
 	public void ABombIsPlantedInAContainerOnlyByThePlayerAtIt()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ContainerInteraction container = null;
 		Engine.Build(delegate
 		{
@@ -661,7 +600,7 @@ public class InteractionTests
 			container = go.AddComponent<ContainerInteraction>();
 			container.m_Bomb = Kit.Sprite(go, "Bomb");
 		});
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory");
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory");
 		Host.Frames(2);
 		Item("Inv_Bombe");
 		Host.Frames(1);
@@ -684,7 +623,7 @@ public class InteractionTests
 	[Fact]
 	public void AWindowIsDamagedThenBrokenItsZonesLeavingTheGridAndARetryMendsIt()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		BreakableWindow window = null;
 		Engine.Build(delegate
 		{
@@ -700,7 +639,7 @@ public class InteractionTests
 			window.m_BrokenVersion2 = Kit.Sprite(Floor(), "Decor/Window_Broken2");
 		});
 		Host.Frames(2);
-		Heard heard = Heard.Observe("OnBookHit");
+		Recorder heard = Recorder.Observe("OnBookHit");
 		RaycastGrid colliders = perso.GetGrid().m_ColliderGrid;
 		Vector3 centre = window.transform.position;
 		Renderer shard = window.m_BrokenVersion.transform.Find("Shard").GetComponent<Renderer>();
@@ -739,7 +678,7 @@ public class InteractionTests
 	[Fact]
 	public void TheElectricalPanelCutsThePowerTheFogShowsTheStaffIsSurprisedAndTheLightComesBack()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Fog fog = Fog();
 		ElectricalPanelInteraction panel = null;
 		Engine.Build(delegate
@@ -749,7 +688,7 @@ public class InteractionTests
 			panel.m_PowerOffVersion = Kit.Sprite(go, "PowerOff");
 		});
 		MovingObject npc = Npc("Employee", new Vector3(416, 448, 0), "Typing_000", "Sit-000-looking_000");
-		Heard heard = Heard.Observe("OnActivateDarkness", "OnDarknessActivated", "OnDeActivateDarkness", "OnDarknessDeActivated");
+		Recorder heard = Recorder.Observe("OnActivateDarkness", "OnDarknessActivated", "OnDeActivateDarkness", "OnDarknessDeActivated");
 		Host.Frames(2);
 		Assert.False(panel.m_PowerOffVersion.activeSelf);
 		Assert.True(Shown(panel.gameObject, "Pop_Action"));
@@ -784,7 +723,7 @@ public class InteractionTests
 	[Fact]
 	public void TheLaserBladeShortCircuitsAPhotocopierInReachOnce()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		PhotocopierPNJInteraction copier = null;
 		PhotocopierPNJInteraction far = null;
 		Engine.Build(delegate
@@ -825,7 +764,7 @@ public class InteractionTests
 	[Fact]
 	public void TheInteractionsThatWaitOnADistributorComeBackOnceItIsPushedTwice()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		DistributorInteraction machine = null;
 		ElectricalPanelInteraction panel = null;
 		Engine.Build(delegate
@@ -883,12 +822,12 @@ public class InteractionTests
 	[Fact]
 	public void ACutsceneOpensTheSecurityDoorAndGoesOnWhenItIsOpen()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		SecurityDoorInteraction door = SecurityDoor();
 		RaycastGrid colliders = perso.GetGrid().m_ColliderGrid;
 		Assert.True(colliders.PointInsideCollider(door.transform.position));
 		Assert.False(door.m_OpenedDoor.activeSelf);
-		Heard heard = Heard.Observe("OnCutsceneEvent", "OnDeactivateInventoryItem");
+		Recorder heard = Recorder.Observe("OnCutsceneEvent", "OnDeactivateInventoryItem");
 
 		OpenSecurityDoor step = new GameObject("OpenSecurityDoor").AddComponent<OpenSecurityDoor>();
 		step.m_Target = door.GetComponent<CutsceneEventHandler>();
@@ -918,7 +857,7 @@ public class InteractionTests
 	[Fact]
 	public void AChairShowsItsPulledOutLookWhileAnEmployeeSitsAtItsPointOfHisRound()
 	{
-		Level();
+		TestGame.Level();
 		ChairInteraction chair = null;
 		Engine.Build(delegate
 		{
@@ -954,14 +893,14 @@ public class InteractionTests
 	[Fact]
 	public void WhileThePlayerHidesTheComputerAndTheCupWithdrawTheirPromptsAndIgnoreTheirItems()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ComputerPNJInteraction computer = Computer();
 		CoffeeCupInteraction cup = null;
 		Engine.Build(delegate
 		{
 			cup = Interactive("Cup", new Vector3(500, 400, 0), new Vector3(-20, -48, 0)).AddComponent<CoffeeCupInteraction>();
 		});
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem");
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem");
 		Host.Frames(2);
 		Assert.Equal(new List<string> { "OnActivateInventoryItem" }, heard.m_Names);
 		heard.m_Names.Clear();
@@ -993,7 +932,7 @@ public class InteractionTests
 	[Fact]
 	public void ABrokenPipeStaysBrokenFromACheckpointAndIsWholeAgainFromTheLevelsStart()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Pipes pipes = BuildPipes();
 		Climb(perso, pipes);
 		Nudge(KeyCode.LeftArrow);
@@ -1019,10 +958,10 @@ public class InteractionTests
 	[Fact]
 	public void APlayerWhoHidesInHisBoxOnABeltLeavesItStillHiddenWithTheInteractionsOff()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ConveyorBelt belt = Belt();
 		Entry(belt, false);
-		Heard heard = Heard.Observe("OnEnableInteractions", "OnEnableInventory", "OnObjectFallenFromConveyorBelt");
+		Recorder heard = Recorder.Observe("OnEnableInteractions", "OnEnableInventory", "OnObjectFallenFromConveyorBelt");
 		Host.Press(KeyCode.Return);
 		Host.Wait(0.5f);
 		Item("Inv_Box");
@@ -1038,7 +977,7 @@ public class InteractionTests
 	[Fact]
 	public void InTheDarknessTheFogStaysAfterACupboardAndAPipesBorderLeavesItAlone()
 	{
-		Level();
+		TestGame.Level();
 		Fog fog = Fog();
 		GameObject cupboard = Cupboard();
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnActivateDarkness");

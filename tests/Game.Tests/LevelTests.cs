@@ -10,38 +10,6 @@ public class LevelTests
 {
 	const string DOOR = "Board/Floor0/Decor/Door_End";
 
-	// Hears the notifications a test waits for, in their order.
-	public class Heard : MonoBehaviour
-	{
-		public List<string> m_Names = new List<string>();
-		public List<Hashtable> m_Data = new List<Hashtable>();
-
-		public static Heard Observe(params string[] names)
-		{
-			Heard heard = new GameObject("Heard").AddComponent<Heard>();
-			foreach (string name in names)
-				NotificationCenter.DefaultCenter.AddObserver(heard, name);
-			return heard;
-		}
-
-		void Note(NotificationCenter.Notification n)
-		{
-			m_Names.Add(n.name);
-			// A copy: some posters reuse their table.
-			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
-		}
-
-		void OnCheckPoint(NotificationCenter.Notification n) { Note(n); }
-		void OnGamePreReset(NotificationCenter.Notification n) { Note(n); }
-		void OnGameResetToPreviousState(NotificationCenter.Notification n) { Note(n); }
-		void OnGameResetToInitialState(NotificationCenter.Notification n) { Note(n); }
-		void OnLevelFinished(NotificationCenter.Notification n) { Note(n); }
-		void OnSetLevelSelectionParameters(NotificationCenter.Notification n) { Note(n); }
-		void OnSetMenuState(NotificationCenter.Notification n) { Note(n); }
-		void OnLoadScene(NotificationCenter.Notification n) { Note(n); }
-		void OnPlayJingle(NotificationCenter.Notification n) { Note(n); }
-	}
-
 	// The program started as a player starts it, to the main menu and past its title; the saves loaded.
 	static void Start(bool keepSaves)
 	{
@@ -62,11 +30,7 @@ public class LevelTests
 	static MovingObject Level(string scene)
 	{
 		Start(false);
-		Hashtable data = new Hashtable();
-		data.Add("scene", scene);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		Assert.Equal(scene, Application.loadedLevelName);
+		TestGame.Load(scene);
 		return GameObject.Find("Perso").GetComponent<MovingObject>();
 	}
 
@@ -232,7 +196,7 @@ public class LevelTests
 		CheckPointTrigger checkpoint = Trigger<CheckPointTrigger>("CheckPoint", new Vector3(416, 352, 0));
 		checkpoint.m_PlayerPosition = new Vector3(352, 352, 0);
 		GameManager game = (GameManager)Object.FindObjectOfType(typeof(GameManager));
-		Heard heard = Heard.Observe("OnCheckPoint", "OnGamePreReset", "OnGameResetToPreviousState", "OnGameResetToInitialState");
+		Recorder heard = Recorder.Observe("OnCheckPoint", "OnGamePreReset", "OnGameResetToPreviousState", "OnGameResetToInitialState");
 
 		Hold(0.5f, KeyCode.DownArrow);
 		GameOverThenRetry();
@@ -261,7 +225,7 @@ public class LevelTests
 	public void TheEndDoorFinishesTheLevelSavesItAndTheLevelSelectionShowsTheNextLevel()
 	{
 		MovingObject perso = Level("ExWorld1_Lvl2");
-		Heard heard = Heard.Observe("OnLevelFinished", "OnSetLevelSelectionParameters");
+		Recorder heard = Recorder.Observe("OnLevelFinished", "OnSetLevelSelectionParameters");
 		GameObject door = GameObject.Find(DOOR);
 		Vector3 point = door.GetComponent<InteractiveObject>().GetInteractivePoint();
 
@@ -287,14 +251,11 @@ public class LevelTests
 	public void AfterTheEndDoorComeTheNextLevelTheNextWorldTheTrialsEndOrTheEnding()
 	{
 		Start(false);
-		Heard heard = Heard.Observe("OnSetLevelSelectionParameters", "OnSetMenuState", "OnLoadScene");
+		Recorder heard = Recorder.Observe("OnSetLevelSelectionParameters", "OnSetMenuState", "OnLoadScene");
 		Object.DontDestroyOnLoad(heard);
 		foreach (string scene in new string[] { "ExWorld1_Lvl3", "ExWorld2_Lvl5", "ExWorld1_Lvl5", "ExWorld4_Lvl5" })
 		{
-			Hashtable data = new Hashtable();
-			data.Add("scene", scene);
-			NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-			Host.Frames(2);
+			TestGame.Load(scene);
 			heard.m_Names.Clear();
 			heard.m_Data.Clear();
 			GameObject.Find("Perso").transform.position = GameObject.Find(DOOR).GetComponent<InteractiveObject>().GetInteractivePoint();
@@ -322,7 +283,7 @@ public class LevelTests
 	{
 		MovingObject perso = Level("ExWorld2_Lvl3");
 		Trigger<SecretRoomTrigger>("SecretRoom", new Vector3(416, 352, 0));
-		Heard heard = Heard.Observe("OnPlayJingle");
+		Recorder heard = Recorder.Observe("OnPlayJingle");
 
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnToyFound");
 		Assert.True(StaticSave.GetCurrentProfile().IsToyFound(2, 3));

@@ -24,19 +24,6 @@ public class PlatformTests
 		}
 	}
 
-	// The program started, the first level loaded as the menus ask for it, and the platform objects a
-	// level holds.
-	static GameObject Level()
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Hashtable data = new Hashtable();
-		data.Add("scene", "ExWorld1_Lvl1");
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		return GameObject.Find("Managers/Platform");
-	}
-
 	static TimeManager Time()
 	{
 		return (TimeManager)UnityEngine.Object.FindObjectOfType(typeof(TimeManager));
@@ -59,7 +46,7 @@ public class PlatformTests
 	[Fact]
 	public void TheSystemMenuAndALostControllerPauseTheLevelAndItGoesOnWhenTheyEnd()
 	{
-		Level();
+		TestGame.Level();
 		AssertPaused(false);
 
 		MPAppEvents.FireHardwareMenu(true);
@@ -76,7 +63,8 @@ public class PlatformTests
 	[Fact]
 	public void SuspendPausesTheLevelAndResumeLooksTheUserUpAgain()
 	{
-		XBOLiveCycleEvent cycle = Level().AddComponent<XBOLiveCycleEvent>();
+		TestGame.Level();
+		XBOLiveCycleEvent cycle = GameObject.Find("Managers/Platform").AddComponent<XBOLiveCycleEvent>();
 		MPGameSession session = MPGameSession.Instance;
 		int resumed = 0;
 		MPAppEvents.OnResuming += delegate { resumed++; };

@@ -10,36 +10,6 @@ public class StaffTests
 {
 	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
 
-	// Hears the notifications the tests wait for, in their order.
-	public class Heard : MonoBehaviour
-	{
-		public List<string> m_Names = new List<string>();
-		public List<Hashtable> m_Data = new List<Hashtable>();
-
-		public static Heard Observe(params string[] names)
-		{
-			Heard heard = new GameObject("Heard").AddComponent<Heard>();
-			foreach (string name in names)
-				NotificationCenter.DefaultCenter.AddObserver(heard, name);
-			return heard;
-		}
-
-		void Note(NotificationCenter.Notification n)
-		{
-			m_Names.Add(n.name);
-			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
-		}
-
-		void OnGameOver(NotificationCenter.Notification n) { Note(n); }
-		void OnDisplayScreen(NotificationCenter.Notification n) { Note(n); }
-		void OnBookHit(NotificationCenter.Notification n) { Note(n); }
-		void OnActivateDarkness(NotificationCenter.Notification n) { Note(n); }
-		void OnDeActivateDarkness(NotificationCenter.Notification n) { Note(n); }
-		void OnBoxLoaded(NotificationCenter.Notification n) { Note(n); }
-		void OnBoxUnLoaded(NotificationCenter.Notification n) { Note(n); }
-		void OnInfectedByLaxative(NotificationCenter.Notification n) { Note(n); }
-	}
-
 	// Sits on a member of the staff and keeps the messages its MovingObject sends it.
 	public class Told : MonoBehaviour
 	{
@@ -50,18 +20,6 @@ public class StaffTests
 		void ArrivedInToilet() { m_Messages.Add("ArrivedInToilet"); }
 		void ArrivedAtPanel() { m_Messages.Add("ArrivedAtPanel"); }
 		void OnPNJKO() { m_Messages.Add("OnPNJKO"); }
-	}
-
-	// The start, then the level as the menus ask for it; the player stands at his start.
-	static MovingObject Level()
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Hashtable data = new Hashtable();
-		data.Add("scene", "ExWorld1_Lvl1");
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		return GameObject.Find("Perso").GetComponent<MovingObject>();
 	}
 
 	static GameObject PlayerLayer()
@@ -215,8 +173,8 @@ public class StaffTests
 	[Fact]
 	public void AGuardWhoSeesThePlayerTurnsSuspiciousThenEndsTheGame()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnGameOver", "OnDisplayScreen");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnGameOver", "OnDisplayScreen");
 		// Above the player, looking down at him, 192 units away.
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
 		VisionCone cone = guard.GetComponent<VisionCone>();
@@ -244,9 +202,9 @@ public class StaffTests
 	[Fact]
 	public void TheStaffWalkTheirRoundsDrinkTheirCoffeeAndRunToTheToiletAfterTheLaxative()
 	{
-		Level();
+		TestGame.Level();
 		GameParameters.Params.m_LSTimeInToilet = 1.0f;
-		Heard heard = Heard.Observe("OnInfectedByLaxative");
+		Recorder heard = Recorder.Observe("OnInfectedByLaxative");
 		// The cup on the desk, spiked by the player; the scientist drinks it at his coffee point.
 		GameObject cupObject = null;
 		MovingObject staff = null;
@@ -295,9 +253,9 @@ public class StaffTests
 	[Fact]
 	public void TheBookKnocksOutAGuardWhoStaysDizzyForHisTimeThenGetsUp()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		GameParameters.Params.m_KODizzyTime = 1.0f;
-		Heard heard = Heard.Observe("OnBookHit");
+		Recorder heard = Recorder.Observe("OnBookHit");
 		// Right behind the player's back, in the book's reach.
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 28, 0), 0, typeof(KnockOut));
 		KnockOut ko = guard.GetComponent<KnockOut>();
@@ -332,8 +290,8 @@ public class StaffTests
 	[Fact]
 	public void TheLaserBladeKillsACyborgAndShortCircuitsAPanelInReach()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnActivateDarkness");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnActivateDarkness");
 		// A cyborg beside the player looking away, a panel at his feet, a scientist further off.
 		MovingObject cyborg = AddGuard("Cyborg", Scenes.s_PlayerStart + new Vector3(48, 0, 0), 270, typeof(CyborgScientist));
 		MovingObject staff = AddStaff("Scientist", new Vector3(640, 160, 0), 0);
@@ -360,7 +318,7 @@ public class StaffTests
 	[Fact]
 	public void AProjectileStopsAWalkerWhoTurnsToLookThenGoesOn()
 	{
-		Level();
+		TestGame.Level();
 		GameParameters.Params.m_MOProjectileHitTime = 0.5f;
 		GameParameters.Params.m_MOProjectileCheckTime = 0.5f;
 		MovingObject staff = null;
@@ -399,7 +357,7 @@ public class StaffTests
 	[Fact]
 	public void HitSpritesShowOverTheHitCharacterUntilTheirHitIsOver()
 	{
-		Level();
+		TestGame.Level();
 		Hits();
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 28, 0), 0, typeof(KnockOut));
 		Host.Frames(1);
@@ -433,7 +391,7 @@ public class StaffTests
 	[Fact]
 	public void TheSecurityAgentEatsTheRadioactiveDonutIsStunnedThenGoesBackAndMindsNoDark()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		GameParameters.Params.m_SARadioactiveStunTime = 1.0f;
 		Vector3 post = Scenes.s_PlayerStart + new Vector3(0, 160, 0);
 		MovingObject agent = AddStaff("Agent", post, 0, typeof(SecurityAgent));
@@ -468,8 +426,8 @@ public class StaffTests
 	[Fact]
 	public void TheMaintenanceAgentBringsThePowerBackAtThePanelThenGoesBack()
 	{
-		Level();
-		Heard heard = Heard.Observe("OnDeActivateDarkness");
+		TestGame.Level();
+		Recorder heard = Recorder.Observe("OnDeActivateDarkness");
 		ElectricalPanelInteraction panel = Panel(new Vector3(640, 288, 0));
 		MovingObject agent = null;
 		MovingObject staff = null;
@@ -531,8 +489,8 @@ public class StaffTests
 	[Fact]
 	public void TheBoxCarrierLoadsThePlayerInHisBoxCarriesHimAndDropsHimAtTheUnloadZone()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnBoxLoaded", "OnBoxUnLoaded");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnBoxLoaded", "OnBoxUnLoaded");
 		MovingObject carrier = Carrier();
 
 		// In his box, standing still in the loading zone: the carrier notices the box, then comes.
@@ -571,7 +529,7 @@ public class StaffTests
 	[Fact]
 	public void AGuardSeesNoHiddenOccludedFarOrBackPlayerAndLetsALostOneGo()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Use("Inv_Newspaper");
 		// One guard above the player looking down, one right of the wall looking left at it.
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
@@ -619,10 +577,10 @@ public class StaffTests
 	[Fact]
 	public void TheGameOverScreenComesOnceAndOnlyAfterTheDelay()
 	{
-		Level();
+		TestGame.Level();
 		GameManager manager = (GameManager)Object.FindObjectOfType(typeof(GameManager));
 		manager.m_GodMode = true;
-		Heard heard = Heard.Observe("OnGameOver", "OnDisplayScreen");
+		Recorder heard = Recorder.Observe("OnGameOver", "OnDisplayScreen");
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
 		MovingObject other = AddGuard("Other", Scenes.s_PlayerStart + new Vector3(-160, 0, 0), 270);
 		Host.Wait(GameParameters.Params.m_VCSuspiciousDuration + 0.5f);
@@ -647,7 +605,7 @@ public class StaffTests
 	[Fact]
 	public void ADizzyGuardKeepsHisPlaceOnACheckpointReload()
 	{
-		Level();
+		TestGame.Level();
 		GameParameters.Params.m_KODizzyTime = 1.5f;
 		MovingObject dizzy = AddGuard("Guard", new Vector3(960, 160, 0), 180, typeof(KnockOut), typeof(NavPath));
 		MovingObject walker = AddGuard("Walker", new Vector3(1056, 160, 0), 180, typeof(KnockOut), typeof(NavPath));
@@ -688,7 +646,7 @@ public class StaffTests
 	[Fact]
 	public void AfterARetryTheGuardWatchesAgainFromHisPost()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
 		VisionCone cone = guard.GetComponent<VisionCone>();
 		Host.Wait(GameParameters.Params.m_VCSuspiciousDuration + GameParameters.Params.m_VCDelayBeforeGameOver + 1.5f);
@@ -709,7 +667,7 @@ public class StaffTests
 	[Fact]
 	public void TheBookAndBladeLightOnlyWhereTheyMayBeUsed()
 	{
-		Level();
+		TestGame.Level();
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 60, 0), 180, typeof(KnockOut));
 		Host.Frames(1);
 		Give("Inv_Book");
@@ -734,7 +692,7 @@ public class StaffTests
 	[Fact]
 	public void ABoxIsSeenOnlyOnTheMoveAndClose()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Use("Inv_Box");
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
 		VisionCone cone = guard.GetComponent<VisionCone>();
@@ -759,8 +717,8 @@ public class StaffTests
 	[Fact]
 	public void ABoxLeftBeforeTheCarrierComesIsNotLoaded()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnBoxLoaded");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnBoxLoaded");
 		MovingObject carrier = Carrier();
 		Vector2 post = Flat(carrier);
 		Use("Inv_Box");

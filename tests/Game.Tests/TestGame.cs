@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using UnityEngine;
+using Xunit;
 
 // Starts the program as the host does, on a fresh engine and an empty save folder.
 public static class TestGame
@@ -24,6 +26,27 @@ public static class TestGame
 			Scenes.Register();
 		s_Registered = true;
 		Application.LoadLevel(0);
+	}
+
+	// The program started and in its menus, then the level loaded as the game asks for it; its objects have
+	// started. The player, where the level has one.
+	public static MovingObject Level(string scene = "ExWorld1_Lvl1")
+	{
+		Boot();
+		Host.Wait(6);
+		Load(scene);
+		GameObject perso = GameObject.Find("Perso");
+		return perso == null ? null : perso.GetComponent<MovingObject>();
+	}
+
+	// The scene loaded as the game asks for it, from where the program is.
+	public static void Load(string scene)
+	{
+		Hashtable data = new Hashtable();
+		data.Add("scene", scene);
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
+		Host.Frames(2);
+		Assert.Equal(scene, Application.loadedLevelName);
 	}
 
 	// A new process: the static fields of the game's and the plug-ins' classes back to their first values
