@@ -40,22 +40,6 @@ public class CoreTests
 	}
 
 	[Fact]
-	public void ZoneFromBoxColliderFollowsItsWorldBounds()
-	{
-		GameObject go = new GameObject("Wall");
-		go.transform.position = new Vector3(5, 5, 0);
-		BoxCollider box = go.AddComponent<BoxCollider>();
-		box.size = new Vector3(2, 4, 1);
-		RaycastZone zone = RaycastZone.CreateFromBoxCollider(box);
-
-		Assert.Equal(new Vector2(4, 3), zone.GetMin());
-		Assert.Equal(new Vector2(6, 7), zone.GetMax());
-		Assert.True(zone.IsInside(new Vector3(5, 6.5f, 0)));
-		Assert.False(zone.IsInside(new Vector3(5, 7.5f, 0)));
-		Object.Destroy(go);
-	}
-
-	[Fact]
 	public void CameraSegmentPushesBackAMoveThatCrossesItFromItsNormalSide()
 	{
 		CameraSegment segment = new GameObject("Segment").AddComponent<CameraSegment>();

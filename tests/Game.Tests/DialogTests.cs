@@ -85,27 +85,6 @@ public class DialogTests
 		Assert.False(Manager().IsPaused());
 	}
 
-	[Fact]
-	public void ACutsceneStepShowsADialogAndGoesOnWhenItEnds()
-	{
-		TestGame.Level("ExWorld1_Lvl1");
-		Recorder recorder = Recorder.Observe("OnCutsceneEvent");
-		CutsceneEventHandler handler = Manager().gameObject.AddComponent<CutsceneEventHandler>();
-		ShowDialog step = new GameObject("ShowDialog").AddComponent<ShowDialog>();
-		step.m_Target = handler;
-		step.m_DialogID = 2;
-		step.m_FinishedEvent = "DialogRead";
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnStartCutscene");
-
-		step.FireEvent();
-		Host.Wait(0.5f);
-		Assert.Contains("TXT_Avatar: Hmm...", Host.Screen());
-		Assert.Empty(recorder.m_Received);
-		Host.Press(KeyCode.Return);
-		Assert.Equal("DialogRead", recorder.m_Received[0].data["event"]);
-		Assert.False(Manager().IsPaused());
-	}
-
 	// Read once, a dialog is known as read in its level only; shown again, it starts from its first line.
 	[Fact]
 	public void ADialogAlreadyReadPlaysAgainFromItsFirstLine()

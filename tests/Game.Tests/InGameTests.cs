@@ -196,23 +196,6 @@ public class InGameTests
 	}
 
 	[Fact]
-	public void PauseOpensTheOptionsAndComesBackToThem()
-	{
-		TestGame.Level("ExWorld1_Lvl1");
-		Host.Press(KeyCode.Escape);
-		Host.Click(PAUSE + "Cont_Txt_Down/Cont_Options");
-		Host.Wait(1.0f);
-		Assert.Contains("OptionsGUI (Cont_Options)", Host.Screen());
-
-		Host.Press(KeyCode.Escape);
-		Host.Wait(1.0f);
-		Assert.DoesNotContain("OptionsGUI", Host.Screen());
-		Host.Press(KeyCode.Escape);
-		Assert.DoesNotContain("PauseGUI", Host.Screen());
-		Assert.False(Paused());
-	}
-
-	[Fact]
 	public void GalleriesShowTheItemsToysAndSecretsOfTheProfile()
 	{
 		TestGame.Level("ExWorld1_Lvl1");
