@@ -19,11 +19,6 @@ public class BossTests
 		Host.Frames(1);
 	}
 
-	static GameManager Manager()
-	{
-		return (GameManager)Object.FindObjectOfType(typeof(GameManager));
-	}
-
 	// A sprite animation on the object, with the one clip it plays.
 	static tk2dAnimatedSprite Anim(GameObject go, string clip)
 	{
@@ -155,7 +150,7 @@ public class BossTests
 		Assert.True(boss.IsDead());
 		Assert.DoesNotContain("[02a]", Host.Screen());
 		Assert.Equal(1, heard.Count("OnStartCutscene"));
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Assert.True(boss.m_DeadAnim.activeSelf);
 		Assert.Equal(0, heard.Count("OnGameOver"));
 	}

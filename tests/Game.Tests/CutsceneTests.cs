@@ -39,11 +39,6 @@ public class CutsceneTests
 		Host.Frames(1);
 	}
 
-	static GameManager Manager()
-	{
-		return (GameManager)Object.FindObjectOfType(typeof(GameManager));
-	}
-
 	// The cutscene handler of an object of the level, as the scene gives one to each object a step drives.
 	static CutsceneEventHandler Handler(string path)
 	{
@@ -323,7 +318,7 @@ public class CutsceneTests
 		Trigger(sequence);
 
 		Host.Wait(1.0f);
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic" }, heard.Cues());
 		// The view is centred on the point the pan was given.
 		Assert.Equal(cameraStart.x + 900 - Scenes.s_PlayerStart.x, camera.position.x, 1.0);
@@ -334,12 +329,12 @@ public class CutsceneTests
 		// Locked on the player, the view follows him through the cutscene.
 		Host.Wait(1.0f);
 		Assert.Equal(Scenes.s_PlayerStart.x + 96, GameObject.Find(PLAYER).transform.position.x, 1.0);
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Assert.Equal(cameraStart.x + 96, camera.position.x, 5.0);
 		Host.Wait(0.5f);
 		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic", "OnCutsceneEvent:Waited",
 			"OnCutsceneEvent:Read", "OnCutsceneEvent:Walked", "OnCutsceneEvent:Rested", "OnEndCutscene", "OnCutsceneOver" }, heard.Cues());
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 	}
 
 	[Fact]
@@ -351,7 +346,7 @@ public class CutsceneTests
 		Boss1 boss = BossOne(belt);
 		Host.Frames(2);
 		Assert.Equal("01a 02a 03a 04a", Bars());
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 
 		GameObject bomb = Drop(belt, "Inv_Bombe");
 		Host.Wait(1.0f);
@@ -361,11 +356,11 @@ public class CutsceneTests
 			Drop(belt, "Inv_Bombe");
 		Host.Wait(0.6f);
 		Assert.Equal("", Bars());
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Assert.Equal("Boss1_Fall", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
 		Assert.False(Shown(DOOR + "/Door_Opened"));
 		Host.Wait(1.0f);
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 		Assert.True(Shown(DOOR + "/Door_Opened"));
 		Assert.False(GameObject.Find(DOOR).GetComponent<Renderer>().enabled);
 		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnBombReached", "OnBombReached", "OnBombReached",
@@ -386,16 +381,16 @@ public class CutsceneTests
 		Assert.Equal(Boss2.Boss2State.BOSS2_CHECKSCREEN, boss.GetState());
 		Assert.Equal((Vector2)Scenes.s_PlayerStart + new Vector2(0, 24), (Vector2)boss.transform.position);
 		Assert.Equal("Stand_180", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 		Assert.True(Shown(SLOT + "1/Inv_Book_On"));
 
 		Host.Press(KeyCode.Alpha1);
 		Assert.Equal(Boss2.Boss2State.BOSS2_KO, boss.GetState());
 		Host.Wait(0.9f);
 		Assert.Equal("Hit-Stand_000", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Host.Wait(0.5f);
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnStartCutscene", "OnEndCutscene" }, heard.m_Names);
 
 		// Knocked out, it sees no more: the player walks up in front of it.
@@ -467,11 +462,11 @@ public class CutsceneTests
 		Cue("Right");
 		Cue("Other");
 		Host.Wait(0.5f);
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Cue("Left");
 		Host.Wait(0.5f);
 		Assert.Equal(new[] { "OnCutsceneEvent:Right", "OnCutsceneEvent:Other", "OnCutsceneEvent:Left", "OnCutsceneEvent:Done", "OnEndCutscene" }, heard.Cues());
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 
 		// A dialog asked of the time manager is never shown: the step after it waits for good.
 		USSequencer stuck = Sequence("Stuck");
@@ -484,7 +479,7 @@ public class CutsceneTests
 		Hold(0.5f, KeyCode.LeftArrow);
 		Host.Wait(1.0f);
 		Assert.DoesNotContain("TXT_Avatar", Host.Screen());
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 	}
 
 	[Fact]

@@ -10,7 +10,7 @@ public class DeviceTests
 {
 	static bool Paused()
 	{
-		return ((GameManager)Object.FindObjectOfType(typeof(GameManager))).IsPaused() && Host.Screen().Contains("PauseGUI");
+		return TestGame.Manager().IsPaused() && Host.Screen().Contains("PauseGUI");
 	}
 
 	static void AssertLightBar(int r, int g, int b)

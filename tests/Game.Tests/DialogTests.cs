@@ -6,11 +6,6 @@ using Xunit;
 // a level loaded as the game loads it; each test adds the objects its job needs.
 public class DialogTests
 {
-	static GameManager Manager()
-	{
-		return (GameManager)Object.FindObjectOfType(typeof(GameManager));
-	}
-
 	// The level's zone of that kind, with that dialog, and the player put in it.
 	static T Trigger<T>(int dialogID) where T : TriggerBase
 	{
@@ -46,7 +41,7 @@ public class DialogTests
 		string screen = Host.Screen();
 		Assert.Contains("[Arrow_In]", screen);
 		Assert.DoesNotContain("TXT_", screen);
-		Assert.True(Manager().IsPaused());
+		Assert.True(TestGame.Manager().IsPaused());
 
 		// The game's own pause does not hold the phone: the panel opens after the ring.
 		Host.Wait(1.5f);
@@ -61,8 +56,8 @@ public class DialogTests
 		// The zone hears the end before the test does, and lets the game go on.
 		Assert.Equal(new[] { "OnUnPauseGame", "OnDialogFinished" }, recorder.Names());
 		Assert.Equal(1, recorder.m_Received[1].data["dialogID"]);
-		Assert.False(Manager().IsPaused());
-		Assert.True(Manager().IsReadDialog("1"));
+		Assert.False(TestGame.Manager().IsPaused());
+		Assert.True(TestGame.Manager().IsReadDialog("1"));
 		Host.Wait(1);
 		Assert.DoesNotContain("DialogGUI", Host.Screen());
 	}
@@ -82,7 +77,7 @@ public class DialogTests
 		Host.Wait(0.5f);
 		Host.Press(KeyCode.Return);
 		Assert.Equal(new[] { "OnUnPauseGame", "OnDialogFinished" }, recorder.Names());
-		Assert.False(Manager().IsPaused());
+		Assert.False(TestGame.Manager().IsPaused());
 	}
 
 	// Read once, a dialog is known as read in its level only; shown again, it starts from its first line.
@@ -99,10 +94,10 @@ public class DialogTests
 			Press(KeyCode.Return, 2);
 			Host.Wait(1);
 		}
-		Assert.True(Manager().IsReadDialog("1"));
+		Assert.True(TestGame.Manager().IsReadDialog("1"));
 
 		TestGame.Load("ExWorld1_Lvl2");
-		Assert.False(Manager().IsReadDialog("1"));
+		Assert.False(TestGame.Manager().IsReadDialog("1"));
 	}
 
 	[Fact]
@@ -170,7 +165,7 @@ public class DialogTests
 		Host.Wait(0.5f);
 		Host.Press(KeyCode.Return);
 		Assert.False(safe.gameObject.activeSelf);
-		Assert.False(Manager().IsPaused());
+		Assert.False(TestGame.Manager().IsPaused());
 
 		TestGame.Boot(true);
 		Host.Wait(1);
@@ -191,7 +186,7 @@ public class DialogTests
 		Host.Press(KeyCode.Escape);
 		Assert.DoesNotContain("BankGUI", Host.Screen());
 		Assert.Equal(new[] { "OnPauseGame", "OnUnPauseGame" }, recorder.Names());
-		Assert.False(Manager().IsPaused());
+		Assert.False(TestGame.Manager().IsPaused());
 	}
 
 	// Left and Right go round the six digits, Up and Down (or a digit's arrows) round 0 to 9; the code keeps

@@ -45,7 +45,7 @@ public class InGameTests
 
 	static bool Paused()
 	{
-		return ((GameManager)Object.FindObjectOfType(typeof(GameManager))).IsPaused();
+		return TestGame.Manager().IsPaused();
 	}
 
 	static Recorder Observe(params string[] names)

@@ -79,11 +79,6 @@ public class InteractionTests
 		Host.Wait(0.5f);
 	}
 
-	static string Clip(MovingObject mo)
-	{
-		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
-	}
-
 	static bool Shown(GameObject go, string icon)
 	{
 		Transform t = go.transform.Find(icon);
@@ -146,27 +141,27 @@ public class InteractionTests
 		Item("Inv_Newspaper");
 		Host.Frames(1);
 		Assert.Equal(MovingObject.HiddenMode.Newspaper, perso.GetHiddenMode());
-		Assert.Equal("Stand-02_000", Clip(perso));
+		Assert.Equal("Stand-02_000", TestGame.Clip(perso));
 		Hold(0.3f, KeyCode.LeftArrow);
 		Assert.Equal(start, perso.transform.position);
 
 		Item("Inv_Newspaper");
 		Host.Frames(1);
 		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
-		Assert.Equal("Journal-Out_000", Clip(perso));
+		Assert.Equal("Journal-Out_000", TestGame.Clip(perso));
 		Assert.False(perso.CanMove());
 		Host.Wait(0.6f);
-		Assert.Equal("Stand-01_000", Clip(perso));
+		Assert.Equal("Stand-01_000", TestGame.Clip(perso));
 		Assert.True(perso.CanMove());
 
 		Item("Inv_Box");
 		Host.Frames(1);
 		Assert.Equal(MovingObject.HiddenMode.Box, perso.GetHiddenMode());
-		Assert.Equal("Stand-04_000", Clip(perso));
+		Assert.Equal("Stand-04_000", TestGame.Clip(perso));
 		Input.SetKey(KeyCode.LeftArrow, true);
 		Host.Wait(0.3f);
 		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
-		Assert.Equal("Walk-Carton_090", Clip(perso));
+		Assert.Equal("Walk-Carton_090", TestGame.Clip(perso));
 		Input.SetKey(KeyCode.LeftArrow, false);
 		Host.Frames(2);
 		Assert.Equal(MovingObject.HiddenMode.Box, perso.GetHiddenMode());
@@ -250,7 +245,7 @@ public class InteractionTests
 		Assert.Same(pipes.m_Floor, perso.m_CurrentFloor);
 		Assert.Equal(new Vector2(512, 512), (Vector2)perso.transform.position);
 		Assert.True(perso.IsCrawling());
-		Assert.Equal("Stand-03_180", Clip(perso));
+		Assert.Equal("Stand-03_180", TestGame.Clip(perso));
 		Assert.True(perso.GetComponent<Renderer>().enabled);
 	}
 
@@ -355,7 +350,7 @@ public class InteractionTests
 		Item("Inv_Coffee");
 		Assert.True(computer.m_BrokenAnimation.activeSelf);
 		Assert.True(computer.m_ExplosionAnimation.activeSelf);
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Assert.False(perso.CanMove());
 		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnRemoveItemFromInventory" }, heard.m_Names);
 		Host.Wait(0.6f);
@@ -366,7 +361,7 @@ public class InteractionTests
 		npc.SetAnimation("Typing_000");
 		Assert.Equal("OnBrokenComputerUsed", heard.m_Names[2]);
 		Assert.True(npc.IsSurprised());
-		Assert.Equal("Sit-000-looking_000", Clip(npc));
+		Assert.Equal("Sit-000-looking_000", TestGame.Clip(npc));
 		Assert.True(npc.transform.Find("Pop_Question").gameObject.activeSelf);
 		Assert.True(computer.m_WallpaperOn.activeSelf);
 	}
@@ -388,7 +383,7 @@ public class InteractionTests
 
 		Item("Inv_Laxative");
 		Assert.True(cup.IsInfected());
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Host.Wait(0.6f);
 		// The action withdrew the prompt and gave it back once over.
 		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnDeactivateInventoryItem", "OnActivateInventoryItem" }, heard.m_Names);
@@ -414,7 +409,7 @@ public class InteractionTests
 		Host.Frames(2);
 
 		Item("Inv_RadioactiveDonut");
-		Assert.Equal("Pose_000", Clip(perso));
+		Assert.Equal("Pose_000", TestGame.Clip(perso));
 		Assert.False(perso.CanMove());
 		Assert.Equal(new List<string> { "OnPlayerStopped", "OnRemoveItemFromInventory" }, heard.m_Names);
 		Assert.Equal("Inv_RadioactiveDonut", heard.m_Data[1]["itemName"]);
@@ -570,7 +565,7 @@ public class InteractionTests
 		Assert.Equal("Inv_Leurre", heard.m_Data[1]["itemName"]);
 
 		Item("Inv_Bombe");
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Assert.Equal(0, upper.transform.childCount);
 		Host.Wait(0.6f);
 		Assert.Equal(1, upper.transform.childCount);
@@ -612,7 +607,7 @@ public class InteractionTests
 		Assert.Equal("Inv_Bombe", heard.m_Data[0]["itemName"]);
 		Item("Inv_Bombe");
 		Assert.True(container.HasBomb());
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnRemoveItemFromInventory" }, heard.m_Names);
 
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnRetryLevel");
@@ -694,13 +689,13 @@ public class InteractionTests
 		Assert.True(Shown(panel.gameObject, "Pop_Action"));
 
 		Host.Press(KeyCode.Return);
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Assert.True(panel.m_PowerOffVersion.activeSelf);
 		Assert.False(Shown(panel.gameObject, "Pop_Action"));
 		Assert.False(panel.IsActivable());
 		Assert.True(fog.m_NormalMask.activeSelf);
 		Assert.True(npc.IsSurprised());
-		Assert.Equal("Sit-000-looking_000", Clip(npc));
+		Assert.Equal("Sit-000-looking_000", TestGame.Clip(npc));
 		Assert.Equal(new List<string> { "OnActivateDarkness", "OnDarknessActivated" }, heard.m_Names);
 		Assert.Same(perso.transform, heard.m_Data[1]["playerTransform"]);
 
@@ -714,7 +709,7 @@ public class InteractionTests
 		Assert.False(panel.m_PowerOffVersion.activeSelf);
 		Assert.False(fog.m_NormalMask.activeSelf);
 		Assert.False(npc.IsSurprised());
-		Assert.Equal("Typing_000", Clip(npc));
+		Assert.Equal("Typing_000", TestGame.Clip(npc));
 		Assert.Equal(new List<string> { "OnActivateDarkness", "OnDarknessActivated", "OnDeActivateDarkness", "OnDarknessDeActivated" }, heard.m_Names);
 		Host.Frames(2);
 		Assert.True(Shown(panel.gameObject, "Pop_Action"));
@@ -750,7 +745,7 @@ public class InteractionTests
 		Host.Frames(2);
 
 		Item("Inv_Blade");
-		Assert.Equal("Attack_000", Clip(perso));
+		Assert.Equal("Attack_000", TestGame.Clip(perso));
 		Assert.True(copier.m_BrokenAnimation.activeSelf);
 		Assert.True(copier.m_ExplosionAnimation.activeSelf);
 		Assert.False(far.m_BrokenAnimation.activeSelf);
@@ -881,7 +876,7 @@ public class InteractionTests
 		Assert.False(used.enabled);
 
 		Host.Wait(0.3f);
-		Assert.Equal("Typing_000", Clip(npc));
+		Assert.Equal("Typing_000", TestGame.Clip(npc));
 		Assert.True(used.enabled);
 		Assert.False(chair.GetComponent<Renderer>().enabled);
 

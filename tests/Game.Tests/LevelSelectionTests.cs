@@ -7,22 +7,11 @@ public class LevelSelectionTests
 {
 	const string LEVELS = "Cont_LevelSelection/Cont_Interface/Cont_SelectLevel/Cont_Levels/";
 
-	// A profile stored in slot 1 as the game stores it, with the levels finished from the first one on.
-	static void StoreProfile(int levels)
-	{
-		Profile profile = new Profile();
-		profile.Create();
-		for (int i = 0; i < levels; i++)
-			profile.OnFinishedLevel(i / 5 + 1, i % 5 + 1);
-		profile.MPSaveProfile(0);
-		MPPlayerPrefs.Save();
-	}
-
 	// The program started over a save holding that profile, then start: the small menu.
 	static Recorder StartGame(int levelsFinished)
 	{
 		TestGame.Boot();
-		StoreProfile(levelsFinished);
+		TestGame.StoreProfile(0, levelsFinished, 0, 0);
 		TestGame.Boot(true);
 		// The mouse off the screen: the engine keeps its last place through a restart.
 		Input.mousePosition = new Vector3(-1, -1, 0);

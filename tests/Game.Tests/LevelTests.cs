@@ -44,11 +44,6 @@ public class LevelTests
 		Host.Frames(1);
 	}
 
-	static string Clip(MovingObject mo)
-	{
-		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
-	}
-
 	// The player put somewhere, and the camera given the time to come over him.
 	static void Put(MovingObject perso, float x, float y)
 	{
@@ -93,16 +88,16 @@ public class LevelTests
 	{
 		MovingObject perso = Level("ExWorld1_Lvl1");
 		Vector3 start = perso.transform.position;
-		Assert.Equal("Stand-01_000", Clip(perso));
+		Assert.Equal("Stand-01_000", TestGame.Clip(perso));
 
 		Input.SetKey(KeyCode.LeftArrow, true);
 		Host.Wait(0.5f);
 		Assert.True(perso.IsMoving());
-		Assert.Equal("Run_090", Clip(perso));
+		Assert.Equal("Run_090", TestGame.Clip(perso));
 		Input.SetKey(KeyCode.LeftArrow, false);
 		Host.Frames(2);
 
-		Assert.Equal("Stand-01_000", Clip(perso));
+		Assert.Equal("Stand-01_000", TestGame.Clip(perso));
 		Assert.False(perso.IsMoving());
 		Assert.InRange(start.x - perso.transform.position.x, 95.0f, 105.0f);
 		Assert.Equal(start.y, perso.transform.position.y);
@@ -159,7 +154,7 @@ public class LevelTests
 		Assert.True(roundTheWall);
 		Assert.Equal(new Vector2(960, 336), (Vector2)perso.transform.position);
 		Assert.False(cursor.activeSelf);
-		Assert.Equal("Stand-01_000", Clip(perso));
+		Assert.Equal("Stand-01_000", TestGame.Clip(perso));
 	}
 
 	[Fact]
@@ -174,7 +169,7 @@ public class LevelTests
 
 		Host.Press(KeyCode.Return);
 		Assert.False(icon.activeSelf);
-		Assert.Equal("Push_000", Clip(perso));
+		Assert.Equal("Push_000", TestGame.Clip(perso));
 		Assert.False(perso.CanMove());
 		Host.Wait(1.0f);
 		Assert.Equal(384.0f, machine.transform.position.x);
@@ -202,7 +197,7 @@ public class LevelTests
 		GameOverThenRetry();
 		Assert.Equal(new List<string> { "OnGamePreReset", "OnGameResetToInitialState" }, heard.m_Names);
 		Assert.Equal((Vector2)Scenes.s_PlayerStart, (Vector2)perso.transform.position);
-		Assert.Equal("Stand-01_000", Clip(perso));
+		Assert.Equal("Stand-01_000", TestGame.Clip(perso));
 		Assert.False(game.IsPaused());
 
 		Hold(0.5f, KeyCode.LeftArrow);

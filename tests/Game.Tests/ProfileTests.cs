@@ -21,24 +21,6 @@ public class ProfileTests
 		return Gui(path).gameObject.activeInHierarchy;
 	}
 
-	// A profile stored in a slot as the game stores it: the levels finished from the first one on, and as
-	// many toys and secrets from the first level on.
-	static void StoreProfile(int slot, int levels, int toys, int secrets, params string[] items)
-	{
-		Profile profile = new Profile();
-		profile.Create();
-		foreach (string item in items)
-			profile.OnFoundItem(item);
-		for (int i = 0; i < levels; i++)
-			profile.OnFinishedLevel(i / 5 + 1, i % 5 + 1);
-		for (int i = 0; i < toys; i++)
-			profile.OnToyFound(i / 5 + 1, i % 5 + 1);
-		for (int i = 0; i < secrets; i++)
-			profile.OnSecretFound(i / 5 + 1, i % 5 + 1);
-		profile.MPSaveProfile(slot);
-		MPPlayerPrefs.Save();
-	}
-
 	// From the start to the small menu: the splash, the title, then start pressed.
 	static Recorder StartGame(bool keepSaves = false)
 	{
@@ -74,7 +56,7 @@ public class ProfileTests
 		Assert.False(Shown("Cont_TitleScreen/Cont_Menu_Principal/Cont_Continuer/Txt_LoadGame_On"));
 
 		// The slot of a player who finished 7 levels and found 3 toys and 2 secrets: 12 of 52.
-		StoreProfile(2, 7, 3, 2);
+		TestGame.StoreProfile(2, 7, 3, 2);
 		StartGame(true);
 		Assert.Equal("Level 07", Text("Cont_TitleScreen/Cont_Menu_Principal/Cont_Slots/Slot_3/Cont_txt/Level"));
 		Assert.Equal("23%", Text("Cont_TitleScreen/Cont_Menu_Principal/Cont_Slots/Slot_3/Cont_txt/Total"));
@@ -139,7 +121,7 @@ public class ProfileTests
 	public void NewGameOnAUsedSlotAsksFirstThenNoKeepsItAndYesErasesIt()
 	{
 		TestGame.Boot();
-		StoreProfile(0, 7, 3, 2, "Donut");
+		TestGame.StoreProfile(0, 7, 3, 2, "Donut");
 		StartGame(true);
 		NewGameOnSlot(0);
 		Host.Wait(0.5f);
@@ -170,7 +152,7 @@ public class ProfileTests
 	public void ContinueOnAUsedSlotOpensTheLevelSelectionOnItsFirstUnfinishedLevel()
 	{
 		TestGame.Boot();
-		StoreProfile(1, 3, 0, 0);
+		TestGame.StoreProfile(1, 3, 0, 0);
 		StartGame(true);
 		Host.Press(KeyCode.Return);
 		Host.Wait(0.5f);
@@ -234,7 +216,7 @@ public class ProfileTests
 		recorder.m_Received.Clear();
 		Assert.Contains("Txt_ChangeProfile: Change profile", Host.Screen());
 		Assert.Contains("Txt_UserName: Test§ser§am§", Host.Screen());
-		StoreProfile(0, 2, 0, 0);
+		TestGame.StoreProfile(0, 2, 0, 0);
 
 		MPAppEvents.FireUserChanged(1, 2);
 		Host.Wait(2.5f);

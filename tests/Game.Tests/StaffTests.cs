@@ -61,11 +61,6 @@ public class StaffTests
 		return point;
 	}
 
-	static string Clip(MovingObject mo)
-	{
-		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
-	}
-
 	static List<string> Messages(MovingObject mo)
 	{
 		return mo.GetComponent<Told>().m_Messages;
@@ -226,7 +221,7 @@ public class StaffTests
 
 		// On the way to the coffee machine, its icon over him.
 		Host.Wait(0.3f);
-		Assert.StartsWith("Walk_", Clip(staff));
+		Assert.StartsWith("Walk_", TestGame.Clip(staff));
 		Assert.True(Icon(staff, "Pop_Coffee"));
 		Assert.True(Flat(staff).y > 160);
 
@@ -238,16 +233,16 @@ public class StaffTests
 		Assert.Empty(heard.m_Names);
 		Host.Wait(0.8f);
 		Assert.Single(heard.m_Names);
-		Assert.StartsWith("Walk_", Clip(staff));
+		Assert.StartsWith("Walk_", TestGame.Clip(staff));
 
 		Host.Wait(1.2f);
 		Assert.Equal(new Vector2(736, 160), Flat(staff));
 		Assert.Equal(new[] { "ArrivedInToilet" }, Messages(staff));
-		Assert.Equal("Sit-000-looking_000", Clip(staff));
+		Assert.Equal("Sit-000-looking_000", TestGame.Clip(staff));
 
 		// Done, he takes up his round again.
 		Host.Wait(0.9f);
-		Assert.StartsWith("Walk_", Clip(staff));
+		Assert.StartsWith("Walk_", TestGame.Clip(staff));
 	}
 
 	[Fact]
@@ -264,14 +259,14 @@ public class StaffTests
 		Assert.True(SlotShows("Inv_Book_On"));
 
 		Host.Click(SLOT + "1");
-		Assert.Equal("Hit_180", Clip(perso));
-		Assert.Equal("Hit_000", Clip(guard));
+		Assert.Equal("Hit_180", TestGame.Clip(perso));
+		Assert.Equal("Hit_000", TestGame.Clip(guard));
 		Assert.True(ko.IsDizzy());
 		Assert.Single(heard.m_Names);
 
 		// Down, he is no target any more.
 		Host.Wait(0.6f);
-		Assert.Equal("Hit-Stand_000", Clip(guard));
+		Assert.Equal("Hit-Stand_000", TestGame.Clip(guard));
 		Assert.Equal(new[] { "OnPNJKO" }, Messages(guard));
 		Assert.True(SlotShows("Inv_Book_Off"));
 		Assert.True(perso.CanMove());
@@ -283,7 +278,7 @@ public class StaffTests
 		// Up again, he stands as he stood and watches.
 		Host.Wait(GameParameters.Params.m_KODizzyTime);
 		Assert.False(ko.IsDizzy());
-		Assert.Equal("Stand_000", Clip(guard));
+		Assert.Equal("Stand_000", TestGame.Clip(guard));
 		Assert.True(guard.GetComponent<VisionCone>().IsSuspicious());
 	}
 
@@ -301,9 +296,9 @@ public class StaffTests
 		Assert.True(SlotShows("Inv_Blade_On"));
 
 		Host.Click(SLOT + "1");
-		Assert.Equal("Attack_000", Clip(perso));
+		Assert.Equal("Attack_000", TestGame.Clip(perso));
 		Assert.True(cyborg.GetComponent<CyborgScientist>().IsKilled());
-		Assert.Equal("Explose_000", Clip(cyborg));
+		Assert.Equal("Explose_000", TestGame.Clip(cyborg));
 		// The power is cut: the scientist is surprised in the dark.
 		Assert.Single(heard.m_Names);
 		Assert.True(staff.IsSurprised());
@@ -336,20 +331,20 @@ public class StaffTests
 		staff.HitByProjectile(270);
 		Host.Frames(1);
 		Assert.True(staff.IsStopped());
-		Assert.Equal("Stand_180", Clip(staff));
+		Assert.Equal("Stand_180", TestGame.Clip(staff));
 		Assert.True(Icon(staff, "Pop_Question"));
 		Assert.True(staff.GetComponent<Animation>()["Character_Pop"].enabled);
 
 		Host.Wait(0.5f);
 		Assert.Equal(hitAt, Flat(staff));
-		Assert.Equal("Stand_090", Clip(staff));
+		Assert.Equal("Stand_090", TestGame.Clip(staff));
 		Assert.Equal(-1, staff.transform.localScale.x);
 		Assert.Equal(270, staff.GetAngle());
 
 		Host.Wait(0.6f);
 		Assert.False(staff.IsStopped());
 		Assert.False(Icon(staff, "Pop_Question"));
-		Assert.StartsWith("Walk_", Clip(staff));
+		Assert.StartsWith("Walk_", TestGame.Clip(staff));
 		Host.Wait(1.5f);
 		Assert.Equal(new Vector2(640, 416), Flat(staff));
 	}
@@ -406,13 +401,13 @@ public class StaffTests
 
 		// He walks to it and eats it.
 		Host.Wait(2.0f);
-		Assert.Equal("Eat_000", Clip(agent));
+		Assert.Equal("Eat_000", TestGame.Clip(agent));
 		Assert.Equal(new Vector2(480, 347), Flat(agent));
 
 		// Soon after, stunned; the dark does not surprise him.
 		Host.Wait(2.4f);
 		Assert.True(security.IsDizzy());
-		Assert.Equal("Hit-Stand_000", Clip(agent));
+		Assert.Equal("Hit-Stand_000", TestGame.Clip(agent));
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnActivateDarkness");
 		Assert.False(agent.IsSurprised());
 
@@ -447,11 +442,11 @@ public class StaffTests
 		Host.Frames(1);
 		Assert.True(staff.IsSurprised());
 		Assert.False(agent.IsSurprised());
-		Assert.StartsWith("Walk_", Clip(agent));
+		Assert.StartsWith("Walk_", TestGame.Clip(agent));
 
 		Host.Wait(0.9f);
 		Assert.Equal(new Vector2(640, 256), Flat(agent));
-		Assert.Equal("Action_180", Clip(agent));
+		Assert.Equal("Action_180", TestGame.Clip(agent));
 		Assert.Equal(new[] { "ArrivedAtPanel" }, Messages(agent));
 		Assert.Empty(heard.m_Names);
 
@@ -498,18 +493,18 @@ public class StaffTests
 		Host.Wait(0.5f);
 		Assert.True(carrier.IsStopped());
 		Host.Wait(1.0f);
-		Assert.StartsWith("Push-Empty_", Clip(carrier));
+		Assert.StartsWith("Push-Empty_", TestGame.Clip(carrier));
 
 		// He loads it: the player is out of sight.
 		Host.Wait(0.8f);
-		Assert.Equal("Load_000", Clip(carrier));
+		Assert.Equal("Load_000", TestGame.Clip(carrier));
 		Assert.False(perso.GetComponent<Renderer>().enabled);
 
 		// Carried, hidden and unable to move, along with the trolley.
 		Host.Wait(1.0f);
 		Assert.Equal(new[] { "OnBoxLoaded" }, heard.m_Names);
 		Assert.True(carrier.GetComponent<BoxCarrier>().IsCarryingSomething());
-		Assert.StartsWith("Push_", Clip(carrier));
+		Assert.StartsWith("Push_", TestGame.Clip(carrier));
 		Assert.Equal(MovingObject.HiddenMode.LoadingZone, perso.GetHiddenMode());
 		Assert.False(perso.CanMove());
 		Assert.Equal(Flat(carrier), Flat(perso));
@@ -569,7 +564,7 @@ public class StaffTests
 		Assert.False(cone.IsSuspicious());
 		Assert.Equal(new[] { "OnStartSupicious", "OnEndSuspicious" }, Messages(guard));
 		Assert.False(guard.IsStopped());
-		Assert.Equal("Stand_000", Clip(guard));
+		Assert.Equal("Stand_000", TestGame.Clip(guard));
 	}
 
 	// God mode keeps a guard suspicious for ever; two guards catching the player at once end the game
@@ -629,16 +624,16 @@ public class StaffTests
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadCheckPoint");
 		Host.Frames(1);
 		Assert.Equal(fallen, Flat(dizzy));
-		Assert.Equal("Hit-Stand_000", Clip(dizzy));
+		Assert.Equal("Hit-Stand_000", TestGame.Clip(dizzy));
 		Assert.True(dizzy.IsStopped());
 		Assert.True(Flat(walker).y < walkerAtCheckPoint.y + 8);
-		Assert.StartsWith("Walk_", Clip(walker));
+		Assert.StartsWith("Walk_", TestGame.Clip(walker));
 
 		// Up again, he takes his round up from where he fell.
 		Host.Wait(1.5f);
 		Assert.False(dizzy.GetComponent<KnockOut>().IsDizzy());
 		Host.Wait(0.3f);
-		Assert.StartsWith("Walk_", Clip(dizzy));
+		Assert.StartsWith("Walk_", TestGame.Clip(dizzy));
 		Assert.True(Flat(dizzy).y > fallen.y);
 	}
 
@@ -723,12 +718,12 @@ public class StaffTests
 		Vector2 post = Flat(carrier);
 		Use("Inv_Box");
 		Host.Wait(1.3f);
-		Assert.StartsWith("Push-Empty_", Clip(carrier));
+		Assert.StartsWith("Push-Empty_", TestGame.Clip(carrier));
 
 		Use("Inv_Box");
 		Host.Wait(1.0f);
 		Assert.Empty(heard.m_Names);
-		Assert.NotEqual("Load_000", Clip(carrier));
+		Assert.NotEqual("Load_000", TestGame.Clip(carrier));
 		Assert.True(perso.GetComponent<Renderer>().enabled);
 		Host.Wait(1.2f);
 		Assert.Equal(post, Flat(carrier));

@@ -49,6 +49,35 @@ public static class TestGame
 		Assert.Equal(scene, Application.loadedLevelName);
 	}
 
+	public static GameManager Manager()
+	{
+		return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));
+	}
+
+	// The clip a character's sprite plays.
+	public static string Clip(MovingObject mo)
+	{
+		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
+	}
+
+	// A profile stored in a slot as the game stores it: the levels finished from the first one on, and as
+	// many toys and secrets from the first level on.
+	public static void StoreProfile(int slot, int levels, int toys, int secrets, params string[] items)
+	{
+		Profile profile = new Profile();
+		profile.Create();
+		foreach (string item in items)
+			profile.OnFoundItem(item);
+		for (int i = 0; i < levels; i++)
+			profile.OnFinishedLevel(i / 5 + 1, i % 5 + 1);
+		for (int i = 0; i < toys; i++)
+			profile.OnToyFound(i / 5 + 1, i % 5 + 1);
+		for (int i = 0; i < secrets; i++)
+			profile.OnSecretFound(i / 5 + 1, i % 5 + 1);
+		profile.MPSaveProfile(slot);
+		MPPlayerPrefs.Save();
+	}
+
 	// A new process: the static fields of the game's and the plug-ins' classes back to their first values
 	// (events with no listener, singletons unset), as a fresh start of the program has them.
 	static void ResetStatics(Assembly assembly)
