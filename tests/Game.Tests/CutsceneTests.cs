@@ -16,49 +16,6 @@ public class CutsceneTests
 	const string BOSS2 = "Board/Floor0/Characters/Boss2";
 	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
 
-	// Hears the notifications a test waits for, in their order.
-	public class Heard : MonoBehaviour
-	{
-		public List<string> m_Names = new List<string>();
-		public List<Hashtable> m_Data = new List<Hashtable>();
-
-		public static Heard Observe(params string[] names)
-		{
-			Heard heard = new GameObject("Heard").AddComponent<Heard>();
-			foreach (string name in names)
-				NotificationCenter.DefaultCenter.AddObserver(heard, name);
-			return heard;
-		}
-
-		void Note(NotificationCenter.Notification n)
-		{
-			m_Names.Add(n.data != null && n.data.ContainsKey("event") ? n.name + ":" + n.data["event"] : n.name);
-			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
-		}
-
-		void OnStartCutscene(NotificationCenter.Notification n) { Note(n); }
-		void OnEndCutscene(NotificationCenter.Notification n) { Note(n); }
-		void OnCutsceneEvent(NotificationCenter.Notification n) { Note(n); }
-		void OnCutsceneOver(NotificationCenter.Notification n) { Note(n); }
-		void OnPlayMusic(NotificationCenter.Notification n) { Note(n); }
-		void OnBombReached(NotificationCenter.Notification n) { Note(n); }
-		void OnResetBoss1GUI(NotificationCenter.Notification n) { Note(n); }
-		void OnAddHit(NotificationCenter.Notification n) { Note(n); }
-		void OnGameOver(NotificationCenter.Notification n) { Note(n); }
-	}
-
-	// The program started, then the level loaded as the game asks for it.
-	static void Level(string scene)
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Hashtable data = new Hashtable();
-		data.Add("scene", scene);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		Assert.Equal(scene, Application.loadedLevelName);
-	}
-
 	static void Post(string name)
 	{
 		NotificationCenter.DefaultCenter.PostNotification(null, name);
@@ -80,11 +37,6 @@ public class CutsceneTests
 		Host.Wait(seconds);
 		Input.SetKey(key, false);
 		Host.Frames(1);
-	}
-
-	static GameManager Manager()
-	{
-		return (GameManager)Object.FindObjectOfType(typeof(GameManager));
 	}
 
 	// The cutscene handler of an object of the level, as the scene gives one to each object a step drives.
@@ -338,8 +290,8 @@ public class CutsceneTests
 	[Fact]
 	public void ACutscenePlaysItsStepsOneAfterTheOtherToItsEnd()
 	{
-		Level("ExWorld1_Lvl1");
-		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnCutsceneEvent", "OnCutsceneOver", "OnPlayMusic");
+		TestGame.Level("ExWorld1_Lvl1");
+		Recorder heard = Recorder.Observe("OnStartCutscene", "OnEndCutscene", "OnCutsceneEvent", "OnCutsceneOver", "OnPlayMusic");
 		Transform camera = GameObject.Find(CAMERA).transform;
 		Vector3 cameraStart = camera.position;
 		USSequencer sequence = Sequence("Intro");
@@ -366,8 +318,8 @@ public class CutsceneTests
 		Trigger(sequence);
 
 		Host.Wait(1.0f);
-		Assert.True(Manager().IsInCutscene());
-		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic" }, heard.m_Names);
+		Assert.True(TestGame.Manager().IsInCutscene());
+		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic" }, heard.Cues());
 		// The view is centred on the point the pan was given.
 		Assert.Equal(cameraStart.x + 900 - Scenes.s_PlayerStart.x, camera.position.x, 1.0);
 		Host.Wait(1.0f);
@@ -377,24 +329,24 @@ public class CutsceneTests
 		// Locked on the player, the view follows him through the cutscene.
 		Host.Wait(1.0f);
 		Assert.Equal(Scenes.s_PlayerStart.x + 96, GameObject.Find(PLAYER).transform.position.x, 1.0);
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Assert.Equal(cameraStart.x + 96, camera.position.x, 5.0);
 		Host.Wait(0.5f);
 		Assert.Equal(new[] { "OnStartCutscene", "OnCutsceneEvent:Panned", "OnPlayMusic", "OnCutsceneEvent:Waited",
-			"OnCutsceneEvent:Read", "OnCutsceneEvent:Walked", "OnCutsceneEvent:Rested", "OnEndCutscene", "OnCutsceneOver" }, heard.m_Names);
-		Assert.False(Manager().IsInCutscene());
+			"OnCutsceneEvent:Read", "OnCutsceneEvent:Walked", "OnCutsceneEvent:Rested", "OnEndCutscene", "OnCutsceneOver" }, heard.Cues());
+		Assert.False(TestGame.Manager().IsInCutscene());
 	}
 
 	[Fact]
 	public void FourBombsOffTheBeltBeatBossOneWhoseFallOpensTheWayOut()
 	{
-		Level("ExWorld1_Lvl5");
-		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnBombReached");
+		TestGame.Level("ExWorld1_Lvl5");
+		Recorder heard = Recorder.Observe("OnStartCutscene", "OnEndCutscene", "OnBombReached");
 		ConveyorBelt belt = Belt(1, 160);
 		Boss1 boss = BossOne(belt);
 		Host.Frames(2);
 		Assert.Equal("01a 02a 03a 04a", Bars());
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 
 		GameObject bomb = Drop(belt, "Inv_Bombe");
 		Host.Wait(1.0f);
@@ -404,11 +356,11 @@ public class CutsceneTests
 			Drop(belt, "Inv_Bombe");
 		Host.Wait(0.6f);
 		Assert.Equal("", Bars());
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Assert.Equal("Boss1_Fall", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
 		Assert.False(Shown(DOOR + "/Door_Opened"));
 		Host.Wait(1.0f);
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 		Assert.True(Shown(DOOR + "/Door_Opened"));
 		Assert.False(GameObject.Find(DOOR).GetComponent<Renderer>().enabled);
 		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnBombReached", "OnBombReached", "OnBombReached",
@@ -418,8 +370,8 @@ public class CutsceneTests
 	[Fact]
 	public void TheBookKnocksOutBossTwoWhileItChecksTheServerHit()
 	{
-		Level("ExWorld2_Lvl5");
-		Heard heard = Heard.Observe("OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnGameOver");
+		TestGame.Level("ExWorld2_Lvl5");
+		Recorder heard = Recorder.Observe("OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnGameOver");
 		Boss2 boss = BossTwo();
 		Book();
 		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
@@ -429,16 +381,16 @@ public class CutsceneTests
 		Assert.Equal(Boss2.Boss2State.BOSS2_CHECKSCREEN, boss.GetState());
 		Assert.Equal((Vector2)Scenes.s_PlayerStart + new Vector2(0, 24), (Vector2)boss.transform.position);
 		Assert.Equal("Stand_180", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 		Assert.True(Shown(SLOT + "1/Inv_Book_On"));
 
 		Host.Press(KeyCode.Alpha1);
 		Assert.Equal(Boss2.Boss2State.BOSS2_KO, boss.GetState());
 		Host.Wait(0.9f);
 		Assert.Equal("Hit-Stand_000", boss.GetComponent<tk2dAnimatedSprite>().CurrentClip.name);
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Host.Wait(0.5f);
-		Assert.False(Manager().IsInCutscene());
+		Assert.False(TestGame.Manager().IsInCutscene());
 		Assert.Equal(new[] { "OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnStartCutscene", "OnEndCutscene" }, heard.m_Names);
 
 		// Knocked out, it sees no more: the player walks up in front of it.
@@ -454,11 +406,11 @@ public class CutsceneTests
 	[Fact]
 	public void BossOneCountsOnlyBombsOffItsOwnBeltsUntilBeatenAndARetryHealsIt()
 	{
-		Level("ExWorld1_Lvl5");
+		TestGame.Level("ExWorld1_Lvl5");
 		ConveyorBelt belt = Belt(1, 160);
 		ConveyorBelt other = Belt(2, 288);
 		BossOne(belt);
-		Heard heard = Heard.Observe("OnStartCutscene", "OnBombReached", "OnResetBoss1GUI");
+		Recorder heard = Recorder.Observe("OnStartCutscene", "OnBombReached", "OnResetBoss1GUI");
 
 		// A decoy falls off the boss's belt as a bomb does, a bomb off another belt falls elsewhere.
 		GameObject decoy = Drop(belt, "Inv_Leurre");
@@ -496,8 +448,8 @@ public class CutsceneTests
 	[Fact]
 	public void ACutsceneStepWaitsForEveryEventItNeedsAndAStepWhoseTargetCannotDoItHoldsTheCutscene()
 	{
-		Level("ExWorld1_Lvl1");
-		Heard heard = Heard.Observe("OnCutsceneEvent", "OnEndCutscene");
+		TestGame.Level("ExWorld1_Lvl1");
+		Recorder heard = Recorder.Observe("OnCutsceneEvent", "OnEndCutscene");
 		USSequencer sequence = Sequence("Waits");
 		Wait wait = Step<Wait>(sequence, TIME, "Left", "Right");
 		wait.m_Duration = 0.2f;
@@ -510,11 +462,11 @@ public class CutsceneTests
 		Cue("Right");
 		Cue("Other");
 		Host.Wait(0.5f);
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 		Cue("Left");
 		Host.Wait(0.5f);
-		Assert.Equal(new[] { "OnCutsceneEvent:Right", "OnCutsceneEvent:Other", "OnCutsceneEvent:Left", "OnCutsceneEvent:Done", "OnEndCutscene" }, heard.m_Names);
-		Assert.False(Manager().IsInCutscene());
+		Assert.Equal(new[] { "OnCutsceneEvent:Right", "OnCutsceneEvent:Other", "OnCutsceneEvent:Left", "OnCutsceneEvent:Done", "OnEndCutscene" }, heard.Cues());
+		Assert.False(TestGame.Manager().IsInCutscene());
 
 		// A dialog asked of the time manager is never shown: the step after it waits for good.
 		USSequencer stuck = Sequence("Stuck");
@@ -527,14 +479,14 @@ public class CutsceneTests
 		Hold(0.5f, KeyCode.LeftArrow);
 		Host.Wait(1.0f);
 		Assert.DoesNotContain("TXT_Avatar", Host.Screen());
-		Assert.True(Manager().IsInCutscene());
+		Assert.True(TestGame.Manager().IsInCutscene());
 	}
 
 	[Fact]
 	public void ACutsceneTriggerPlaysOnceAndAgainAfterARetryOnlyWhenReArmed()
 	{
-		Level("ExWorld1_Lvl1");
-		Heard heard = Heard.Observe("OnPlayMusic");
+		TestGame.Level("ExWorld1_Lvl1");
+		Recorder heard = Recorder.Observe("OnPlayMusic");
 		for (int music = 1; music <= 2; music++)
 		{
 			USSequencer sequence = Sequence("Music" + music);
@@ -561,7 +513,7 @@ public class CutsceneTests
 	[Fact]
 	public void TheBookReachesBossTwoOnlyWhileItChecksTheScreenCloseByAndACheckpointKeepsItThere()
 	{
-		Level("ExWorld2_Lvl5");
+		TestGame.Level("ExWorld2_Lvl5");
 		Boss2 boss = BossTwo();
 		Book();
 		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));

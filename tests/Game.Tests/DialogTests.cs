@@ -6,27 +6,6 @@ using Xunit;
 // a level loaded as the game loads it; each test adds the objects its job needs.
 public class DialogTests
 {
-	// The start, then the level asked for as the menus ask for it.
-	static void LoadLevel(string scene)
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Load(scene);
-	}
-
-	static void Load(string scene)
-	{
-		Hashtable data = new Hashtable();
-		data.Add("scene", scene);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-	}
-
-	static GameManager Manager()
-	{
-		return (GameManager)Object.FindObjectOfType(typeof(GameManager));
-	}
-
 	// The level's zone of that kind, with that dialog, and the player put in it.
 	static T Trigger<T>(int dialogID) where T : TriggerBase
 	{
@@ -56,13 +35,13 @@ public class DialogTests
 	[Fact]
 	public void ACallRingsThenPlaysLineByLineAndIsReadForTheLevel()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Recorder recorder = Recorder.Observe("OnDialogFinished", "OnUnPauseGame");
 		Trigger<DialogTrigger>(1);
 		string screen = Host.Screen();
 		Assert.Contains("[Arrow_In]", screen);
 		Assert.DoesNotContain("TXT_", screen);
-		Assert.True(Manager().IsPaused());
+		Assert.True(TestGame.Manager().IsPaused());
 
 		// The game's own pause does not hold the phone: the panel opens after the ring.
 		Host.Wait(1.5f);
@@ -77,8 +56,8 @@ public class DialogTests
 		// The zone hears the end before the test does, and lets the game go on.
 		Assert.Equal(new[] { "OnUnPauseGame", "OnDialogFinished" }, recorder.Names());
 		Assert.Equal(1, recorder.m_Received[1].data["dialogID"]);
-		Assert.False(Manager().IsPaused());
-		Assert.True(Manager().IsReadDialog("1"));
+		Assert.False(TestGame.Manager().IsPaused());
+		Assert.True(TestGame.Manager().IsReadDialog("1"));
 		Host.Wait(1);
 		Assert.DoesNotContain("DialogGUI", Host.Screen());
 	}
@@ -86,7 +65,7 @@ public class DialogTests
 	[Fact]
 	public void AMonologOpensFromItsIconAsAPanel()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Recorder recorder = Recorder.Observe("OnDialogFinished", "OnUnPauseGame");
 		MonologTrigger monolog = Trigger<MonologTrigger>(2);
 		Assert.True(monolog.transform.Find("Pop_Look").gameObject.activeSelf);
@@ -98,35 +77,14 @@ public class DialogTests
 		Host.Wait(0.5f);
 		Host.Press(KeyCode.Return);
 		Assert.Equal(new[] { "OnUnPauseGame", "OnDialogFinished" }, recorder.Names());
-		Assert.False(Manager().IsPaused());
-	}
-
-	[Fact]
-	public void ACutsceneStepShowsADialogAndGoesOnWhenItEnds()
-	{
-		LoadLevel("ExWorld1_Lvl1");
-		Recorder recorder = Recorder.Observe("OnCutsceneEvent");
-		CutsceneEventHandler handler = Manager().gameObject.AddComponent<CutsceneEventHandler>();
-		ShowDialog step = new GameObject("ShowDialog").AddComponent<ShowDialog>();
-		step.m_Target = handler;
-		step.m_DialogID = 2;
-		step.m_FinishedEvent = "DialogRead";
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnStartCutscene");
-
-		step.FireEvent();
-		Host.Wait(0.5f);
-		Assert.Contains("TXT_Avatar: Hmm...", Host.Screen());
-		Assert.Empty(recorder.m_Received);
-		Host.Press(KeyCode.Return);
-		Assert.Equal("DialogRead", recorder.m_Received[0].data["event"]);
-		Assert.False(Manager().IsPaused());
+		Assert.False(TestGame.Manager().IsPaused());
 	}
 
 	// Read once, a dialog is known as read in its level only; shown again, it starts from its first line.
 	[Fact]
 	public void ADialogAlreadyReadPlaysAgainFromItsFirstLine()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		MonologTrigger monolog = Trigger<MonologTrigger>(1);
 		for (int i = 0; i < 2; i++)
 		{
@@ -136,16 +94,16 @@ public class DialogTests
 			Press(KeyCode.Return, 2);
 			Host.Wait(1);
 		}
-		Assert.True(Manager().IsReadDialog("1"));
+		Assert.True(TestGame.Manager().IsReadDialog("1"));
 
-		Load("ExWorld1_Lvl2");
-		Assert.False(Manager().IsReadDialog("1"));
+		TestGame.Load("ExWorld1_Lvl2");
+		Assert.False(TestGame.Manager().IsReadDialog("1"));
 	}
 
 	[Fact]
 	public void AnObjectObtainedPopsUpAndValidateClosesIt()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Hashtable data = new Hashtable();
 		data.Add("screenID", GUIManager.GUIType.ObjectObtentionGUI);
 		data.Add("objectName", "Inv_Card");
@@ -170,7 +128,7 @@ public class DialogTests
 	[Fact]
 	public void TheRightCodeOpensTheSafeAndItsSecretIsSaved()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		GameSession.m_BankDialogTriggered = false;
 		GameSession.m_BankOpenedDialogTriggered = false;
 		for (int level = 2; level <= 4; level++)
@@ -207,7 +165,7 @@ public class DialogTests
 		Host.Wait(0.5f);
 		Host.Press(KeyCode.Return);
 		Assert.False(safe.gameObject.activeSelf);
-		Assert.False(Manager().IsPaused());
+		Assert.False(TestGame.Manager().IsPaused());
 
 		TestGame.Boot(true);
 		Host.Wait(1);
@@ -218,7 +176,7 @@ public class DialogTests
 	[Fact]
 	public void TheSafeCallsOnlyOnItsFirstUse()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		GameSession.m_BankDialogTriggered = true;
 		Recorder recorder = Recorder.Observe("OnPauseGame", "OnUnPauseGame");
 		Safe("123456");
@@ -228,7 +186,7 @@ public class DialogTests
 		Host.Press(KeyCode.Escape);
 		Assert.DoesNotContain("BankGUI", Host.Screen());
 		Assert.Equal(new[] { "OnPauseGame", "OnUnPauseGame" }, recorder.Names());
-		Assert.False(Manager().IsPaused());
+		Assert.False(TestGame.Manager().IsPaused());
 	}
 
 	// Left and Right go round the six digits, Up and Down (or a digit's arrows) round 0 to 9; the code keeps
@@ -236,7 +194,7 @@ public class DialogTests
 	[Fact]
 	public void TheCodeDigitsWrapAround()
 	{
-		LoadLevel("ExWorld1_Lvl1");
+		TestGame.Level("ExWorld1_Lvl1");
 		Recorder recorder = Recorder.Observe("OnBankValidate");
 		Hashtable data = new Hashtable();
 		data.Add("screenID", GUIManager.GUIType.BankGUI);

@@ -8,67 +8,6 @@ using Xunit;
 // the photocopier and the security door; then the rules they rest on.
 public class InteractionTests
 {
-	// Hears the notifications the interactions post, in their order.
-	public class Heard : MonoBehaviour
-	{
-		public List<string> m_Names = new List<string>();
-		public List<Hashtable> m_Data = new List<Hashtable>();
-		public List<Component> m_Senders = new List<Component>();
-
-		public static Heard Observe(params string[] names)
-		{
-			Heard heard = new GameObject("Heard").AddComponent<Heard>();
-			foreach (string name in names)
-				NotificationCenter.DefaultCenter.AddObserver(heard, name);
-			return heard;
-		}
-
-		void Note(NotificationCenter.Notification n)
-		{
-			m_Names.Add(n.name);
-			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
-			m_Senders.Add(n.sender);
-		}
-
-		void OnActivateFog(NotificationCenter.Notification n) { Note(n); }
-		void OnDeActivateFog(NotificationCenter.Notification n) { Note(n); }
-		void OnCameraLock(NotificationCenter.Notification n) { Note(n); }
-		void OnCameraUnlock(NotificationCenter.Notification n) { Note(n); }
-		void OnEnableInteractions(NotificationCenter.Notification n) { Note(n); }
-		void OnDisableInventory(NotificationCenter.Notification n) { Note(n); }
-		void OnEnableInventory(NotificationCenter.Notification n) { Note(n); }
-		void OnPlayerInPipe(NotificationCenter.Notification n) { Note(n); }
-		void OnPlayerOutPipe(NotificationCenter.Notification n) { Note(n); }
-		void OnEnterBorderPipe(NotificationCenter.Notification n) { Note(n); }
-		void OnLeaveBorderPipe(NotificationCenter.Notification n) { Note(n); }
-		void OnActivateInventoryItem(NotificationCenter.Notification n) { Note(n); }
-		void OnDeactivateInventoryItem(NotificationCenter.Notification n) { Note(n); }
-		void OnRemoveItemFromInventory(NotificationCenter.Notification n) { Note(n); }
-		void OnBrokenComputerUsed(NotificationCenter.Notification n) { Note(n); }
-		void OnInfectedByLaxative(NotificationCenter.Notification n) { Note(n); }
-		void OnAddDonut(NotificationCenter.Notification n) { Note(n); }
-		void OnObjectFallenFromConveyorBelt(NotificationCenter.Notification n) { Note(n); }
-		void OnActivateDarkness(NotificationCenter.Notification n) { Note(n); }
-		void OnDeActivateDarkness(NotificationCenter.Notification n) { Note(n); }
-		void OnDarknessActivated(NotificationCenter.Notification n) { Note(n); }
-		void OnDarknessDeActivated(NotificationCenter.Notification n) { Note(n); }
-		void OnPlayerStopped(NotificationCenter.Notification n) { Note(n); }
-		void OnBookHit(NotificationCenter.Notification n) { Note(n); }
-		void OnCutsceneEvent(NotificationCenter.Notification n) { Note(n); }
-	}
-
-	// The program started, then the level loaded as the game asks for it; its objects have started.
-	static MovingObject Level()
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Hashtable data = new Hashtable();
-		data.Add("scene", "ExWorld1_Lvl1");
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		return GameObject.Find("Perso").GetComponent<MovingObject>();
-	}
-
 	static GameObject Floor()
 	{
 		return GameObject.Find("Board/Floor0");
@@ -140,11 +79,6 @@ public class InteractionTests
 		Host.Wait(0.5f);
 	}
 
-	static string Clip(MovingObject mo)
-	{
-		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
-	}
-
 	static bool Shown(GameObject go, string icon)
 	{
 		Transform t = go.transform.Find(icon);
@@ -167,10 +101,10 @@ public class InteractionTests
 	[Fact]
 	public void TheCupboardHidesThePlayerUnderTheFogAndItsExitIconLetsHimOut()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Fog fog = Fog();
 		GameObject cupboard = Cupboard();
-		Heard heard = Heard.Observe("OnActivateFog", "OnDeActivateFog", "OnCameraLock", "OnCameraUnlock", "OnEnableInteractions");
+		Recorder heard = Recorder.Observe("OnActivateFog", "OnDeActivateFog", "OnCameraLock", "OnCameraUnlock", "OnEnableInteractions");
 		Assert.True(Shown(cupboard, "Pop_Action"));
 		Vector3 start = perso.transform.position;
 
@@ -202,32 +136,32 @@ public class InteractionTests
 	[Fact]
 	public void TheNewspaperHoldsThePlayerUntilItIsPutAwayAndTheBoxHidesHimOnlyWhileHeStandsStill()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Vector3 start = perso.transform.position;
 		Item("Inv_Newspaper");
 		Host.Frames(1);
 		Assert.Equal(MovingObject.HiddenMode.Newspaper, perso.GetHiddenMode());
-		Assert.Equal("Stand-02_000", Clip(perso));
+		Assert.Equal("Stand-02_000", TestGame.Clip(perso));
 		Hold(0.3f, KeyCode.LeftArrow);
 		Assert.Equal(start, perso.transform.position);
 
 		Item("Inv_Newspaper");
 		Host.Frames(1);
 		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
-		Assert.Equal("Journal-Out_000", Clip(perso));
+		Assert.Equal("Journal-Out_000", TestGame.Clip(perso));
 		Assert.False(perso.CanMove());
 		Host.Wait(0.6f);
-		Assert.Equal("Stand-01_000", Clip(perso));
+		Assert.Equal("Stand-01_000", TestGame.Clip(perso));
 		Assert.True(perso.CanMove());
 
 		Item("Inv_Box");
 		Host.Frames(1);
 		Assert.Equal(MovingObject.HiddenMode.Box, perso.GetHiddenMode());
-		Assert.Equal("Stand-04_000", Clip(perso));
+		Assert.Equal("Stand-04_000", TestGame.Clip(perso));
 		Input.SetKey(KeyCode.LeftArrow, true);
 		Host.Wait(0.3f);
 		Assert.Equal(MovingObject.HiddenMode.None, perso.GetHiddenMode());
-		Assert.Equal("Walk-Carton_090", Clip(perso));
+		Assert.Equal("Walk-Carton_090", TestGame.Clip(perso));
 		Input.SetKey(KeyCode.LeftArrow, false);
 		Host.Frames(2);
 		Assert.Equal(MovingObject.HiddenMode.Box, perso.GetHiddenMode());
@@ -311,17 +245,17 @@ public class InteractionTests
 		Assert.Same(pipes.m_Floor, perso.m_CurrentFloor);
 		Assert.Equal(new Vector2(512, 512), (Vector2)perso.transform.position);
 		Assert.True(perso.IsCrawling());
-		Assert.Equal("Stand-03_180", Clip(perso));
+		Assert.Equal("Stand-03_180", TestGame.Clip(perso));
 		Assert.True(perso.GetComponent<Renderer>().enabled);
 	}
 
 	[Fact]
 	public void ThePlayerClimbsIntoAPipeCrawlsCellByCellAndGoesDownAnotherWithTheFogInPipeMode()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Fog fog = Fog();
 		Pipes pipes = BuildPipes();
-		Heard heard = Heard.Observe("OnPlayerInPipe", "OnPlayerOutPipe", "OnEnterBorderPipe", "OnLeaveBorderPipe", "OnEnableInteractions");
+		Recorder heard = Recorder.Observe("OnPlayerInPipe", "OnPlayerOutPipe", "OnEnterBorderPipe", "OnLeaveBorderPipe", "OnEnableInteractions");
 		Climb(perso, pipes);
 		Assert.Equal(new List<string> { "OnPlayerInPipe" }, heard.m_Names);
 		Assert.True(fog.m_BorderMask.activeSelf);
@@ -350,10 +284,10 @@ public class InteractionTests
 	[Fact]
 	public void AtABrokenPipeThePlayerStopsASecondThenFallsToTheFloorBelow()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Pipes pipes = BuildPipes();
 		Climb(perso, pipes);
-		Heard heard = Heard.Observe("OnPlayerStopped", "OnPlayerOutPipe");
+		Recorder heard = Recorder.Observe("OnPlayerStopped", "OnPlayerOutPipe");
 
 		Nudge(KeyCode.LeftArrow);
 		Assert.True(Shown(pipes.m_Fall, "Pop_Question"));
@@ -405,8 +339,8 @@ public class InteractionTests
 	[Fact]
 	public void CoffeeOnAComputerBreaksItAndSurprisesTheOneWhoSitsDownToTypeThere()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnBrokenComputerUsed");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnBrokenComputerUsed");
 		ComputerPNJInteraction computer = Computer();
 		MovingObject npc = Npc("Employee", new Vector3(416, 448, 0), "Stand_000", "Typing_000", "Sit-000-looking_000");
 		npc.m_Computer = computer;
@@ -416,7 +350,7 @@ public class InteractionTests
 		Item("Inv_Coffee");
 		Assert.True(computer.m_BrokenAnimation.activeSelf);
 		Assert.True(computer.m_ExplosionAnimation.activeSelf);
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Assert.False(perso.CanMove());
 		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnRemoveItemFromInventory" }, heard.m_Names);
 		Host.Wait(0.6f);
@@ -427,7 +361,7 @@ public class InteractionTests
 		npc.SetAnimation("Typing_000");
 		Assert.Equal("OnBrokenComputerUsed", heard.m_Names[2]);
 		Assert.True(npc.IsSurprised());
-		Assert.Equal("Sit-000-looking_000", Clip(npc));
+		Assert.Equal("Sit-000-looking_000", TestGame.Clip(npc));
 		Assert.True(npc.transform.Find("Pop_Question").gameObject.activeSelf);
 		Assert.True(computer.m_WallpaperOn.activeSelf);
 	}
@@ -435,8 +369,8 @@ public class InteractionTests
 	[Fact]
 	public void ASpikedCoffeeCupInfectsTheOneWhoDrinksFromIt()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem", "OnInfectedByLaxative");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem", "OnInfectedByLaxative");
 		CoffeeCupInteraction cup = null;
 		Engine.Build(delegate
 		{
@@ -449,7 +383,7 @@ public class InteractionTests
 
 		Item("Inv_Laxative");
 		Assert.True(cup.IsInfected());
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Host.Wait(0.6f);
 		// The action withdrew the prompt and gave it back once over.
 		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnDeactivateInventoryItem", "OnActivateInventoryItem" }, heard.m_Names);
@@ -468,14 +402,14 @@ public class InteractionTests
 	[Fact]
 	public void ADonutPutDownIsAddedAtThePlayersFeetAndASecurityAgentWhoSeesItLooksAtIt()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		MovingObject agent = Npc("Agent", new Vector3(480, 480, 0), "Stand_000");
 		agent.gameObject.AddComponent<SecurityAgent>();
-		Heard heard = Heard.Observe("OnPlayerStopped", "OnRemoveItemFromInventory", "OnAddDonut", "OnEnableInteractions");
+		Recorder heard = Recorder.Observe("OnPlayerStopped", "OnRemoveItemFromInventory", "OnAddDonut", "OnEnableInteractions");
 		Host.Frames(2);
 
 		Item("Inv_RadioactiveDonut");
-		Assert.Equal("Pose_000", Clip(perso));
+		Assert.Equal("Pose_000", TestGame.Clip(perso));
 		Assert.False(perso.CanMove());
 		Assert.Equal(new List<string> { "OnPlayerStopped", "OnRemoveItemFromInventory" }, heard.m_Names);
 		Assert.Equal("Inv_RadioactiveDonut", heard.m_Data[1]["itemName"]);
@@ -531,10 +465,10 @@ public class InteractionTests
 	[Fact]
 	public void ThePlayerJumpsOnAConveyorBeltIsCarriedToItsEndAndWalksOffThere()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ConveyorBelt belt = Belt();
 		ConveyorBeltJumpInteraction entry = Entry(belt, false);
-		Heard heard = Heard.Observe("OnDisableInventory", "OnEnableInteractions", "OnObjectFallenFromConveyorBelt");
+		Recorder heard = Recorder.Observe("OnDisableInventory", "OnEnableInteractions", "OnObjectFallenFromConveyorBelt");
 		Assert.True(Shown(entry.gameObject, "Pop_Action"));
 
 		Host.Press(KeyCode.Return);
@@ -561,7 +495,7 @@ public class InteractionTests
 	[Fact]
 	public void TheBeltSwitchGoesNormalOffReversedOffNormalAndOnlyTheEntryForTheWayTheBeltRunsIsOffered()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ConveyorBelt belt = Belt();
 		ConveyorBeltSwitchInteraction button = null;
 		Engine.Build(delegate
@@ -607,7 +541,7 @@ public class InteractionTests
 	[Fact]
 	public void ABombDroppedOnABeltIsCarriedToItsEndAndARetryTakesItAway()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ConveyorBelt belt = Belt();
 		GameObject upper = null;
 		Engine.Build(delegate
@@ -625,13 +559,13 @@ public class InteractionTests
 			drop.m_ConveyorBelt = belt;
 			drop.m_UpperItemBatcher = upper;
 		});
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnObjectFallenFromConveyorBelt");
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory", "OnObjectFallenFromConveyorBelt");
 		Host.Frames(2);
 		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnActivateInventoryItem" }, heard.m_Names);
 		Assert.Equal("Inv_Leurre", heard.m_Data[1]["itemName"]);
 
 		Item("Inv_Bombe");
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Assert.Equal(0, upper.transform.childCount);
 		Host.Wait(0.6f);
 		Assert.Equal(1, upper.transform.childCount);
@@ -653,7 +587,7 @@ public class InteractionTests
 	[Fact]
 	public void ABombIsPlantedInAContainerOnlyByThePlayerAtIt()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ContainerInteraction container = null;
 		Engine.Build(delegate
 		{
@@ -661,7 +595,7 @@ public class InteractionTests
 			container = go.AddComponent<ContainerInteraction>();
 			container.m_Bomb = Kit.Sprite(go, "Bomb");
 		});
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory");
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnRemoveItemFromInventory");
 		Host.Frames(2);
 		Item("Inv_Bombe");
 		Host.Frames(1);
@@ -673,7 +607,7 @@ public class InteractionTests
 		Assert.Equal("Inv_Bombe", heard.m_Data[0]["itemName"]);
 		Item("Inv_Bombe");
 		Assert.True(container.HasBomb());
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Assert.Equal(new List<string> { "OnActivateInventoryItem", "OnRemoveItemFromInventory" }, heard.m_Names);
 
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnRetryLevel");
@@ -684,7 +618,7 @@ public class InteractionTests
 	[Fact]
 	public void AWindowIsDamagedThenBrokenItsZonesLeavingTheGridAndARetryMendsIt()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		BreakableWindow window = null;
 		Engine.Build(delegate
 		{
@@ -700,7 +634,7 @@ public class InteractionTests
 			window.m_BrokenVersion2 = Kit.Sprite(Floor(), "Decor/Window_Broken2");
 		});
 		Host.Frames(2);
-		Heard heard = Heard.Observe("OnBookHit");
+		Recorder heard = Recorder.Observe("OnBookHit");
 		RaycastGrid colliders = perso.GetGrid().m_ColliderGrid;
 		Vector3 centre = window.transform.position;
 		Renderer shard = window.m_BrokenVersion.transform.Find("Shard").GetComponent<Renderer>();
@@ -739,7 +673,7 @@ public class InteractionTests
 	[Fact]
 	public void TheElectricalPanelCutsThePowerTheFogShowsTheStaffIsSurprisedAndTheLightComesBack()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Fog fog = Fog();
 		ElectricalPanelInteraction panel = null;
 		Engine.Build(delegate
@@ -749,19 +683,19 @@ public class InteractionTests
 			panel.m_PowerOffVersion = Kit.Sprite(go, "PowerOff");
 		});
 		MovingObject npc = Npc("Employee", new Vector3(416, 448, 0), "Typing_000", "Sit-000-looking_000");
-		Heard heard = Heard.Observe("OnActivateDarkness", "OnDarknessActivated", "OnDeActivateDarkness", "OnDarknessDeActivated");
+		Recorder heard = Recorder.Observe("OnActivateDarkness", "OnDarknessActivated", "OnDeActivateDarkness", "OnDarknessDeActivated");
 		Host.Frames(2);
 		Assert.False(panel.m_PowerOffVersion.activeSelf);
 		Assert.True(Shown(panel.gameObject, "Pop_Action"));
 
 		Host.Press(KeyCode.Return);
-		Assert.Equal("Action_180", Clip(perso));
+		Assert.Equal("Action_180", TestGame.Clip(perso));
 		Assert.True(panel.m_PowerOffVersion.activeSelf);
 		Assert.False(Shown(panel.gameObject, "Pop_Action"));
 		Assert.False(panel.IsActivable());
 		Assert.True(fog.m_NormalMask.activeSelf);
 		Assert.True(npc.IsSurprised());
-		Assert.Equal("Sit-000-looking_000", Clip(npc));
+		Assert.Equal("Sit-000-looking_000", TestGame.Clip(npc));
 		Assert.Equal(new List<string> { "OnActivateDarkness", "OnDarknessActivated" }, heard.m_Names);
 		Assert.Same(perso.transform, heard.m_Data[1]["playerTransform"]);
 
@@ -775,7 +709,7 @@ public class InteractionTests
 		Assert.False(panel.m_PowerOffVersion.activeSelf);
 		Assert.False(fog.m_NormalMask.activeSelf);
 		Assert.False(npc.IsSurprised());
-		Assert.Equal("Typing_000", Clip(npc));
+		Assert.Equal("Typing_000", TestGame.Clip(npc));
 		Assert.Equal(new List<string> { "OnActivateDarkness", "OnDarknessActivated", "OnDeActivateDarkness", "OnDarknessDeActivated" }, heard.m_Names);
 		Host.Frames(2);
 		Assert.True(Shown(panel.gameObject, "Pop_Action"));
@@ -784,7 +718,7 @@ public class InteractionTests
 	[Fact]
 	public void TheLaserBladeShortCircuitsAPhotocopierInReachOnce()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		PhotocopierPNJInteraction copier = null;
 		PhotocopierPNJInteraction far = null;
 		Engine.Build(delegate
@@ -811,7 +745,7 @@ public class InteractionTests
 		Host.Frames(2);
 
 		Item("Inv_Blade");
-		Assert.Equal("Attack_000", Clip(perso));
+		Assert.Equal("Attack_000", TestGame.Clip(perso));
 		Assert.True(copier.m_BrokenAnimation.activeSelf);
 		Assert.True(copier.m_ExplosionAnimation.activeSelf);
 		Assert.False(far.m_BrokenAnimation.activeSelf);
@@ -825,7 +759,7 @@ public class InteractionTests
 	[Fact]
 	public void TheInteractionsThatWaitOnADistributorComeBackOnceItIsPushedTwice()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		DistributorInteraction machine = null;
 		ElectricalPanelInteraction panel = null;
 		Engine.Build(delegate
@@ -883,12 +817,12 @@ public class InteractionTests
 	[Fact]
 	public void ACutsceneOpensTheSecurityDoorAndGoesOnWhenItIsOpen()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		SecurityDoorInteraction door = SecurityDoor();
 		RaycastGrid colliders = perso.GetGrid().m_ColliderGrid;
 		Assert.True(colliders.PointInsideCollider(door.transform.position));
 		Assert.False(door.m_OpenedDoor.activeSelf);
-		Heard heard = Heard.Observe("OnCutsceneEvent", "OnDeactivateInventoryItem");
+		Recorder heard = Recorder.Observe("OnCutsceneEvent", "OnDeactivateInventoryItem");
 
 		OpenSecurityDoor step = new GameObject("OpenSecurityDoor").AddComponent<OpenSecurityDoor>();
 		step.m_Target = door.GetComponent<CutsceneEventHandler>();
@@ -918,7 +852,7 @@ public class InteractionTests
 	[Fact]
 	public void AChairShowsItsPulledOutLookWhileAnEmployeeSitsAtItsPointOfHisRound()
 	{
-		Level();
+		TestGame.Level();
 		ChairInteraction chair = null;
 		Engine.Build(delegate
 		{
@@ -942,7 +876,7 @@ public class InteractionTests
 		Assert.False(used.enabled);
 
 		Host.Wait(0.3f);
-		Assert.Equal("Typing_000", Clip(npc));
+		Assert.Equal("Typing_000", TestGame.Clip(npc));
 		Assert.True(used.enabled);
 		Assert.False(chair.GetComponent<Renderer>().enabled);
 
@@ -954,14 +888,14 @@ public class InteractionTests
 	[Fact]
 	public void WhileThePlayerHidesTheComputerAndTheCupWithdrawTheirPromptsAndIgnoreTheirItems()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ComputerPNJInteraction computer = Computer();
 		CoffeeCupInteraction cup = null;
 		Engine.Build(delegate
 		{
 			cup = Interactive("Cup", new Vector3(500, 400, 0), new Vector3(-20, -48, 0)).AddComponent<CoffeeCupInteraction>();
 		});
-		Heard heard = Heard.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem");
+		Recorder heard = Recorder.Observe("OnActivateInventoryItem", "OnDeactivateInventoryItem");
 		Host.Frames(2);
 		Assert.Equal(new List<string> { "OnActivateInventoryItem" }, heard.m_Names);
 		heard.m_Names.Clear();
@@ -993,7 +927,7 @@ public class InteractionTests
 	[Fact]
 	public void ABrokenPipeStaysBrokenFromACheckpointAndIsWholeAgainFromTheLevelsStart()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Pipes pipes = BuildPipes();
 		Climb(perso, pipes);
 		Nudge(KeyCode.LeftArrow);
@@ -1019,10 +953,10 @@ public class InteractionTests
 	[Fact]
 	public void APlayerWhoHidesInHisBoxOnABeltLeavesItStillHiddenWithTheInteractionsOff()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		ConveyorBelt belt = Belt();
 		Entry(belt, false);
-		Heard heard = Heard.Observe("OnEnableInteractions", "OnEnableInventory", "OnObjectFallenFromConveyorBelt");
+		Recorder heard = Recorder.Observe("OnEnableInteractions", "OnEnableInventory", "OnObjectFallenFromConveyorBelt");
 		Host.Press(KeyCode.Return);
 		Host.Wait(0.5f);
 		Item("Inv_Box");
@@ -1038,7 +972,7 @@ public class InteractionTests
 	[Fact]
 	public void InTheDarknessTheFogStaysAfterACupboardAndAPipesBorderLeavesItAlone()
 	{
-		Level();
+		TestGame.Level();
 		Fog fog = Fog();
 		GameObject cupboard = Cupboard();
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnActivateDarkness");

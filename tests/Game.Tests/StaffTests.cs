@@ -10,36 +10,6 @@ public class StaffTests
 {
 	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
 
-	// Hears the notifications the tests wait for, in their order.
-	public class Heard : MonoBehaviour
-	{
-		public List<string> m_Names = new List<string>();
-		public List<Hashtable> m_Data = new List<Hashtable>();
-
-		public static Heard Observe(params string[] names)
-		{
-			Heard heard = new GameObject("Heard").AddComponent<Heard>();
-			foreach (string name in names)
-				NotificationCenter.DefaultCenter.AddObserver(heard, name);
-			return heard;
-		}
-
-		void Note(NotificationCenter.Notification n)
-		{
-			m_Names.Add(n.name);
-			m_Data.Add(n.data == null ? null : new Hashtable(n.data));
-		}
-
-		void OnGameOver(NotificationCenter.Notification n) { Note(n); }
-		void OnDisplayScreen(NotificationCenter.Notification n) { Note(n); }
-		void OnBookHit(NotificationCenter.Notification n) { Note(n); }
-		void OnActivateDarkness(NotificationCenter.Notification n) { Note(n); }
-		void OnDeActivateDarkness(NotificationCenter.Notification n) { Note(n); }
-		void OnBoxLoaded(NotificationCenter.Notification n) { Note(n); }
-		void OnBoxUnLoaded(NotificationCenter.Notification n) { Note(n); }
-		void OnInfectedByLaxative(NotificationCenter.Notification n) { Note(n); }
-	}
-
 	// Sits on a member of the staff and keeps the messages its MovingObject sends it.
 	public class Told : MonoBehaviour
 	{
@@ -50,18 +20,6 @@ public class StaffTests
 		void ArrivedInToilet() { m_Messages.Add("ArrivedInToilet"); }
 		void ArrivedAtPanel() { m_Messages.Add("ArrivedAtPanel"); }
 		void OnPNJKO() { m_Messages.Add("OnPNJKO"); }
-	}
-
-	// The start, then the level as the menus ask for it; the player stands at his start.
-	static MovingObject Level()
-	{
-		TestGame.Boot();
-		Host.Wait(6);
-		Hashtable data = new Hashtable();
-		data.Add("scene", "ExWorld1_Lvl1");
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
-		Host.Frames(2);
-		return GameObject.Find("Perso").GetComponent<MovingObject>();
 	}
 
 	static GameObject PlayerLayer()
@@ -101,11 +59,6 @@ public class StaffTests
 		point.m_Action = action;
 		point.m_Animation = animation;
 		return point;
-	}
-
-	static string Clip(MovingObject mo)
-	{
-		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
 	}
 
 	static List<string> Messages(MovingObject mo)
@@ -215,8 +168,8 @@ public class StaffTests
 	[Fact]
 	public void AGuardWhoSeesThePlayerTurnsSuspiciousThenEndsTheGame()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnGameOver", "OnDisplayScreen");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnGameOver", "OnDisplayScreen");
 		// Above the player, looking down at him, 192 units away.
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
 		VisionCone cone = guard.GetComponent<VisionCone>();
@@ -244,9 +197,9 @@ public class StaffTests
 	[Fact]
 	public void TheStaffWalkTheirRoundsDrinkTheirCoffeeAndRunToTheToiletAfterTheLaxative()
 	{
-		Level();
+		TestGame.Level();
 		GameParameters.Params.m_LSTimeInToilet = 1.0f;
-		Heard heard = Heard.Observe("OnInfectedByLaxative");
+		Recorder heard = Recorder.Observe("OnInfectedByLaxative");
 		// The cup on the desk, spiked by the player; the scientist drinks it at his coffee point.
 		GameObject cupObject = null;
 		MovingObject staff = null;
@@ -268,7 +221,7 @@ public class StaffTests
 
 		// On the way to the coffee machine, its icon over him.
 		Host.Wait(0.3f);
-		Assert.StartsWith("Walk_", Clip(staff));
+		Assert.StartsWith("Walk_", TestGame.Clip(staff));
 		Assert.True(Icon(staff, "Pop_Coffee"));
 		Assert.True(Flat(staff).y > 160);
 
@@ -280,24 +233,24 @@ public class StaffTests
 		Assert.Empty(heard.m_Names);
 		Host.Wait(0.8f);
 		Assert.Single(heard.m_Names);
-		Assert.StartsWith("Walk_", Clip(staff));
+		Assert.StartsWith("Walk_", TestGame.Clip(staff));
 
 		Host.Wait(1.2f);
 		Assert.Equal(new Vector2(736, 160), Flat(staff));
 		Assert.Equal(new[] { "ArrivedInToilet" }, Messages(staff));
-		Assert.Equal("Sit-000-looking_000", Clip(staff));
+		Assert.Equal("Sit-000-looking_000", TestGame.Clip(staff));
 
 		// Done, he takes up his round again.
 		Host.Wait(0.9f);
-		Assert.StartsWith("Walk_", Clip(staff));
+		Assert.StartsWith("Walk_", TestGame.Clip(staff));
 	}
 
 	[Fact]
 	public void TheBookKnocksOutAGuardWhoStaysDizzyForHisTimeThenGetsUp()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		GameParameters.Params.m_KODizzyTime = 1.0f;
-		Heard heard = Heard.Observe("OnBookHit");
+		Recorder heard = Recorder.Observe("OnBookHit");
 		// Right behind the player's back, in the book's reach.
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 28, 0), 0, typeof(KnockOut));
 		KnockOut ko = guard.GetComponent<KnockOut>();
@@ -306,14 +259,14 @@ public class StaffTests
 		Assert.True(SlotShows("Inv_Book_On"));
 
 		Host.Click(SLOT + "1");
-		Assert.Equal("Hit_180", Clip(perso));
-		Assert.Equal("Hit_000", Clip(guard));
+		Assert.Equal("Hit_180", TestGame.Clip(perso));
+		Assert.Equal("Hit_000", TestGame.Clip(guard));
 		Assert.True(ko.IsDizzy());
 		Assert.Single(heard.m_Names);
 
 		// Down, he is no target any more.
 		Host.Wait(0.6f);
-		Assert.Equal("Hit-Stand_000", Clip(guard));
+		Assert.Equal("Hit-Stand_000", TestGame.Clip(guard));
 		Assert.Equal(new[] { "OnPNJKO" }, Messages(guard));
 		Assert.True(SlotShows("Inv_Book_Off"));
 		Assert.True(perso.CanMove());
@@ -325,15 +278,15 @@ public class StaffTests
 		// Up again, he stands as he stood and watches.
 		Host.Wait(GameParameters.Params.m_KODizzyTime);
 		Assert.False(ko.IsDizzy());
-		Assert.Equal("Stand_000", Clip(guard));
+		Assert.Equal("Stand_000", TestGame.Clip(guard));
 		Assert.True(guard.GetComponent<VisionCone>().IsSuspicious());
 	}
 
 	[Fact]
 	public void TheLaserBladeKillsACyborgAndShortCircuitsAPanelInReach()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnActivateDarkness");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnActivateDarkness");
 		// A cyborg beside the player looking away, a panel at his feet, a scientist further off.
 		MovingObject cyborg = AddGuard("Cyborg", Scenes.s_PlayerStart + new Vector3(48, 0, 0), 270, typeof(CyborgScientist));
 		MovingObject staff = AddStaff("Scientist", new Vector3(640, 160, 0), 0);
@@ -343,9 +296,9 @@ public class StaffTests
 		Assert.True(SlotShows("Inv_Blade_On"));
 
 		Host.Click(SLOT + "1");
-		Assert.Equal("Attack_000", Clip(perso));
+		Assert.Equal("Attack_000", TestGame.Clip(perso));
 		Assert.True(cyborg.GetComponent<CyborgScientist>().IsKilled());
-		Assert.Equal("Explose_000", Clip(cyborg));
+		Assert.Equal("Explose_000", TestGame.Clip(cyborg));
 		// The power is cut: the scientist is surprised in the dark.
 		Assert.Single(heard.m_Names);
 		Assert.True(staff.IsSurprised());
@@ -360,7 +313,7 @@ public class StaffTests
 	[Fact]
 	public void AProjectileStopsAWalkerWhoTurnsToLookThenGoesOn()
 	{
-		Level();
+		TestGame.Level();
 		GameParameters.Params.m_MOProjectileHitTime = 0.5f;
 		GameParameters.Params.m_MOProjectileCheckTime = 0.5f;
 		MovingObject staff = null;
@@ -378,20 +331,20 @@ public class StaffTests
 		staff.HitByProjectile(270);
 		Host.Frames(1);
 		Assert.True(staff.IsStopped());
-		Assert.Equal("Stand_180", Clip(staff));
+		Assert.Equal("Stand_180", TestGame.Clip(staff));
 		Assert.True(Icon(staff, "Pop_Question"));
 		Assert.True(staff.GetComponent<Animation>()["Character_Pop"].enabled);
 
 		Host.Wait(0.5f);
 		Assert.Equal(hitAt, Flat(staff));
-		Assert.Equal("Stand_090", Clip(staff));
+		Assert.Equal("Stand_090", TestGame.Clip(staff));
 		Assert.Equal(-1, staff.transform.localScale.x);
 		Assert.Equal(270, staff.GetAngle());
 
 		Host.Wait(0.6f);
 		Assert.False(staff.IsStopped());
 		Assert.False(Icon(staff, "Pop_Question"));
-		Assert.StartsWith("Walk_", Clip(staff));
+		Assert.StartsWith("Walk_", TestGame.Clip(staff));
 		Host.Wait(1.5f);
 		Assert.Equal(new Vector2(640, 416), Flat(staff));
 	}
@@ -399,7 +352,7 @@ public class StaffTests
 	[Fact]
 	public void HitSpritesShowOverTheHitCharacterUntilTheirHitIsOver()
 	{
-		Level();
+		TestGame.Level();
 		Hits();
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 28, 0), 0, typeof(KnockOut));
 		Host.Frames(1);
@@ -433,7 +386,7 @@ public class StaffTests
 	[Fact]
 	public void TheSecurityAgentEatsTheRadioactiveDonutIsStunnedThenGoesBackAndMindsNoDark()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		GameParameters.Params.m_SARadioactiveStunTime = 1.0f;
 		Vector3 post = Scenes.s_PlayerStart + new Vector3(0, 160, 0);
 		MovingObject agent = AddStaff("Agent", post, 0, typeof(SecurityAgent));
@@ -448,13 +401,13 @@ public class StaffTests
 
 		// He walks to it and eats it.
 		Host.Wait(2.0f);
-		Assert.Equal("Eat_000", Clip(agent));
+		Assert.Equal("Eat_000", TestGame.Clip(agent));
 		Assert.Equal(new Vector2(480, 347), Flat(agent));
 
 		// Soon after, stunned; the dark does not surprise him.
 		Host.Wait(2.4f);
 		Assert.True(security.IsDizzy());
-		Assert.Equal("Hit-Stand_000", Clip(agent));
+		Assert.Equal("Hit-Stand_000", TestGame.Clip(agent));
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnActivateDarkness");
 		Assert.False(agent.IsSurprised());
 
@@ -468,8 +421,8 @@ public class StaffTests
 	[Fact]
 	public void TheMaintenanceAgentBringsThePowerBackAtThePanelThenGoesBack()
 	{
-		Level();
-		Heard heard = Heard.Observe("OnDeActivateDarkness");
+		TestGame.Level();
+		Recorder heard = Recorder.Observe("OnDeActivateDarkness");
 		ElectricalPanelInteraction panel = Panel(new Vector3(640, 288, 0));
 		MovingObject agent = null;
 		MovingObject staff = null;
@@ -489,11 +442,11 @@ public class StaffTests
 		Host.Frames(1);
 		Assert.True(staff.IsSurprised());
 		Assert.False(agent.IsSurprised());
-		Assert.StartsWith("Walk_", Clip(agent));
+		Assert.StartsWith("Walk_", TestGame.Clip(agent));
 
 		Host.Wait(0.9f);
 		Assert.Equal(new Vector2(640, 256), Flat(agent));
-		Assert.Equal("Action_180", Clip(agent));
+		Assert.Equal("Action_180", TestGame.Clip(agent));
 		Assert.Equal(new[] { "ArrivedAtPanel" }, Messages(agent));
 		Assert.Empty(heard.m_Names);
 
@@ -531,8 +484,8 @@ public class StaffTests
 	[Fact]
 	public void TheBoxCarrierLoadsThePlayerInHisBoxCarriesHimAndDropsHimAtTheUnloadZone()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnBoxLoaded", "OnBoxUnLoaded");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnBoxLoaded", "OnBoxUnLoaded");
 		MovingObject carrier = Carrier();
 
 		// In his box, standing still in the loading zone: the carrier notices the box, then comes.
@@ -540,18 +493,18 @@ public class StaffTests
 		Host.Wait(0.5f);
 		Assert.True(carrier.IsStopped());
 		Host.Wait(1.0f);
-		Assert.StartsWith("Push-Empty_", Clip(carrier));
+		Assert.StartsWith("Push-Empty_", TestGame.Clip(carrier));
 
 		// He loads it: the player is out of sight.
 		Host.Wait(0.8f);
-		Assert.Equal("Load_000", Clip(carrier));
+		Assert.Equal("Load_000", TestGame.Clip(carrier));
 		Assert.False(perso.GetComponent<Renderer>().enabled);
 
 		// Carried, hidden and unable to move, along with the trolley.
 		Host.Wait(1.0f);
 		Assert.Equal(new[] { "OnBoxLoaded" }, heard.m_Names);
 		Assert.True(carrier.GetComponent<BoxCarrier>().IsCarryingSomething());
-		Assert.StartsWith("Push_", Clip(carrier));
+		Assert.StartsWith("Push_", TestGame.Clip(carrier));
 		Assert.Equal(MovingObject.HiddenMode.LoadingZone, perso.GetHiddenMode());
 		Assert.False(perso.CanMove());
 		Assert.Equal(Flat(carrier), Flat(perso));
@@ -571,7 +524,7 @@ public class StaffTests
 	[Fact]
 	public void AGuardSeesNoHiddenOccludedFarOrBackPlayerAndLetsALostOneGo()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Use("Inv_Newspaper");
 		// One guard above the player looking down, one right of the wall looking left at it.
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
@@ -611,7 +564,7 @@ public class StaffTests
 		Assert.False(cone.IsSuspicious());
 		Assert.Equal(new[] { "OnStartSupicious", "OnEndSuspicious" }, Messages(guard));
 		Assert.False(guard.IsStopped());
-		Assert.Equal("Stand_000", Clip(guard));
+		Assert.Equal("Stand_000", TestGame.Clip(guard));
 	}
 
 	// God mode keeps a guard suspicious for ever; two guards catching the player at once end the game
@@ -619,10 +572,10 @@ public class StaffTests
 	[Fact]
 	public void TheGameOverScreenComesOnceAndOnlyAfterTheDelay()
 	{
-		Level();
+		TestGame.Level();
 		GameManager manager = (GameManager)Object.FindObjectOfType(typeof(GameManager));
 		manager.m_GodMode = true;
-		Heard heard = Heard.Observe("OnGameOver", "OnDisplayScreen");
+		Recorder heard = Recorder.Observe("OnGameOver", "OnDisplayScreen");
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
 		MovingObject other = AddGuard("Other", Scenes.s_PlayerStart + new Vector3(-160, 0, 0), 270);
 		Host.Wait(GameParameters.Params.m_VCSuspiciousDuration + 0.5f);
@@ -647,7 +600,7 @@ public class StaffTests
 	[Fact]
 	public void ADizzyGuardKeepsHisPlaceOnACheckpointReload()
 	{
-		Level();
+		TestGame.Level();
 		GameParameters.Params.m_KODizzyTime = 1.5f;
 		MovingObject dizzy = AddGuard("Guard", new Vector3(960, 160, 0), 180, typeof(KnockOut), typeof(NavPath));
 		MovingObject walker = AddGuard("Walker", new Vector3(1056, 160, 0), 180, typeof(KnockOut), typeof(NavPath));
@@ -671,16 +624,16 @@ public class StaffTests
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadCheckPoint");
 		Host.Frames(1);
 		Assert.Equal(fallen, Flat(dizzy));
-		Assert.Equal("Hit-Stand_000", Clip(dizzy));
+		Assert.Equal("Hit-Stand_000", TestGame.Clip(dizzy));
 		Assert.True(dizzy.IsStopped());
 		Assert.True(Flat(walker).y < walkerAtCheckPoint.y + 8);
-		Assert.StartsWith("Walk_", Clip(walker));
+		Assert.StartsWith("Walk_", TestGame.Clip(walker));
 
 		// Up again, he takes his round up from where he fell.
 		Host.Wait(1.5f);
 		Assert.False(dizzy.GetComponent<KnockOut>().IsDizzy());
 		Host.Wait(0.3f);
-		Assert.StartsWith("Walk_", Clip(dizzy));
+		Assert.StartsWith("Walk_", TestGame.Clip(dizzy));
 		Assert.True(Flat(dizzy).y > fallen.y);
 	}
 
@@ -688,7 +641,7 @@ public class StaffTests
 	[Fact]
 	public void AfterARetryTheGuardWatchesAgainFromHisPost()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
 		VisionCone cone = guard.GetComponent<VisionCone>();
 		Host.Wait(GameParameters.Params.m_VCSuspiciousDuration + GameParameters.Params.m_VCDelayBeforeGameOver + 1.5f);
@@ -709,7 +662,7 @@ public class StaffTests
 	[Fact]
 	public void TheBookAndBladeLightOnlyWhereTheyMayBeUsed()
 	{
-		Level();
+		TestGame.Level();
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 60, 0), 180, typeof(KnockOut));
 		Host.Frames(1);
 		Give("Inv_Book");
@@ -734,7 +687,7 @@ public class StaffTests
 	[Fact]
 	public void ABoxIsSeenOnlyOnTheMoveAndClose()
 	{
-		MovingObject perso = Level();
+		MovingObject perso = TestGame.Level();
 		Use("Inv_Box");
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 192, 0), 0);
 		VisionCone cone = guard.GetComponent<VisionCone>();
@@ -759,18 +712,18 @@ public class StaffTests
 	[Fact]
 	public void ABoxLeftBeforeTheCarrierComesIsNotLoaded()
 	{
-		MovingObject perso = Level();
-		Heard heard = Heard.Observe("OnBoxLoaded");
+		MovingObject perso = TestGame.Level();
+		Recorder heard = Recorder.Observe("OnBoxLoaded");
 		MovingObject carrier = Carrier();
 		Vector2 post = Flat(carrier);
 		Use("Inv_Box");
 		Host.Wait(1.3f);
-		Assert.StartsWith("Push-Empty_", Clip(carrier));
+		Assert.StartsWith("Push-Empty_", TestGame.Clip(carrier));
 
 		Use("Inv_Box");
 		Host.Wait(1.0f);
 		Assert.Empty(heard.m_Names);
-		Assert.NotEqual("Load_000", Clip(carrier));
+		Assert.NotEqual("Load_000", TestGame.Clip(carrier));
 		Assert.True(perso.GetComponent<Renderer>().enabled);
 		Host.Wait(1.2f);
 		Assert.Equal(post, Flat(carrier));

@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using UnityEngine;
+using Xunit;
 
 // Starts the program as the host does, on a fresh engine and an empty save folder.
 public static class TestGame
@@ -24,6 +26,56 @@ public static class TestGame
 			Scenes.Register();
 		s_Registered = true;
 		Application.LoadLevel(0);
+	}
+
+	// The program started and in its menus, then the level loaded as the game asks for it; its objects have
+	// started. The player, where the level has one.
+	public static MovingObject Level(string scene = "ExWorld1_Lvl1")
+	{
+		Boot();
+		Host.Wait(6);
+		Load(scene);
+		GameObject perso = GameObject.Find("Perso");
+		return perso == null ? null : perso.GetComponent<MovingObject>();
+	}
+
+	// The scene loaded as the game asks for it, from where the program is.
+	public static void Load(string scene)
+	{
+		Hashtable data = new Hashtable();
+		data.Add("scene", scene);
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnLoadScene", data);
+		Host.Frames(2);
+		Assert.Equal(scene, Application.loadedLevelName);
+	}
+
+	public static GameManager Manager()
+	{
+		return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));
+	}
+
+	// The clip a character's sprite plays.
+	public static string Clip(MovingObject mo)
+	{
+		return mo.GetComponent<tk2dAnimatedSprite>().CurrentClip.name;
+	}
+
+	// A profile stored in a slot as the game stores it: the levels finished from the first one on, and as
+	// many toys and secrets from the first level on.
+	public static void StoreProfile(int slot, int levels, int toys, int secrets, params string[] items)
+	{
+		Profile profile = new Profile();
+		profile.Create();
+		foreach (string item in items)
+			profile.OnFoundItem(item);
+		for (int i = 0; i < levels; i++)
+			profile.OnFinishedLevel(i / 5 + 1, i % 5 + 1);
+		for (int i = 0; i < toys; i++)
+			profile.OnToyFound(i / 5 + 1, i % 5 + 1);
+		for (int i = 0; i < secrets; i++)
+			profile.OnSecretFound(i / 5 + 1, i % 5 + 1);
+		profile.MPSaveProfile(slot);
+		MPPlayerPrefs.Save();
 	}
 
 	// A new process: the static fields of the game's and the plug-ins' classes back to their first values
