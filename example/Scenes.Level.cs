@@ -3,7 +3,9 @@
 // grid on a walkable tile map, a camera zone, two walls, the player and the end door) and the prefabs the
 // code clones. A level is 40 by 24 cells of 32 world units from the world origin; the player starts left
 // of a wall, the end door stands right of it. Along the top, from the left: the level's safe, a monolog's
-// zone and the zone of the call; the second level gives the player a newspaper and donuts.
+// zone, the zone of the call, the toy of the first four levels of a world and, in the last level, the
+// ending's zone; a guard at the top right looks left along them. The second level gives the player a
+// newspaper and donuts.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -94,6 +96,8 @@ public static partial class Scenes
 		Wall(decor, "Wall_02", new Vector2(256, 160), new Vector2(192, 32));
 		EndDoor(decor, new Vector2(1120, 400));
 		Safe(decor, new Vector2(160, 672), "040012");
+		if (!scene.EndsWith("5") && scene != "ExWorld5_Lvl1")
+			Toy(decor, new Vector2(736, 672));
 		GameObject triggers = Kit.Obj("Triggers", floor);
 		Trigger<MonologTrigger>(triggers, new Vector2(352, 672)).m_DialogID = 2;
 		Trigger<DialogTrigger>(triggers, new Vector2(544, 672)).m_DialogID = 1;
@@ -291,6 +295,16 @@ public static partial class Scenes
 		credits.m_Target = gameManager.AddComponent<CutsceneEventHandler>();
 		credits.FireTime = 0.5f;
 		trigger.m_Sequence = sequence;
+	}
+
+	// The level's toy, found by the player who comes to it.
+	static void Toy(GameObject decor, Vector2 position)
+	{
+		GameObject toy = Kit.Obj("Toy", decor);
+		toy.transform.position = position;
+		Kit.Sprite(toy, "Statue").AddComponent<BoxCollider>().size = new Vector3(64, 64, 1);
+		toy.AddComponent<InteractiveObject>();
+		toy.AddComponent<ToyInteraction>();
 	}
 
 	// A zone the player walks into.

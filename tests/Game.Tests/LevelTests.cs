@@ -280,8 +280,11 @@ public class LevelTests
 		Trigger<SecretRoomTrigger>("SecretRoom", new Vector3(416, 352, 0));
 		Recorder heard = Recorder.Observe("OnPlayJingle");
 
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnToyFound");
+		GameObject toy = GameObject.Find("Board/Floor0/Decor/Toy");
+		Put(perso, toy.transform.position.x, toy.transform.position.y);
+		Assert.False(toy.activeSelf);
 		Assert.True(StaticSave.GetCurrentProfile().IsToyFound(2, 3));
+		Put(perso, 480, 352);
 
 		Hold(0.5f, KeyCode.LeftArrow);
 		Put(perso, 480, 352);
@@ -290,6 +293,9 @@ public class LevelTests
 		Assert.Equal(SoundType.FXSoundType.FX_IG_SECRET_ROOM, heard.m_Data[0]["soundType"]);
 
 		Assert.True(SavedProfile().IsToyFound(2, 3));
+		// Found, it is gone from the level.
+		TestGame.Load("ExWorld2_Lvl3");
+		Assert.Null(GameObject.Find("Board/Floor0/Decor/Toy"));
 	}
 
 	// The view centred on the player, within the few units the camera lets be (its rounding keeps it up to
