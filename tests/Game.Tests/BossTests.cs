@@ -194,22 +194,6 @@ public class BossTests
 		Assert.False(manager.m_Ovens[0].m_Light.activeSelf);
 	}
 
-	// The drops of the three colours, used where an interaction lets them.
-	static void Drops()
-	{
-		Inventory inventory = (Inventory)Object.FindObjectOfType(typeof(Inventory));
-		List<Inventory.InventoryItem> types = new List<Inventory.InventoryItem>();
-		foreach (string name in new string[] { "Inv_Drop_G", "Inv_Drop_R", "Inv_Drop_Y" })
-		{
-			Inventory.InventoryItem type = new Inventory.InventoryItem();
-			type.m_Name = name;
-			type.m_ActivationIcon = name + "_On";
-			type.m_DeActivationIcon = name + "_Off";
-			types.Add(type);
-		}
-		inventory.m_ItemTypes = types.ToArray();
-	}
-
 	static ConveyorPoint Point(float x, float y)
 	{
 		ConveyorPoint point = new ConveyorPoint();
@@ -287,7 +271,6 @@ public class BossTests
 	public void BossFourIsBeatenByTwoRobotsRepairedWithTheDropsOfTheirColoursThenTheCreditsRoll()
 	{
 		TestGame.Level("ExWorld4_Lvl5");
-		Drops();
 		Recorder heard = Recorder.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin", "OnStartCutscene", "OnHelicoDrop");
 		Boss4 boss = Boss4Room(2);
 		HelicopterGenerator generator = Drones(1, 500);
@@ -402,7 +385,6 @@ public class BossTests
 	public void ADroneCrossingTheShieldOfItsColourFallsAndLeavesADropThatReplacesTheDropHeld()
 	{
 		TestGame.Level("ExWorld4_Lvl5");
-		Drops();
 		Boss4Room(1);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
 		Recorder heard = Recorder.Observe("OnHelicoDrop", "OnRemoveItemFromInventory");
@@ -434,7 +416,6 @@ public class BossTests
 	public void ARobotLeftUnrepairedGoesOnAfterItsStopAndFallsForNothing()
 	{
 		TestGame.Level("ExWorld4_Lvl5");
-		Drops();
 		Recorder heard = Recorder.Observe("OnRobotStopped", "OnRepairRobot", "OnRobotRestarted", "OnNewRobotRepaired", "OnBossWin");
 		Boss4 boss = Boss4Room(1);
 		Post("OnAddItemToInventory", "itemName", "Inv_Drop_R");
@@ -490,7 +471,6 @@ public class BossTests
 	public void TheRetrySendsTheRobotsFromTheBeltsStartAndNoneIsRepairedBeforeItStops()
 	{
 		TestGame.Level("ExWorld4_Lvl5");
-		Drops();
 		Recorder heard = Recorder.Observe("OnRobotStopped", "OnRepairRobot");
 		Boss4 boss = Boss4Room(1);
 		Host.Wait(1.0f);

@@ -267,21 +267,6 @@ public class CutsceneTests
 		return sequence;
 	}
 
-	// The book in the first slot of the inventory.
-	static void Book()
-	{
-		Inventory.InventoryItem book = new Inventory.InventoryItem();
-		book.m_Name = "Inv_Book";
-		book.m_ActivationIcon = "Inv_Book_On";
-		book.m_DeActivationIcon = "Inv_Book_Off";
-		book.m_Count = 1;
-		((Inventory)Object.FindObjectOfType(typeof(Inventory))).m_ItemTypes = new Inventory.InventoryItem[] { book };
-		Hashtable data = new Hashtable();
-		data.Add("itemName", "Inv_Book");
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnAddItemToInventory", data);
-		Host.Frames(2);
-	}
-
 	static bool Shown(string path)
 	{
 		return GameObject.Find(path) != null;
@@ -373,7 +358,7 @@ public class CutsceneTests
 		TestGame.Level("ExWorld2_Lvl5");
 		Recorder heard = Recorder.Observe("OnStartCutscene", "OnEndCutscene", "OnAddHit", "OnGameOver");
 		Boss2 boss = BossTwo();
-		Book();
+		TestGame.Give("Inv_Book");
 		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
 
 		Trigger(ServerHit());
@@ -515,7 +500,7 @@ public class CutsceneTests
 	{
 		TestGame.Level("ExWorld2_Lvl5");
 		Boss2 boss = BossTwo();
-		Book();
+		TestGame.Give("Inv_Book");
 		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
 		Trigger(ServerHit());
 		Host.Wait(1.5f);
@@ -545,7 +530,7 @@ public class CutsceneTests
 		Host.Frames(1);
 		Assert.Equal(Boss2.Boss2State.BOSS2_IDLE, boss.GetState());
 		Assert.Equal(new Vector2(640, 352), (Vector2)boss.transform.position);
-		Book();
+		TestGame.Give("Inv_Book");
 		Assert.True(Shown(SLOT + "1/Inv_Book_Off"));
 		boss.transform.position = Scenes.s_PlayerStart + new Vector3(0, 24, 0);
 		Host.Frames(2);

@@ -733,16 +733,7 @@ public class InteractionTests
 		});
 		Host.Frames(2);
 		Assert.False(copier.m_BrokenAnimation.activeSelf);
-		// The level's inventory knows the blade, and the player has it.
-		Inventory inventory = (Inventory)Object.FindObjectOfType(typeof(Inventory));
-		Inventory.InventoryItem type = new Inventory.InventoryItem();
-		type.m_Name = "Inv_Blade";
-		type.m_Count = 1;
-		inventory.m_ItemTypes = new Inventory.InventoryItem[] { type };
-		Hashtable blade = new Hashtable();
-		blade.Add("itemName", "Inv_Blade");
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnAddItemToInventory", blade);
-		Host.Frames(2);
+		TestGame.Give("Inv_Blade");
 
 		Item("Inv_Blade");
 		Assert.Equal("Attack_000", TestGame.Clip(perso));

@@ -90,21 +90,6 @@ public class StaffTests
 		NotificationCenter.DefaultCenter.PostNotification(null, name, data);
 	}
 
-	// One more item the level's inventory knows, the player holding it.
-	static void Give(string itemName)
-	{
-		Inventory inventory = (Inventory)Object.FindObjectOfType(typeof(Inventory));
-		Inventory.InventoryItem type = new Inventory.InventoryItem();
-		type.m_Name = itemName;
-		type.m_ActivationIcon = itemName + "_On";
-		type.m_DeActivationIcon = itemName + "_Off";
-		List<Inventory.InventoryItem> types = new List<Inventory.InventoryItem>(inventory.m_ItemTypes);
-		types.Add(type);
-		inventory.m_ItemTypes = types.ToArray();
-		Post("OnAddItemToInventory", "itemName", itemName);
-		Host.Frames(2);
-	}
-
 	// The player's own use of an item (what the inventory posts on a click of its slot).
 	static void Use(string itemName)
 	{
@@ -255,7 +240,7 @@ public class StaffTests
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 28, 0), 0, typeof(KnockOut));
 		KnockOut ko = guard.GetComponent<KnockOut>();
 		Host.Frames(1);
-		Give("Inv_Book");
+		TestGame.Give("Inv_Book");
 		Assert.True(SlotShows("Inv_Book_On"));
 
 		Host.Click(SLOT + "1");
@@ -292,7 +277,7 @@ public class StaffTests
 		MovingObject staff = AddStaff("Scientist", new Vector3(640, 160, 0), 0);
 		Panel(Scenes.s_PlayerStart + new Vector3(0, -48, 0));
 		Host.Frames(1);
-		Give("Inv_Blade");
+		TestGame.Give("Inv_Blade");
 		Assert.True(SlotShows("Inv_Blade_On"));
 
 		Host.Click(SLOT + "1");
@@ -356,7 +341,7 @@ public class StaffTests
 		Hits();
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 28, 0), 0, typeof(KnockOut));
 		Host.Frames(1);
-		Give("Inv_Book");
+		TestGame.Give("Inv_Book");
 
 		// The book's star plays once over the guard's head.
 		Host.Click(SLOT + "1");
@@ -606,7 +591,7 @@ public class StaffTests
 		MovingObject walker = AddGuard("Walker", new Vector3(1056, 160, 0), 180, typeof(KnockOut), typeof(NavPath));
 		dizzy.GetComponent<NavPath>().m_NavPoints = new NavPath.NavPoint[] { Point(960, 416, 5), Point(960, 160, 5) };
 		walker.GetComponent<NavPath>().m_NavPoints = new NavPath.NavPoint[] { Point(1056, 416, 5), Point(1056, 160, 5) };
-		Give("Inv_Book");
+		TestGame.Give("Inv_Book");
 		Host.Wait(0.5f);
 		Hashtable data = new Hashtable();
 		data.Add("playerPosition", Scenes.s_PlayerStart);
@@ -665,8 +650,8 @@ public class StaffTests
 		TestGame.Level();
 		MovingObject guard = AddGuard("Guard", Scenes.s_PlayerStart + new Vector3(0, 60, 0), 180, typeof(KnockOut));
 		Host.Frames(1);
-		Give("Inv_Book");
-		Give("Inv_Blade");
+		TestGame.Give("Inv_Book");
+		TestGame.Give("Inv_Blade");
 		Assert.True(SlotShows("Inv_Book_Off"));
 		Assert.True(GameObject.Find(SLOT + "2/Inv_Blade_On") != null);
 

@@ -49,6 +49,15 @@ public static class TestGame
 		Assert.Equal(scene, Application.loadedLevelName);
 	}
 
+	// The player given an item, as the level's inventory takes it (every item's type is the level's).
+	public static void Give(string itemName)
+	{
+		Hashtable data = new Hashtable();
+		data.Add("itemName", itemName);
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnAddItemToInventory", data);
+		Host.Frames(2);
+	}
+
 	public static GameManager Manager()
 	{
 		return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));
