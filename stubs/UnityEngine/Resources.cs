@@ -32,8 +32,11 @@ namespace UnityEngine
 					if (Path.GetFileNameWithoutExtension(candidate) == file)
 						return new TextAsset(file, File.ReadAllBytes(candidate));
 			foreach (GameObject root in Engine.AllObjects())
-				if (root != null && root.name == "Resources" && root.transform.parent == null && root.transform.Find(path) != null)
-					return root.transform.Find(path).gameObject;
+			{
+				Transform prefab = root != null && root.name == "Resources" && root.transform.parent == null ? root.transform.Find(path) : null;
+				if (prefab != null)
+					return prefab.gameObject;
+			}
 			return null;
 		}
 	}
