@@ -5,6 +5,7 @@
 //   click <path>      the mouse pressed and released over that object's collider
 //   wait <seconds>    frames run for that long
 //   screen            prints what a player would see
+//   suspend, resume   the program suspended or resumed by its platform
 //   quit              ends the program (so does the end of standard input)
 using System;
 using System.Globalization;
@@ -42,6 +43,8 @@ public static class Program
 			Host.Hold(key, float.Parse(held[1], CultureInfo.InvariantCulture));
 		else if (parts[0] == "screen")
 			Console.Write(Host.Screen());
+		else if (parts[0] == "suspend" || parts[0] == "resume")
+			Engine.ApplicationPause(parts[0] == "suspend");
 		else if (parts[0] == "click")
 		{
 			if (!Host.Click(argument))

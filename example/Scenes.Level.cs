@@ -61,7 +61,7 @@ public static partial class Scenes
 		Kit.Obj("TimeManager", managers).AddComponent<TimeManager>();
 		Kit.Obj("GameManager", managers).AddComponent<GameManager>();
 		Kit.Obj("InteractionManager", managers).AddComponent<InteractionManager>();
-		Inventory(Kit.Obj("Inventory", managers), scene == "ExWorld1_Lvl2" ? new string[] { "Inv_Newspaper", "Inv_Donut" } : new string[0]);
+		Inventory(Kit.Obj("Inventory", managers), scene == "ExWorld1_Lvl2" ? new string[] { "Inv_Newspaper", "Inv_Donut", "Inv_Donut" } : new string[0]);
 		Icons(Kit.Obj("IconLoader", managers));
 		// The system menu and a lost controller pause the level.
 		GameObject platform = Kit.Obj("Platform", managers);
@@ -95,7 +95,9 @@ public static partial class Scenes
 		Wall(decor, "Wall_01", new Vector2(800, 384), new Vector2(32, 448));
 		Wall(decor, "Wall_02", new Vector2(256, 160), new Vector2(192, 32));
 		EndDoor(decor, new Vector2(1120, 400));
-		Safe(decor, new Vector2(160, 672), "040012");
+		// The profile keeps safes for the levels of worlds 1 to 4.
+		if (scene != "ExWorld5_Lvl1")
+			Safe(decor, new Vector2(160, 672), "040012");
 		if (!scene.EndsWith("5") && scene != "ExWorld5_Lvl1")
 			Toy(decor, new Vector2(736, 672));
 		GameObject triggers = Kit.Obj("Triggers", floor);

@@ -89,6 +89,7 @@ namespace UnityEngine
 			s_PendingLevel = -1;
 			quitRequested = false;
 			Input.Reset();
+			Time.Reset();
 		}
 
 		// Builds objects as a scene does: their fields are set before any Awake runs.
@@ -249,6 +250,12 @@ namespace UnityEngine
 			foreach (GameObject go in s_Objects.ToArray())
 				if (go.activeInHierarchy)
 					SendToObject(go, message, value);
+		}
+
+		// The program suspended (true) or resumed (false) by its platform: every script hears OnApplicationPause.
+		public static void ApplicationPause(bool paused)
+		{
+			SendToAll("OnApplicationPause", paused);
 		}
 
 		static MethodInfo FindMethod(Type type, string name)

@@ -276,7 +276,19 @@ public class InGameTests
 	[Fact]
 	public void CreditsFollowTheEndingThenTheMenusLoadOnce()
 	{
-		TestGame.Level("ExWorld5_Lvl1");
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.IO.TextWriter console = System.Console.Out;
+		System.Console.SetOut(log);
+		try
+		{
+			TestGame.Level("ExWorld5_Lvl1");
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		// The last level loads whole: it has no safe to look up in the profile.
+		Assert.DoesNotContain("Exception", log.ToString());
 		Recorder loads = Observe("OnLoadScene");
 		// The player walks into the ending's zone.
 		GameObject.Find("Perso").transform.position = GameObject.Find("Board/Floor0/Triggers/CutsceneTrigger").transform.position;

@@ -220,6 +220,8 @@ public class LevelTests
 	public void TheEndDoorFinishesTheLevelSavesItAndTheLevelSelectionShowsTheNextLevel()
 	{
 		MovingObject perso = Level("ExWorld1_Lvl2");
+		// The level gives a newspaper and two donuts.
+		Assert.Equal(2, ((Inventory)Object.FindObjectOfType(typeof(Inventory))).GetItem(1).m_Count);
 		Recorder heard = Recorder.Observe("OnLevelFinished", "OnSetLevelSelectionParameters");
 		GameObject door = GameObject.Find(DOOR);
 		Vector3 point = door.GetComponent<InteractiveObject>().GetInteractivePoint();

@@ -84,6 +84,16 @@ public class PlatformTests
 	}
 
 	[Fact]
+	public void TheProgramSuspendedPausesTheLevel()
+	{
+		TestGame.Level();
+		Program.Run("suspend");
+		AssertPaused(true);
+		Program.Run("resume");
+		AssertPaused(true);
+	}
+
+	[Fact]
 	public void EventsSentToThePlatformCarryTheGamesValues()
 	{
 		TestGame.Boot();
@@ -199,7 +209,7 @@ public class PlatformTests
 
 		// The frame rate, in the text and its shadow.
 		Host.Frames(30);
-		Assert.NotEqual("", text.text);
+		Assert.InRange(float.Parse(text.text, System.Globalization.CultureInfo.InvariantCulture), 55.0f, 65.0f);
 		Assert.Equal(text.text, shadow.text);
 
 		Assert.Equal("Broken", Assert.Throws<Exception>(() => DebugUtils.Assert(1 > 2, "Broken")).Message);
