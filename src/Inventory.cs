@@ -6,7 +6,8 @@ using System.Collections;
 /// OnRemoveItemFromInventory (both with an "itemName"); every change is told to the GUI with
 /// OnInventoryChanged. An emptied slot is named "None" and marked changed until the GUI's "Out"
 /// animation commits the removal, which packs the remaining items to the front. The first time an
-/// item is got it is recorded in the profile. The book and the laser blade are fired from here.
+/// item is got it is recorded in the profile. The book, the laser blade, the projectile and the
+/// weights are fired from here.
 /// The slots are saved and restored at checkpoints.
 /// </summary>
 [AddComponentMenu("Scripts/Inventory/Inventory")]
@@ -56,6 +57,8 @@ public class Inventory : MonoBehaviour, IStateObject
 	private InventoryItem[] m_Slots = new InventoryItem[SLOT_COUNT];
 	private BookLauncher m_BookLauncher = new BookLauncher();
 	private BladeLauncher m_BladeLauncher = new BladeLauncher();
+	private ProjectileLauncher m_ProjectileLauncher = new ProjectileLauncher();
+	private WeightLauncher m_WeightLauncher = new WeightLauncher();
 	private State m_InitialState;
 	private State m_PreviousState;
 
@@ -87,8 +90,8 @@ public class Inventory : MonoBehaviour, IStateObject
 	}
 
 	/// <summary>
-	/// A launcher is on while its item is held (switched here, once every Start has run). The book
-	/// and blade icons follow their launchers: On when a target is in reach, Off otherwise; the
+	/// A launcher is on while its item is held (switched here, once every Start has run). The
+	/// icons of the launched items follow their launchers: On when a target is in reach, Off otherwise; the
 	/// change goes through the GUI's own activation notifications.
 	/// </summary>
 	void Update()
@@ -111,6 +114,26 @@ public class Inventory : MonoBehaviour, IStateObject
 		if (bladeHeld)
 		{
 			RefreshIcon("Inv_Blade", m_BladeLauncher.GetBladeIcon());
+		}
+
+		bool projectileHeld = HasItem("Inv_Projectile");
+		if (projectileHeld != m_ProjectileLauncher.IsActivated())
+		{
+			m_ProjectileLauncher.Activate(projectileHeld);
+		}
+		if (projectileHeld)
+		{
+			RefreshIcon("Inv_Projectile", m_ProjectileLauncher.GetProjectileIcon());
+		}
+
+		int weightCount = GetCount("Inv_Weight");
+		if ((weightCount > 0) != m_WeightLauncher.IsActivated())
+		{
+			m_WeightLauncher.Activate(weightCount > 0);
+		}
+		if (weightCount > 0)
+		{
+			RefreshIcon("Inv_Weight", m_WeightLauncher.GetWeightIcon());
 		}
 	}
 
@@ -188,6 +211,14 @@ public class Inventory : MonoBehaviour, IStateObject
 		else if (itemName == "Inv_Blade")
 		{
 			m_BladeLauncher.Fire();
+		}
+		else if (itemName == "Inv_Projectile")
+		{
+			m_ProjectileLauncher.Fire();
+		}
+		else if (itemName == "Inv_Weight")
+		{
+			m_WeightLauncher.Fire(GetCount("Inv_Weight"));
 		}
 	}
 
@@ -275,14 +306,19 @@ public class Inventory : MonoBehaviour, IStateObject
 
 	private bool HasItem(string itemName)
 	{
+		return GetCount(itemName) > 0;
+	}
+
+	private int GetCount(string itemName)
+	{
 		for (int i = 0; i < SLOT_COUNT; i++)
 		{
 			if (m_Slots[i].m_Name == itemName)
 			{
-				return true;
+				return m_Slots[i].m_Count;
 			}
 		}
-		return false;
+		return 0;
 	}
 
 	private void RefreshIcon(string itemName, string icon)

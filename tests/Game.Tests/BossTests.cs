@@ -8,7 +8,7 @@ using Xunit;
 // drones and their shields), then plays the fight; then the rules the fights rest on.
 public class BossTests
 {
-	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
+	const string SLOT = TestGame.SLOT;
 
 	static void Post(string name, string key, object value)
 	{

@@ -14,7 +14,7 @@ public class CutsceneTests
 	const string TIME = "Managers/TimeManager";
 	const string DOOR = "Board/Floor0/Decor/Door_Security";
 	const string BOSS2 = "Board/Floor0/Characters/Boss2";
-	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
+	const string SLOT = TestGame.SLOT;
 
 	static void Post(string name)
 	{

@@ -7,7 +7,7 @@ using Xunit;
 public class InGameTests
 {
 	const string PAUSE = "GUI/Cont_Pause/Cont_Menu/Cont_Txt/";
-	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
+	const string SLOT = TestGame.SLOT;
 
 	static void Post(string name, string key, object value)
 	{

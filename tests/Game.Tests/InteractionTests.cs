@@ -626,6 +626,7 @@ public class InteractionTests
 			go.transform.position = new Vector3(640, 256, 0);
 			go.AddComponent<BoxCollider>().size = new Vector3(64, 32, 1);
 			window = go.AddComponent<BreakableWindow>();
+			window.m_RelativeCollisionPoint = new Vector3(0, -32, 0);
 			window.m_DamagedVersion = FloorItem(Floor(), "Decor/Window_Damaged");
 			window.m_DamagedVersion.transform.position = go.transform.position;
 			window.m_DamagedVersion.AddComponent<BoxCollider>().size = new Vector3(64, 32, 1);
@@ -642,16 +643,26 @@ public class InteractionTests
 		Assert.False(window.m_DamagedVersion.GetComponent<Renderer>().enabled);
 		Assert.False(shard.enabled);
 
-		window.Hit(1);
+		// Two weights thrown from the slot's key damage it; both leave the inventory.
+		KeyCode key = StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_1);
+		TestGame.Give("Inv_Weight");
+		TestGame.Give("Inv_Weight");
+		Assert.NotNull(GameObject.Find(TestGame.SLOT + "1/Inv_Weight_On"));
+		Host.Press(key);
+		Assert.StartsWith("Shoot_", TestGame.Clip(perso));
 		Assert.False(window.GetComponent<Renderer>().enabled);
 		Assert.True(window.m_DamagedVersion.GetComponent<Renderer>().enabled);
 		Assert.True(colliders.PointInsideCollider(centre));
 		Assert.False(window.IsBroken());
-		window.Hit(2);
-		Assert.False(window.IsBroken());
 		Assert.Empty(heard.m_Names);
+		Host.Wait(0.6f);
+		Assert.Null(GameObject.Find(TestGame.SLOT + "1"));
 
-		window.Hit(3);
+		// Three break it.
+		TestGame.Give("Inv_Weight");
+		TestGame.Give("Inv_Weight");
+		TestGame.Give("Inv_Weight");
+		Host.Press(key);
 		Assert.True(window.IsBroken());
 		Assert.False(window.m_DamagedVersion.GetComponent<Renderer>().enabled);
 		Assert.True(window.m_BrokenVersion2.GetComponent<Renderer>().enabled);

@@ -8,7 +8,7 @@ using Xunit;
 // security and maintenance agents, the box carrier and the hit sprites; then the rules they rest on.
 public class StaffTests
 {
-	const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
+	const string SLOT = TestGame.SLOT;
 
 	// Sits on a member of the staff and keeps the messages its MovingObject sends it.
 	public class Told : MonoBehaviour
@@ -296,9 +296,9 @@ public class StaffTests
 	}
 
 	[Fact]
-	public void AProjectileStopsAWalkerWhoTurnsToLookThenGoesOn()
+	public void AProjectileStopsAWalkerInRangeWhoTurnsToThePlayerThenGoesOn()
 	{
-		TestGame.Level();
+		MovingObject perso = TestGame.Level();
 		GameParameters.Params.m_MOProjectileHitTime = 0.5f;
 		GameParameters.Params.m_MOProjectileCheckTime = 0.5f;
 		MovingObject staff = null;
@@ -308,23 +308,34 @@ public class StaffTests
 			staff.gameObject.AddComponent<NavPath>().m_NavPoints = new NavPath.NavPoint[] {
 				Point(640, 416, 5.0f), Point(640, 160, 5.0f) };
 		});
-		Host.Wait(0.5f);
-		Vector2 hitAt = Flat(staff);
-
-		// What the projectile's landing to his right does to him (no file of the game throws it: the
-		// projectile launcher is missing, so the test calls the walker's side as it would).
-		staff.HitByProjectile(270);
 		Host.Frames(1);
+		KeyCode key = StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_1);
+
+		// Out of range, the slot is Off and its key does nothing.
+		Put(perso, 160, 600);
+		TestGame.Give("Inv_Projectile");
+		Assert.True(SlotShows("Inv_Projectile_Off"));
+		Host.Press(key);
+		Assert.False(staff.IsStopped());
+		Assert.True(SlotShows("Inv_Projectile_Off"));
+
+		Put(perso, 480, 352);
+		Host.Wait(0.5f);
+		Assert.True(SlotShows("Inv_Projectile_On"));
+		Host.Press(key);
+		Vector2 hitAt = Flat(staff);
+		Assert.Equal("Shoot_045", TestGame.Clip(perso));
 		Assert.True(staff.IsStopped());
 		Assert.Equal("Stand_180", TestGame.Clip(staff));
 		Assert.True(Icon(staff, "Pop_Question"));
-		Assert.True(staff.GetComponent<Animation>()["Character_Pop"].enabled);
-
 		Host.Wait(0.5f);
+		Assert.False(SlotShows("Inv_Projectile_On"));
+		Assert.True(perso.CanMove());
+
+		// He turns toward the player, up on his left.
 		Assert.Equal(hitAt, Flat(staff));
-		Assert.Equal("Stand_090", TestGame.Clip(staff));
-		Assert.Equal(-1, staff.transform.localScale.x);
-		Assert.Equal(270, staff.GetAngle());
+		Assert.Equal("Stand_135", TestGame.Clip(staff));
+		Assert.Equal(1, staff.transform.localScale.x);
 
 		Host.Wait(0.6f);
 		Assert.False(staff.IsStopped());
@@ -353,11 +364,8 @@ public class StaffTests
 		Assert.Null(Child(guard, "Hit(Clone)"));
 
 		// A projectile's hit: the star, then the second sprite's end takes both away.
-		Hashtable data = new Hashtable();
-		data.Add("parent", guard.transform);
-		data.Add("hitType", "hitProjectile");
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnAddHit", data);
-		Host.Frames(1);
+		TestGame.Give("Inv_Projectile");
+		Host.Press(StaticSave.GetKey(InputWrapper.KeyType.KEY_INVENTORY_2));
 		star = Child(guard, "Hit(Clone)");
 		Assert.NotNull(Child(guard, "Hit2(Clone)"));
 		Host.Wait(0.55f);

@@ -9,6 +9,8 @@ using Xunit;
 // Starts the program as the host does, on a fresh engine and an empty save folder.
 public static class TestGame
 {
+	// The inventory's slots, 1 to 3, in the GUI.
+	public const string SLOT = "GUI/Cont_Inventory/Cont_Bt_Obj_";
 	static bool s_Registered;
 
 	// keepSaves: the program started anew over what the last run saved.
