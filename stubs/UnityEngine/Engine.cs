@@ -15,7 +15,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string method;
 			public float time;
-			public float repeat;
 		}
 
 		class PendingDestroy
@@ -443,13 +442,12 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time)
 		{
 			Invocation inv = new Invocation();
 			inv.owner = owner;
 			inv.method = method;
 			inv.time = Time.time + time;
-			inv.repeat = repeat;
 			s_Invokes.Add(inv);
 		}
 
@@ -474,10 +472,7 @@ namespace UnityEngine
 				}
 				if (Time.time < inv.time || !s_Invokes.Contains(inv))
 					continue;
-				if (inv.repeat > 0.0f)
-					inv.time += inv.repeat;
-				else
-					s_Invokes.Remove(inv);
+				s_Invokes.Remove(inv);
 				CallMethod(inv.owner, inv.method, null);
 			}
 		}

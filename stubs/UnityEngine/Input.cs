@@ -1,4 +1,4 @@
-// Stand-in for the engine's Input: keys, mouse buttons, the mouse position, axes and touches, as the host
+// Stand-in for the engine's Input: keys, mouse buttons, the mouse position, axes and touches (none on this machine), as the host
 // sets them between frames. A key is "down" or "up" only in the frame in which it changed.
 using System;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public float deltaTime;
@@ -42,15 +41,10 @@ namespace UnityEngine
 				s_Held.Remove(key);
 		}
 
-		// Host: sets an axis by name, or the touches of the next frame.
+		// Host: sets an axis by name.
 		public static void SetAxis(string axisName, float value)
 		{
 			s_Axes[axisName] = value;
-		}
-
-		public static void SetTouches(Touch[] touches)
-		{
-			s_Touches = touches;
 		}
 
 		internal static void Reset()
@@ -59,7 +53,6 @@ namespace UnityEngine
 			s_Now = new HashSet<KeyCode>();
 			s_Before = new HashSet<KeyCode>();
 			s_Axes.Clear();
-			s_Touches = new Touch[0];
 			mousePosition = Vector3.zero;
 		}
 

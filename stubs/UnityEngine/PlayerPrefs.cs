@@ -89,8 +89,6 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out s) ? s : defaultValue;
 		}
 
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
 		public static void Save()
 		{
 			Directory.CreateDirectory(s_Folder);

@@ -5,12 +5,6 @@ namespace UnityEngine
 	{
 		private static System.Random s_Rng = new System.Random();
 
-		// Reseed the generator so a host can make runs repeatable.
-		public static void InitState(int seed)
-		{
-			s_Rng = new System.Random(seed);
-		}
-
 		// Integer range: min inclusive, max exclusive; returns min when max <= min.
 		public static int Range(int min, int max)
 		{

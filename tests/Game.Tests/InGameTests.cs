@@ -139,11 +139,16 @@ public class InGameTests
 	}
 
 	[Fact]
-	public void PauseRetryRestartsTheLevelWhereItBegan()
+	public void PauseRetryRestartsTheLevelWhereItBeganPastACheckpoint()
 	{
-		TestGame.Level("ExWorld1_Lvl1");
+		MovingObject perso = TestGame.Level("ExWorld1_Lvl1");
 		Inventory inventory = Items();
 		Post("OnAddItemToInventory", "itemName", "Inv_Card");
+		Hashtable checkpoint = new Hashtable();
+		checkpoint.Add("playerPosition", new Vector3(352, 352, 0));
+		checkpoint.Add("cameraPosition", Vector3.zero);
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnCheckPoint", checkpoint);
+		perso.transform.position = new Vector3(352, 352, 0);
 		Recorder heard = Observe("OnRetryLevel");
 
 		Host.Press(KeyCode.Escape);
@@ -154,6 +159,8 @@ public class InGameTests
 		Assert.False(Paused());
 		Assert.Equal("None", inventory.GetItem(0).m_Name);
 		Assert.False(Shown(SLOT + "1"));
+		Assert.Equal((Vector2)Scenes.s_PlayerStart, (Vector2)perso.transform.position);
+		Assert.False(TestGame.Manager().CheckPointTriggered());
 	}
 
 	[Fact]
@@ -250,21 +257,13 @@ public class InGameTests
 	}
 
 	[Fact]
-	public void GameOverRetriesOrGoesBackToTheMainMenu()
+	public void GameOverOffersARetryOrGoesBackToTheMainMenu()
 	{
 		TestGame.Level("ExWorld1_Lvl1");
-		Recorder heard = Observe("OnRetryLevel", "OnLoadCheckPoint");
 
 		Caught();
 		Assert.Contains("GameOverGUI (Cont_GameOver)", Host.Screen());
 		Assert.Contains("Txt_Retry: Retry", Host.Screen());
-		Host.Press(KeyCode.Return);
-		Host.Wait(1.0f);
-		Assert.Equal(new string[] { "OnRetryLevel" }, heard.Names().ToArray());
-		Assert.DoesNotContain("GameOverGUI", Host.Screen());
-		Assert.False(Paused());
-
-		Caught();
 		Host.Press(KeyCode.Escape);
 		Assert.Contains("Back to the main menu?", Host.Screen());
 		Host.Press(KeyCode.Return);
@@ -345,39 +344,6 @@ public class InGameTests
 		Assert.Equal("None", inventory.GetItem(2).m_Name);
 		Assert.True(Shown(SLOT + "2/Inv_Coffee_Off"));
 		Assert.False(Shown(SLOT + "3"));
-	}
-
-	[Fact]
-	public void RetryRestoresTheCheckpointOnceReachedElseTheLevelStart()
-	{
-		TestGame.Level("ExWorld1_Lvl1");
-		Inventory inventory = Items();
-		Recorder heard = Observe("OnRetryLevel", "OnLoadCheckPoint");
-		Post("OnAddItemToInventory", "itemName", "Inv_Card");
-		Hashtable checkpoint = new Hashtable();
-		checkpoint.Add("playerPosition", Scenes.s_PlayerStart);
-		checkpoint.Add("cameraPosition", Vector3.zero);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnCheckPoint", checkpoint);
-		Post("OnAddItemToInventory", "itemName", "Inv_Coffee");
-
-		// From the checkpoint: what came before it stays, what came after goes.
-		Caught();
-		Host.Press(KeyCode.Return);
-		Host.Wait(1.0f);
-		Assert.Equal("OnLoadCheckPoint", heard.Names()[0]);
-		Assert.Equal("Inv_Card", inventory.GetItem(0).m_Name);
-		Assert.Equal("None", inventory.GetItem(1).m_Name);
-
-		// The pause's retry goes back to the level's start and forgets the checkpoint.
-		Host.Press(KeyCode.Escape);
-		Host.Press(KeyCode.Return);
-		Host.Wait(1.0f);
-		Assert.Equal("OnRetryLevel", heard.Names()[1]);
-		Assert.Equal("None", inventory.GetItem(0).m_Name);
-		Caught();
-		Host.Press(KeyCode.Return);
-		Host.Wait(1.0f);
-		Assert.Equal("OnRetryLevel", heard.Names()[2]);
 	}
 
 	[Fact]

@@ -47,7 +47,7 @@ public class LevelSelectionTests
 	{
 		float x = GameObject.Find(LEVELS + "Cont_Gary").transform.position.x;
 		for (int i = 1; i <= 5; i++)
-			if (Mathf.Approximately(GameObject.Find(LEVELS + "Cont_Level" + i).transform.position.x, x))
+			if (Mathf.Abs(GameObject.Find(LEVELS + "Cont_Level" + i).transform.position.x - x) < 0.01f)
 				return i;
 		return 0;
 	}

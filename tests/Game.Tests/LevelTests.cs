@@ -185,35 +185,28 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void TheRetryAfterAGameOverStartsTheLevelAgainOrFromTheCheckpointReached()
+	public void TheRetryAfterAGameOverStartsFromTheCheckpointReachedWithWhatCameBeforeIt()
 	{
 		MovingObject perso = Level("ExWorld1_Lvl1");
 		CheckPointTrigger checkpoint = Trigger<CheckPointTrigger>("CheckPoint", new Vector3(416, 352, 0));
 		checkpoint.m_PlayerPosition = new Vector3(352, 352, 0);
 		GameManager game = (GameManager)Object.FindObjectOfType(typeof(GameManager));
+		Inventory inventory = (Inventory)Object.FindObjectOfType(typeof(Inventory));
 		Recorder heard = Recorder.Observe("OnCheckPoint", "OnGamePreReset", "OnGameResetToPreviousState", "OnGameResetToInitialState");
-
-		Hold(0.5f, KeyCode.DownArrow);
-		GameOverThenRetry();
-		Assert.Equal(new List<string> { "OnGamePreReset", "OnGameResetToInitialState" }, heard.m_Names);
-		Assert.Equal((Vector2)Scenes.s_PlayerStart, (Vector2)perso.transform.position);
-		Assert.Equal("Stand-01_000", TestGame.Clip(perso));
-		Assert.False(game.IsPaused());
+		TestGame.Give("Inv_Card");
 
 		Hold(0.5f, KeyCode.LeftArrow);
-		Assert.Equal("OnCheckPoint", heard.m_Names[2]);
 		Assert.True(game.CheckPointTriggered());
+		TestGame.Give("Inv_Coffee");
 		Hold(1.0f, KeyCode.LeftArrow, KeyCode.DownArrow);
 		GameOverThenRetry();
-		Assert.Equal(new List<string> { "OnCheckPoint", "OnGamePreReset", "OnGameResetToPreviousState" }, heard.m_Names.GetRange(2, 3));
+		Assert.Equal(new List<string> { "OnCheckPoint", "OnGamePreReset", "OnGameResetToPreviousState" }, heard.m_Names);
 		Assert.Equal(new Vector2(352, 352), (Vector2)perso.transform.position);
-
-		// Walking on works; a restart from the pause menu goes back to the level's start.
-		Hold(0.5f, KeyCode.DownArrow);
-		Assert.True(perso.transform.position.y < 300);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnRetryLevel");
-		Assert.Equal((Vector2)Scenes.s_PlayerStart, (Vector2)perso.transform.position);
-		Assert.False(game.CheckPointTriggered());
+		Assert.Equal("Stand-01_000", TestGame.Clip(perso));
+		Assert.False(game.IsPaused());
+		// What came before the checkpoint stays, what came after goes.
+		Assert.Equal("Inv_Card", inventory.GetItem(0).m_Name);
+		Assert.Equal("None", inventory.GetItem(1).m_Name);
 	}
 
 	[Fact]

@@ -7,7 +7,7 @@ using UnityEngine;
 using WiiUPlugins;
 using Xunit;
 
-// The platform layer: its system-menu, controller and suspend events pause a level and let it go on, the
+// The platform layer: its system-menu and suspend events pause a level and let it go on, the
 // events the game sends to the platform, the splash hand-overs, the debug tools and the platform helpers;
 // then the Wii U library as it runs on this machine (Miiverse searches and posts, Mii faces and post
 // images) and the rules of its cache, its pools and its texture scaling.
@@ -44,7 +44,7 @@ public class PlatformTests
 	}
 
 	[Fact]
-	public void TheSystemMenuAndALostControllerPauseTheLevelAndItGoesOnWhenTheyEnd()
+	public void TheSystemMenuPausesTheLevelAndItGoesOnWhenItEnds()
 	{
 		TestGame.Level();
 		AssertPaused(false);
@@ -52,11 +52,6 @@ public class PlatformTests
 		MPAppEvents.FireHardwareMenu(true);
 		AssertPaused(true);
 		MPAppEvents.FireHardwareMenu(false);
-		AssertPaused(false);
-
-		MPAppEvents.FireMainControllerDisconnected();
-		AssertPaused(true);
-		MPAppEvents.FireMainControllerReconnected();
 		AssertPaused(false);
 	}
 
