@@ -91,8 +91,8 @@ public class Inventory : MonoBehaviour, IStateObject
 
 	/// <summary>
 	/// A launcher is on while its item is held (switched here, once every Start has run). The
-	/// icons of the launched items follow their launchers: On when a target is in reach, Off otherwise; the
-	/// change goes through the GUI's own activation notifications.
+	/// icons of the launched items follow their launchers: On when a target is in reach, Off
+	/// otherwise; the change goes through the GUI's own activation notifications.
 	/// </summary>
 	void Update()
 	{

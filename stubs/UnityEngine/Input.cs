@@ -1,5 +1,6 @@
-// Stand-in for the engine's Input: keys, mouse buttons, the mouse position, axes and touches (none on this machine), as the host
-// sets them between frames. A key is "down" or "up" only in the frame in which it changed.
+// Stand-in for the engine's Input: keys, mouse buttons, the mouse position and axes, as the host sets them
+// between frames, and touches (none on this machine). A key is "down" or "up" only in the frame in which it
+// changed.
 using System;
 using System.Collections.Generic;
 

@@ -11,10 +11,9 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		// A real clock moves within a frame too: the frame's clock plus the real time since the frame began, kept below one step.
-		public static float realtimeSinceStartup { get { return s_FrameClock + System.Math.Min((float)s_SinceFrame.Elapsed.TotalSeconds, s_Step * 0.99f); } }
+		public static float realtimeSinceStartup { get { return s_FrameClock + System.Math.Min((float)s_SinceFrame.Elapsed.TotalSeconds, unscaledDeltaTime * 0.99f); } }
 		public static int frameCount { get; private set; }
 		static float s_FrameClock;
-		static float s_Step;
 		static readonly Stopwatch s_SinceFrame = Stopwatch.StartNew();
 
 		internal static void Advance(float step)
@@ -23,7 +22,6 @@ namespace UnityEngine
 			deltaTime = step * timeScale;
 			time += deltaTime;
 			s_FrameClock += step;
-			s_Step = step;
 			s_SinceFrame.Restart();
 			frameCount++;
 		}
