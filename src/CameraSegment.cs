@@ -249,7 +249,7 @@ public class CameraSegment : MonoBehaviour
 	// if P1 and P2 are on opposite sides of A and B
 	// and A and B are on opposite sides of P1 and P2
 	// ie. the two lines intersect
-	private bool SegmentCollision(Vector2 start, Vector2 end)
+	public bool SegmentCollision(Vector2 start, Vector2 end)
 	{
 		// These are the signs of each endpoint relative to this segment's line. Zero counts as
 		// touching here, so an endpoint on the line passes.

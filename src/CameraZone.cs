@@ -25,7 +25,7 @@ public class CameraZone : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		if (m_Segments == null)
+		if (m_Segments == null || m_Segments.Length == 0)
 		{
 			// Segments come from child objects only when none were assigned in the inspector.
 			m_Segments = GetComponentsInChildren<CameraSegment>();
@@ -139,7 +139,8 @@ public class CameraZone : MonoBehaviour
 		int count = 0;
 		foreach (CameraSegment seg in m_Segments)
 		{
-			if (seg.CollideWith(start, end))
+			// Every edge counts here, open ones facing an unlocked neighbour included.
+			if (seg.SegmentCollision(start, end))
 				count++;
 		}
 

@@ -19,7 +19,7 @@ public class CameraZoneGroup : MonoBehaviour, IStateObject
 	// Use this for initialization
 	void Start()
 	{
-		if (m_Zones == null)
+		if (m_Zones == null || m_Zones.Length == 0)
 		{
 			m_Zones = GetComponentsInChildren<CameraZone>();
 		}

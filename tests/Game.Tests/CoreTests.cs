@@ -55,6 +55,37 @@ public class CoreTests
 		Object.Destroy(segment.gameObject);
 	}
 
+	// A group and a zone whose arrays were left empty take their children; an edge facing an unlocked
+	// neighbour still bounds the zone for the inside test.
+	[Fact]
+	public void CameraZoneTellsPointsInsideItsChildSegmentsBesideAnUnlockedNeighbour()
+	{
+		CameraZone neighbour = new GameObject("Neighbour").AddComponent<CameraZone>();
+		neighbour.m_Unlocked = true;
+		GameObject group = new GameObject("Group");
+		CameraZoneGroup zones = group.AddComponent<CameraZoneGroup>();
+		zones.m_DynamicSave = group.AddComponent<DynamicSave>();
+		zones.m_Zones = new CameraZone[0];
+		CameraZone zone = Kit.Obj("Zone", group).AddComponent<CameraZone>();
+		zone.m_Unlocked = true;
+		zone.m_Segments = new CameraSegment[0];
+		Vector2[] corners = { new Vector2(0, 0), new Vector2(0, 10), new Vector2(10, 10), new Vector2(10, 0) };
+		for (int i = 0; i < 4; i++)
+		{
+			CameraSegment segment = Kit.Sprite(zone.gameObject, "Segment" + i).AddComponent<CameraSegment>();
+			segment.m_Start = corners[i];
+			segment.m_End = corners[(i + 1) % 4];
+			segment.m_OuterZone = i == 2 ? neighbour : null;
+		}
+		Engine.Step();
+
+		Assert.True(zone.IsInside(new Vector2(5, 5)));
+		Assert.False(zone.IsInside(new Vector2(-5, 5)));
+		Assert.True(zones.GetCorrectionVector(new Vector3(-5, 5, 0)).x > 5);
+		Object.Destroy(group);
+		Object.Destroy(neighbour.gameObject);
+	}
+
 	[Fact]
 	public void CutsceneWaitPostsItsEventOnceAfterItsDurationAndStopsWhilePaused()
 	{
