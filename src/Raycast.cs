@@ -368,14 +368,14 @@ public class Raycaster
 			// Distance along the ray to the first vertical cell border; e.g. start x 15 in cell 1
 			// of width 10 going +x gives (20 - 15) / dir.x.
 			if (m_Dir.x < 0)
-				m_TMaxX = (m_GridPos.x * m_Grid.GetCellWidth() - m_PosStart.x) / m_Dir.x;
+				m_TMaxX = (m_GridPos.x * m_Grid.GetCellWidth() + m_Grid.m_Position.x - m_PosStart.x) / m_Dir.x;
 			else
-				m_TMaxX = ((m_GridPos.x + 1) * m_Grid.GetCellWidth() - m_PosStart.x) / m_Dir.x;
+				m_TMaxX = ((m_GridPos.x + 1) * m_Grid.GetCellWidth() + m_Grid.m_Position.x - m_PosStart.x) / m_Dir.x;
 
 			if (m_Dir.y < 0)
-				m_TMaxY = (m_GridPos.y * m_Grid.GetCellHeight() - m_PosStart.y) / m_Dir.y;
+				m_TMaxY = (m_GridPos.y * m_Grid.GetCellHeight() + m_Grid.m_Position.y - m_PosStart.y) / m_Dir.y;
 			else
-				m_TMaxY = ((m_GridPos.y + 1) * m_Grid.GetCellHeight() - m_PosStart.y) / m_Dir.y;
+				m_TMaxY = ((m_GridPos.y + 1) * m_Grid.GetCellHeight() + m_Grid.m_Position.y - m_PosStart.y) / m_Dir.y;
 
 			m_ReachedX = false;
 			m_ReachedY = false;

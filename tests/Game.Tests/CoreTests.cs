@@ -37,6 +37,11 @@ public class CoreTests
 		grid.RemoveRaycastZone(zone);
 		Assert.False(grid.Raycast(new Vector2(1, 5), new Vector2(9, 5)));
 		Assert.False(grid.PointInsideCollider(new Vector3(5, 5, 0)));
+
+		// Away from the world's origin, a slanted ray walks the cells it crosses.
+		RaycastGrid moved = new RaycastGrid(new Vector2(100, 100), 10, 10, 1, 1);
+		moved.AddRaycastZone(Square(104, 104, 106, 106));
+		Assert.True(moved.Raycast(new Vector2(101, 101), new Vector2(109, 107)));
 	}
 
 	[Fact]
