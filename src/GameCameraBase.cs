@@ -158,6 +158,7 @@ public abstract class GameCameraBase : MonoBehaviour, IInputListener, IStateObje
         {
             tk2dCamera camera = GetComponent<tk2dCamera>();
             float zoom = camera.zoomScale;
+            transform.position += (Vector3)(m_ScaledResolution / 2);
             // Steps the zoom up by 0.2 and wraps to 1 once it would reach 3, e.g. 2.9 goes to 1.
             zoom = (zoom + 0.2f < 3f) ? zoom + 0.2f : 1f;
             camera.zoomScale = zoom;
@@ -168,8 +169,8 @@ public abstract class GameCameraBase : MonoBehaviour, IInputListener, IStateObje
             m_ScaledResolution.y = Mathf.RoundToInt(m_ScaledResolution.y);
 
             Vector3 pos = transform.position;
-            // Subtracts half of the new resolution only; the previous half-size is not added back
-            // first, so the view centre moves on each zoom.
+            // The previous half-size was added back before the zoom, so subtracting half of the
+            // new one keeps the view centre where it was.
             pos.x -= m_ScaledResolution.x / 2;
             pos.y -= m_ScaledResolution.y / 2;
             transform.position = pos;
@@ -237,9 +238,9 @@ public abstract class GameCameraBase : MonoBehaviour, IInputListener, IStateObje
 
 	public void Unlock()
 	{
-        // Decrements on every call, so an Unlock without a matching Lock drives the count below
-        // zero and later Locks never reach zero again.
-        --m_LockCount;
+        // An Unlock without a matching Lock leaves the count at zero.
+        if (m_LockCount > 0)
+            --m_LockCount;
         if (m_LockCount == 0)
         {
             m_LockedTarget = null;

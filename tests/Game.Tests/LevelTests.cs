@@ -318,8 +318,10 @@ public class LevelTests
 		Assert.InRange(camera.transform.position.x, -33.0f, -20.0f);
 		Assert.InRange(camera.transform.position.y, -33.0f, -20.0f);
 
-		// Locked on the door, it goes there; unlocked, it comes back to the player.
+		// Locked on the door, it goes there; unlocked, it comes back to the player. An unlock with no lock
+		// before it changes nothing.
 		Put(perso, 600, 400);
+		NotificationCenter.DefaultCenter.PostNotification(null, "OnCameraUnlock");
 		Hashtable data = new Hashtable();
 		data.Add("playerTransform", GameObject.Find(DOOR).transform);
 		NotificationCenter.DefaultCenter.PostNotification(null, "OnCameraLock", data);
