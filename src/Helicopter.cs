@@ -253,7 +253,7 @@ public class Helicopter : MonoBehaviour {
             Vector2 startPos;
             m_Player.GetGrid().SelectNearestFreeCross(myPos, out startPos);
             // Grid coordinates are world units divided by 32; for example x = 320 gives cell 10.
-            m_ChasingPath = m_Player.GetGrid().ComputePathFinding(new Vector2(transform.position.x / 32f, transform.position.y / 32f), playerPos);
+            m_ChasingPath = m_Player.GetGrid().ComputePathFinding(startPos, playerPos);
             if(m_ChasingPath != null) {
                 // The player's exact position is appended so the drone heads for the player, not
                 // just the nearest grid cross.

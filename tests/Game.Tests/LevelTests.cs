@@ -395,4 +395,39 @@ public class LevelTests
 		Assert.True(cross.x == 24 || cross.x == 26);
 		Assert.False(grid.SelectNearestFreeCross(new Vector3(3000, 384, 0), out cross));
 	}
+
+	// A drone flying high over the top of the floor spots the player below: its chase starts from the free
+	// cross under it, and it comes down onto him.
+	[Fact]
+	public void ADroneHighOverTheTopOfTheFloorChasesThePlayerFromTheCrossUnderIt()
+	{
+		MovingObject perso = Level("ExWorld1_Lvl1");
+		Helicopter drone = null;
+		HelicopterGenerator generator = null;
+		Engine.Build(delegate
+		{
+			GameObject drones = Kit.Obj("Drones", GameObject.Find("Board/Floor0"));
+			GameObject gate = Kit.Obj("Generator", drones);
+			gate.SetActive(false);
+			gate.transform.position = new Vector3(480, 704, 0);
+			generator = gate.AddComponent<HelicopterGenerator>();
+			generator.m_HelicopterSpeed = 200;
+			generator.m_Path = new Transform[] { gate.transform, gate.transform };
+			drone = Kit.Obj("Helicopter", drones).AddComponent<Helicopter>();
+			drone.m_Height = 192;
+			drone.m_RadiusDetection = 400;
+			drone.m_ColorSprite = Kit.Sprite(drone.gameObject, "Colour").GetComponent<tk2dSprite>();
+			drone.m_DyingAnim = Kit.Obj("Dying", drone.gameObject).AddComponent<tk2dAnimatedSprite>();
+			drone.m_FXExplo = Kit.Obj("Explosion", drone.gameObject).AddComponent<tk2dAnimatedSprite>();
+			drone.m_Helix = Kit.Obj("Helix", drone.gameObject);
+			drone.m_Eye = Kit.Obj("Eye", drone.gameObject);
+			drone.m_Cone = Kit.Obj("Cone", drone.gameObject);
+			drone.m_Player = perso;
+		});
+		drone.Init(generator);
+		Host.Wait(2.5f);
+
+		Vector2 under = (Vector2)drone.transform.position - new Vector2(0, drone.m_Height);
+		Assert.True((under - (Vector2)perso.transform.position).magnitude <= drone.m_RadiusDeath, "" + under);
+	}
 }
