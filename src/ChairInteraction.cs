@@ -48,7 +48,7 @@ public class ChairInteraction : InteractionBase, IStateObject
 	public override Vector2 GetActualInteractivePoint()
 	{
 		// Prefers the interactive form's point, then this object's, then the transform position.
-		InteractiveObject obj = m_InteractiveForm.GetComponent<InteractiveObject>();
+		InteractiveObject obj = m_InteractiveForm != null ? m_InteractiveForm.GetComponent<InteractiveObject>() : null;
 		if(obj != null)
 		{
 			return obj.GetInteractivePoint();

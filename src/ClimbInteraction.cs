@@ -16,6 +16,8 @@ public class ClimbInteraction : InteractionBase, IStateObject
 	/// </summary>
 	private Vector3 m_Offset = new Vector3(32f, 128f, 0f);
 	private bool m_IsClimbing = false;
+	// Whether the pipes were shown when the last checkpoint was saved.
+	private bool m_PreviousShown = false;
 	
 	public override void Start()
 	{
@@ -161,6 +163,7 @@ public class ClimbInteraction : InteractionBase, IStateObject
 	
 	public void SaveState(Vector3 playerPos, Vector3 cameraPos)
 	{
+		m_PreviousShown = m_RenderDataToDisplay.activeSelf;
 	}
 	
 	public void ResetToInitialState()
@@ -181,7 +184,7 @@ public class ClimbInteraction : InteractionBase, IStateObject
 	{
 		GetComponent<Renderer>().enabled = true;
 		m_ClimbAnimation.gameObject.SetActive(false);
-		m_RenderDataToDisplay.SetActive(false);
+		m_RenderDataToDisplay.SetActive(m_PreviousShown);
 		m_IsClimbing = false;
 		
 		m_ActivateInteractionIcon.DeActivate();

@@ -229,8 +229,8 @@ public class FallInteraction : InteractionBase , IStateObject
 
     public void ResetToPreviousState()
     {
-        // Needs SaveState to have run first, or m_PreviousState is null here.
-        m_Broken = m_PreviousState.m_Broken;
+        // Before any checkpoint was saved the pipe goes back to its initial, whole state.
+        m_Broken = m_PreviousState != null && m_PreviousState.m_Broken;
         if (m_BrokenVersion != null && m_Broken == true)
         {
             GetComponent<Renderer>().enabled = false;

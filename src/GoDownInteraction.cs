@@ -23,6 +23,8 @@ public class GoDownInteraction : InteractionBase , IStateObject
     MovingObject m_Player;
 
     private bool m_GoDown = false;
+    // Whether the pipes were shown when the last checkpoint was saved.
+    private bool m_PreviousShown = false;
 
     #region Implementation of InteractionBase
 
@@ -175,6 +177,7 @@ public class GoDownInteraction : InteractionBase , IStateObject
 
     public void SaveState(Vector3 playerPos, Vector3 cameraPos)
     {
+        m_PreviousShown = m_RenderDataToHide.activeSelf;
     }
 
     public void ResetToInitialState()
@@ -192,7 +195,7 @@ public class GoDownInteraction : InteractionBase , IStateObject
     {
         GetComponent<Renderer>().enabled = true;
         m_GoDownAnimation.gameObject.SetActive(false);
-        m_RenderDataToHide.SetActive(false);
+        m_RenderDataToHide.SetActive(m_PreviousShown);
         m_ActivateInteractionIcon.DeActivate();
         m_GoDown = false;
         m_IsActive = false;

@@ -886,6 +886,14 @@ public class InteractionTests
 		Assert.False(used.enabled);
 		Assert.True(chair.GetComponent<Renderer>().enabled);
 		Assert.True(npc.transform.position.y > 470);
+
+		// A chair with no pulled-out look gives its own point.
+		Engine.Build(delegate
+		{
+			GameObject go = Interactive("Stool", new Vector3(480, 440, 0), new Vector3(0, 8, 0));
+			chair = go.AddComponent<ChairInteraction>();
+		});
+		Assert.Equal(new Vector2(480, 448), chair.GetActualInteractivePoint());
 	}
 	[Fact]
 	public void WhileThePlayerHidesTheComputerAndTheCupWithdrawTheirPromptsAndIgnoreTheirItems()
@@ -951,6 +959,28 @@ public class InteractionTests
 		CheckPoint("OnLoadCheckPoint");
 		Assert.True(whole.enabled);
 		Assert.False(broken.enabled);
+	}
+
+	[Fact]
+	public void ACheckpointBeforeThePipesMendsTheBrokenPipeAndOneInThemKeepsThemShown()
+	{
+		MovingObject perso = TestGame.Level();
+		Pipes pipes = BuildPipes();
+		// Reached before the pipes were first shown, so the broken pipe has saved nothing.
+		CheckPoint("OnCheckPoint");
+		Climb(perso, pipes);
+		Nudge(KeyCode.LeftArrow);
+		Host.Wait(1.5f);
+		CheckPoint("OnLoadCheckPoint");
+		Assert.True(pipes.m_Fall.GetComponent<Renderer>().enabled);
+		Assert.False(pipes.m_Fall.transform.Find("Broken").GetComponent<Renderer>().enabled);
+		Assert.False(pipes.m_Floor.gameObject.activeSelf);
+
+		Climb(perso, pipes);
+		CheckPoint("OnCheckPoint");
+		CheckPoint("OnLoadCheckPoint");
+		Assert.Same(pipes.m_Floor, perso.m_CurrentFloor);
+		Assert.True(pipes.m_Render.activeSelf);
 	}
 	[Fact]
 	public void APlayerWhoHidesInHisBoxOnABeltLeavesItStillHiddenWithTheInteractionsOff()
