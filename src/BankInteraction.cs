@@ -172,9 +172,10 @@ public class BankInteraction : InteractionBase, IStateObject
 			table.Add("objectName", "Secret");
 			NotificationCenter.DefaultCenter.PostNotification(this, "OnDisplayScreen", table);
 			
-			// Unlike Start and the reset methods, no null check here; an unset m_OpenedVersion
-			// throws after the reward screen is already showing.
-			m_OpenedVersion.SetActive(true);
+			if(m_OpenedVersion != null)
+			{
+				m_OpenedVersion.SetActive(true);
+			}
 			m_Opened = true;
 			
 			NotificationCenter.DefaultCenter.PostNotification(this, "OnSecretFound");

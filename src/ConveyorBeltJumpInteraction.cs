@@ -90,9 +90,7 @@ public class ConveyorBeltJumpInteraction : InteractionBase, IStateObject
 	
 	public override void OnExit (MovingObject obj)
 	{
-		// Exit is ignored when the belt no longer matches, so the icon can stay shown until a
-		// reset clears it.
-		if (!m_IsEnabled || obj.name != "Perso" || !m_IsActive || m_ConveyorBelt.IsReversed() != m_ReversedEntry || m_ConveyorBelt.IsStopped()) {
+		if (!m_IsEnabled || obj.name != "Perso" || !m_IsActive) {
 			return;
 		}
 		

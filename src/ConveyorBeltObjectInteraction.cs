@@ -222,6 +222,7 @@ public class ConveyorBeltObjectInteraction : InteractionBase, IStateObject
 	public void ResetToInitialState ()
 	{
 		m_IsActive = false;
+		m_ItemToCreate = "None";
 		
 		OnEnableInteractions ();
 	}
@@ -229,6 +230,7 @@ public class ConveyorBeltObjectInteraction : InteractionBase, IStateObject
 	public void ResetToPreviousState ()
 	{
 		m_IsActive = false;
+		m_ItemToCreate = "None";
 		
 		OnEnableInteractions ();
 	}

@@ -69,10 +69,8 @@ public class HitManager : MonoBehaviour, IStateObject
 	void	OnHitEnd(tk2dAnimatedSprite sprite, int clipId)
 	{
 		// Delete list
-		List<GameObject> hit = m_HitList[0];
-		// Always removes the oldest group, assuming hits finish in the order they started. It
-		// throws if the list is empty.
-		m_HitList.RemoveAt(0);
+		List<GameObject> hit = m_HitList.Find(list => list.Contains(sprite.gameObject));
+		m_HitList.Remove(hit);
 		foreach (GameObject go in hit)
 		{
 			Destroy(go);
@@ -86,10 +84,14 @@ public class HitManager : MonoBehaviour, IStateObject
 
 	void	OnEndProjectileHit()
 	{
-		// Delete list
-		List<GameObject> hit = m_HitList[0];
-		// As above, this pops the oldest group, whatever its type.
-		m_HitList.RemoveAt(0);
+		// Delete list: the oldest projectile hit's, the only kind with a second sprite (a reset
+		// may have cleared it)
+		List<GameObject> hit = m_HitList.Find(list => list.Count == 2);
+		if (hit == null)
+		{
+			return;
+		}
+		m_HitList.Remove(hit);
 		foreach (GameObject go in hit)
 		{
 			Destroy(go);

@@ -1231,7 +1231,7 @@ public class MovingObject : MonoBehaviour, IStateObject
 		
 		// A verification in progress is cancelled by restoring the pre-hit pose first, so the
 		// capture below stores that pose rather than the turned one.
-		if (m_VerificationTimer > 0.0f)
+		if (m_VerificationTimer >= 0.0f)
 		{
 			m_VerificationTimer = -1.0f;
 			SetAnimation(m_AnimBeforeStop);
@@ -1699,7 +1699,10 @@ public class MovingObject : MonoBehaviour, IStateObject
 				}
 				
 				int id = m_Animation.GetClipIdByName(m_CurrentAnim + "_" + animAngle.ToString("000"));
-				m_Animation.Play(id, 0);
+				if (id != -1)
+				{
+					m_Animation.Play(id, 0);
+				}
 				m_CurrentAngle = newAngle;
 				
 				
