@@ -71,6 +71,11 @@ namespace WiiUPlugins
         void OnApplicationQuit()
         {
             _isAppExiting = true;
+            // Wakes Run if it is waiting on an empty queue, so its loop ends.
+            lock (_pendingSearches)
+            {
+                Monitor.Pulse(_pendingSearches);
+            }
         }		
 		public SearchParameters GetSearchParameters ()
 		{
@@ -545,9 +550,10 @@ namespace WiiUPlugins
 
                 lock (_pendingSearches)
                 {
-                    // The count is checked under the same lock that AsynchFetch pulses, so a
-                    // search added just before the wait is not missed.
-                    if (_pendingSearches.Count == 0)
+                    // The count and the exit flag are checked under the same lock that AsynchFetch
+                    // and OnApplicationQuit pulse, so a search added or a quit just before the wait
+                    // is not missed.
+                    if (_pendingSearches.Count == 0 && !_isAppExiting)
                     {
                         Monitor.Wait(_pendingSearches);
                     }

@@ -160,6 +160,11 @@ namespace WiiUPlugins
             if (miiFace.id == _miiFaceLoadingID)
             {
                 this.miiFace = miiFace;
+                // The face has come, so the post stops listening to the Mii event it was attached to.
+                if (Platform.GetPlatform() == Platform.PlatformTypes.WIIU)
+                {
+                    Mii.Get().OnMiiFaceReady -= this.HandleOnMiiFaceReady;
+                }
             
                 if (OnMiiFaceReady != null)
                 {

@@ -210,8 +210,8 @@ namespace WiiUPlugins
         }
 
         /// <summary>
-        /// Returns false when the ID is already cached, and the stored post is then kept. A term's
-        /// set is created on first use.
+        /// Returns false when the ID is already cached, and the stored post is then kept, under the
+        /// term too. A term's set is created on first use.
         /// </summary>
         bool AddPost(String searchKey, MiiversePost post)
         {
@@ -219,6 +219,7 @@ namespace WiiUPlugins
             if (_postHash.ContainsKey(post.postID))
             {
                 notAdded = false;
+                post = _postHash.Get(post.postID);
             }
             else
             {

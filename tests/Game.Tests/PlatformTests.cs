@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using WiiUPlugins;
@@ -363,6 +364,25 @@ public class PlatformTests
 		data.isValid = true;
 		post.FreeMiiFaceData();
 		Assert.Same(data, ThreadSafeObjectPool<MiiFaceData>.Instance().CheckOut());
+
+		// On the console the Mii library renders the face (its event raised as the native plug-in does):
+		// once it has come, the post no longer listens.
+		MiiversePost console = new MiiversePost();
+		console.faceData = data;
+		data.isValid = true;
+		Mii.Create();
+		FieldInfo ready = typeof(Mii).GetField("OnMiiFaceReady", BindingFlags.Instance | BindingFlags.NonPublic);
+		Platform.SetPlatform(Platform.PlatformTypes.WIIU);
+		try
+		{
+			console.RenderMiiFace();
+			((Action<RenderedMiiFace>)ready.GetValue(Mii.Get()))(new RenderedMiiFace { id = -1 });
+		}
+		finally
+		{
+			Platform.SetPlatform(Platform.PlatformTypes.PC);
+		}
+		Assert.Null(ready.GetValue(Mii.Get()));
 	}
 
 	[Fact]
@@ -391,6 +411,12 @@ public class PlatformTests
 		cache.SetTrimFunction(null);
 		Assert.Equal(1, cache.TrimToCount(1));
 		Assert.Equal(1, cache.GetCount());
+
+		// The cached post again, as a new object of another search: that search holds the cached one.
+		MiiversePost again = new MiiversePost();
+		again.postID = "p4";
+		cache.AddToCache("Level22_W1", new List<MiiversePost> { again });
+		Assert.Same(cache.GetPost("p4"), cache.GetPosts("Level22_W1").Get("p4"));
 	}
 
 	[Fact]
