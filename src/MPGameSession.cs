@@ -142,7 +142,7 @@ public class MPGameSession : MonoBehaviour
 	void UpdateUserId()
 	{
 		// Nothing happens while polling is stopped or no user is engaged. Once the user is lost,
-		// _userEngagned stays false until something sets it again.
+		// _userEngagned stays false until a sign-in is requested.
 		if(_pooling && _userEngagned)
 		{
 			int oldUserId = _user_id;
@@ -194,6 +194,8 @@ public class MPGameSession : MonoBehaviour
 	
 	public void RequestSignIn()
 	{
+		// The user who signs in is picked up by the next poll.
+		_userEngagned = true;
 		// Ignores the request while a sign-in is already in progress.
 		if(!IsSomeoneSigningIn())
 		{
@@ -232,7 +234,8 @@ public class MPGameSession : MonoBehaviour
 		
 		/// <summary>
 		/// Truncates to MaxLen chars plus "...". For example, 70 chars become the first 60 followed
-		/// by "...". With ASCIICleanerEnabled set, characters above 127 become ASCIIFallback.
+		/// by "...". With ASCIICleanerEnabled set, characters above 127 become ASCIIFallback, one for
+		/// the two halves of a surrogate pair.
 		/// </summary>
 		public static string Clean(string str)
 		{
@@ -248,9 +251,10 @@ public class MPGameSession : MonoBehaviour
 				}
 				else
 				{				
-					if(ASCIICleanerEnabled && char.ConvertToUtf32(str,i) > 127)
+					if(ASCIICleanerEnabled && str[i] > 127)
 					{
-						cstr+=ASCIIFallback;
+						if(!char.IsLowSurrogate(str[i]))
+							cstr+=ASCIIFallback;
 					}
 					else
 					{

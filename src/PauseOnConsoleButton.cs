@@ -17,6 +17,13 @@ public class PauseOnConsoleButton : MonoBehaviour
 		MPAppEvents.OnHardwareMenuClosed += OnHardwareMenuClosed;
 	}
 	
+	void OnDestroy()
+	{
+		MPAppEvents.OnHardwareMenuOpened -= OnHardwareMenuOpened;
+		MPAppEvents.OnSuspending -= OnHardwareMenuOpened;
+		MPAppEvents.OnHardwareMenuClosed -= OnHardwareMenuClosed;
+	}
+	
 	void OnHardwareMenuOpened()
 	{
         // Consumers of OnOpenPS do the actual pausing; this only forwards the event.

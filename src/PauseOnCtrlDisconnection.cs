@@ -9,6 +9,12 @@ public class PauseOnCtrlDisconnection : MonoBehaviour
 		MPAppEvents.OnMainControllerReconnected += OnReconnect;
 	}
 	
+	void OnDestroy()
+	{
+		MPAppEvents.OnMainControllerDisconnected -= OnDisconnect;
+		MPAppEvents.OnMainControllerReconnected -= OnReconnect;
+	}
+	
 	void OnDisconnect()
 	{
         NotificationCenter.DefaultCenter.PostNotification(this, "OnOpenPS");

@@ -13,6 +13,12 @@ public class StaticSave : MonoBehaviour
 
     private void Awake()
     {
+        // A second StaticSave, from its scene loaded again, is dropped: the first one keeps Load.
+        if (_instance != null)
+        {
+            Destroy(this);
+            return;
+        }
         _instance = gameObject.GetComponent<StaticSave>();
         DontDestroyOnLoad(gameObject);
 
@@ -34,8 +40,10 @@ public class StaticSave : MonoBehaviour
     {
         Debug.Log("  [StaticSave] : Save");
 	
-		// Each profile writes its own slot first, then MPPlayerPrefs is flushed.
-		s_SaveData.MPSave();
+		// Each profile writes its own slot first, then MPPlayerPrefs is flushed. With no data loaded
+		// (before Load or after ClearUserData) no slot is written.
+		if (s_SaveData != null)
+			s_SaveData.MPSave();
 
 		MPPlayerPrefs.Save();
     }

@@ -162,7 +162,7 @@ namespace MPInputData
 			axisNamesForPlayer = new string[5, AXIS_COUNT];
 			for(int i = 0; i < 5; i++)
 			{
-				for(int j = 1; j < AXIS_COUNT; j++)
+				for(int j = 1; j <= AXIS_COUNT; j++)
 				{
 					// Same layout as MP_XboxOne with the "PS_" prefix. For example, "PS_1_LS_V".
 					axisNamesForPlayer[i, j - 1] = INPUT_PREFIX + i + "_" + ((Axis)j).ToString();

@@ -136,6 +136,11 @@ public class DeviceTests
 		Assert.False(Paused());
 		Host.Press(KeyCode.Joystick1Button7);
 		Assert.True(Paused());
+
+		// A PS pad's right trigger, the last axis of its table.
+		Input.SetAxis("PS_1_R2", 0.5f);
+		Assert.Equal(0.5f, MP_PS.GetAxisValue(MP_PS.Axis.R2, 1));
+		Input.SetAxis("PS_1_R2", 0.0f);
 	}
 
 	[Fact]

@@ -216,6 +216,8 @@ public class ProfileTests
 		recorder.m_Received.Clear();
 		Assert.Contains("Txt_ChangeProfile: Change profile", Host.Screen());
 		Assert.Contains("Txt_UserName: Test§ser§am§", Host.Screen());
+		// A character outside the BMP, two UTF-16 halves, is one fallback.
+		Assert.Equal("A§B", MPGameSession.UserNameFormater.Clean("A\U0001F600B"));
 		TestGame.StoreProfile(0, 2, 0, 0);
 
 		MPAppEvents.FireUserChanged(1, 2);
@@ -227,6 +229,8 @@ public class ProfileTests
 		MPAppEvents.FireUserLoggedOut();
 		Host.Wait(1);
 		Assert.Null(StaticSave.s_SaveData);
+		// A save with no data loaded writes no slot.
+		StaticSave.Save();
 		Assert.Equal("Menus", recorder.m_Received[1].data["scene"]);
 		Host.Wait(2);
 		Assert.Contains("Txt_ClicToStart: Click to start", Host.Screen());
@@ -234,6 +238,7 @@ public class ProfileTests
 		Host.Wait(1);
 		Assert.Equal(new[] { "OnStaticSaveLoaded", "OnLoadScene", "OnStaticSaveLoaded" }, recorder.Names());
 		Assert.Contains("NewGameEntry: New game", Host.Screen());
+		Assert.Equal("Level 02", Text("Cont_TitleScreen/Cont_Menu_Principal/Cont_Slots/Slot_1/Cont_txt/Level"));
 	}
 
 	// The rules the slots rest on.
