@@ -237,8 +237,9 @@ public class AudioManager : MonoBehaviour
 			}
 			else
 			{
-				// Linear fade: at 2.5 s of 5 s with volume 0.8, this gives 0.4.
-				m_MusicSource[lPrevMusicSource].volume = m_MusicVolume - (m_FadeOutTimer * m_MusicVolume / m_MusicFadeTime);
+				// Linear fade: at 2.5 s of 5 s with volume 0.8, this gives 0.4; a track that was
+				// lower (still fading in) is never raised.
+				m_MusicSource[lPrevMusicSource].volume = Mathf.Min(m_MusicSource[lPrevMusicSource].volume, m_MusicVolume - (m_FadeOutTimer * m_MusicVolume / m_MusicFadeTime));
 			}
 		}
 		
@@ -293,8 +294,10 @@ public class AudioManager : MonoBehaviour
 	/// <param name="index">Index of the track to change to</param>
 	private void ChangeMusic(int index)
 	{
-		// Starts the fade-out of the source that was current before the swap below.
+		// Starts the fade-out of the source that was current before the swap below; a running
+		// fade-in stops, the new track's starts once the fade-out ends.
 		m_FadeOutTimer = 0;
+		m_FadeInTimer = -1;
 		
 		// Search the other source
 		m_CurrentMusicSource = (m_CurrentMusicSource + 1) % 2;
@@ -406,7 +409,7 @@ public class AudioManager : MonoBehaviour
         }
 
 		// The jingle itself plays at full FX volume; ChangeVolumeDuringJingle then lowers the
-		// music and any effects already playing.
+		// music and any effects already playing, jingles aside.
 		m_JingleCoef = m_MusicCoefDuringJingle;
 		ChangeVolumeDuringJingle();
 		
@@ -486,14 +489,17 @@ public class AudioManager : MonoBehaviour
 	
 	private void ChangeVolumeDuringJingle()
 	{
-		m_MusicSource[m_CurrentMusicSource].volume = m_MusicVolume*m_JingleCoef;
+		// A track still fading is left to the fade, so a silent one is not raised.
+		if (m_FadeOutTimer == -1 && m_FadeInTimer == -1)
+			m_MusicSource[m_CurrentMusicSource].volume = m_MusicVolume*m_JingleCoef;
 		
 		for (int i = 0; i < FX_SOURCES_COUNT; i++)
 		{
 			Source lSrc = m_FXSources[i];
 			if (lSrc != null)
 			{
-				if(lSrc.m_AudioSource.isPlaying)
+				// Jingles keep their full volume.
+				if(lSrc.m_AudioSource.isPlaying && !m_JingleList.Contains(lSrc))
 					lSrc.m_AudioSource.volume = m_FXVolume*m_JingleCoef;
 			}
 		}

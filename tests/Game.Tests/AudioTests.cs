@@ -222,6 +222,21 @@ public class AudioTests
 		Host.Wait(1.0f);
 		Assert.Equal(1.0f, world.volume);
 
+		// A change during the fade-out: the track still silent stays so. One during the fade-in: the
+		// new track waits for the fade-out, and the old one fades from where it was.
+		Load("ExWorld3_Lvl1");
+		Host.Wait(1.0f);
+		Load("ExWorld1_Lvl1");
+		Host.Wait(1.0f);
+		Assert.Equal(0.0f, Playing("Music_World3").volume);
+		Host.Wait(4.5f);
+		AudioSource first = Playing("Music_World1");
+		Assert.InRange(first.volume, 0.05f, 0.15f);
+		Load("ExWorld2_Lvl3");
+		Host.Wait(1.0f);
+		Assert.Equal(0.0f, Playing("Music_World2").volume);
+		Assert.InRange(first.volume, 0.0f, 0.15f);
+
 		Load("ExWorld2_Lvl5");
 		Assert.NotNull(Playing("Music_Boss"));
 		Load("ExWorld4_Lvl1");
@@ -296,6 +311,9 @@ public class AudioTests
 		Assert.Equal(0.3f, Playing("FX_GUI_GO").volume, 4);
 		SoundHelper.PlayFXSoundByPassJingle(menu, SoundType.FXSoundType.FX_GUI_CLOSE);
 		Assert.Equal(1.0f, Playing("FX_GUI_CLOSE").volume);
+		// A second jingle leaves the first at full volume.
+		SoundHelper.PlayJingle(menu, SoundType.FXSoundType.FX_GUI_OBJECT_OBTENTION);
+		Assert.Equal(1.0f, jingle.volume);
 
 		// Paused with the game, the jingle keeps the music down; it ends, and the volumes come back.
 		Host.Press(KeyCode.P);
