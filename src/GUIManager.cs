@@ -62,6 +62,11 @@ public class GUIManager : MonoBehaviour, IInputListener
     // Use this for initialization
     void Start()
     {
+        if (m_TextManager == null)
+        {
+            m_TextManager = (TextManager)GameObject.FindObjectOfType(typeof(TextManager));
+        }
+
         ReplaceTexts(gameObject);
 
         // Runs the same per-scene setup for the first scene, which gets no level-loaded callback

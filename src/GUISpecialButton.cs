@@ -110,7 +110,9 @@ public class GUISpecialButton : GUIButton
 		
 		if(m_State == ButtonState.BUTTON_CLIC_DOWN)
 		{
-			m_State = ButtonState.BUTTON_NEUTRAL;
+			// Released highlighted as hovered: Update clears it once the pointer is no longer over.
+			m_State = ButtonState.BUTTON_ROLL_OVER;
+			m_IsRollOver = true;
 
 			m_ButtonOn.SetActive(true);
 			m_ButtonOff.SetActive(false);

@@ -177,9 +177,9 @@ public class GameOverGUI : GUIScreen
     
     void OnGoBackToMainMenu()
     {
-        // Reactivated so that the fade-out flow in OnFadeOutStart runs with m_CurrentEntry still
-        // 1.
-        m_IsActive = true;
+        // Kept inactive so no key changes m_CurrentEntry (still 1) before the fade-out flow in
+        // OnFadeOutStart runs.
+        m_IsActive = false;
         m_Fading = true;
         
         Hashtable notif = new Hashtable();
@@ -192,7 +192,7 @@ public class GameOverGUI : GUIScreen
     /// </summary>
     void OnGoBackToLevelSelect()
     {
-        m_IsActive = true;
+        m_IsActive = false;
         m_Fading = true;
         
         Hashtable notif = new Hashtable();

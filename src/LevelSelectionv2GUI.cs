@@ -663,9 +663,8 @@ public class LevelSelectionv2GUI : GUIScreen
 	// GO BACK TO MAIN MENU GUI CALLBACKS
 	private void OnGoBackToMainMenu()
 	{
-		m_IsActive = true;
-		// m_IsActive is restored here, unlike the Back fade paths, so input is accepted again
-		// while the fade runs.
+		// Stays inactive, as on the Back fade paths, so no input is accepted while the fade runs.
+		m_IsActive = false;
 		m_Fading = true;
 		m_LaunchLevel = false;
 

@@ -27,4 +27,17 @@ public class BootTests
 		Host.Wait(5.0f);
 		Assert.Single(loads.m_Received);
 	}
+
+	[Fact]
+	public void AGuiManagerGivenNoTextManagerFindsOneForItsTexts()
+	{
+		TestGame.Boot();
+		Host.Wait(6);
+		// Started with no scene load before it, as the engine starts the first scene's objects.
+		GameObject gui = new GameObject("GUI2");
+		tk2dTextMesh text = Kit.Text(gui, "Txt_ClicToStart", "");
+		gui.AddComponent<GUIManager>();
+		Host.Frames(1);
+		Assert.Equal("Click to start", text.text);
+	}
 }

@@ -264,8 +264,21 @@ public class InGameTests
 		Caught();
 		Assert.Contains("GameOverGUI (Cont_GameOver)", Host.Screen());
 		Assert.Contains("Txt_Retry: Retry", Host.Screen());
+
+		// Retry pressed, then released off it: nothing happens and its highlight goes.
+		GameObject retry = GameObject.Find("GUI/Cont_GameOver/Cont_GO");
+		Input.mousePosition = GameObject.Find("GUI/GUICamera").GetComponent<Camera>().WorldToScreenPoint(retry.GetComponent<Collider>().bounds.center);
+		Input.SetKey(KeyCode.Mouse0, true);
+		Host.Frames(1);
+		Input.mousePosition = new Vector3(-1, -1, 0);
+		Input.SetKey(KeyCode.Mouse0, false);
+		Host.Frames(3);
+		Assert.False(retry.transform.Find("Bt_On").gameObject.activeSelf);
+
 		Host.Press(KeyCode.Escape);
 		Assert.Contains("Back to the main menu?", Host.Screen());
+		Host.Press(KeyCode.Return);
+		// A key during the fade turns it into no retry.
 		Host.Press(KeyCode.Return);
 		Host.Wait(1.0f);
 		Assert.Equal("Menus", Application.loadedLevelName);

@@ -170,6 +170,8 @@ public class LevelSelectionTests
 		Host.Press(KeyCode.Escape);
 		Assert.Contains("PopUpGUI", Host.Screen());
 		Host.Press(KeyCode.Return);
+		// Validate during the fade launches no level.
+		Host.Press(KeyCode.Return);
 		Host.Wait(1.5f);
 		Assert.Equal("Menus", LastScene(recorder));
 		Assert.Equal("Menus", Application.loadedLevelName);
