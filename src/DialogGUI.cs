@@ -136,6 +136,8 @@ public class DialogGUI : GUIScreen {
 			m_Phone.SetActive(false);
 		}
 		m_IsActive = false;
+		// A phone intro cut short does not launch on the next dialog.
+		m_Timer = -1.0f;
 	}
 	
 	public override void OnInteractiveItem(string item) {

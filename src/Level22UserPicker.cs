@@ -71,9 +71,9 @@ public class Level22UserPicker : MonoBehaviour
 	
 	void Update()
 	{
-		// Compares against the picker's first text mesh, which holds the title, so it usually
-		// differs and the name is rewritten every frame. Throws if the picker has no text mesh.
-		if(userPicker.GetComponentsInChildren<tk2dTextMesh>()[0].text != MPGameSession.Instance.UserName)
+		// Compares against the name's first text mesh, so the name is rewritten only when the
+		// session's differs. Throws if the name has no text mesh.
+		if(userName.GetComponentsInChildren<tk2dTextMesh>()[0].text != MPGameSession.Instance.UserName)
 		{
 			ChangeUserName(MPGameSession.Instance.UserName);
 		}

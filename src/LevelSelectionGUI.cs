@@ -575,8 +575,8 @@ public class LevelSelectionGUI : GUIScreen
     private void OnGoBackToMainMenu()
     {
         // m_Fading is set so that the coming fade-out takes the main-menu branch of
-        // OnFadeOutStart.
-        m_IsActive = true;
+        // OnFadeOutStart; the screen stays inactive so no key launches a level meanwhile.
+        m_IsActive = false;
         m_Fading = true;
         m_LaunchLevel = false;
 

@@ -39,6 +39,7 @@ public class SpriteFader : MonoBehaviour
     void FadeIn()
     {
         enabled = true;
+        currentTime = 0;
         _startAlpha = startAlpha;
         _endAlpha  = endAlpha;
     }
@@ -46,6 +47,7 @@ public class SpriteFader : MonoBehaviour
     void FadeOut()
     {
         enabled = true;
+        currentTime = 0;
         _startAlpha = endAlpha;
         _endAlpha = startAlpha;
     }
