@@ -14,6 +14,8 @@ public class Boss2CheckScreen : USEventBase
 
 	private int m_EventCount;
 
+	private List<string> m_PendingEvents;
+
 	private bool m_NeedToAddObserver;
 
 	private bool m_NeedToRemoveObserver;
@@ -46,6 +48,7 @@ public class Boss2CheckScreen : USEventBase
 			// The count starts over on each firing. With no required events, the target fires at
 			// once.
 			this.m_EventCount = 0;
+			this.m_PendingEvents = new List<string>(this.m_RequiredEvents);
 			if (this.m_RequiredEvents.Count > 0)
 			{
 				this.m_NeedToAddObserver = true;
@@ -70,15 +73,15 @@ public class Boss2CheckScreen : USEventBase
 
 	private void OnCutsceneEvent(NotificationCenter.Notification notif)
 	{
-		// The notification data must hold a string under "event". Every matching event counts, so
-		// posting the same required event twice counts as two.
+		// The notification data must hold a string under "event". Each listed name counts once for
+		// each time it is listed; a repeat or any other name counts nothing and fires nothing, so
+		// the step fires once, when the last missing name arrives.
 		string item = (string)notif.data["event"];
-		if (this.m_RequiredEvents.Contains(item))
+		if (!this.m_PendingEvents.Remove(item))
 		{
-			this.m_EventCount++;
+			return;
 		}
-		// Fires only on exact equality. A further match that arrives before the observer is
-		// removed pushes the count past the total and does not fire again.
+		this.m_EventCount++;
 		if (this.m_EventCount == this.m_RequiredEvents.Count)
 		{
 			this.m_NeedToRemoveObserver = true;

@@ -16,6 +16,7 @@ public class EndSequence : USEventBase
 	
 	protected Hashtable m_Data = new Hashtable();
 	private int m_EventCount = 0;
+	private List<string> m_PendingEvents;
 	
 	private bool m_NeedToAddObserver = false;
 	private bool m_NeedToRemoveObserver = false;
@@ -50,6 +51,7 @@ public class EndSequence : USEventBase
 		// The count is reset on every fire so the step can be replayed. Events seen before the
 		// observer is added in Update are not counted.
 		m_EventCount = 0;
+		m_PendingEvents = new List<string>(m_RequiredEvents);
 		if(m_RequiredEvents.Count > 0)
 			m_NeedToAddObserver = true;
 		else
@@ -72,15 +74,13 @@ public class EndSequence : USEventBase
 	
 	private void OnCutsceneEvent(NotificationCenter.Notification notif)
 	{
-		// A repeated required name counts again. For example, with two required names, receiving
-		// "A" twice meets the count without "B".
 		string evt = (string) notif.data["event"];
-		if(m_RequiredEvents.Contains(evt))
-			m_EventCount ++;
+		// Each listed name counts once for each time it is listed; a repeat or any other name counts
+		// nothing and fires nothing, so the step fires once, when the last missing name arrives.
+		if(!m_PendingEvents.Remove(evt))
+			return;
+		m_EventCount ++;
 		
-		// Equality is checked after every notification, and the flag is not cleared. Once the
-		// count is met, any further notification before Update removes the observer fires the step
-		// again.
 		if(m_EventCount == m_RequiredEvents.Count)
 		{
 			ActualFireEvent();

@@ -16,6 +16,7 @@ public class LockCamera : USEventBase
 	
 	protected Hashtable m_Data = new Hashtable();
 	private int m_EventCount = 0;
+	private List<string> m_PendingEvents;
 	
 	private bool m_NeedToAddObserver = false;
 	private bool m_NeedToRemoveObserver = false;
@@ -50,6 +51,7 @@ public class LockCamera : USEventBase
 		// An empty m_RequiredEvents fires at once. Otherwise the step waits for its observer to be
 		// added on the next Update.
 		m_EventCount = 0;
+		m_PendingEvents = new List<string>(m_RequiredEvents);
 		if(m_RequiredEvents.Count > 0)
 			m_NeedToAddObserver = true;
 		else
@@ -73,13 +75,12 @@ public class LockCamera : USEventBase
 	private void OnCutsceneEvent(NotificationCenter.Notification notif)
 	{
 		string evt = (string) notif.data["event"];
-		// Names outside the list are ignored, but a duplicate name is counted each time it
-		// arrives.
-		if(m_RequiredEvents.Contains(evt))
-			m_EventCount ++;
+		// Each listed name counts once for each time it is listed; a repeat or any other name counts
+		// nothing and fires nothing, so the step fires once, when the last missing name arrives.
+		if(!m_PendingEvents.Remove(evt))
+			return;
+		m_EventCount ++;
 		
-		// Each further notification that arrives before Update removes the observer fires the step
-		// again, since the count stays equal.
 		if(m_EventCount == m_RequiredEvents.Count)
 		{
 			m_NeedToRemoveObserver = true;

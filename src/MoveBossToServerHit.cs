@@ -16,6 +16,7 @@ public class MoveBossToServerHit : USEventBase
 	
 	protected Hashtable m_Data = new Hashtable();
 	private int m_EventCount = 0;
+	private List<string> m_PendingEvents;
 	
 	private bool m_NeedToAddObserver = false;
 	private bool m_NeedToRemoveObserver = false;
@@ -50,6 +51,7 @@ public class MoveBossToServerHit : USEventBase
 		// Resetting the count lets the step fire again on replay. Notifications posted before the
 		// next Update are missed.
 		m_EventCount = 0;
+		m_PendingEvents = new List<string>(m_RequiredEvents);
 		if(m_RequiredEvents.Count > 0)
 			m_NeedToAddObserver = true;
 		else
@@ -73,11 +75,12 @@ public class MoveBossToServerHit : USEventBase
 	private void OnCutsceneEvent(NotificationCenter.Notification notif)
 	{
 		string evt = (string) notif.data["event"];
-		// Every matching arrival is counted, including repeats of the same name.
-		if(m_RequiredEvents.Contains(evt))
-			m_EventCount ++;
+		// Each listed name counts once for each time it is listed; a repeat or any other name counts
+		// nothing and fires nothing, so the step fires once, when the last missing name arrives.
+		if(!m_PendingEvents.Remove(evt))
+			return;
+		m_EventCount ++;
 		
-		// The step keeps firing on later notifications until Update removes the observer.
 		if(m_EventCount == m_RequiredEvents.Count)
 		{
 			m_NeedToRemoveObserver = true;

@@ -17,6 +17,7 @@ public class MoveCamera : USEventBase
 	
 	protected Hashtable m_Data = new Hashtable();
 	private int m_EventCount = 0;
+	private List<string> m_PendingEvents;
 	
 	private bool m_NeedToAddObserver = false;
 	private bool m_NeedToRemoveObserver = false;
@@ -50,6 +51,7 @@ public class MoveCamera : USEventBase
 		
 		// The count resets on every fire. With no required events, the move starts immediately.
 		m_EventCount = 0;
+		m_PendingEvents = new List<string>(m_RequiredEvents);
 		if(m_RequiredEvents.Count > 0)
 			m_NeedToAddObserver = true;
 		else
@@ -79,11 +81,12 @@ public class MoveCamera : USEventBase
 	private void OnCutsceneEvent(NotificationCenter.Notification notif)
 	{
 		string evt = (string) notif.data["event"];
-		// Repeated names each add one, so duplicates can satisfy the count early.
-		if(m_RequiredEvents.Contains(evt))
-			m_EventCount ++;
+		// Each listed name counts once for each time it is listed; a repeat or any other name counts
+		// nothing and fires nothing, so the step fires once, when the last missing name arrives.
+		if(!m_PendingEvents.Remove(evt))
+			return;
+		m_EventCount ++;
 		
-		// The step can fire more than once until Update unregisters the observer.
 		if(m_EventCount == m_RequiredEvents.Count)
 		{
 			m_NeedToRemoveObserver = true;

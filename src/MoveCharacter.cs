@@ -17,6 +17,7 @@ public class MoveCharacter : USEventBase
 	
 	protected Hashtable m_Data = new Hashtable();
 	private int m_EventCount = 0;
+	private List<string> m_PendingEvents;
 	
 	private bool m_NeedToAddObserver = false;
 	private bool m_NeedToRemoveObserver = false;
@@ -51,6 +52,7 @@ public class MoveCharacter : USEventBase
 		// The count resets so the step can replay. Any required event posted before the next
 		// Update is not seen.
 		m_EventCount = 0;
+		m_PendingEvents = new List<string>(m_RequiredEvents);
 		if(m_RequiredEvents.Count > 0)
 			m_NeedToAddObserver = true;
 		else
@@ -75,11 +77,12 @@ public class MoveCharacter : USEventBase
 	private void OnCutsceneEvent(NotificationCenter.Notification notif)
 	{
 		string evt = (string) notif.data["event"];
-		// Only listed names count, but each repeat of a listed name counts again.
-		if(m_RequiredEvents.Contains(evt))
-			m_EventCount ++;
+		// Each listed name counts once for each time it is listed; a repeat or any other name counts
+		// nothing and fires nothing, so the step fires once, when the last missing name arrives.
+		if(!m_PendingEvents.Remove(evt))
+			return;
+		m_EventCount ++;
 		
-		// The step keeps firing on later notifications until Update removes the observer.
 		if(m_EventCount == m_RequiredEvents.Count)
 		{
 			m_NeedToRemoveObserver = true;

@@ -16,6 +16,7 @@ public class OpenSecurityDoor : USEventBase
 	
 	protected Hashtable m_Data = new Hashtable();
 	private int m_EventCount = 0;
+	private List<string> m_PendingEvents;
 	
 	private bool m_NeedToAddObserver = false;
 	private bool m_NeedToRemoveObserver = false;
@@ -48,6 +49,7 @@ public class OpenSecurityDoor : USEventBase
 		
 		// The count is reset for replay. With no required events, the door opens immediately.
 		m_EventCount = 0;
+		m_PendingEvents = new List<string>(m_RequiredEvents);
 		if(m_RequiredEvents.Count > 0)
 			m_NeedToAddObserver = true;
 		else
@@ -71,11 +73,12 @@ public class OpenSecurityDoor : USEventBase
 	private void OnCutsceneEvent(NotificationCenter.Notification notif)
 	{
 		string evt = (string) notif.data["event"];
-		// Repeats of a listed name are counted, so duplicates can stand in for missing names.
-		if(m_RequiredEvents.Contains(evt))
-			m_EventCount ++;
+		// Each listed name counts once for each time it is listed; a repeat or any other name counts
+		// nothing and fires nothing, so the step fires once, when the last missing name arrives.
+		if(!m_PendingEvents.Remove(evt))
+			return;
+		m_EventCount ++;
 		
-		// The step can fire again on later notifications until the observer is removed in Update.
 		if(m_EventCount == m_RequiredEvents.Count)
 		{
 			m_NeedToRemoveObserver = true;

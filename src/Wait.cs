@@ -13,6 +13,7 @@ public class Wait : USEventBase
 	public System.Collections.Generic.List<string> m_RequiredEvents = new System.Collections.Generic.List<string>();
 	
 	private int m_EventCount;
+	private System.Collections.Generic.List<string> m_PendingEvents;
 	private bool m_NeedToAddObserver;
 	private bool m_NeedToRemoveObserver;
 	
@@ -44,6 +45,7 @@ public class Wait : USEventBase
 		// Count restarts on each fire, so events seen on an earlier run do not count toward this
 		// one.
 		m_EventCount = 0;
+		m_PendingEvents = new System.Collections.Generic.List<string>(m_RequiredEvents);
 		if( m_RequiredEvents.Count > 0 )
 		{
 			m_NeedToAddObserver = true;
@@ -68,12 +70,13 @@ public class Wait : USEventBase
 	void OnCutsceneEvent(NotificationCenter.Notification notif)
 	{
 		string evt = (string)notif.data["event"];
-		// Only listed names count; a repeated name counts again, so two posts of one event satisfy
-		// two entries.
-		if( m_RequiredEvents.Contains(evt) )
+		// Each listed name counts once for each time it is listed; a repeat or any other name counts
+		// nothing and fires nothing, so the step fires once, when the last missing name arrives.
+		if( !m_PendingEvents.Remove(evt) )
 		{
-			m_EventCount++;
+			return;
 		}
+		m_EventCount++;
 		
 		if( m_EventCount == m_RequiredEvents.Count )
 		{

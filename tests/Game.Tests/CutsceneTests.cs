@@ -22,12 +22,15 @@ public class CutsceneTests
 		Host.Frames(1);
 	}
 
-	// What a step's target posts when the step's work is done.
-	static void Cue(string cue)
+	// What a step's target posts when the step's work is done; cues given together come in one frame.
+	static void Cue(params string[] cues)
 	{
-		Hashtable data = new Hashtable();
-		data.Add("event", cue);
-		NotificationCenter.DefaultCenter.PostNotification(null, "OnCutsceneEvent", data);
+		foreach (string cue in cues)
+		{
+			Hashtable data = new Hashtable();
+			data.Add("event", cue);
+			NotificationCenter.DefaultCenter.PostNotification(null, "OnCutsceneEvent", data);
+		}
 		Host.Frames(1);
 	}
 
@@ -465,6 +468,49 @@ public class CutsceneTests
 		Host.Wait(1.0f);
 		Assert.DoesNotContain("TXT_Avatar", Host.Screen());
 		Assert.True(TestGame.Manager().IsInCutscene());
+	}
+
+	[Fact]
+	public void ACutsceneStepGoesOnceWhenEachEventItNeedsHasComeNotOnARepeatNorOnALaterEvent()
+	{
+		TestGame.Level("ExWorld1_Lvl1");
+		Recorder heard = Recorder.Observe("OnCutsceneEvent", "OnEndCutscene", "OnCutsceneOver");
+		Transform camera = GameObject.Find(CAMERA).transform;
+		Transform player = GameObject.Find(PLAYER).transform;
+		Vector3 cameraStart = camera.position;
+		USSequencer sequence = Sequence("Twice");
+		Step<LockCamera>(sequence, CAMERA, "Left", "Right").m_CameraTarget = player;
+		MoveCharacter walk = Step<MoveCharacter>(sequence, PLAYER, "Left", "Right");
+		walk.m_TargetPosition = Scenes.s_PlayerStart + new Vector3(96, 0, 0);
+		Finished(walk, "Walked");
+		Step<UnlockCamera>(sequence, CAMERA, "Walked");
+		MoveCamera pan = Step<MoveCamera>(sequence, CAMERA, "Pan", "Right");
+		pan.m_TargetPosition = new Vector3(900, 352, 0);
+		Finished(pan, "Panned");
+		Finished(Step<EndSequence>(sequence, GAME, "End", "Right"), "OnCutsceneOver");
+		Trigger(sequence);
+		Host.Frames(2);
+
+		// One cue twice stands in for no other.
+		Cue("Right");
+		Cue("Right");
+		Host.Wait(0.5f);
+		Assert.True(TestGame.Manager().IsInCutscene());
+		Assert.Equal(Scenes.s_PlayerStart.x, player.position.x, 1.0);
+		Assert.Equal(cameraStart.x, camera.position.x, 1.0);
+
+		// A cue in the frame the last one needed came in fires nothing again: the camera is locked once,
+		// so one unlock frees it for the pan, and the cutscene ends once.
+		Cue("Left", "Other");
+		Host.Wait(1.5f);
+		Assert.Equal(Scenes.s_PlayerStart.x + 96, player.position.x, 1.0);
+		Cue("Pan");
+		Host.Wait(1.5f);
+		Assert.Equal(cameraStart.x + 900 - Scenes.s_PlayerStart.x, camera.position.x, 1.0);
+		Cue("End", "Other");
+		Assert.Equal(new[] { "OnCutsceneEvent:Right", "OnCutsceneEvent:Right", "OnCutsceneEvent:Left", "OnCutsceneEvent:Other",
+			"OnCutsceneEvent:Walked", "OnCutsceneEvent:Pan", "OnCutsceneEvent:Panned", "OnCutsceneEvent:End", "OnEndCutscene",
+			"OnCutsceneOver", "OnCutsceneEvent:Other" }, heard.Cues());
 	}
 
 	[Fact]
