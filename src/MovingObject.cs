@@ -2329,6 +2329,9 @@ public class MovingObject : MonoBehaviour, IStateObject
 			if (m_CurrentFloor != m_InitialState.m_Floor)
 			{
 				Floor oldFloor = m_CurrentFloor;
+				// The floor may have been hidden since (the pipes, once gone down); its grid is
+				// found only once it is shown.
+				m_InitialState.m_Floor.gameObject.SetActive(true);
 				ChangeFloor(m_InitialState.m_Floor);
 				// The old floor is switched off only after the grid has been moved to the new one.
 				oldFloor.gameObject.SetActive(false);
@@ -2432,6 +2435,9 @@ public class MovingObject : MonoBehaviour, IStateObject
 			if (m_CurrentFloor != m_PreviousState.m_Floor)
 			{
 				Floor oldFloor = m_CurrentFloor;
+				// The floor may have been hidden since (the pipes, once gone down); its grid is
+				// found only once it is shown.
+				m_PreviousState.m_Floor.gameObject.SetActive(true);
 				ChangeFloor(m_PreviousState.m_Floor);
 				oldFloor.gameObject.SetActive(false);
 			}

@@ -925,10 +925,10 @@ public class InteractionTests
 		Item("Inv_Coffee");
 		Assert.True(computer.m_BrokenAnimation.activeSelf);
 	}
-	static void CheckPoint(string name)
+	static void CheckPoint(string name, Vector3? at = null)
 	{
 		Hashtable data = new Hashtable();
-		data.Add("playerPosition", Scenes.s_PlayerStart);
+		data.Add("playerPosition", at ?? Scenes.s_PlayerStart);
 		data.Add("cameraPosition", Vector3.zero);
 		NotificationCenter.DefaultCenter.PostNotification(null, name, data);
 		Host.Frames(2);
@@ -976,10 +976,16 @@ public class InteractionTests
 		Assert.False(pipes.m_Fall.transform.Find("Broken").GetComponent<Renderer>().enabled);
 		Assert.False(pipes.m_Floor.gameObject.activeSelf);
 
+		// Saved where he crawls, then gone down, he is taken back into the pipes, shown again.
 		Climb(perso, pipes);
-		CheckPoint("OnCheckPoint");
+		CheckPoint("OnCheckPoint", perso.transform.position);
+		Nudge(KeyCode.RightArrow);
+		Host.Press(KeyCode.Return);
+		Host.Wait(0.6f);
+		Assert.False(pipes.m_Floor.gameObject.activeSelf);
 		CheckPoint("OnLoadCheckPoint");
 		Assert.Same(pipes.m_Floor, perso.m_CurrentFloor);
+		Assert.True(pipes.m_Floor.gameObject.activeSelf);
 		Assert.True(pipes.m_Render.activeSelf);
 	}
 	[Fact]
