@@ -135,8 +135,8 @@ public class CutsceneEventHandler : MonoBehaviour
 	
 	private void PlayAnimationBoss1(Hashtable data)
 	{
-		Boss1 sBase = GetComponent<Boss1>();
-		if(sBase == null)
+		Boss1 boss1 = GetComponent<Boss1>();
+		if(boss1 == null)
 		{
 			Debug.LogWarning("No Boss1 component on target for event PlayAnimationBoss1!!");
 			return;
@@ -144,7 +144,7 @@ public class CutsceneEventHandler : MonoBehaviour
 		
 		string animName = (string) data["animName"];
 		string onFinished = (string) data["onFinished"];
-		sBase.CutscenePlayAnimation(animName, onFinished);
+		boss1.CutscenePlayAnimation(animName, onFinished);
 	}
 	
 	private void ShowDialog(Hashtable data)
