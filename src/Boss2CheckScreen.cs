@@ -76,8 +76,8 @@ public class Boss2CheckScreen : USEventBase
 		// The notification data must hold a string under "event". Each listed name counts once for
 		// each time it is listed; a repeat or any other name counts nothing and fires nothing, so
 		// the step fires once, when the last missing name arrives.
-		string item = (string)notif.data["event"];
-		if (!this.m_PendingEvents.Remove(item))
+		string evt = (string)notif.data["event"];
+		if (!this.m_PendingEvents.Remove(evt))
 		{
 			return;
 		}
