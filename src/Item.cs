@@ -67,9 +67,9 @@ public class Item : MonoBehaviour
 			if (this.GetComponent<Collider>() != null)
 			{
 				// The cast throws if the collider on a Wall_05 piece is not a BoxCollider.
-				BoxCollider component = (BoxCollider)this.GetComponent<Collider>();
-				component.center = new Vector3(component.center.x, 30f, component.center.z);
-				component.size = new Vector3(component.size.x, 75f, component.size.z);
+				BoxCollider box = (BoxCollider)this.GetComponent<Collider>();
+				box.center = new Vector3(box.center.x, 30f, box.center.z);
+				box.size = new Vector3(box.size.x, 75f, box.size.z);
 			}
 		}
 		if (this.GetComponent<Collider>() && this.GetComponent<Collider>().enabled)
@@ -80,17 +80,17 @@ public class Item : MonoBehaviour
 				this.m_Grid.ActivateItemCollider(this.m_ColliderZone, true);
 			}
 		}
-		tk2dSprite component2 = base.GetComponent<tk2dSprite>();
+		tk2dSprite sprite = base.GetComponent<tk2dSprite>();
 		// Occluder points come in pairs: entries 2k and 2k+1 are the ends of segment k. Six points
 		// make three segments. An odd count would read past the end of the array.
-		tk2dSpriteDefinition tk2dSpriteDefinition = component2.collection.spriteDefinitions[component2.spriteId];
-		if (tk2dSpriteDefinition.occluderSegments != null)
+		tk2dSpriteDefinition definition = sprite.collection.spriteDefinitions[sprite.spriteId];
+		if (definition.occluderSegments != null)
 		{
-			this.m_OccluderZone = new RaycastZone(tk2dSpriteDefinition.occluderSegments.Length / 2);
-			for (int i = 0; i < tk2dSpriteDefinition.occluderSegments.Length; i += 2)
+			this.m_OccluderZone = new RaycastZone(definition.occluderSegments.Length / 2);
+			for (int i = 0; i < definition.occluderSegments.Length; i += 2)
 			{
-				Vector2 point = tk2dSpriteDefinition.occluderSegments[i];
-				Vector2 point2 = tk2dSpriteDefinition.occluderSegments[i + 1];
+				Vector2 point = definition.occluderSegments[i];
+				Vector2 point2 = definition.occluderSegments[i + 1];
 				// Flips mirror about the renderer centre relative to the pivot, so they must be
 				// applied before the points are moved to world position.
 				if (this.m_HorizontalFlip)
@@ -123,10 +123,10 @@ public class Item : MonoBehaviour
 	/// </summary>
 	public void ChangeHeight(float height)
 	{
-		float num = this.transform.position.y;
-		if (base.GetComponent<Renderer>() != null && base.GetComponent<Renderer>().bounds.min.y < num)
+		float bottom = this.transform.position.y;
+		if (base.GetComponent<Renderer>() != null && base.GetComponent<Renderer>().bounds.min.y < bottom)
 		{
-			num = base.GetComponent<Renderer>().bounds.min.y;
+			bottom = base.GetComponent<Renderer>().bounds.min.y;
 		}
 		if (this.m_Board == null)
 		{
@@ -147,12 +147,12 @@ public class Item : MonoBehaviour
 		{
 			float y = this.m_Board.transform.position.y;
 			this.m_GroundHeight = height;
-			float num2 = this.transform.parent.transform.position.z;
-			float num3 = num2 - (this.m_Tilemap.transform.position.y / 32f + (float)this.m_Tilemap.height - (num - this.m_GroundHeight - y) / 32f);
-			// Translate works in local space, so z ends at num3 only while the object is
+			float parentZ = this.transform.parent.transform.position.z;
+			float depth = parentZ - (this.m_Tilemap.transform.position.y / 32f + (float)this.m_Tilemap.height - (bottom - this.m_GroundHeight - y) / 32f);
+			// Translate works in local space, so z ends at depth only while the object is
 			// unrotated.
 			this.transform.position = new Vector3(this.transform.position.x, this.transform.position.y, 0f);
-			this.transform.Translate(new Vector3(0f, 0f, num3));
+			this.transform.Translate(new Vector3(0f, 0f, depth));
 		}
 	}
 
@@ -198,12 +198,12 @@ public class Item : MonoBehaviour
 	private void HorizontalFlip(Mesh mesh)
 	{
 		Vector2[] uv = mesh.uv;
-		Vector2 vector = uv[0];
+		Vector2 swap = uv[0];
 		uv[0] = uv[1];
-		uv[1] = vector;
-		vector = uv[2];
+		uv[1] = swap;
+		swap = uv[2];
 		uv[2] = uv[3];
-		uv[3] = vector;
+		uv[3] = swap;
 		mesh.uv = uv;
 		Vector3[] vertices = mesh.vertices;
 		float z = vertices[0].z;
@@ -218,12 +218,12 @@ public class Item : MonoBehaviour
 	private void VerticalFlip(Mesh mesh)
 	{
 		Vector2[] uv = mesh.uv;
-		Vector2 vector = uv[0];
+		Vector2 swap = uv[0];
 		uv[0] = uv[2];
-		uv[2] = vector;
-		vector = uv[1];
+		uv[2] = swap;
+		swap = uv[1];
 		uv[1] = uv[3];
-		uv[3] = vector;
+		uv[3] = swap;
 		mesh.uv = uv;
 		Vector3[] vertices = mesh.vertices;
 		float z = vertices[0].z;
@@ -238,14 +238,14 @@ public class Item : MonoBehaviour
 	private void HorizontalFlipCollider()
 	{
 		// The mirror axis is the renderer centre, taken relative to the transform.
-		Vector3 a = base.GetComponent<Renderer>().bounds.center - this.transform.position;
+		Vector3 axis = base.GetComponent<Renderer>().bounds.center - this.transform.position;
 		if (base.GetComponent<Collider>().GetType() == typeof(MeshCollider))
 		{
 			MeshCollider meshCollider = (MeshCollider)base.GetComponent<Collider>();
 			Vector3[] vertices = meshCollider.sharedMesh.vertices;
 			for (int i = 0; i < vertices.Length; i++)
 			{
-				vertices[i].x += (a.x - vertices[i].x) * 2f;
+				vertices[i].x += (axis.x - vertices[i].x) * 2f;
 			}
 			meshCollider.sharedMesh.vertices = vertices;
 			int[] triangles = meshCollider.sharedMesh.triangles;
@@ -253,63 +253,61 @@ public class Item : MonoBehaviour
 			// swapped to restore the winding.
 			for (int j = 0; j < triangles.Length; j += 3)
 			{
-				int num = triangles[j];
+				int first = triangles[j];
 				triangles[j] = triangles[j + 2];
-				triangles[j + 2] = num;
+				triangles[j + 2] = first;
 			}
 			meshCollider.sharedMesh.triangles = triangles;
 		}
 		else if (base.GetComponent<Collider>().GetType() == typeof(BoxCollider))
 		{
 			BoxCollider boxCollider = (BoxCollider)base.GetComponent<Collider>();
-			// Mirrors the centre about a.x: a centre at 10 with the axis at 4 becomes -2.
-			Vector3 center = new Vector3(boxCollider.center.x - 2f * (boxCollider.center.x - a.x), boxCollider.center.y, boxCollider.center.z);
-			boxCollider.center = center;
+			// Mirrors the centre about axis.x: a centre at 10 with the axis at 4 becomes -2.
+			boxCollider.center = new Vector3(boxCollider.center.x - 2f * (boxCollider.center.x - axis.x), boxCollider.center.y, boxCollider.center.z);
 		}
 	}
 
 	private void VerticalFlipCollider()
 	{
-		Vector3 a = base.GetComponent<Renderer>().bounds.center - this.transform.position;
+		Vector3 axis = base.GetComponent<Renderer>().bounds.center - this.transform.position;
 		if (base.GetComponent<Collider>().GetType() == typeof(MeshCollider))
 		{
 			MeshCollider meshCollider = (MeshCollider)base.GetComponent<Collider>();
 			Vector3[] vertices = meshCollider.sharedMesh.vertices;
 			for (int i = 0; i < vertices.Length; i++)
 			{
-				vertices[i].y += (a.y - vertices[i].y) * 2f;
+				vertices[i].y += (axis.y - vertices[i].y) * 2f;
 			}
 			meshCollider.sharedMesh.vertices = vertices;
 			int[] triangles = meshCollider.sharedMesh.triangles;
 			for (int j = 0; j < triangles.Length; j += 3)
 			{
-				int num = triangles[j];
+				int first = triangles[j];
 				triangles[j] = triangles[j + 2];
-				triangles[j + 2] = num;
+				triangles[j + 2] = first;
 			}
 			meshCollider.sharedMesh.triangles = triangles;
 		}
 		else if (base.GetComponent<Collider>().GetType() == typeof(BoxCollider))
 		{
 			BoxCollider boxCollider = (BoxCollider)base.GetComponent<Collider>();
-			Vector3 center = new Vector3(boxCollider.center.x, boxCollider.center.y - 2f * (boxCollider.center.y - a.y), boxCollider.center.z);
-			boxCollider.center = center;
+			boxCollider.center = new Vector3(boxCollider.center.x, boxCollider.center.y - 2f * (boxCollider.center.y - axis.y), boxCollider.center.z);
 		}
 	}
 
 	public Vector2 HorizontalFlipPoint(Vector2 point)
 	{
-		Vector3 a = base.GetComponent<Renderer>().bounds.center - this.transform.position;
+		Vector3 axis = base.GetComponent<Renderer>().bounds.center - this.transform.position;
 		Vector2 result = point;
-		result.x += (a.x - result.x) * 2f;
+		result.x += (axis.x - result.x) * 2f;
 		return result;
 	}
 
 	public Vector2 VerticalFlipPoint(Vector2 point)
 	{
-		Vector3 a = base.GetComponent<Renderer>().bounds.center - this.transform.position;
+		Vector3 axis = base.GetComponent<Renderer>().bounds.center - this.transform.position;
 		Vector2 result = point;
-		result.y += (a.y - result.y) * 2f;
+		result.y += (axis.y - result.y) * 2f;
 		return result;
 	}
 
