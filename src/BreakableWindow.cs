@@ -121,19 +121,19 @@ public class BreakableWindow : MonoBehaviour, IStateObject
 
 	private void RemoveCollider(GameObject obj)
 	{
-		Item component = obj.GetComponent<Item>();
-		if (component != null)
+		Item item = obj.GetComponent<Item>();
+		if (item != null)
 		{
-			this.m_Grid.RemoveColliderZone(component.GetColliderZone());
+			this.m_Grid.RemoveColliderZone(item.GetColliderZone());
 		}
 	}
 
 	private void AddCollider(GameObject obj)
 	{
-		Item component = obj.GetComponent<Item>();
-		if (component != null)
+		Item item = obj.GetComponent<Item>();
+		if (item != null)
 		{
-			this.m_Grid.AddColliderZone(component.GetColliderZone());
+			this.m_Grid.AddColliderZone(item.GetColliderZone());
 		}
 	}
 
