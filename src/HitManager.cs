@@ -48,7 +48,7 @@ public class HitManager : MonoBehaviour, IStateObject
 		}
 		else
 		{
-			sprite.animationCompleteDelegate = OnHitEnd2;
+			sprite.animationCompleteDelegate = OnHitEndHide;
 		}
 		newHitList.Add(newHit);
 
@@ -77,7 +77,7 @@ public class HitManager : MonoBehaviour, IStateObject
 		}
 	}
 
-	void	OnHitEnd2(tk2dAnimatedSprite sprite, int clipId)
+	void	OnHitEndHide(tk2dAnimatedSprite sprite, int clipId)
 	{
 		sprite.GetComponent<Renderer>().enabled = false;
 	}
