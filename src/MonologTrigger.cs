@@ -18,7 +18,7 @@ public class MonologTrigger : TriggerBase
 			// Requires an IconLoader in the scene when none is assigned.
 			m_IconLoader = (IconLoader)FindObjectOfType(typeof(IconLoader));
 		}
-		m_ActionIcon = (IconAction)m_IconLoader.InstantiateIcon("Pop_Look").GetComponent<IconAction>();
+		m_ActionIcon = m_IconLoader.InstantiateIcon("Pop_Look").GetComponent<IconAction>();
 		m_ActionIcon.Initialize(gameObject, m_RelativeIconPosition);
 		
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnDialogFinished");
