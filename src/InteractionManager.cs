@@ -68,9 +68,8 @@ public class InteractionManager : MonoBehaviour , IInputListener
             return true;
         }
 
-        // Screen index 2 is treated as the dialog screen; while it shows, no input is consumed
-        // here.
-        GUIScreen dialogScreen = mGUIManager.m_Screens[2];
+        // While the dialog screen shows, no input is consumed here.
+        GUIScreen dialogScreen = mGUIManager.m_Screens[(int)GUIManager.GUIType.DialogGUI];
         if (dialogScreen.gameObject.activeSelf)
         {
             return true;
