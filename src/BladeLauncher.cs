@@ -78,14 +78,14 @@ public class BladeLauncher
 		
 		// Shows the blade as Off whenever a non-scientist cone is in radius and line of sight; no
 		// cone at all leaves it On.
-		foreach(Transform obj in m_VisionObjects)
+		foreach(Transform cone in m_VisionObjects)
 		{
-			if(obj.GetComponent<CyborgScientist>())
+			if(cone.GetComponent<CyborgScientist>())
 			{
 				continue;
 			}
 			
-			Vector3 visionConePosition =  obj.position;
+			Vector3 visionConePosition =  cone.position;
 			visionConePosition.z = 0f;
 			// Squared distances with z cleared compare on the 2D plane without a square root.
 			if((visionConePosition - playerPosition).sqrMagnitude <= (GameParameters.Params.m_CSBladeRadius * GameParameters.Params.m_CSBladeRadius) && !m_Grid.CheckOcclusion(playerPosition, visionConePosition))
@@ -102,9 +102,9 @@ public class BladeLauncher
 		Vector3 playerPosition = m_Player.position;
 		playerPosition.z = 0f;
 		
-		foreach(Transform obj in m_VisionObjects)
+		foreach(Transform cone in m_VisionObjects)
 		{
-			CyborgScientist scientist = obj.GetComponent<CyborgScientist>();
+			CyborgScientist scientist = cone.GetComponent<CyborgScientist>();
 			
 			// Cones without a CyborgScientist are passed over here, and dead scientists are not
 			// hit twice.
@@ -113,7 +113,7 @@ public class BladeLauncher
 				continue;
 			}
 			
-			Vector3 visionConePosition =  obj.position;
+			Vector3 visionConePosition =  cone.position;
 			visionConePosition.z = 0f;
 			float squareDist = (visionConePosition - playerPosition).sqrMagnitude;
 			if(squareDist <= (GameParameters.Params.m_CSBladeRadius * GameParameters.Params.m_CSBladeRadius) && !m_Grid.CheckOcclusion(playerPosition, visionConePosition))
@@ -122,16 +122,16 @@ public class BladeLauncher
 			}
 		}
 		
-		foreach(Transform obj in m_ElectricalObjects)
+		foreach(Transform machine in m_ElectricalObjects)
 		{
 			// Machines use the renderer bounds centre rather than the transform, and ignore
 			// occlusion unlike scientists.
-			Vector3 objPosition =  obj.GetComponent<Renderer>().bounds.center;
-			objPosition.z = 0f;
-			float squareDist = (objPosition - playerPosition).sqrMagnitude;
+			Vector3 machinePosition =  machine.GetComponent<Renderer>().bounds.center;
+			machinePosition.z = 0f;
+			float squareDist = (machinePosition - playerPosition).sqrMagnitude;
 			if(squareDist <= (GameParameters.Params.m_CSBladeRadius * GameParameters.Params.m_CSBladeRadius))
 			{
-				InteractionBase interact = obj.GetComponent<InteractionBase>();
+				InteractionBase interact = machine.GetComponent<InteractionBase>();
 				// bladeActivation true lets the machine tell a blade hit from a player use.
 				interact.Activate(true, true);
 			}
