@@ -48,16 +48,16 @@ public class ChairInteraction : InteractionBase, IStateObject
 	public override Vector2 GetActualInteractivePoint()
 	{
 		// Prefers the interactive form's point, then this object's, then the transform position.
-		InteractiveObject obj = m_InteractiveForm != null ? m_InteractiveForm.GetComponent<InteractiveObject>() : null;
-		if(obj != null)
+		InteractiveObject interactive = m_InteractiveForm != null ? m_InteractiveForm.GetComponent<InteractiveObject>() : null;
+		if(interactive != null)
 		{
-			return obj.GetInteractivePoint();
+			return interactive.GetInteractivePoint();
 		}
 		
-		obj = GetComponent<InteractiveObject>();
-		if(obj != null)
+		interactive = GetComponent<InteractiveObject>();
+		if(interactive != null)
 		{
-			return obj.GetInteractivePoint();
+			return interactive.GetInteractivePoint();
 		}
 		
 		return transform.position;

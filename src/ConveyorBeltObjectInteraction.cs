@@ -43,12 +43,12 @@ public class ConveyorBeltObjectInteraction : InteractionBase, IStateObject
 
         foreach (string name in m_ObjectNames)
         {
-            UnityEngine.Object go = Resources.Load(m_PrefabsFolder + name);
-            if (go != null)
+            UnityEngine.Object prefab = Resources.Load(m_PrefabsFolder + name);
+            if (prefab != null)
             {
                 // Dictionary.Add throws on a duplicate key, so repeated names in m_ObjectNames
                 // stop the loading loop.
-                m_Prefabs.Add(name, (GameObject)go);
+                m_Prefabs.Add(name, (GameObject)prefab);
             }
             else
             {
