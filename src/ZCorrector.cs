@@ -51,49 +51,49 @@ public class ZCorrector : MonoBehaviour
 	/// offset. Then the object's centre x is checked against the sloped line; the object is inside
 	/// when its height above the mesh bottom is at or below the line.
 	/// </summary>
-	public bool IsInside(MovingObject obj)
+	public bool IsInside(MovingObject movingObject)
 	{
-		float num = 0.5f;
-		float num2 = obj.GetComponent<Renderer>().bounds.extents.x;
-		float num3;
+		float margin = 0.5f;
+		float widthExtent = movingObject.GetComponent<Renderer>().bounds.extents.x;
+		float localX;
 		if (this.m_LeftOffset >= this.m_RightOffset)
 		{
-			num3 = obj.transform.position.x + num2 - base.transform.position.x - this.m_TargetBounds.min.x;
+			localX = movingObject.transform.position.x + widthExtent - base.transform.position.x - this.m_TargetBounds.min.x;
 		}
 		else
 		{
-			num3 = obj.transform.position.x - num2 - base.transform.position.x - this.m_TargetBounds.min.x;
+			localX = movingObject.transform.position.x - widthExtent - base.transform.position.x - this.m_TargetBounds.min.x;
 		}
-		float num4 = obj.transform.position.y - base.transform.position.y - this.m_TargetBounds.min.y;
-		if (num3 < -num || num3 > this.m_TargetBounds.extents.x * 2f + num || num4 < -num || num4 > this.m_TargetBounds.extents.y * 2f + num)
+		float localY = movingObject.transform.position.y - base.transform.position.y - this.m_TargetBounds.min.y;
+		if (localX < -margin || localX > this.m_TargetBounds.extents.x * 2f + margin || localY < -margin || localY > this.m_TargetBounds.extents.y * 2f + margin)
 		{
 			return false;
 		}
-		num3 = obj.transform.position.x - base.transform.position.x - this.m_TargetBounds.min.x;
-		float num5 = this.m_Coef * num3 + this.m_LeftOffset * 32f;
-		return num4 <= num5;
+		localX = movingObject.transform.position.x - base.transform.position.x - this.m_TargetBounds.min.x;
+		float lineY = this.m_Coef * localX + this.m_LeftOffset * 32f;
+		return localY <= lineY;
 	}
 
-	public bool IsHelicopterInside(Helicopter obj)
+	public bool IsHelicopterInside(Helicopter helicopter)
 	{
-		float num = 0.5f;
-		float widthExtent = obj.GetWidthExtent();
-		float num2;
+		float margin = 0.5f;
+		float widthExtent = helicopter.GetWidthExtent();
+		float localX;
 		if (this.m_LeftOffset >= this.m_RightOffset)
 		{
-			num2 = obj.transform.position.x + widthExtent - base.transform.position.x - this.m_TargetBounds.min.x;
+			localX = helicopter.transform.position.x + widthExtent - base.transform.position.x - this.m_TargetBounds.min.x;
 		}
 		else
 		{
-			num2 = obj.transform.position.x - widthExtent - base.transform.position.x - this.m_TargetBounds.min.x;
+			localX = helicopter.transform.position.x - widthExtent - base.transform.position.x - this.m_TargetBounds.min.x;
 		}
-		float num3 = obj.transform.position.y - base.transform.position.y - this.m_TargetBounds.min.y;
-		if (num2 < -num || num2 > this.m_TargetBounds.extents.x * 2f + num || num3 < -num || num3 > this.m_TargetBounds.extents.y * 2f + num)
+		float localY = helicopter.transform.position.y - base.transform.position.y - this.m_TargetBounds.min.y;
+		if (localX < -margin || localX > this.m_TargetBounds.extents.x * 2f + margin || localY < -margin || localY > this.m_TargetBounds.extents.y * 2f + margin)
 		{
 			return false;
 		}
-		num2 = obj.transform.position.x - base.transform.position.x - this.m_TargetBounds.min.x;
-		float num4 = this.m_Coef * num2 + this.m_LeftOffset * 32f;
-		return num3 <= num4;
+		localX = helicopter.transform.position.x - base.transform.position.x - this.m_TargetBounds.min.x;
+		float lineY = this.m_Coef * localX + this.m_LeftOffset * 32f;
+		return localY <= lineY;
 	}
 }
