@@ -10,8 +10,8 @@ public class ZCorrectorManager : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		Floor[] componentsInChildren = base.gameObject.GetComponentsInChildren<Floor>();
-		foreach (Floor floor in componentsInChildren)
+		Floor[] floors = base.gameObject.GetComponentsInChildren<Floor>();
+		foreach (Floor floor in floors)
 		{
 			this.m_Correctors.Add(floor, new List<ZCorrector>(floor.gameObject.GetComponentsInChildren<ZCorrector>()));
 		}
@@ -21,48 +21,48 @@ public class ZCorrectorManager : MonoBehaviour
 	/// Only ever lowers z, to the smallest corrected z among the correctors that contain the
 	/// object. An object on a floor with no entry is left alone. Nothing here raises z back again.
 	/// </summary>
-	public void ComputeZCorrection(MovingObject obj)
+	public void ComputeZCorrection(MovingObject movingObject)
 	{
-		Floor currentFloor = obj.m_CurrentFloor;
+		Floor currentFloor = movingObject.m_CurrentFloor;
 		if (!this.m_Correctors.ContainsKey(currentFloor))
 		{
 			return;
 		}
-		float num = obj.transform.position.z;
+		float correctedZ = movingObject.transform.position.z;
 		foreach (ZCorrector zCorrector in this.m_Correctors[currentFloor])
 		{
-			if (zCorrector.IsInside(obj))
+			if (zCorrector.IsInside(movingObject))
 			{
-				num = Mathf.Min(num, zCorrector.GetCorrectedZ());
+				correctedZ = Mathf.Min(correctedZ, zCorrector.GetCorrectedZ());
 			}
 		}
-		if (num < obj.transform.position.z)
+		if (correctedZ < movingObject.transform.position.z)
 		{
-			obj.transform.position = new Vector3(obj.transform.position.x, obj.transform.position.y, num);
+			movingObject.transform.position = new Vector3(movingObject.transform.position.x, movingObject.transform.position.y, correctedZ);
 		}
 	}
 
 	/// <summary>
 	/// Same rule as for moving objects, using the helicopter's floor and width extent.
 	/// </summary>
-	public void ComputeHelicopterZCorrection(Helicopter obj)
+	public void ComputeHelicopterZCorrection(Helicopter helicopter)
 	{
-		Floor floor = obj.GetFloor();
+		Floor floor = helicopter.GetFloor();
 		if (!this.m_Correctors.ContainsKey(floor))
 		{
 			return;
 		}
-		float num = obj.transform.position.z;
+		float correctedZ = helicopter.transform.position.z;
 		foreach (ZCorrector zCorrector in this.m_Correctors[floor])
 		{
-			if (zCorrector.IsHelicopterInside(obj))
+			if (zCorrector.IsHelicopterInside(helicopter))
 			{
-				num = Mathf.Min(num, zCorrector.GetCorrectedZ());
+				correctedZ = Mathf.Min(correctedZ, zCorrector.GetCorrectedZ());
 			}
 		}
-		if (num < obj.transform.position.z)
+		if (correctedZ < helicopter.transform.position.z)
 		{
-			obj.transform.position = new Vector3(obj.transform.position.x, obj.transform.position.y, num);
+			helicopter.transform.position = new Vector3(helicopter.transform.position.x, helicopter.transform.position.y, correctedZ);
 		}
 	}
 }
