@@ -27,9 +27,9 @@ public class Parallax : MonoBehaviour
 	/// </summary>
 	public void UpdateParallax(Vector3 cameraPos)
 	{
-		Vector3 b = cameraPos - this.m_OriginalCameraPosition;
-		b *= this.m_ParallaxCoef;
-		Vector3 position = this.m_OriginalPosition + b;
+		Vector3 offset = cameraPos - this.m_OriginalCameraPosition;
+		offset *= this.m_ParallaxCoef;
+		Vector3 position = this.m_OriginalPosition + offset;
 		position.z = 10f;
 		base.transform.position = position;
 	}
