@@ -44,16 +44,16 @@ public class RaycastSegment
             return false;
 
 		// if both origin and end of the ray ARE on the same side of the segment, there is no intersection
-		float denum1 = (m_End.x - m_Start.x) * (origin.y - m_End.y) - (m_End.y - m_Start.y) * (origin.x - m_End.x);
-		float denum2 = (m_End.x - m_Start.x) * (end.y - m_End.y) - (m_End.y - m_Start.y) * (end.x - m_End.x);
-		bool intersectsLinePart1 = (denum1 <= 0 && denum2 >= 0) || (denum1 >= 0 && denum2 <= 0);
+		float originSide = (m_End.x - m_Start.x) * (origin.y - m_End.y) - (m_End.y - m_Start.y) * (origin.x - m_End.x);
+		float endSide = (m_End.x - m_Start.x) * (end.y - m_End.y) - (m_End.y - m_Start.y) * (end.x - m_End.x);
+		bool crossesSegmentLine = (originSide <= 0 && endSide >= 0) || (originSide >= 0 && endSide <= 0);
 
-		if (intersectsLinePart1)
+		if (crossesSegmentLine)
 		{
 			// if both start and end of the segments ARE on the same side of the ray, there is no intersection
-			float num1 = (end.x - origin.x) * (m_Start.y - end.y) - (end.y - origin.y) * (m_Start.x - end.x);
-			float num2 = (end.x - origin.x) * (m_End.y - end.y) - (end.y - origin.y) * (m_End.x - end.x);
-			return ((num1 <= 0 && num2 >= 0) || (num1 >= 0 && num2 <= 0));
+			float segmentStartSide = (end.x - origin.x) * (m_Start.y - end.y) - (end.y - origin.y) * (m_Start.x - end.x);
+			float segmentEndSide = (end.x - origin.x) * (m_End.y - end.y) - (end.y - origin.y) * (m_End.x - end.x);
+			return ((segmentStartSide <= 0 && segmentEndSide >= 0) || (segmentStartSide >= 0 && segmentEndSide <= 0));
 		}
 
 		return false;
