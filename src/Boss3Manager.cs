@@ -48,7 +48,7 @@ public class Boss3Manager : MonoBehaviour, IStateObject
 	private void Update()
 	{
         // Check for the time before the game is really lost
-		if(!m_GameManager.m_IsGameOverDisplayed() && m_GameOver)
+		if(!m_GameManager.IsGameOverDisplayed() && m_GameOver)
 		{
 			m_Timer += m_TimeManager.GetDeltaTime();
 			if(m_Timer >= GameParameters.Params.m_VCDelayBeforeGameOver)

@@ -165,7 +165,7 @@ public class GameManager : MonoBehaviour, IStateObject
 	/// <summary>
 	/// Determines whether this instance has displayed the game over menu.
 	/// </summary>
-	public bool		m_IsGameOverDisplayed()
+	public bool		IsGameOverDisplayed()
 	{
 		return (m_GameOverDisplayed);
 	}

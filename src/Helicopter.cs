@@ -69,7 +69,7 @@ public class Helicopter : MonoBehaviour {
     void Update() {
         // A pending game-over timer blocks all other behaviour and counts in real frame time
         // rather than the TimeManager's time.
-        if(!m_GameManager.m_IsGameOverDisplayed() && m_GameOverTimer >= 0) {
+        if(!m_GameManager.IsGameOverDisplayed() && m_GameOverTimer >= 0) {
             m_GameOverTimer += Time.deltaTime;
             if(m_GameOverTimer >= GameParameters.Params.m_VCDelayBeforeGameOver) {
                 Hashtable ht = new Hashtable();
@@ -78,7 +78,7 @@ public class Helicopter : MonoBehaviour {
                 m_GameOverTimer = -1;
             }
             return;
-        } else if(m_GameManager.m_IsGameOverDisplayed()) {
+        } else if(m_GameManager.IsGameOverDisplayed()) {
             return;
         }
 	    if(m_IsKilled) {

@@ -68,7 +68,7 @@ public class VisionCone : MonoBehaviour
 			if (m_GameOverTimer >= GameParameters.Params.m_VCDelayBeforeGameOver)
 			{
 				m_GameOverTimer = -1.0f;
-				if (!m_GameManager.m_IsGameOverDisplayed())
+				if (!m_GameManager.IsGameOverDisplayed())
 				{
 					Hashtable data = new Hashtable();
 					data.Add("screenID", GUIManager.GUIType.GameOverGUI);
