@@ -461,10 +461,10 @@ public abstract class GameCameraBase : MonoBehaviour, IInputListener, IStateObje
 		// it, so each pair of frames roughly cancels out.
 		if(m_ShakeFrame % 2 == 0)
 		{
-			int a = UnityEngine.Random.Range(0, 359);
-			Quaternion Q = Quaternion.AngleAxis(a, Vector3.forward);
+			int angle = UnityEngine.Random.Range(0, 359);
+			Quaternion rotation = Quaternion.AngleAxis(angle, Vector3.forward);
 			
-			m_ShakeVector = (Q * Vector2.right) * m_ShakeForce;
+			m_ShakeVector = (rotation * Vector2.right) * m_ShakeForce;
 		}
 		else
 			m_ShakeVector = -m_ShakeVector;
