@@ -532,56 +532,56 @@ public abstract class GameCameraBase : MonoBehaviour, IInputListener, IStateObje
         Debug.Log("ReTargetCamera " + target);
 
         Vector2 targetPos = (Vector2)target.transform.position;
-        Vector2 ressoPos1 = (Vector2)transform.position;
-        Vector2 ressoPos2 = (Vector2)transform.position + new Vector2(0, m_ScaledResolution.y);
-        Vector2 ressoPos3 = (Vector2)transform.position + m_ScaledResolution;
-        Vector2 ressoPos4 = (Vector2)transform.position + new Vector2(m_ScaledResolution.x, 0);
+        Vector2 corner1 = (Vector2)transform.position;
+        Vector2 corner2 = (Vector2)transform.position + new Vector2(0, m_ScaledResolution.y);
+        Vector2 corner3 = (Vector2)transform.position + m_ScaledResolution;
+        Vector2 corner4 = (Vector2)transform.position + new Vector2(m_ScaledResolution.x, 0);
 
         // Ties keep the lower-numbered corner because only strictly smaller distances replace the
         // choice.
         int bestChoice = 1;
-        float bestDist = (ressoPos1 - targetPos).sqrMagnitude;
+        float bestDist = (corner1 - targetPos).sqrMagnitude;
 
-        float dist = (ressoPos2 - targetPos).sqrMagnitude;
+        float dist = (corner2 - targetPos).sqrMagnitude;
         if (dist < bestDist)
         {
             bestDist = dist;
             bestChoice = 2;
         }
 
-        dist = (ressoPos3 - targetPos).sqrMagnitude;
+        dist = (corner3 - targetPos).sqrMagnitude;
         if (dist < bestDist)
         {
             bestDist = dist;
             bestChoice = 3;
         }
 
-        dist = (ressoPos4 - targetPos).sqrMagnitude;
+        dist = (corner4 - targetPos).sqrMagnitude;
         if (dist < bestDist)
         {
             bestDist = dist;
             bestChoice = 4;
         }
 
-        Vector3 newResoPos = Vector3.zero;
+        Vector3 newPos = Vector3.zero;
         switch (bestChoice)
         {
-            case 1: newResoPos = target.GetComponent<Renderer>().bounds.min + new Vector3(-1, -1, 0); break;
+            case 1: newPos = target.GetComponent<Renderer>().bounds.min + new Vector3(-1, -1, 0); break;
             case 2:
-                    newResoPos.x = target.GetComponent<Renderer>().bounds.min.x - 1;
-                    newResoPos.y = target.GetComponent<Renderer>().bounds.max.y + 1 - m_ScaledResolution.y;
+                    newPos.x = target.GetComponent<Renderer>().bounds.min.x - 1;
+                    newPos.y = target.GetComponent<Renderer>().bounds.max.y + 1 - m_ScaledResolution.y;
                     break;
-            case 3: newResoPos = target.GetComponent<Renderer>().bounds.max + new Vector3(1 - m_ScaledResolution.x, 1 - m_ScaledResolution.y, 0); break;
+            case 3: newPos = target.GetComponent<Renderer>().bounds.max + new Vector3(1 - m_ScaledResolution.x, 1 - m_ScaledResolution.y, 0); break;
             case 4: 
-                    newResoPos.x = target.GetComponent<Renderer>().bounds.max.x + 1 - m_ScaledResolution.x;
-                    newResoPos.y = target.GetComponent<Renderer>().bounds.min.y - 1; 
+                    newPos.x = target.GetComponent<Renderer>().bounds.max.x + 1 - m_ScaledResolution.x;
+                    newPos.y = target.GetComponent<Renderer>().bounds.min.y - 1; 
                     break;
         }
 
 
-        newResoPos.z = transform.position.z;
+        newPos.z = transform.position.z;
 
-        transform.position = newResoPos;
+        transform.position = newPos;
     }
 
     public virtual void OnCameraLock(NotificationCenter.Notification notif)
