@@ -1499,15 +1499,15 @@ public class MovingObject : MonoBehaviour, IStateObject
 		string anim = split[0];
 		int angle = int.Parse( split[1] );
 
-		float angleBis = m_CurrentAngle;
-		if (angleBis > 180.0f)
+		float currentAnimAngle = m_CurrentAngle;
+		if (currentAnimAngle > 180.0f)
 		{
-			angleBis = 360.0f - angleBis;
+			currentAnimAngle = 360.0f - currentAnimAngle;
 		}
 
 		// m_CurrentAngle is not changed here, so callers set it themselves. The angle is compared
 		// in its folded form, so 270 and 090 count as the same clip.
-		if (anim != m_CurrentAnim || angle != angleBis)
+		if (anim != m_CurrentAnim || angle != currentAnimAngle)
 		{
 			// For the player, a request that keeps the same base animation but changes the angle
 			// is dropped. This also stops the clip restarting when Update asks for the same idle
