@@ -350,11 +350,11 @@ public class MovingObject : MonoBehaviour, IStateObject
 			// m_Step starts at 1, so point 0 of a path is never targeted.
 			Vector2 target = m_Path.GetNextPoint(m_Step);
 
-			Vector2 positionPlayer = target - new Vector2(transform.position.x, transform.position.y);
+			Vector2 toTarget = target - new Vector2(transform.position.x, transform.position.y);
 
 			Vector2 normalizeMovePerso = Vector2.zero;
 
-			float distancePerso = positionPlayer.magnitude;
+			float distancePerso = toTarget.magnitude;
 			float speed = GameParameters.Params.m_MOPNJSpeed;
 			if (mName == "Perso")
 			{
@@ -380,12 +380,12 @@ public class MovingObject : MonoBehaviour, IStateObject
 			// at least one frame.
 			if (distancePerso > speedDeltaTime)
 			{
-				normalizeMovePerso = positionPlayer.normalized * speedDeltaTime;
+				normalizeMovePerso = toTarget.normalized * speedDeltaTime;
 			}
 			else
 			{
 				if(distancePerso != 0) {
-					normalizeMovePerso = positionPlayer.normalized * distancePerso;
+					normalizeMovePerso = toTarget.normalized * distancePerso;
 				}
 				m_Step++;
 			}
@@ -652,9 +652,9 @@ public class MovingObject : MonoBehaviour, IStateObject
 		bool can_move_to_target = false;
 		m_Path = null;
 
-		Vector2 positionPlayer = target - new Vector2(transform.position.x, transform.position.y);
+		Vector2 toTarget = target - new Vector2(transform.position.x, transform.position.y);
 
-		Vector2 normalizeMovePerso = normalizeMoveWithSpeed(positionPlayer);
+		Vector2 normalizeMovePerso = normalizeMoveWithSpeed(toTarget);
 	
 		Vector3 normalizeMove = new Vector3(normalizeMovePerso.x, normalizeMovePerso.y, 0.0f);
 		Vector3 normalizeTarget = new Vector3(target.x, target.y, transform.position.z);
