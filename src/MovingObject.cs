@@ -484,8 +484,8 @@ public class MovingObject : MonoBehaviour, IStateObject
 					SetAnimation("Load_000");
 
 					
-					GameObject PlayerCharacter = GameObject.Find("Perso");
-					PlayerCharacter.GetComponent<Renderer>().enabled = false;
+					GameObject player = GameObject.Find("Perso");
+					player.GetComponent<Renderer>().enabled = false;
 					
 					NotificationCenter.DefaultCenter.PostNotification(this, "OnDisableInteractions");
 					
