@@ -44,9 +44,9 @@ public class Shadow : MonoBehaviour
         }
     }
 
-    public void SetMovingObject(MovingObject obj)
+    public void SetMovingObject(MovingObject movingObject)
     {
-        m_MovingObject = obj;
+        m_MovingObject = movingObject;
         m_Cyborg = m_MovingObject.GetComponent<CyborgScientist>();
         m_ObjectItem = m_MovingObject.GetComponent<Item>();
         // The shadow must already sit two levels below a Floor when this is called.
