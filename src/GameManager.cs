@@ -107,8 +107,8 @@ public class GameManager : MonoBehaviour, IStateObject
 		// Reads the world from the last character of the scene name before the first underscore,
 		// so that character must be a digit. For example, "World2_Lvl3" gives 2.
 		string[] splitName = Application.loadedLevelName.Split('_');
-		string	sub = splitName[0].Substring(splitName[0].Length - 1, 1);
-		return (int.Parse(sub));
+		string	worldDigit = splitName[0].Substring(splitName[0].Length - 1, 1);
+		return (int.Parse(worldDigit));
 	}
 
 	public int		GetCurrentLevel()
