@@ -253,17 +253,17 @@ public class CameraSegment : MonoBehaviour
 	{
 		// These are the signs of each endpoint relative to this segment's line. Zero counts as
 		// touching here, so an endpoint on the line passes.
-		float e_start1 = (m_Start.x - m_End.x) * (start.y - m_Start.y) - (m_Start.y - m_End.y) * (start.x - m_Start.x),
-			  e_end1 = (m_Start.x - m_End.x) * (end.y - m_Start.y) - (m_Start.y - m_End.y) * (end.x - m_Start.x);
-		bool start_end = ((e_start1 <= 0 && e_end1 >= 0) || (e_start1 >= 0 && e_end1 <= 0));
+		float startSide = (m_Start.x - m_End.x) * (start.y - m_Start.y) - (m_Start.y - m_End.y) * (start.x - m_Start.x),
+			  endSide = (m_Start.x - m_End.x) * (end.y - m_Start.y) - (m_Start.y - m_End.y) * (end.x - m_Start.x);
+		bool straddlesLine = ((startSide <= 0 && endSide >= 0) || (startSide >= 0 && endSide <= 0));
 
-		if (start_end)
+		if (straddlesLine)
 		{
-			float e_mstart = (end.x - start.x) * (m_End.y - end.y) - (end.y - start.y) * (m_End.x - end.x),
-				  e_mend = (end.x - start.x) * (m_Start.y - end.y) - (end.y - start.y) * (m_Start.x - end.x);
+			float ownEndSide = (end.x - start.x) * (m_End.y - end.y) - (end.y - start.y) * (m_End.x - end.x),
+				  ownStartSide = (end.x - start.x) * (m_Start.y - end.y) - (end.y - start.y) * (m_Start.x - end.x);
 			// The second test uses strict inequalities, so touching only at this segment's
 			// endpoint is not a hit.
-			return ((e_mstart < 0 && e_mend > 0) || (e_mstart > 0 && e_mend < 0));
+			return ((ownEndSide < 0 && ownStartSide > 0) || (ownEndSide > 0 && ownStartSide < 0));
 		}
 		return (false);
 	}
