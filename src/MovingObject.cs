@@ -350,11 +350,11 @@ public class MovingObject : MonoBehaviour, IStateObject
 			// m_Step starts at 1, so point 0 of a path is never targeted.
 			Vector2 target = m_Path.GetNextPoint(m_Step);
 
-			Vector2 positionPlayer = target - new Vector2(transform.position.x, transform.position.y);
+			Vector2 toTarget = target - new Vector2(transform.position.x, transform.position.y);
 
 			Vector2 normalizeMovePerso = Vector2.zero;
 
-			float distancePerso = positionPlayer.magnitude;
+			float distancePerso = toTarget.magnitude;
 			float speed = GameParameters.Params.m_MOPNJSpeed;
 			if (mName == "Perso")
 			{
@@ -380,12 +380,12 @@ public class MovingObject : MonoBehaviour, IStateObject
 			// at least one frame.
 			if (distancePerso > speedDeltaTime)
 			{
-				normalizeMovePerso = positionPlayer.normalized * speedDeltaTime;
+				normalizeMovePerso = toTarget.normalized * speedDeltaTime;
 			}
 			else
 			{
 				if(distancePerso != 0) {
-					normalizeMovePerso = positionPlayer.normalized * distancePerso;
+					normalizeMovePerso = toTarget.normalized * distancePerso;
 				}
 				m_Step++;
 			}
@@ -484,8 +484,8 @@ public class MovingObject : MonoBehaviour, IStateObject
 					SetAnimation("Load_000");
 
 					
-					GameObject PlayerCharacter = GameObject.Find("Perso");
-					PlayerCharacter.GetComponent<Renderer>().enabled = false;
+					GameObject player = GameObject.Find("Perso");
+					player.GetComponent<Renderer>().enabled = false;
 					
 					NotificationCenter.DefaultCenter.PostNotification(this, "OnDisableInteractions");
 					
@@ -652,9 +652,9 @@ public class MovingObject : MonoBehaviour, IStateObject
 		bool can_move_to_target = false;
 		m_Path = null;
 
-		Vector2 positionPlayer = target - new Vector2(transform.position.x, transform.position.y);
+		Vector2 toTarget = target - new Vector2(transform.position.x, transform.position.y);
 
-		Vector2 normalizeMovePerso = normalizeMoveWithSpeed(positionPlayer);
+		Vector2 normalizeMovePerso = normalizeMoveWithSpeed(toTarget);
 	
 		Vector3 normalizeMove = new Vector3(normalizeMovePerso.x, normalizeMovePerso.y, 0.0f);
 		Vector3 normalizeTarget = new Vector3(target.x, target.y, transform.position.z);
@@ -1499,15 +1499,15 @@ public class MovingObject : MonoBehaviour, IStateObject
 		string anim = split[0];
 		int angle = int.Parse( split[1] );
 
-		float angleBis = m_CurrentAngle;
-		if (angleBis > 180.0f)
+		float currentAnimAngle = m_CurrentAngle;
+		if (currentAnimAngle > 180.0f)
 		{
-			angleBis = 360.0f - angleBis;
+			currentAnimAngle = 360.0f - currentAnimAngle;
 		}
 
 		// m_CurrentAngle is not changed here, so callers set it themselves. The angle is compared
 		// in its folded form, so 270 and 090 count as the same clip.
-		if (anim != m_CurrentAnim || angle != angleBis)
+		if (anim != m_CurrentAnim || angle != currentAnimAngle)
 		{
 			// For the player, a request that keeps the same base animation but changes the angle
 			// is dropped. This also stops the clip restarting when Update asks for the same idle
