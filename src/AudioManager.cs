@@ -191,7 +191,7 @@ public class AudioManager : MonoBehaviour
 				lWorld = (level / Profile.LEVELS_PER_WORLD) + 1;
 			
 			// Change the music only if it's different than the current one
-			if( m_MusicSource[m_CurrentMusicSource].clip != (AudioClip) m_MusicClips[ lWorld ] )
+			if( m_MusicSource[m_CurrentMusicSource].clip != m_MusicClips[ lWorld ] )
             	ChangeMusic(lWorld);
         }
 		

@@ -42,8 +42,8 @@ public class SplashVideo : MonoBehaviour
 		plane.SetActive(true);
 		
 		// Instance des composants servant à la vidéo
-		Renderer	 renderer	= (Renderer	 ) plane.GetComponent<Renderer	 >();
-		AudioSource	 audioPlane	= (AudioSource) plane.GetComponent<AudioSource>();
+		Renderer	 renderer	= plane.GetComponent<Renderer	 >();
+		AudioSource	 audioPlane	= plane.GetComponent<AudioSource>();
 		
 		// Récupération de la texture de la vidéo
 		video = (MovieTexture)renderer.material.mainTexture;
