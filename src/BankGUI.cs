@@ -174,8 +174,7 @@ public class BankGUI : GUIScreen, IStateObject
 	
 	private string GetValue(int index)
 	{
-		tk2dTextMesh text = m_Values[index].gameObject.GetComponentInChildren<tk2dTextMesh>();
-		return text.text;			
+		return m_Values[index].gameObject.GetComponentInChildren<tk2dTextMesh>().text;			
 	}
 	
 	private void DecrementValue(int index)

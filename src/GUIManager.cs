@@ -299,9 +299,7 @@ public class GUIManager : MonoBehaviour, IInputListener
         {
             if(m_Screens[i] != null)
             {
-                bool result = m_Screens[i].OnInputKey();
-
-                if(result)
+                if(m_Screens[i].OnInputKey())
                 {
                     // Only the first screen that reports it handled a key gets it; later screens
                     // are skipped.
@@ -486,26 +484,25 @@ public class GUIManager : MonoBehaviour, IInputListener
     /// Walks the hierarchy depth-first and puts localized menu text into each tk2d text mesh,
     /// looked up by object name.
     /// </summary>
-    void ReplaceTexts(GameObject obj)
+    void ReplaceTexts(GameObject root)
     {
-        tk2dTextMesh t = obj.GetComponent<tk2dTextMesh>();
+        tk2dTextMesh mesh = root.GetComponent<tk2dTextMesh>();
 
-        if (t != null)
+        if (mesh != null)
         {
-            string txt = m_TextManager.GetMenusText(obj.name);
+            string menuText = m_TextManager.GetMenusText(root.name);
             // "No Text" is the lookup's miss value; the mesh text stays as authored then.
-            if (txt != "No Text")
+            if (menuText != "No Text")
             {
-                t.text = txt;
+                mesh.text = menuText;
                 // tk2d text meshes need Commit to rebuild after the text changes.
-                t.Commit();
+                mesh.Commit();
             }
         }
 
-        for (int i = 0; i < obj.transform.childCount; ++i)
+        for (int i = 0; i < root.transform.childCount; ++i)
         {
-            Transform childTransform = obj.transform.GetChild(i);
-            ReplaceTexts(childTransform.gameObject);
+            ReplaceTexts(root.transform.GetChild(i).gameObject);
         }
     }
 

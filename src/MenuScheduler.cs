@@ -113,9 +113,7 @@ public class MenuScheduler : MonoBehaviour
 	/// </summary>
 	private void OnSetMenuState(NotificationCenter.Notification notif)
 	{
-		MenuState state = (MenuState)notif.data["state"];
-		
-		m_State = state;
+		m_State = (MenuState)notif.data["state"];
 	}
 	
 	private void OnChangeMenuState(NotificationCenter.Notification notif)
