@@ -222,17 +222,17 @@ public class InventoryGUI : GUIScreen
 
         // Count label shows only for stacks above one, e.g. 3 shows "3" and 1 shows nothing.
         tk2dTextMesh[] texts = cont.GetComponentsInChildren<tk2dTextMesh>();
-        foreach (tk2dTextMesh text in texts)
+        foreach (tk2dTextMesh mesh in texts)
         {
             if (item.m_Count > 1)
             {
-                text.text = item.m_Count.ToString();
-                text.Commit();
-                text.GetComponent<Renderer>().enabled = true;
+                mesh.text = item.m_Count.ToString();
+                mesh.Commit();
+                mesh.GetComponent<Renderer>().enabled = true;
             }
             else
             {
-                text.GetComponent<Renderer>().enabled = false;
+                mesh.GetComponent<Renderer>().enabled = false;
             }
         }
     }
@@ -336,9 +336,9 @@ public class InventoryGUI : GUIScreen
     private void DisplayCount(GameObject cont)
     {
         tk2dTextMesh[] texts = cont.GetComponentsInChildren<tk2dTextMesh>();
-        foreach (tk2dTextMesh text in texts)
+        foreach (tk2dTextMesh mesh in texts)
         {
-            text.GetComponent<Renderer>().enabled = true;
+            mesh.GetComponent<Renderer>().enabled = true;
         }
     }
 

@@ -193,10 +193,10 @@ public class ItemsGUI : GUIScreen
     private void SetText(GameObject cont, string text)
     {
         tk2dTextMesh[] texts = cont.GetComponentsInChildren<tk2dTextMesh>();
-        foreach (tk2dTextMesh t in texts)
+        foreach (tk2dTextMesh mesh in texts)
         {
-            t.text = text;
-            t.Commit();
+            mesh.text = text;
+            mesh.Commit();
         }
     }
 
