@@ -143,8 +143,8 @@ public class LevelSelectionGUI : GUIScreen
                 // Trims the last step so it does not overshoot. With a total of 10 and steps of 4,
                 // the third step becomes 2, since current 12 minus 10 is 2. With -10 and -4 it
                 // becomes -2.
-                float deltadelta = m_CurrentHeightChange - m_TotalHeightChange;
-                delta -= deltadelta;
+                float overshoot = m_CurrentHeightChange - m_TotalHeightChange;
+                delta -= overshoot;
                 m_MoveBuilding = false;
                 EnableInteractions(true);
 

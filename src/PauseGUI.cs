@@ -145,35 +145,35 @@ public class PauseGUI : GUIScreen
 		base.OnInteractiveItemRollOver(item);
 		
 		// Starts from the current entry, so an unknown item leaves the selection unchanged.
-		int mIndex = m_CurrentEntry;
+		int nextEntry = m_CurrentEntry;
 		switch (item)
 		{
 		case "Cont_Retry":
-			mIndex = 0;
+			nextEntry = 0;
 			break;
 		case "Cont_Stage":
-			mIndex = 1;
+			nextEntry = 1;
 			break;
 		case "Cont_Menu":
-			mIndex = 2;
+			nextEntry = 2;
 			break;
 		case "Cont_Toys":
-			mIndex = 3;
+			nextEntry = 3;
 			break;
 		case "Cont_Secrets":
-			mIndex = 4;
+			nextEntry = 4;
 			break;
 		case "Cont_Items":
-			mIndex = 5;
+			nextEntry = 5;
 			break;
 		case "Cont_Options":
-			mIndex = 6;
+			nextEntry = 6;
 			break;
 		}
 		
-		if (mIndex != m_CurrentEntry)
+		if (nextEntry != m_CurrentEntry)
 		{
-			m_CurrentEntry = mIndex;
+			m_CurrentEntry = nextEntry;
 			m_NavBar.transform.parent = m_Entries[m_CurrentEntry];
 			m_NavBar.transform.localPosition = Vector3.forward * 0.5f;
 			m_NavBar.Play("Navbar");
@@ -217,7 +217,7 @@ public class PauseGUI : GUIScreen
 			return true;
 		}
 
-		int mPrevCurrentEntry = m_CurrentEntry;
+		int previousEntry = m_CurrentEntry;
 		if (MPInputManager.IsStarting("Up", 1))
 		{
 			m_CurrentEntry--;
@@ -233,7 +233,7 @@ public class PauseGUI : GUIScreen
 			m_CurrentEntry = (m_CurrentEntry + 1) % m_Entries.Length;
 		}
 			
-		if (m_CurrentEntry != mPrevCurrentEntry)
+		if (m_CurrentEntry != previousEntry)
 		{
 			m_NavBar.transform.parent = m_Entries[m_CurrentEntry];
 			m_NavBar.transform.localPosition = Vector3.forward * 0.5f;

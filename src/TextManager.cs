@@ -121,7 +121,7 @@ public class TextManager : MonoBehaviour
         {
             // Key is "absoluteLevel_id", with five levels per world. World 2, level 3, id 4 gives
             // (1*5+3) = 8, so "8_4".
-            string key = ((m_GameManager.GetCurrentWorld() - 1) * 5 + m_GameManager.GetCurrentLevel()).ToString() + "_" + id.ToString();
+            string key = ((m_GameManager.GetCurrentWorld() - 1) * Profile.LEVELS_PER_WORLD + m_GameManager.GetCurrentLevel()).ToString() + "_" + id.ToString();
 			
 	        // A missing key throws KeyNotFoundException. The null check only covers null values
 	        // stored under a key.
@@ -410,8 +410,8 @@ public class TextManager : MonoBehaviour
                     }
                 }
                 //----------------------------
-                TranslatedText newObjObtention = new TranslatedText(textEnglish, textFrench, textItalian, textGerman, textSpanish, textPortuguese);
-                m_MenusTexts.Add(idString, newObjObtention);
+                TranslatedText menuText = new TranslatedText(textEnglish, textFrench, textItalian, textGerman, textSpanish, textPortuguese);
+                m_MenusTexts.Add(idString, menuText);
             }
         }		
     }
