@@ -917,8 +917,8 @@ public class MainMenuGUI : GUIScreen
 
                 // Level indices run in groups of five per world. For example, level 12 maps to
                 // world 2 and level 2 within it.
-                worldSelected = levelToLaunch / 5;
-                currentLevelInWorld = levelToLaunch % 5;
+                worldSelected = levelToLaunch / Profile.LEVELS_PER_WORLD;
+                currentLevelInWorld = levelToLaunch % Profile.LEVELS_PER_WORLD;
             }
 
             Hashtable htLevelSetup = new Hashtable();
