@@ -62,10 +62,10 @@ public class CreditsGUI : GUIScreen
 		}
 		else
 		{
-			Vector3 displacement = m_Text.localPosition;
+			Vector3 position = m_Text.localPosition;
 			// Offset is taken from the base position, not accumulated, so the text never drifts.
-			displacement.y = m_BasePosition.y + m_Displacement;
-			m_Text.localPosition = displacement;
+			position.y = m_BasePosition.y + m_Displacement;
+			m_Text.localPosition = position;
 		}	
 	}
 	

@@ -502,8 +502,8 @@ public class LevelSelectionv2GUI : GUIScreen
 		m_BGColorAnim.Play();
 	    // The background animation is used as a colour table: sampled at 0.2 seconds per world and
 	    // stopped, so world 2 shows the frame at 0.4 s.
-	    foreach(AnimationState stat in m_BGColorAnim)
-			stat.time = 0.2f * world;
+	    foreach(AnimationState state in m_BGColorAnim)
+			state.time = 0.2f * world;
 	    m_BGColorAnim.Sample();
 		m_BGColorAnim.Stop();
 
