@@ -19,7 +19,7 @@ public class MPGameSession : MonoBehaviour
 	private static bool _inited = false;
 	private static bool _userEngagned = false;
 	
-	private static bool _pooling = false;
+	private static bool _polling = false;
 	
 	public static void Initialize()
 	{
@@ -42,8 +42,7 @@ public class MPGameSession : MonoBehaviour
 				GameObject go = new GameObject();
 				DontDestroyOnLoad(go);
 				go.name = "MPGameSession";
-				MPGameSession ses = go.AddComponent<MPGameSession>();
-				_instance = ses;
+				_instance = go.AddComponent<MPGameSession>();
 			}
 			return _instance;
 		}	
@@ -96,7 +95,7 @@ public class MPGameSession : MonoBehaviour
 			_instance = this;
 			DontDestroyOnLoad(this.gameObject);
 			_init();
-			StartCoroutine(coUserMonitor()); //Start pooling
+			StartCoroutine(coUserMonitor()); //Start polling
 		}
 		else
 		{
@@ -105,32 +104,32 @@ public class MPGameSession : MonoBehaviour
 		}
 	}
 	
-	public bool IsPooling() 
+	public bool IsPolling() 
 	{
-		return _pooling;
+		return _polling;
 	}
 	
-	public void StopPooling()
+	public void StopPolling()
 	{
-		Debug.Log("[MPGameSession] Stop Pooling...");
-		_pooling = false;		
+		Debug.Log("[MPGameSession] Stop Polling...");
+		_polling = false;		
 	}
 	
 	/// <summary>
 	/// Checks at once instead of waiting up to UPDATE_DELAY for the next tick.
 	/// </summary>
-	public void RestartPooling()
+	public void RestartPolling()
 	{
-		Debug.Log("[MPGameSession] Start Pooling...");
-		_pooling = true;		
+		Debug.Log("[MPGameSession] Start Polling...");
+		_polling = true;		
 		UpdateUserId();
 	}
 	
 	IEnumerator coUserMonitor() 
 	{
-		Debug.Log("[MPGameSession] coUserMonitor pooler started !");
+		Debug.Log("[MPGameSession] coUserMonitor poller started !");
 		
-		RestartPooling();
+		RestartPolling();
 		
 		while(true)
 		{
@@ -143,7 +142,7 @@ public class MPGameSession : MonoBehaviour
 	{
 		// Nothing happens while polling is stopped or no user is engaged. Once the user is lost,
 		// _userEngagned stays false until a sign-in is requested.
-		if(_pooling && _userEngagned)
+		if(_polling && _userEngagned)
 		{
 			int oldUserId = _user_id;
 			_user_id = _getActiveUserId();

@@ -45,7 +45,7 @@ public class XBOLiveCycleEvent : MonoBehaviour
 	void Hibernate()
 	{
 		Debug.Log("  [XBOLiveCycleEvent] Hibernate...");		
-		MPGameSession.Instance.StopPooling();		
+		MPGameSession.Instance.StopPolling();		
 		_lastPlayingId = MPGameSession.Instance.UserId;
 	}
 	
@@ -65,14 +65,14 @@ public class XBOLiveCycleEvent : MonoBehaviour
 		else
 		{
 			Debug.Log("  [XBOLiveCycleEvent] No Active User...");	
-			MPGameSession.Instance.RestartPooling();
+			MPGameSession.Instance.RestartPolling();
 			MPAppEvents.FireResuming();
 		}
 	}
 	
     IEnumerator coResumeUserActivity()
     {		
-		MPGameSession.Instance.RestartPooling();
+		MPGameSession.Instance.RestartPolling();
 		MPAppEvents.FireResuming();
         yield return null;
     }	

@@ -69,12 +69,12 @@ public class PlatformTests
 		// The platform's life-cycle calls, as it makes them.
 		cycle.SendMessage("SuspendingHandler");
 		AssertPaused(true);
-		Assert.False(session.IsPooling());
+		Assert.False(session.IsPolling());
 
 		cycle.SendMessage("ResumingHandler", 0.0);
 		Host.Frames(1);
 		Assert.Equal(1, resumed);
-		Assert.True(session.IsPooling());
+		Assert.True(session.IsPolling());
 		// The player goes on from the pause menu.
 		AssertPaused(true);
 	}
