@@ -23,7 +23,7 @@ public class SaveData : System.Runtime.Serialization.ISerializable
 	private int m_FXOn = AudioManager.DEFAULT_FX_ON;
 
     // Keyboard input
-    private KeyCode[] m_Keys = new KeyCode[7];
+    private KeyCode[] m_Keys = new KeyCode[(int)InputWrapper.KeyType.KEY_COUNT];
 
     // Constructor
     public SaveData()

@@ -55,7 +55,7 @@ public class XBOLiveCycleEvent : MonoBehaviour
 		
 		// UNKNOWN_USER (-1) means nobody was playing, so polling restarts directly with no user
 		// lookup.
-		if(_lastPlayingId != -1)
+		if(_lastPlayingId != MPGameSession.UNKNOWN_USER)
 		{	
 			Debug.Log("  [XBOLiveCycleEvent] Looking for current user identity...");			
 			// Stopping first keeps only one resume coroutine running if resume fires twice.
