@@ -61,14 +61,14 @@ namespace MPInputData
 		{
 			// Row 0 uses the generic "joystick button i". Row j uses "joystick j button i". For
 			// example, player 2's button 3 is "joystick 2 button 3".
-			buttonNamesForPlayer = new string[5, BUTTON_COUNT];
-			string actualAxisNumber;
-			for(int j = 0; j < 5; j++)
+			buttonNamesForPlayer = new string[CommonInput.MAX_PLAYERS, BUTTON_COUNT];
+			string joystickNumber;
+			for(int j = 0; j < CommonInput.MAX_PLAYERS; j++)
 			{
-				actualAxisNumber = ((j > 0)?j + " ":string.Empty);
+				joystickNumber = ((j > 0)?j + " ":string.Empty);
 				for(int i = 0; i < BUTTON_COUNT; i++)
 				{
-					buttonNamesForPlayer[j, i] = "joystick " + actualAxisNumber + "button " + i;
+					buttonNamesForPlayer[j, i] = "joystick " + joystickNumber + "button " + i;
 				}
 			}
 		}
@@ -95,8 +95,8 @@ namespace MPInputData
 	    private static string[,] axisNamesForPlayer;
 		private static void initAxisNames()
 		{
-			axisNamesForPlayer = new string[5, AXIS_COUNT];
-			for(int i = 0; i < 5; i++)
+			axisNamesForPlayer = new string[CommonInput.MAX_PLAYERS, AXIS_COUNT];
+			for(int i = 0; i < CommonInput.MAX_PLAYERS; i++)
 			{
 				for(int j = 1; j < AXIS_COUNT; j++)
 				{
@@ -132,14 +132,14 @@ namespace MPInputData
 		private static string[,] buttonNamesForPlayer;
 		private static void initButtonNames()
 		{
-			buttonNamesForPlayer = new string[5, BUTTON_COUNT];
-			string actualAxisNumber;
-			for(int j = 0; j < 5; j++)
+			buttonNamesForPlayer = new string[CommonInput.MAX_PLAYERS, BUTTON_COUNT];
+			string joystickNumber;
+			for(int j = 0; j < CommonInput.MAX_PLAYERS; j++)
 			{
-				actualAxisNumber = ((j > 0)?j + " ":string.Empty);
+				joystickNumber = ((j > 0)?j + " ":string.Empty);
 				for(int i = 0; i < BUTTON_COUNT; i++)
 				{
-					buttonNamesForPlayer[j, i] = "joystick " + actualAxisNumber + "button " + i;
+					buttonNamesForPlayer[j, i] = "joystick " + joystickNumber + "button " + i;
 				}
 			}
 		}
@@ -159,8 +159,8 @@ namespace MPInputData
 		private static string[,] axisNamesForPlayer;
 		private static void initAxisNames()
 		{
-			axisNamesForPlayer = new string[5, AXIS_COUNT];
-			for(int i = 0; i < 5; i++)
+			axisNamesForPlayer = new string[CommonInput.MAX_PLAYERS, AXIS_COUNT];
+			for(int i = 0; i < CommonInput.MAX_PLAYERS; i++)
 			{
 				for(int j = 1; j <= AXIS_COUNT; j++)
 				{
