@@ -198,15 +198,15 @@ namespace WiiUPlugins
         public bool RemovePost(MiiversePost p)
         {
             p.FreeMiiFaceData();
-            bool removedFromSearchHash = _postHash.Remove(p);
-            if(removedFromSearchHash)
+            bool removed = _postHash.Remove(p);
+            if(removed)
             {
                 foreach(KeyValuePair<string,PostHash> kvp in _searchTermHash)
                 {
-                    bool removed = kvp.Value.Remove(p);
+                    kvp.Value.Remove(p);
                 }
             }
-            return removedFromSearchHash;
+            return removed;
         }
 
         /// <summary>
@@ -215,10 +215,10 @@ namespace WiiUPlugins
         /// </summary>
         bool AddPost(String searchKey, MiiversePost post)
         {
-            bool notAdded = true;
+            bool added = true;
             if (_postHash.ContainsKey(post.postID))
             {
-                notAdded = false;
+                added = false;
                 post = _postHash.Get(post.postID);
             }
             else
@@ -245,7 +245,7 @@ namespace WiiUPlugins
                 ph.Add(post.postID, post);
             }
 
-            return notAdded;
+            return added;
         }
 
 
