@@ -14,7 +14,7 @@ namespace WiiUPlugins
 			if(s_instance == null)
 				s_instance = new MiiFaceTexturePool();
 			 
-			return s_instance as MiiFaceTexturePool;
+			return s_instance;
 		}
 						
 		protected override void CheckOutImpl(Texture2D objectToCheckOut)

@@ -58,7 +58,7 @@ namespace WiiUPlugins
         }
         public static Miiverse Instance()
         {
-            return s_instance as Miiverse;
+            return s_instance;
         }
 
         #endregion InitializeStuff
@@ -96,9 +96,9 @@ namespace WiiUPlugins
 				{
 					if(ID == _pendingSearches[i].ID)
 					{
-						SearchParameters remove = _pendingSearches[i];
+						SearchParameters cancelledSearch = _pendingSearches[i];
 						_pendingSearches.RemoveAt(i);
-						ObjectPool<SearchParameters>.Instance().CheckIn( remove );
+						ObjectPool<SearchParameters>.Instance().CheckIn( cancelledSearch );
 						break;	
 					}	
 				}
@@ -140,12 +140,12 @@ namespace WiiUPlugins
             }
 		}
 
-        private void OnApplicationPause(bool b)
+        private void OnApplicationPause(bool paused)
         {
-            // b is false on resume. The lock taken in MakePost is held while the post app is open
+            // paused is false on resume. The lock taken in MakePost is held while the post app is open
             // and is released here. Exit throws if this thread does not own it, and that case is
             // caught.
-            if (!b)
+            if (!paused)
             {
                 // returning control after app (because we are only backgrounded while the app takes control)
                 if (_isPosting)
