@@ -62,7 +62,7 @@ namespace WiiUPlugins
             faceData.isValid = Mii_FillInFaceDataFromPostPtr(faceData.fflStoreDataPtr, postPtr);
         }
 
-        public static IntPtr AllocateFLLStoreData()
+        public static IntPtr AllocateFFLStoreData()
         {
             return Mii_AllocateFFLStoreData();
         }

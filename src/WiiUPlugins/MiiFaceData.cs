@@ -21,7 +21,7 @@ namespace WiiUPlugins
 		{
 			if (Platform.GetPlatform() == Platform.PlatformTypes.WIIU)
 			{
-				fflStoreDataPtr = MiiBridge.AllocateFLLStoreData();
+				fflStoreDataPtr = MiiBridge.AllocateFFLStoreData();
 			}
 		}
 

@@ -95,7 +95,7 @@ namespace WiiUPlugins
 		/// Returns null with wasCancelled false whether or not Init ran. Run then reports a
 		/// completed search with a null list.
 		/// </summary>
-		public static List<MiiversePost> DownloadPosts( string searchKey, int numToDownload, bool includeSpoilers, MiiversePostCache postHash, out bool wasCancelled )
+		public static List<MiiversePost> DownloadPosts( string searchKey, int numToDownload, bool includeSpoilers, MiiversePostCache postCache, out bool wasCancelled )
 		{
 			List<MiiversePost> toReturn = null;
 			wasCancelled = false;

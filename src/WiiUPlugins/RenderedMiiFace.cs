@@ -57,14 +57,14 @@ namespace WiiUPlugins
 				colors = new Color[width*height];
 			}
 						
-			// Byte row h lands in texture row height-h-1, flipping the image vertically. For a
+			// Byte row y lands in texture row height-y-1, flipping the image vertically. For a
 			// 256-high face, byte row 0 becomes texture row 255.
-			for (int w = 0; w < width; w++)
+			for (int x = 0; x < width; x++)
 			{
-				for (int h = 0; h < height; h++)
+				for (int y = 0; y < height; y++)
 				{
-					int index = ((h*width+w)*4);
-					int storeIndex = (height-h-1) * width + w;
+					int index = ((y*width+x)*4);
+					int storeIndex = (height-y-1) * width + x;
 					colors[storeIndex].r = (float)bytes[index] / 255.0f;
 					colors[storeIndex].g = (float)bytes[index+1] / 255.0f;
 					colors[storeIndex].b = (float)bytes[index+2] / 255.0f;

@@ -24,19 +24,19 @@ namespace WiiUPlugins
         /// <summary>
         /// The thread ID is treated as unset, at -1, until this is called.
         /// </summary>
-        public static void SetMiiverseThreadID(int i)
+        public static void SetMiiverseThreadID(int threadID)
         {
-            s_miiverseThreadID = i;
+            s_miiverseThreadID = threadID;
             s_isThreadIDSet = true;
         }
 
-        public static void ViewError(uint i)
+        public static void ViewError(uint errorCode)
         {
 
         }
 
 
-        public static void ViewBackgroundError(uint i)
+        public static void ViewBackgroundError(uint errorCode)
         {
 
         }
