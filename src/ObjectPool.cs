@@ -25,7 +25,7 @@ public abstract class BasePool<T>
 
     protected abstract void CheckInImpl(T objectToCheckIn);
 
-    protected abstract T Create(string s);
+    protected abstract T Create(string poolName);
 
     /// <summary>
     /// PrintStats writes the start, body and end in that order. A subclass overriding
@@ -126,12 +126,12 @@ public abstract class BasePool<T>
     /// This pre-fills a sub-pool without calling CheckOutImpl or CheckInImpl. It leaves the
     /// checked-out count unchanged.
     /// </summary>
-    protected virtual void CacheMany(string s, int count)
+    protected virtual void CacheMany(string poolName, int count)
     {
-        PoolList<T> pool = GetPool(s);
+        PoolList<T> pool = GetPool(poolName);
         for (int i = 0; i < count; ++i)
         {
-            T t = Create(s);
+            T t = Create(poolName);
             pool.Add(t);
         }
     }
@@ -174,7 +174,7 @@ public class ObjectPool<T> : BasePool<T>
         objectToCheckIn.CheckIn();
     }
 
-    protected override T Create(string s)
+    protected override T Create(string poolName)
     {
         T t = default(T);
         if (t != null)
@@ -212,7 +212,7 @@ public abstract class ThreadSafeBasePool<T>
 
    protected abstract void CheckInImpl(T objectToCheckIn);
 
-   protected abstract T Create(string s);
+   protected abstract T Create(string poolName);
 
    protected PoolDictionary<T> _pool = new PoolDictionary<T>();
    protected int _numCheckedOut = 0;
@@ -275,12 +275,12 @@ public abstract class ThreadSafeBasePool<T>
    /// <summary>
    /// This takes no lock, unlike CheckOut and CheckIn.
    /// </summary>
-   protected virtual void CacheMany(string s, int count)
+   protected virtual void CacheMany(string poolName, int count)
    {
-      PoolList<T> pool = GetPool(s);
+      PoolList<T> pool = GetPool(poolName);
       for (int i = 0; i < count; ++i)
       {
-         T t = Create(s);
+         T t = Create(poolName);
          pool.Add(t);
       }
    }
@@ -318,7 +318,7 @@ public class ThreadSafeObjectPool<T> : ThreadSafeBasePool<T> where T : ThreadSaf
       objectToCheckIn.CheckIn();
    }
 
-   protected override T Create(string s)
+   protected override T Create(string poolName)
    {
       T t = default(T);
       if (t != null)

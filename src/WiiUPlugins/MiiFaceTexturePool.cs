@@ -29,7 +29,7 @@ namespace WiiUPlugins
 		/// The name argument is ignored. Every texture is 256x256 ARGB32 with mipmaps, matching a
 		/// rendered face, so FillInTexture does not need to resize.
 		/// </summary>
-		protected override Texture2D Create(string s)
+		protected override Texture2D Create(string poolName)
 		{
 			Texture2D texData = new Texture2D (256,256, TextureFormat.ARGB32, true);
 			texData.wrapMode = TextureWrapMode.Clamp;

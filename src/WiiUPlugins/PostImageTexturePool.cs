@@ -30,7 +30,7 @@ namespace WiiUPlugins
             
 		}		
 				
-		protected override Texture2D Create(string s)
+		protected override Texture2D Create(string poolName)
 		{
             // 320x120 RGBA32 matches the pixel area of the dummy post image: 320*120*4 bytes after
             // its header.
