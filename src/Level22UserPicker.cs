@@ -58,13 +58,13 @@ public class Level22UserPicker : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Despite its parameter name, this sets the picker's title text.
+	/// Sets the picker's title text.
 	/// </summary>
-	void ChangeTitle(string usrname)
+	void ChangeTitle(string title)
 	{
 		var texts = userPicker.GetComponentsInChildren<tk2dTextMesh>();
 		foreach(var t in texts){
-			t.text = usrname;
+			t.text = title;
 			t.Commit();
 		}
 	}
