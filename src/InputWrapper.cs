@@ -97,8 +97,7 @@ public class InputWrapper : MonoBehaviour
 	
 	public Vector3 GetMousePosition()
 	{
-		Vector3 vec = MPInputWrapper.mousePosition;
-		return vec;
+		return MPInputWrapper.mousePosition;
 	}
 	
 	public Vector2 GetMouseDisplacement()
@@ -124,9 +123,7 @@ public class InputWrapper : MonoBehaviour
 		point.x = (point.x - Screen.width / 2) / (Screen.width / 2);
 		point.y = (point.y - Screen.height / 2) / (Screen.height / 2);
 		
-		Vector2 disp = new Vector2(point.x, point.y);
-		
-		return disp;
+		return new Vector2(point.x, point.y);
 	}
 	
 	public bool GetMouseRightPress()
