@@ -24,20 +24,20 @@ public class DynamicSave : MonoBehaviour
         NotificationCenter.DefaultCenter.AddObserver(this, "OnLoadCheckPoint");
 	}
 
-	public void AddStateObject(IStateObject obj)
+	public void AddStateObject(IStateObject stateObject)
 	{
-		m_StateObjects.Add(obj);
+		m_StateObjects.Add(stateObject);
 	}
 
-	public void RemoveStateObject(IStateObject obj)
+	public void RemoveStateObject(IStateObject stateObject)
 	{
-		m_StateObjects.Remove(obj);
+		m_StateObjects.Remove(stateObject);
 	}
 
 	public void SaveState(Vector3 playerPos, Vector3 cameraPos)
 	{
-		foreach (IStateObject obj in m_StateObjects)
-			obj.SaveState(playerPos, cameraPos);
+		foreach (IStateObject stateObject in m_StateObjects)
+			stateObject.SaveState(playerPos, cameraPos);
 	}
 
 	public void ResetToInitialState()
@@ -46,8 +46,8 @@ public class DynamicSave : MonoBehaviour
 		// after all of them, so listeners see a complete state.
 		NotificationCenter.DefaultCenter.PostNotification(this, "OnGamePreReset");
 
-		foreach (IStateObject obj in m_StateObjects)
-			obj.ResetToInitialState();
+		foreach (IStateObject stateObject in m_StateObjects)
+			stateObject.ResetToInitialState();
 
 		NotificationCenter.DefaultCenter.PostNotification(this, "OnGameResetToInitialState");
 	}
@@ -56,8 +56,8 @@ public class DynamicSave : MonoBehaviour
 	{
 		NotificationCenter.DefaultCenter.PostNotification(this, "OnGamePreReset");
 
-		foreach (IStateObject obj in m_StateObjects)
-			obj.ResetToPreviousState();
+		foreach (IStateObject stateObject in m_StateObjects)
+			stateObject.ResetToPreviousState();
 
 		NotificationCenter.DefaultCenter.PostNotification(this, "OnGameResetToPreviousState");
 	}
