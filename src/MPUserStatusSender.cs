@@ -14,12 +14,12 @@ public class MPUserStatusSender : MonoBehaviour
         if (_instance == null) {
             Debug.Log("Creating new instance");
 
-            GameObject instance = new GameObject();
-            DontDestroyOnLoad(instance);
+            GameObject senderObject = new GameObject();
+            DontDestroyOnLoad(senderObject);
 
-            instance.name = "MPUserStatusSender";
+            senderObject.name = "MPUserStatusSender";
 
-            _instance = instance.AddComponent<MPUserStatusSender>();
+            _instance = senderObject.AddComponent<MPUserStatusSender>();
             _instance._init();
         }
 
