@@ -17,10 +17,10 @@ public class InputTester : MonoBehaviour
 		{
 			for(int j=0;j<10;j++)			
 			{
-				string p = "joystick "+i+" button "+j;
-			    if (Input.GetKey(p))
+				string keyName = "joystick "+i+" button "+j;
+			    if (Input.GetKey(keyName))
 				{
-					Debug.Log("Key Pressed ! "+p);
+					Debug.Log("Key Pressed ! "+keyName);
 				}
 			}
 		}
@@ -30,10 +30,10 @@ public class InputTester : MonoBehaviour
 			// Axes 1 through 11 are checked.
 			for(int j=1;j<12;j++)			
 			{
-				string p = "DUMMY_P"+i+"_A"+j;
-				if(Input.GetAxis(p)>0 || Input.GetAxis(p)<0)
+				string axisName = "DUMMY_P"+i+"_A"+j;
+				if(Input.GetAxis(axisName)>0 || Input.GetAxis(axisName)<0)
 				{
-					Debug.Log("Axis used : "+p);
+					Debug.Log("Axis used : "+axisName);
 				}
 			}
 		}
