@@ -17,7 +17,7 @@ public class XBOCtrlConnectionEvent : GenericConnectionEvent
 	
 	void Update ()
 	{
-		// A scan every delayBetweenScans; with no pad check on this machine only simulDisco takes the
+		// A scan every delayBetweenScans; with no pad check here only simulDisco takes the
 		// controller away. Only a change of state raises an event.
 		if (Time.realtimeSinceStartup - lastScanTime < delayBetweenScans)
 			return;
