@@ -238,14 +238,14 @@ public class MPGameSession : MonoBehaviour
 		/// </summary>
 		public static string Clean(string str)
 		{
-			string cstr = string.Empty;
+			string cleaned = string.Empty;
 			
 			// A null str throws here. An empty string returns empty.
 			for(int i=0;i<str.Length;++i)
 			{
 				if(i==MaxLen)
 				{
-					cstr+="...";
+					cleaned+="...";
 					break;
 				}
 				else
@@ -253,16 +253,16 @@ public class MPGameSession : MonoBehaviour
 					if(ASCIICleanerEnabled && str[i] > 127)
 					{
 						if(!char.IsLowSurrogate(str[i]))
-							cstr+=ASCIIFallback;
+							cleaned+=ASCIIFallback;
 					}
 					else
 					{
-						cstr+=str[i];
+						cleaned+=str[i];
 					}
 				}
 			}
 			
-			return cstr;
+			return cleaned;
 		}
 	}
 	
