@@ -137,21 +137,21 @@ namespace WiiUPlugins
         /// </summary>
         private void CreateDummyMiiFaceImage()
         {
-            RenderedMiiFace mf = new RenderedMiiFace();
-            mf.width = 256;
-            mf.height = 256;
-            mf.bytes = new byte[256 * 256 * 4];
+            RenderedMiiFace face = new RenderedMiiFace();
+            face.width = 256;
+            face.height = 256;
+            face.bytes = new byte[256 * 256 * 4];
 
-            for (int i = 0; i < mf.bytes.Length / 4; i++)
+            for (int i = 0; i < face.bytes.Length / 4; i++)
             {
-                mf.bytes[i * 4] = (byte)(255.0 * Utils.GetRandom().NextDouble());
-                mf.bytes[i * 4 + 1] = (byte)(255.0 * Utils.GetRandom().NextDouble());
-                mf.bytes[i * 4 + 2] = (byte)(255.0 * Utils.GetRandom().NextDouble());
-                mf.bytes[i * 4 + 3] = (byte)(255.0 * Utils.GetRandom().NextDouble());
+                face.bytes[i * 4] = (byte)(255.0 * Utils.GetRandom().NextDouble());
+                face.bytes[i * 4 + 1] = (byte)(255.0 * Utils.GetRandom().NextDouble());
+                face.bytes[i * 4 + 2] = (byte)(255.0 * Utils.GetRandom().NextDouble());
+                face.bytes[i * 4 + 3] = (byte)(255.0 * Utils.GetRandom().NextDouble());
             }
 
-            mf.id = _miiFaceLoadingID;
-            HandleOnMiiFaceReady(mf);
+            face.id = _miiFaceLoadingID;
+            HandleOnMiiFaceReady(face);
         }
         private void HandleOnMiiFaceReady(RenderedMiiFace miiFace)
         {
@@ -184,12 +184,12 @@ namespace WiiUPlugins
             {
                 return null;
             }
-            char[] s = new char[appDataBytes.Length / 2];
-            for(int i =0; i < s.Length; i++)
+            char[] chars = new char[appDataBytes.Length / 2];
+            for(int i =0; i < chars.Length; i++)
             {
-                s[i] = (char)(appDataBytes[i * 2] << 8 |appDataBytes[i*2 + 1]);
+                chars[i] = (char)(appDataBytes[i * 2] << 8 |appDataBytes[i*2 + 1]);
             }
-            return new string(s);
+            return new string(chars);
         }
 
         public void PopulateTexureFromBytes(Texture2D texture)

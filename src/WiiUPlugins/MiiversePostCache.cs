@@ -31,9 +31,9 @@ namespace WiiUPlugins
         /// <summary>
         /// Trims at once if the new limit is below the current count.
         /// </summary>
-        public void SetMaxSize(int i)
+        public void SetMaxSize(int maxSize)
         {
-            _maxSize = i;
+            _maxSize = maxSize;
             TrimToCount(_maxSize);
         }
 
@@ -46,7 +46,7 @@ namespace WiiUPlugins
         /// Removes the first numToTrim posts in the dictionary's enumeration order. They are
         /// collected first because removing while enumerating would break the enumerator.
         /// </summary>
-        void DefaultTrimFunction(int numToTrim, MiiversePostCache p)
+        void DefaultTrimFunction(int numToTrim, MiiversePostCache cache)
         {
             List<MiiversePost> postsToDelete = new List<MiiversePost>();
             foreach (KeyValuePair<string,MiiversePost> kvp in _postHash)
@@ -298,10 +298,10 @@ namespace WiiUPlugins
 
         }
 
-        public void Add(String s, MiiversePost p)
+        public void Add(String postID, MiiversePost p)
         {
             // Dictionary.Add throws on a duplicate ID, so callers check ContainsKey first.
-            _dict.Add(s,p);
+            _dict.Add(postID,p);
             if (p.osTime > _newestPostTime)
             {
                 _newestPostTime = p.osTime;
@@ -327,16 +327,16 @@ namespace WiiUPlugins
             return _dict.GetEnumerator();
         }
 
-        public MiiversePost Get(string s)
+        public MiiversePost Get(string postID)
         {
-            if (ContainsKey(s))
-                return _dict[s];
+            if (ContainsKey(postID))
+                return _dict[postID];
             return null;
         }
 
-        public bool ContainsKey(string s)
+        public bool ContainsKey(string postID)
         {
-            return _dict.ContainsKey(s);
+            return _dict.ContainsKey(postID);
         }
 
         public bool Remove(MiiversePost p)

@@ -55,14 +55,14 @@ namespace WiiUPlugins
         /// </summary>
         public void SetAppDataAsString(string s)
         {
-            char[]c = s.ToCharArray();
-            byte[]b = new byte[c.Length*2];
-            for(int i =0; i < c.Length; i++)
+            char[]chars = s.ToCharArray();
+            byte[]bytes = new byte[chars.Length*2];
+            for(int i =0; i < chars.Length; i++)
             {
-                b[i * 2] = (byte)((c[i]&0xFF00) >> 8);
-                b[i * 2 + 1] = (byte)( (c[i]&0x00FF));
+                bytes[i * 2] = (byte)((chars[i]&0xFF00) >> 8);
+                bytes[i * 2 + 1] = (byte)( (chars[i]&0x00FF));
             }
-            this.appData = b;
+            this.appData = bytes;
         }
 
         void Reset()
