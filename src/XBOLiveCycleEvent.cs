@@ -45,7 +45,7 @@ public class XBOLiveCycleEvent : MonoBehaviour
 	void Hibernate()
 	{
 		Debug.Log("  [XBOLiveCycleEvent] Hibernate...");		
-		MPGameSession.Instance.StopPooling();		
+		MPGameSession.Instance.StopPolling();		
 		_lastPlayingId = MPGameSession.Instance.UserId;
 	}
 	
@@ -55,7 +55,7 @@ public class XBOLiveCycleEvent : MonoBehaviour
 		
 		// UNKNOWN_USER (-1) means nobody was playing, so polling restarts directly with no user
 		// lookup.
-		if(_lastPlayingId != -1)
+		if(_lastPlayingId != MPGameSession.UNKNOWN_USER)
 		{	
 			Debug.Log("  [XBOLiveCycleEvent] Looking for current user identity...");			
 			// Stopping first keeps only one resume coroutine running if resume fires twice.
@@ -65,14 +65,14 @@ public class XBOLiveCycleEvent : MonoBehaviour
 		else
 		{
 			Debug.Log("  [XBOLiveCycleEvent] No Active User...");	
-			MPGameSession.Instance.RestartPooling();
+			MPGameSession.Instance.RestartPolling();
 			MPAppEvents.FireResuming();
 		}
 	}
 	
     IEnumerator coResumeUserActivity()
     {		
-		MPGameSession.Instance.RestartPooling();
+		MPGameSession.Instance.RestartPolling();
 		MPAppEvents.FireResuming();
         yield return null;
     }	

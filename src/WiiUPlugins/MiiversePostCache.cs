@@ -31,9 +31,9 @@ namespace WiiUPlugins
         /// <summary>
         /// Trims at once if the new limit is below the current count.
         /// </summary>
-        public void SetMaxSize(int i)
+        public void SetMaxSize(int maxSize)
         {
-            _maxSize = i;
+            _maxSize = maxSize;
             TrimToCount(_maxSize);
         }
 
@@ -46,7 +46,7 @@ namespace WiiUPlugins
         /// Removes the first numToTrim posts in the dictionary's enumeration order. They are
         /// collected first because removing while enumerating would break the enumerator.
         /// </summary>
-        void DefaultTrimFunction(int numToTrim, MiiversePostCache p)
+        void DefaultTrimFunction(int numToTrim, MiiversePostCache cache)
         {
             List<MiiversePost> postsToDelete = new List<MiiversePost>();
             foreach (KeyValuePair<string,MiiversePost> kvp in _postHash)
@@ -198,15 +198,15 @@ namespace WiiUPlugins
         public bool RemovePost(MiiversePost p)
         {
             p.FreeMiiFaceData();
-            bool removedFromSearchHash = _postHash.Remove(p);
-            if(removedFromSearchHash)
+            bool removed = _postHash.Remove(p);
+            if(removed)
             {
                 foreach(KeyValuePair<string,PostHash> kvp in _searchTermHash)
                 {
-                    bool removed = kvp.Value.Remove(p);
+                    kvp.Value.Remove(p);
                 }
             }
-            return removedFromSearchHash;
+            return removed;
         }
 
         /// <summary>
@@ -215,10 +215,10 @@ namespace WiiUPlugins
         /// </summary>
         bool AddPost(String searchKey, MiiversePost post)
         {
-            bool notAdded = true;
+            bool added = true;
             if (_postHash.ContainsKey(post.postID))
             {
-                notAdded = false;
+                added = false;
                 post = _postHash.Get(post.postID);
             }
             else
@@ -245,7 +245,7 @@ namespace WiiUPlugins
                 ph.Add(post.postID, post);
             }
 
-            return notAdded;
+            return added;
         }
 
 
@@ -298,10 +298,10 @@ namespace WiiUPlugins
 
         }
 
-        public void Add(String s, MiiversePost p)
+        public void Add(String postID, MiiversePost p)
         {
             // Dictionary.Add throws on a duplicate ID, so callers check ContainsKey first.
-            _dict.Add(s,p);
+            _dict.Add(postID,p);
             if (p.osTime > _newestPostTime)
             {
                 _newestPostTime = p.osTime;
@@ -327,16 +327,16 @@ namespace WiiUPlugins
             return _dict.GetEnumerator();
         }
 
-        public MiiversePost Get(string s)
+        public MiiversePost Get(string postID)
         {
-            if (ContainsKey(s))
-                return _dict[s];
+            if (ContainsKey(postID))
+                return _dict[postID];
             return null;
         }
 
-        public bool ContainsKey(string s)
+        public bool ContainsKey(string postID)
         {
-            return _dict.ContainsKey(s);
+            return _dict.ContainsKey(postID);
         }
 
         public bool Remove(MiiversePost p)
