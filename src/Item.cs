@@ -148,7 +148,7 @@ public class Item : MonoBehaviour
 			float y = this.m_Board.transform.position.y;
 			this.m_GroundHeight = height;
 			float parentZ = this.transform.parent.transform.position.z;
-			float depth = parentZ - (this.m_Tilemap.transform.position.y / 32f + (float)this.m_Tilemap.height - (bottom - this.m_GroundHeight - y) / 32f);
+			float depth = parentZ - (this.m_Tilemap.transform.position.y / 32f + this.m_Tilemap.height - (bottom - this.m_GroundHeight - y) / 32f);
 			// Translate works in local space, so z ends at depth only while the object is
 			// unrotated.
 			this.transform.position = new Vector3(this.transform.position.x, this.transform.position.y, 0f);

@@ -65,10 +65,10 @@ namespace WiiUPlugins
 				{
 					int index = ((y*width+x)*4);
 					int storeIndex = (height-y-1) * width + x;
-					colors[storeIndex].r = (float)bytes[index] / 255.0f;
-					colors[storeIndex].g = (float)bytes[index+1] / 255.0f;
-					colors[storeIndex].b = (float)bytes[index+2] / 255.0f;
-					colors[storeIndex].a = (float)bytes[index+3] / 255.0f;					
+					colors[storeIndex].r = bytes[index] / 255.0f;
+					colors[storeIndex].g = bytes[index+1] / 255.0f;
+					colors[storeIndex].b = bytes[index+2] / 255.0f;
+					colors[storeIndex].a = bytes[index+3] / 255.0f;					
 				}
 			}
 			
