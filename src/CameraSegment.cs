@@ -255,15 +255,15 @@ public class CameraSegment : MonoBehaviour
 		// touching here, so an endpoint on the line passes.
 		float startSide = (m_Start.x - m_End.x) * (start.y - m_Start.y) - (m_Start.y - m_End.y) * (start.x - m_Start.x),
 			  endSide = (m_Start.x - m_End.x) * (end.y - m_Start.y) - (m_Start.y - m_End.y) * (end.x - m_Start.x);
-		bool straddlesLine = ((startSide <= 0 && endSide >= 0) || (startSide >= 0 && endSide <= 0));
+		bool crossesSegmentLine = ((startSide <= 0 && endSide >= 0) || (startSide >= 0 && endSide <= 0));
 
-		if (straddlesLine)
+		if (crossesSegmentLine)
 		{
-			float ownEndSide = (end.x - start.x) * (m_End.y - end.y) - (end.y - start.y) * (m_End.x - end.x),
-				  ownStartSide = (end.x - start.x) * (m_Start.y - end.y) - (end.y - start.y) * (m_Start.x - end.x);
+			float segmentEndSide = (end.x - start.x) * (m_End.y - end.y) - (end.y - start.y) * (m_End.x - end.x),
+				  segmentStartSide = (end.x - start.x) * (m_Start.y - end.y) - (end.y - start.y) * (m_Start.x - end.x);
 			// The second test uses strict inequalities, so touching only at this segment's
 			// endpoint is not a hit.
-			return ((ownEndSide < 0 && ownStartSide > 0) || (ownEndSide > 0 && ownStartSide < 0));
+			return ((segmentEndSide < 0 && segmentStartSide > 0) || (segmentEndSide > 0 && segmentStartSide < 0));
 		}
 		return (false);
 	}
